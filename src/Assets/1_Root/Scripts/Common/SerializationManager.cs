@@ -1,0 +1,6 @@
+using InventorySystem;
+using UnityEngine;
+
+public class SerializationManager : MonoBehaviour
+{
+}

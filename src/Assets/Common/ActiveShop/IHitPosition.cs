@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IHitPosition
+{
+    Vector3 HitPosition { get; }
+}

@@ -1,0 +1,6 @@
+public enum EnemyGroupType
+{
+    Crowd,
+    Surround,
+    LeaderDefence
+}

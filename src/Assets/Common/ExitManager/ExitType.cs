@@ -1,0 +1,6 @@
+public enum ExitType
+{
+    VisibleOnStart,
+    NonVisibleOnStart,
+    ActivateOnStart
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+internal interface IGetGuid
+{
+    void OnGuidLabelAttached(string guid);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IMovebleControl
+{
+    void InputMove(Direction4 direction);
+}

@@ -1,0 +1,6 @@
+public enum GameDifficultyType
+{
+    Easy,
+    Normal,
+    Hard
+}

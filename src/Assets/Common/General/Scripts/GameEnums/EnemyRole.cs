@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public enum EnemyRole
+{
+    Common,
+    MiniBoss,
+    BigBoss,
+    Child,
+    NPC,
+    Trap
+}

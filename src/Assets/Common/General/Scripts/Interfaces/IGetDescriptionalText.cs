@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public interface IGetDescriptionalText
+{
+    string getDescriptionalText { get; }
+}

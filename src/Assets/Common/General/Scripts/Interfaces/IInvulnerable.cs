@@ -1,0 +1,4 @@
+public interface IInvulnerable
+{
+    bool IsInvulnerable();
+}

@@ -1,0 +1,4 @@
+public interface IPhysicsStatus
+{
+    bool isEnablePhysics { get; }
+}

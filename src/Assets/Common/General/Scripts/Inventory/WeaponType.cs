@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum WeaponType
+{
+    Firearm,
+    Melee,
+    Magic,
+    Bio
+}

@@ -1,0 +1,4 @@
+public static class SceneViewHelper
+{
+    private const int camSize = 15;
+}

@@ -1,0 +1,11 @@
+public enum TestCorridorDir
+{
+    TopRight,
+    TopLeft,
+    BottomRight,
+    BottomLeft,
+    RightTop,
+    RightBottom,
+    LeftTop,
+    LeftBottom
+}

@@ -1,0 +1,5 @@
+public enum NextZoneType
+{
+    SafeZone,
+    Specified
+}

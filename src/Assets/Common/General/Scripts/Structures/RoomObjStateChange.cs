@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum RoomObjStateChange
+{
+    Kept,
+    Changed,
+    Added,
+    Deleted
+}

@@ -1,0 +1,1 @@
+public enum TextMeshAnimator_IndependencyType { United, Word, Character, Vertex }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ISpellLock
+{
+    void Lock();
+    void Unlock();
+}

@@ -1,0 +1,5 @@
+public enum TrapDamageMode
+{
+    OnEnterTrigger,
+    OnAnimation
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IVFXTextColor
+{
+    Color TextColor { get; }
+    int IdText { get; }
+    int IdTextDecl { get; }
+}

@@ -1,0 +1,4 @@
+public interface IInitAfterInstantiate
+{
+    void AfterInstantiateInit(Room parentRoom);
+}

@@ -1,0 +1,4 @@
+public interface IUpdateAfterInstantiate
+{
+    void AfterInstantiateUpdate(Room parentRoom);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IBackwardsMove
+{
+    bool isBackwardsMove { get; set; }
+}

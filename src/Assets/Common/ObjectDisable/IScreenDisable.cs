@@ -1,0 +1,4 @@
+public interface IScreenDisable
+{
+    void Disable();
+}

@@ -1,0 +1,5 @@
+public interface IParasite
+{
+    void Kill();
+    bool isJumping { get; }
+}

@@ -1,0 +1,4 @@
+public interface IRat
+{
+    void InitRat();
+}

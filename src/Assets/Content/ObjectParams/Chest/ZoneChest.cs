@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ViewItemProperty
+{
+    public GameObject sourceObject;
+
+    [NonSerialized]
+    private Sprite cacheSprite;
+    [NonSerialized]
+    private Material cacheMaterial;
+    [NonSerialized]
+    private GameObject cahceSource;
+
+    public Sprite sprite
+    {
+        get
+        {
+            if (cahceSource != sourceObject || cacheSprite == null)
+            {
+                FillData(sourceObject);
+            }
+
+            return cacheSprite;
+        }
+    }
+
+    public Material material
+    {
+        get
+        {
+            if (cahceSource != sourceObject || cacheMaterial == null)
+            {
+                FillData(sourceObject);
+            }
+
+            return cacheMaterial;
+        }
+    }
+
+    private void FillData(GameObject source)
+    {
+        cahceSource = source;
+        var spriteRenderer = sourceObject.GetComponent<SpriteRenderer>();
+        cacheSprite = spriteRenderer.sprite;
+        cacheMaterial = spriteRenderer.sharedMaterial;
+    }
+}
+
+[Serializable]
+public class RarityProbability
+{
+    public RarityType rarity;
+    [Range(0, 100)]
+    public int probability;
+}
+
+[Serializable]
+public class LootProbability
+{
+    public LootType loot;
+    [Range(0, 100)]
+    public int probability;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ThiefKnifeExplosionSettings : ExplosiveItem
+{
+    [SerializeField] private Damage _damage;
+}

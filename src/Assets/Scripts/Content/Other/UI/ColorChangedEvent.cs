@@ -1,0 +1,6 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ColorChangedEvent : UnityEngine.Events.UnityEvent<Color>
+{}

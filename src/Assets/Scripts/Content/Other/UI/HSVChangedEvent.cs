@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class HSVChangedEvent : UnityEngine.Events.UnityEvent<float, float, float>
+{}

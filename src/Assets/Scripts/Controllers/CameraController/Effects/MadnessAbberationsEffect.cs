@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+
+public class MadnessAbberationsEffect
+{
+	private VignetteAndChromaticAberration abberation;
+	private int level;
+	private bool active;
+	private float speed;
+	private float maxValue;
+
+	public MadnessAbberationsEffect(VignetteAndChromaticAberration abberation)
+	{
+		this.abberation = abberation;
+	}
+
+	public void Start(int _level)
+	{
+		level = _level;
+
+		speed = 1.2f * (20 * (level + 1));
+		maxValue = 10 + 5 * level;
+		
+		active = true;
+	}
+
+	public void Stop()
+	{
+		active = false;
+		maxValue = 0;
+		abberation.chromaticAberration = 0;
+	}
+
+	public void Update()
+	{
+		if (!active) return;
+
+		abberation.chromaticAberration = Mathf.PingPong(Time.time * speed, maxValue);
+	}
+}

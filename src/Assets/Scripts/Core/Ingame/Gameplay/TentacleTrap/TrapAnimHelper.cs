@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class TrapAnimHelper : MonoBehaviour
+{
+    public System.Action onActivate = () => { };
+    public System.Action onDeactivate = () => { };
+    public System.Action onSetDamage = () => { };
+    public System.Action onAnimdEnd = () => { };
+
+
+    void Deactivate()
+    {
+        onDeactivate();
+    }
+
+    void Activate()
+    {
+        onActivate();
+    }
+
+    void SetDamage()
+    {
+        onSetDamage();
+    }
+
+    void AnimEnd()
+    {
+        onAnimdEnd();
+    }
+}

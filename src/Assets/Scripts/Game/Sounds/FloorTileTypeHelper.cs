@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Tilemaps;
+
+public class FloorTileTypeHelper : MonoBehaviour
+{
+    public FloorType floorType;
+}

@@ -1,0 +1,7 @@
+using Sounds;
+using UnityEngine;
+
+public abstract class ExitFromZone : MonoBehaviour
+{
+    public abstract void Open();
+}

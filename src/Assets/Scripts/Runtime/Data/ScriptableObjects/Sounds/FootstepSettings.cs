@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "FootstepSettings", menuName = "Audio/FootstepSettings")]
+public class FootstepSettings : ScriptableObject
+{
+    public FloorStepsContainer[] characterFootsteps;
+}

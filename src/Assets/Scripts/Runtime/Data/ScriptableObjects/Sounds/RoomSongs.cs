@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class RoomSongs : MonoBehaviour
+{
+    public abstract AudioClip getMusicClip { get; }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Weapon : MonoBehaviour
+{
+    public virtual bool CanAttack
+    {
+        get { return false; }
+    }
+}

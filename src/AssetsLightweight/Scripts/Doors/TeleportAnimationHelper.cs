@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class TeleportAnimationHelper: MonoBehaviour
+{
+    public ExitCallback animationTrigger;
+    public ExitCallback animationEnd;
+    
+    public void AnimationTrigger()
+    {
+        if (animationTrigger != null)
+        {
+            animationTrigger();
+        }
+    }
+
+    public void AnimationEnd()
+    {
+        if (animationEnd != null)
+        {
+            animationEnd();
+        }
+    }
+}

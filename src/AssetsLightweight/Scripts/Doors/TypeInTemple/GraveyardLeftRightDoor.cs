@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class GraveyardLeftRightDoor : LeftRightDoor
+{
+	public override void Init(DoorProps p)
+	{
+		base.Init(p);
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+// Вырезается BottomDoor IceCity, чтоб не мешал проходу
+public class IceCityBottomDoor : BottomDoor
+{
+	public override RoomCoord[] GetPassageTiles()
+	{
+		int x = props.localPosition.x;
+		int y = props.localPosition.y;
+		
+		return new RoomCoord[6] {
+			new RoomCoord(x, y - 1), new RoomCoord(x, y - 2), new RoomCoord(x, y - 3),
+			new RoomCoord(x + 1, y - 1), new RoomCoord(x + 1, y - 2), new RoomCoord(x + 1, y - 3)
+		};
+	}
+}
+
+
+public class IceCityTopDoor : TopDoor
+{
+	public override void Init(DoorProps p)
+	{
+		base.Init(p);
+	}
+
+	public override RoomCoord[] GetFullTileset()
+	{
+		int x = props.localPosition.x;
+		int y = props.localPosition.y;
+		
+		return new RoomCoord[6] {
+			new RoomCoord(x, y), new RoomCoord(x + 1, y),
+			new RoomCoord(x, y + 1), new RoomCoord(x + 1, y + 1),
+			new RoomCoord(x, y + 2), new RoomCoord(x + 1, y + 2)
+		};
+	}
+}

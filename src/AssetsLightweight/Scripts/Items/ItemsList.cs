@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName="ItemList", menuName="MissionConfig/ItemList")]
+public class ItemsList : ScriptableObject
+{
+    public ItemData[] items;
+}

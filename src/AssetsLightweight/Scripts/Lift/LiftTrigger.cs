@@ -1,0 +1,21 @@
+using System;
+using UnityEngine;
+
+public class LiftTrigger : MonoBehaviour
+{
+    private Action onLiftEnter;
+
+    public void SetOnLiftEnter(Action onLiftEnter)
+    {
+        this.onLiftEnter = onLiftEnter;
+    }
+
+    private void OnTriggerEnter(Collider col)
+    {
+        if (!col.CompareTag("Player") || ZoneManager.sceneLoadMode != SceneLoadMode.Game)
+            return;
+
+        if (onLiftEnter != null)
+            onLiftEnter();
+    }
+}

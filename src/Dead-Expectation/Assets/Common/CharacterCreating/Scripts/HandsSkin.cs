@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum HandsSkin
+{
+    Astroboy,
+    Black,
+    Bomj,
+    MIB,
+    Soldier
+}

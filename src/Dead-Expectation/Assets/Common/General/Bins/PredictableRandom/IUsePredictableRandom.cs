@@ -1,0 +1,4 @@
+public interface IUsePredictableRandom
+{
+    void InitRandom();
+}

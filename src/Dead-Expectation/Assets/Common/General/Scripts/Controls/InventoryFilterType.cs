@@ -1,0 +1,8 @@
+namespace InventorySystem
+{
+    public enum InventoryFilterType
+    {
+        Price = 1,
+        Rarity
+    }
+}

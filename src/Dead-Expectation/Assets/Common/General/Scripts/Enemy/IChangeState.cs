@@ -1,0 +1,4 @@
+public interface IChangeState
+{
+    void ChangeState(UnitState state);
+}

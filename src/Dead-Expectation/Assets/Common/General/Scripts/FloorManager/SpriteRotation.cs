@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum SpriteRotation
+{
+    No,
+    By90Deg
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum FontVariant
+{
+    Regular,
+    Shadowed,
+    Outlined,
+    OutlinedLoading,
+    OutlinedMenu
+}

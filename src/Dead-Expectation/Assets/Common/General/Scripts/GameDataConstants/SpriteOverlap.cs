@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum SpriteOverlap
+{
+    Yes,
+    No,
+    NoSelf
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public enum FloorColliderOrientation
+{
+    Left,
+    Right,
+    Up,
+    Down,
+    Corner
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum RoomType
+{   
+    Common,
+    Secret,
+    Final,
+    First
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum SpriteFlip
+{
+    Yes,
+    XOnly,
+    YOnly,
+    No
+}

@@ -1,0 +1,4 @@
+public interface IScreenInit
+{
+    void Init();
+}

@@ -1,0 +1,4 @@
+public interface IDurationEffect
+{
+    float durationTime { get; }
+}

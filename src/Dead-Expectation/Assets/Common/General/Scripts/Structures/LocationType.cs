@@ -1,0 +1,5 @@
+public enum LocationType
+{
+    Room,
+    Corridor,
+}

@@ -1,0 +1,4 @@
+public interface IScreenShow
+{
+    void StartShow();
+}

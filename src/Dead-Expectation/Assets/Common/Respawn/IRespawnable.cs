@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IRespawnable
+{
+    void BeforeRespawn(bool flip);
+}

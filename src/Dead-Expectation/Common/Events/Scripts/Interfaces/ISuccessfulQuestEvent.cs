@@ -1,0 +1,7 @@
+namespace GamePlayEvents
+{
+    public interface ISuccessfulQuestEvent
+    {
+        void OnSuccessfulQuestEvent();
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+
+namespace Options
+{
+    public static class SoundSettingsController
+    {
+        public static SoundSettingsData currentSetting { get; private set; }
+
+        public static event Action<SoundSettingsData> OnChangesoundSetting;
+
+        private static bool isInit = false;
+
+
+        public static void Initialize()
+        {
+            if (isInit)
+                return;
+            else
+                isInit = true;
+
+
+            RestoreAndAppendSaveSetting();
+        }
+
+        /// <summary>
+        /// Use it to restore saved setting when you load the game.
+        /// </summary>
+        public static void RestoreAndAppendSaveSetting()
+        {
+            LoadSetting();
+            AppendCurrentSetting();
+        }
+
+        /// <summary>
+        /// Use it for reset data button.
+        /// </summary>
+        public static void ResetToDefulSetting()
+        {
+            currentSetting = SoundSettingsData.GetDeffultSetting();
+            AppendCurrentSetting();
+        }
+
+        /// <summary>
+        /// Use it for more dynamic graphic setting changes. Do not use it for save data.
+        /// </summary>
+        public static void AppendCurrentSetting()
+        {
+            if ((currentSetting == null) || (OnChangesoundSetting == null))
+                return;
+
+            OnChangesoundSetting(currentSetting);
+        }
+
+        private static void LoadSetting()
+        {
+            currentSetting = GlobalSettingsController.settings.soundSettingsdata.Clone();
+        }
+
+        public static void SaveCurrentSetting()
+        {
+            if (currentSetting == null)
+                return;
+
+            GlobalSettingsController.settings.soundSettingsdata = currentSetting;
+
+            SaveSystem.SaveGlobalSettings(GlobalSettingsController.settings);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LabyrinthAPI 
+{
+    public class IsoRoomViewProps 
+    {
+        public bool isDrawOneFloorTile;
+        public bool showDoors;
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class NewSpell
+{
+    public virtual void Execute()
+    {
+
+    }
+
+    public virtual void Execute(Vector3 castPostion)
+    {
+
+    }
+
+    public virtual void Disable()
+    {
+        
+    }
+    
+    public virtual bool IsCanCast => true;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SpellData : ScriptableObject
+{
+    public virtual NewSpell GetSpellInstance( UnitEnemy enemy )
+    {
+        return null;
+    }
+}

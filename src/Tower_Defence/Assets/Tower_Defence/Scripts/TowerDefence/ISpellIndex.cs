@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISpellIndex
+{
+    int SpellIndex { get; set; }
+}

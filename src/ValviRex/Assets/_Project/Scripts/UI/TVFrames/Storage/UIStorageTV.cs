@@ -1,0 +1,10 @@
+public class UIStorageTV : TVCommonTemplate
+{
+	public new static UIStorageTV Inst;
+
+	protected override void Awake()
+	{
+		Inst = this;
+		base.Awake();
+	}
+}

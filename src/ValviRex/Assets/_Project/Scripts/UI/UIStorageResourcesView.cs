@@ -1,0 +1,13 @@
+using Localization;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+
+
+public class UIStorageResourcesView : MonoBehaviour
+{
+	public void Init(StorageResources res)
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GamePlayEvents
+{
+    public interface IAnswerCallback
+    {
+        void Call(string message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GamePlayEvents
+{
+    public interface ICallCustomFunction
+    {
+        void CallCustomFunction(int functionIdx = 0);
+    }
+}

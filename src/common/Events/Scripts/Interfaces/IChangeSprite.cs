@@ -1,0 +1,7 @@
+namespace GamePlayEvents
+{
+    public interface IChangeSprite
+    {
+        void ChangeSprite();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GamePlayEvents
+{
+    public interface IDeleteGameObject
+    {
+        void DeleteGameObject();
+    }
+}

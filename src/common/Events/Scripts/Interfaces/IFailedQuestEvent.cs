@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GamePlayEvents
+{
+    public interface IFailedQuestEvent
+    {
+        void OnFailedQuestEvent();
+    }
+}

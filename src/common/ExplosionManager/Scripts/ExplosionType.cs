@@ -1,0 +1,5 @@
+public enum ExplosionType
+{
+    Timer,
+    OnCollision
+}

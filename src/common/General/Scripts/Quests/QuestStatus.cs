@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+
+public enum QuestStatus
+{
+    Inactive,
+    Active,
+    Completed,
+    Incompleted
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum TrapType
+{
+    SingleUse,
+    Cyclic,
+    Passive
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum ReloadType
+{
+    Single,
+    Full
+}

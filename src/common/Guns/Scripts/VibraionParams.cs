@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public struct VibrationSetting
+{
+    public float intensity;
+    public float lifeTimeSc;
+}

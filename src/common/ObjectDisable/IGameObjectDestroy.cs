@@ -1,0 +1,4 @@
+public interface IGameObjectDestroy
+{
+    void Destroy(float time);
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum RendererType
+{
+    None,
+    Sprite,
+    Skeleton,
+    MultiSkeleton
+}
