@@ -3,7 +3,6 @@ using Sounds;
 using UnityEngine;
 
 public enum ExitType { NonVisibleOnStart = 1, ActivateOnStart = 2, NonVisibleOnEnd = 0 }
-public enum NextZoneType { Random, Specified }
 
 public class PortalExit : ExitFromZone
 {

@@ -8,7 +8,7 @@ using Sounds;
 using InventorySystem;
 using GamePlayEvents;
 using PaperDolls;
-using PlayerState;
+using static PlayerState;
 
 public class EffectsManager {
 	private bool isPause;

@@ -181,10 +181,3 @@ public class Trap : MonoBehaviour, GamePlayEvents.ICloneGameObject
         }
     }
 }
-
-[System.Serializable]
-public class EffectContainer
-{
-    public string description;
-    public EffectItem effectFactory;
-}
