@@ -1,4 +1,5 @@
 using System;
+using LabyrinthAPI;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

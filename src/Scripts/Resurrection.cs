@@ -43,7 +43,7 @@ public class Resurrection : MonoBehaviour
         var roomDest = curRoom;
 
         // Пытаемся найти комнату по случайному поиску без монстров
-        if (ZoneManager.sceneLoadMode == ZoneManager.ZoneSceneLoadMode.All &&
+        if (ZoneManager.sceneLoadMode == GameplaySceneLoadMode.Game &&
             zoneCur.roomCatalog.Length != 1)
         {
             var visitedRooms = zoneCur.roomCatalog.Where(x => x.IsVisited).ToArray();

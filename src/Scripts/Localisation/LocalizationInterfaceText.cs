@@ -107,7 +107,7 @@ namespace Localization
 		}
 		public static int GetDifficultyType(GameDifficultyType type)
 		{
-			if (type == GameDifficultyType.Story)
+			if (type == GameDifficultyType.Easy)
 			{
 				return 408;
 			}

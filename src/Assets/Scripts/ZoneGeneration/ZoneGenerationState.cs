@@ -467,7 +467,7 @@ namespace ZoneGeneration
             List<DoorArea> obligDoors = new List<DoorArea>();
             foreach (DoorArea da in unusedAreas)
             {
-                if (!da.isObligatory && da.obligState == ObligState.None)
+                if (!da.isObligatory && da.obligState == DoorObligState.NonObligatoryOpen)
                     continue;
                 if (da.isDecorative)
                     continue;

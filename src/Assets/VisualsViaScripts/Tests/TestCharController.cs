@@ -1,6 +1,7 @@
 #pragma warning disable 0649
 using System;
 using Spine.Unity;
+using Spine;
 using Spine.Unity.AttachmentTools;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -664,7 +664,7 @@ namespace ZoneGeneration
                     newRoomDisp = AttachRoom(roomDisp, unusedDoor, unusedDoor.obligRoom);
                 }
                 else
-                    newRoomDisp = unusedDoor.obligState != DoorState.Secret ?
+                    newRoomDisp = unusedDoor.obligState != DoorObligState.Secret ?
                         AttachExtraRoom(roomDisp, unusedDoor, ExtraRoomAttachMode.MatchLayer, true) :
                         AttachSecretRoom(roomDisp, unusedDoor);
                 if (newRoomDisp == null)

@@ -34,7 +34,7 @@ public class GlobalTime : MonoBehaviour
 
 		if (frameNumber == lastTimeScaleSwitchFrame && isActive != lastTimeScaleState)
 		{
-			if (ZoneManager.sceneLoadMode == GameplaySceneLoadMode.Normal ||
+			if (ZoneManager.sceneLoadMode == GameplaySceneLoadMode.Game ||
 			    ZoneManager.sceneLoadMode == GameplaySceneLoadMode.Multiplayer)
 			{
 				Debug.LogError("Switching timescale twice or more in the same frame");

@@ -96,7 +96,7 @@ public static class PlayerProfileController
                     || ZoneManager.sceneLoadMode == GameplaySceneLoadMode.TestMultiplayer
                     || ZoneManager.sceneLoadMode == GameplaySceneLoadMode.TestRoom)
                 {
-                    return zoneManager.testCharacter;
+                    return (CharacterType)zoneManager.testCharacter;
                 }
             }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using InControl;
 
 public class UnitStateInput
 {

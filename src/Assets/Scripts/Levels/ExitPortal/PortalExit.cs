@@ -99,7 +99,7 @@ public class PortalExit : ExitFromZone
     private void OnTriggerEnter(Collider c)
     {
         if (!c.CompareTag("Player") || c.isTrigger || !isOpen
-            || ZoneManager.sceneLoadMode != ZoneManager.LoadMode.Map)
+            || ZoneManager.sceneLoadMode != GameplaySceneLoadMode.Game)
         {
             return;
         }

@@ -309,7 +309,7 @@ public class Room : MonoBehaviour, ILocation {
 		if (meshFloorGo.GetComponent<MeshRenderer>() != null) {
 			return;
 		}
-		TriangulatorPoly tr = new TriangulatorPoly(vertices2D);
+		Triangulator tr = new Triangulator(vertices2D);
 		int[] triangles = tr.Triangulate();
 		Mesh msh = new Mesh();
 		msh.vertices = LineHelper.Vector2toVector3(vertices2D);
@@ -355,7 +355,7 @@ public class Room : MonoBehaviour, ILocation {
 			}
 			return;
 		}
-		map.FindColliders();
+		map.FindColliders(false);
 		Instantiator.Instance.AddBatch(BuildCollidersBatchName, NumCollidersToInstantiateInFrame);
 		for (int x = map.xMin - 1; x <= map.xMax; x++) {
 			for (int y = map.yMin - 1; y <= map.yMax; y++) {
@@ -1258,7 +1258,7 @@ public class Room : MonoBehaviour, ILocation {
 				continue;
 			}
 			
-			List<UnitEnemy> objectsOfRole = allMonstersCopy.FindAll(x => x != null && spawnPoint.monsterRole == x.monsterRole && ((spawnPoint.monsterRace & MonsterRace.All) == MonsterRace.All || (spawnPoint.monsterRace & x.monsterRace) == x.monsterRace) && ((spawnPoint.monsterType & EnemyType.All) == EnemyType.All || (spawnPoint.monsterType & x.monsterType) == x.monsterType));
+			List<UnitEnemy> objectsOfRole = allMonstersCopy.FindAll(x => x != null && spawnPoint.monsterRole == x.monsterRole && ((spawnPoint.monsterRace & EnemyRace.AnyRace) == EnemyRace.AnyRace || (spawnPoint.monsterRace & x.monsterRace) == x.monsterRace) && ((spawnPoint.monsterType & EnemyType.AnyType) == EnemyType.AnyType || (spawnPoint.monsterType & x.monsterType) == x.monsterType));
 			spawnPoint.gameObject.SetActive(false);
 			if (objectsOfRole.Count <= 0) {
 				Debug.LogWarning(spawnPoint.name + "Подходящие для спавнпоинта монстры не найдены в списке монстров зоны.");

@@ -451,7 +451,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
 		var a = GetAnimationSettings(currentAnimStateBaseLayer, out bool loop, out bool clearShoot);
 		RangedWeaponSubtype wt = CurrentRangedWeaponData ? 
 								CurrentRangedWeaponData.rangedType 
-								: RangedWeaponSubtype.Handgun;
+								: RangedWeaponSubtype.Pistol;
 		var left = AngleHelper.IsInLeftSemiCircle(FaceDirection);
 
 		if (wasSet && pickTime) {
@@ -516,7 +516,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
 	protected virtual Spine.TrackEntry PlayShootAnimation(AnimationStateName shootState = AnimationStateName.ShootPrimary) {
 		RangedWeaponSubtype wt = CurrentRangedWeaponData ? 
 								CurrentRangedWeaponData.rangedType 
-								: RangedWeaponSubtype.Handgun;
+								: RangedWeaponSubtype.Pistol;
 		var left = AngleHelper.IsInLeftSemiCircle(FaceDirection);
 		var anim = animClips.GetAnimation(shootState, FaceDirection, wt, AnimationBlendLayer.Attack);
 		Spine.TrackEntry r = skeletAnim.SetAnimation(AnimationBlendLayer.Attack, anim, false, left, true);
@@ -527,7 +527,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
     public void SetSecondLayerAnimation(AnimationStateName state) {
         RangedWeaponSubtype wt = CurrentRangedWeaponData ? 
 								CurrentRangedWeaponData.rangedType 
-								: RangedWeaponSubtype.Handgun;
+								: RangedWeaponSubtype.Pistol;
         var anim = animClips.GetAnimation(state, FaceDirection, wt, AnimationBlendLayer.Base2);
         if (anim == null) return;
         var left = AngleHelper.IsInLeftSemiCircle(FaceDirection);

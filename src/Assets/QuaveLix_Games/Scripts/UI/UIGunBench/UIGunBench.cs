@@ -83,11 +83,11 @@ public class UIGunBenchWindow : UIScreenTemplate
         benchInventory = new GunBenchInventory();
         slotsView.InitSlots(benchInventory.slots.ToArray(), null);
 
-        toStorageAction = new UIScreenInputAction(DropToStorage, InterfaceActionKey.Confirm);
+        toStorageAction = new UIScreenInputAction(DropToStorage, InterfaceActionKey.Action2);
         toStorageAction.isActive = false;
-        toInventoryAction = new UIScreenInputAction(DropToInventory, InterfaceActionKey.Confirm);
+        toInventoryAction = new UIScreenInputAction(DropToInventory, InterfaceActionKey.Action2);
         toInventoryAction.isActive = false;
-        toBenchAction = new UIScreenInputAction(DropToBench, InterfaceActionKey.Confirm);
+        toBenchAction = new UIScreenInputAction(DropToBench, InterfaceActionKey.Action2);
         toBenchAction.isActive = false;
 
         storage.OnAddNewSlot += AddSlotToStorage;

@@ -129,7 +129,7 @@ public class GamePlayInputHandler : MonoBehaviour
 			return;
 		}
 
-		if (keyInput.help.WasPressed && GlobalInputManager.currentInputDeviceType == InputDeviceType.KeyboardAndMouse)
+		if (keyInput.help.WasPressed && GlobalInputManager.currentInputDeviceType == InputDeviceType.Keyboard)
 		{
 			OnHelp();
 			return;

@@ -4,6 +4,7 @@ using InventorySystem;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
+using Slot = InventorySystem.Slot;
 
 public class UIHeroView : MonoBehaviour
 {

@@ -123,7 +123,7 @@ public class Trap : MonoBehaviour, GamePlayEvents.ICloneGameObject
         isUnitWithin = true;
         activationTime = Time.time;
         PlayAnimation();
-        if (damageMode == TrapDamageMode.ImmediatelyOnTrigger) SetDamageToUnit();
+        if (damageMode == TrapDamageMode.OnEnterTrigger) SetDamageToUnit();
         isReady = false;
     }
 

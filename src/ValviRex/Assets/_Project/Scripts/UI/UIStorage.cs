@@ -69,8 +69,8 @@ public class UIStorage : UIScreenTemplate
 		isControlInput = true;
 		_inventorySystem = PlayerManager.instancePlayer.inventory;
 		_storageSystem = PlayerInventoryManager.GetCurrentStorageInventory();
-		_dropToStorageAction = new UIScreenInputAction(DropToStorage, InterfaceActionKey.X);
-		_droptoInventoryAction = new UIScreenInputAction(DropToInventory, InterfaceActionKey.X);
+		_dropToStorageAction = new UIScreenInputAction(DropToStorage, InterfaceActionKey.Action2);
+		_droptoInventoryAction = new UIScreenInputAction(DropToInventory, InterfaceActionKey.Action2);
 		resources.Init();
 		GamePlayStateManager.OnGamePlayIsInitialize -= CheckSaveRoom;
 		GamePlayStateManager.OnGamePlayIsInitialize += CheckSaveRoom;

@@ -3,6 +3,7 @@ using System;
 [Serializable]
 public enum GameState
 {
+    None,
     FirstStart,
     FirstStartSkipIntro,
     Play
@@ -15,5 +16,6 @@ public enum GameplaySceneLoadMode
     Multiplayer,
     TestRoom,
     Test,
-    TestMultiplayer
+    TestMultiplayer,
+    ZoneEditor
 }

@@ -3,6 +3,7 @@ using System;
 [Flags]
 public enum TileContentType
 {
+    None = 0,
     Floor = 1,
     BackWall = 2,
     FrontWall = 4,

@@ -58,5 +58,6 @@ public enum UnitStat
     IceDamage = 49,
     RangedMagazineSize = 50,
     RangedAccuracy = 51,
-    MoneyAndIntelligenceDropBonus = 52
+    MoneyAndIntelligenceDropBonus = 52,
+    OxygenLeak = 53
 }

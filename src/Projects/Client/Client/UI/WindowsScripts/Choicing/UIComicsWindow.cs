@@ -56,7 +56,7 @@ public class UIComicsWindow : UIScreenTemplate
         base.Init();
         isControlInput = true;
         InitInputActions(new UIScreenInputAction(Skip, InterfaceActionKey.Back),
-            new UIScreenInputAction(NextScreen, InterfaceActionKey.Use),
+            new UIScreenInputAction(NextScreen, InterfaceActionKey.Action1),
 			new UIScreenInputAction(NextAnswer, InterfaceActionKey.MoveDown),
 			new UIScreenInputAction(PrevAnswer, InterfaceActionKey.MoveUp));
 

@@ -28,7 +28,7 @@ public class BridgeBuilder : CorridorBuilder
         instantiator.AddBatch(BuildFloorBatchName, 150);
         instantiator.AddBatch(BuildCollidersBatchName, 150);
 
-        if (cor.disp.assignment == CorDisposition.Single)
+        if (cor.disp.assignment == CorridorAssignment.Single)
         {
             BuildCorridorElbow(cor.disp.GetMinMaxRectCoord(), cor.disp.orientation);
         }

@@ -91,7 +91,7 @@ public class Corridor : MonoBehaviour, ILocation
         {
             Vector2 c = GlobalPos;
 
-            if (disp.assignment == CorDisposition.Single)
+            if (disp.assignment == CorridorAssignment.Single)
                 return c + disp.rect.center;
 
             bool coin = RandomHelper.Coin();
@@ -192,7 +192,7 @@ public class Corridor : MonoBehaviour, ILocation
     {
         get
         {
-            if (disp.assignment == CorDisposition.Single)
+            if (disp.assignment == CorridorAssignment.Single)
                 return disp.rect.center;
 
             bool coin = RandomHelper.Coin();

@@ -49,7 +49,7 @@ public class UIDieScreen : UIScreenTemplate
 		}
 		InitDescriptionKey(list.ToArray());
 		restartAction = new UIScreenInputAction(OnRestartButton, InterfaceActionKey.Back);
-		shipAction = new UIScreenInputAction(ReturnToSaveRoom, InterfaceActionKey.X);
+		shipAction = new UIScreenInputAction(ReturnToSaveRoom, InterfaceActionKey.Action2);
 		List<UIScreenInputAction> list2 = new List<UIScreenInputAction>();
 		list2.Add(restartAction);
 		if (ZoneManager.Instance.ZoneConfig.zoneConfig.allowLeaveToShipFromPause && ZoneManager.Instance.ZoneConfig.zoneConfig.allowToReturnToBase)

@@ -1,0 +1,24 @@
+// Stand-in for Facepunch.Steamworks' SteamClient (namespace Steamworks): the Steam client connection. Steam is a store
+// service, not rebuilt: Init starts the in-memory client, Shutdown stops it.
+namespace Steamworks
+{
+	public static class SteamClient
+	{
+		public static bool IsValid { get; private set; }
+
+		public static void Init(uint appid, bool asyncCallbacks = true)
+		{
+			IsValid = true;
+		}
+
+		public static void Shutdown()
+		{
+			IsValid = false;
+		}
+
+		// No Steam process sends callbacks here; the game still pumps them every frame.
+		public static void RunCallbacks()
+		{
+		}
+	}
+}

@@ -1,0 +1,46 @@
+// Stand-in for TextMeshPro's TMP_InputField (TMPro): the entered text (shown in textComponent), whether the field
+// takes input (ActivateInputField / DeactivateInputField) and the caret position. Nothing is typed into it here.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_InputField : Selectable
+    {
+        [SerializeField] TMP_Text m_TextComponent;
+        [SerializeField] string m_Text = "";
+
+        bool m_AllowInput;
+        int m_CaretPosition;
+
+        public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
+
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value ??= "";
+                if (m_Text == value) return;
+                m_Text = value;
+                m_CaretPosition = Mathf.Min(m_CaretPosition, m_Text.Length);
+                if (m_TextComponent != null) m_TextComponent.text = m_Text;
+            }
+        }
+
+        public void ActivateInputField()
+        {
+            if (m_TextComponent == null || !IsActive() || !IsInteractable()) return;
+            m_AllowInput = true;
+        }
+
+        public void DeactivateInputField() => m_AllowInput = false;
+
+        public void MoveTextEnd(bool shift) => m_CaretPosition = m_Text.Length;
+        public void MoveToEndOfLine(bool shift, bool ctrl)
+        {
+            int nl = m_Text.IndexOf('\n', m_CaretPosition);
+            m_CaretPosition = nl < 0 ? m_Text.Length : nl;
+        }
+    }
+}

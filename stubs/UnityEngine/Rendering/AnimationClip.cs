@@ -1,0 +1,86 @@
+// Stand-in for Unity's AnimationClip, RuntimeAnimatorController and AnimatorOverrideController (UnityEngine): a clip
+// is a named asset with a length (a blank placeholder clip lasts 1 s); a controller lists its clips, each one being a
+// state named after the clip; an override controller swaps clips of another controller while keeping its states.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AnimationClip : Object
+    {
+        [SerializeField] float m_Length = 1f;
+
+        public float length => m_Length;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        [SerializeField] AnimationClip[] clips = new AnimationClip[0];
+
+        internal virtual AnimationClip[] OriginalClips => clips ?? new AnimationClip[0];
+
+        // The clip played by a state (the state being named after its original clip).
+        internal virtual AnimationClip ClipOf(AnimationClip original) => original;
+
+        public AnimationClip[] animationClips
+        {
+            get
+            {
+                var orig = OriginalClips;
+                var r = new AnimationClip[orig.Length];
+                for (int i = 0; i < orig.Length; i++) r[i] = ClipOf(orig[i]);
+                return r;
+            }
+        }
+
+        // The state whose name hashes to `stateHash` (short name or "Base Layer."-prefixed path); null if none.
+        internal AnimationClip FindState(int stateHash)
+        {
+            foreach (var c in OriginalClips)
+                if (c != null && (Animator.StringToHash(c.name) == stateHash || Animator.StringToHash("Base Layer." + c.name) == stateHash))
+                    return c;
+            return null;
+        }
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly RuntimeAnimatorController m_Base;
+        readonly Dictionary<AnimationClip, AnimationClip> m_Overrides = new Dictionary<AnimationClip, AnimationClip>();
+
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { m_Base = controller; }
+
+        internal override AnimationClip[] OriginalClips => m_Base != null ? m_Base.OriginalClips : new AnimationClip[0];
+
+        internal override AnimationClip ClipOf(AnimationClip original)
+        {
+            if (original != null && m_Overrides.TryGetValue(original, out var o) && o != null) return o;
+            return m_Base != null ? m_Base.ClipOf(original) : original;
+        }
+
+        public int overridesCount => OriginalClips.Length;
+
+        // Fills the list with (original clip, override clip or null) for every clip of the base controller.
+        public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)
+        {
+            overrides.Clear();
+            foreach (var c in OriginalClips)
+                overrides.Add(new KeyValuePair<AnimationClip, AnimationClip>(c, c != null && m_Overrides.TryGetValue(c, out var o) ? o : null));
+        }
+
+        public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overrides)
+        {
+            foreach (var kv in overrides)
+            {
+                if (kv.Key == null) continue;
+                if (kv.Value == null) m_Overrides.Remove(kv.Key);
+                else m_Overrides[kv.Key] = kv.Value;
+            }
+        }
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+    }
+}
