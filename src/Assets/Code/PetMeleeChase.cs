@@ -35,7 +35,7 @@ public class PetMeleeChase : UnitState
 
         Vector3 delta = pet.agent.destination - pet.Center;
         Direction8 dir = AngleHelper.Vector2Direction8(new Vector2(delta.x, delta.y * 2));
-        pet.SetAnimationState(AnimationStateName.Move, true, animDirIndex: dir);
+        pet.SetAnimationState(AnimationStateName.Move, true, dir: dir);
 
         if (pet.sfx != null) loopingSound = pet.sfx.PlaySound(Sounds.SoundClipType.Chase);
     }

@@ -36,6 +36,11 @@ public class UIFade : MonoBehaviour
         StartCoroutine(BeginFadeOut(callBack, targetColor, time, clearOnEnd));
     }
 
+    public void FadeIn()
+    {
+        FadeIn(null);
+    }
+
     public void FadeIn(Action callBack)
     {
         StopAllCoroutines();

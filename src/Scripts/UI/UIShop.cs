@@ -342,8 +342,8 @@ public class UIShop : UIScreenTemplate
         ItemData data = lastSelectedItemInSlot.data;
         switch (data.Type)
         {
-            case ItemType.Upgrade:
-            case ItemType.Instruction:
+            case ItemType.WeaponBlueprint:
+            case ItemType.ItemBlueprint:
                 PlayerProfileController.AddBlueprint(data.Id, data.Type);
                 break;
             default:

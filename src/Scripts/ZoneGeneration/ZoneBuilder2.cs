@@ -163,7 +163,7 @@ public class ZoneBuilder {
 
 		ShipUpgradesData data = null;
 
-		AbstractUpgrade lastCompletedUpgrade = data?.GetLastCompletedUpgrade();
+		UpgradeData lastCompletedUpgrade = data?.GetLastCompletedUpgrade();
 
 		return null;
 	}

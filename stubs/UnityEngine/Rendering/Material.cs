@@ -1,5 +1,6 @@
 // Stand-in for Unity's Material (UnityEngine): a shader and a table of named properties (floats, colours, vectors,
-// vector arrays, textures) the game writes and reads back; nothing is drawn. `color` is the "_Color" property.
+// vector arrays, textures) the game writes, copied by `new Material(other)`; nothing is drawn. `color` is the
+// "_Color" property (white until set).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -34,6 +35,10 @@ namespace UnityEngine
             foreach (var kv in source.m_VectorArrays) m_VectorArrays[kv.Key] = (Vector4[])kv.Value.Clone();
             foreach (var kv in source.m_Textures) m_Textures[kv.Key] = kv.Value;
         }
+
+        // The material a SpriteRenderer starts with (Unity's "Sprites-Default").
+        static Material s_SpritesDefault;
+        internal static Material SpritesDefault => s_SpritesDefault ??= new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" };
 
         public Shader shader { get; set; }
 

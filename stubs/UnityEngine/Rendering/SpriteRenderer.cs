@@ -8,6 +8,8 @@ namespace UnityEngine
         Vector2 m_Size;
         bool m_HasSize;
 
+        public SpriteRenderer() { sharedMaterial = Material.SpritesDefault; }
+
         public Sprite sprite
         {
             get => m_Sprite;

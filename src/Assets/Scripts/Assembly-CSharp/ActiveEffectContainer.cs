@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Role;
-using Role.StateMachine;
 
 public class ActiveEffectContainer
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Role;
-using Role.StateMachine;
 using System.Runtime.CompilerServices;
 
 public class EffectAnim : MonoBehaviour

@@ -270,7 +270,7 @@ public class UIWorldMap : UIScreenTemplate
                 MissionController.currentMission,
                 NextZoneType.Specified,
                 currentSelectedZone,
-                savedMaxDistanceFromSpawn: true);
+                ignoreSaving: true);
 
             GlobalTime.SetActivePause(false);
         });

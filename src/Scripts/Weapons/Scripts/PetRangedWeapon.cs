@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Scripts;
 using UnityEngine;
 
 public class PetRangedWeapon

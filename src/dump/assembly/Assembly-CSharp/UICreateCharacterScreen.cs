@@ -192,7 +192,7 @@ public class UICreateCharacterScreen : UIScreenTemplate
 
         inputField.DeactivateInputField();                                                  // отключаем фокус на поле
         inputField.enabled = false;                                                         // выключаем ввод имени в поле
-        navigation.EnableGroup(gameObject, enterNameButton.gameObject);                     // включаем взаимодействие с интерактивными елементами
+        navigation.EnableGroup(enterNameButton.gameObject);                     // включаем взаимодействие с интерактивными елементами
 
         if (string.IsNullOrEmpty(inputField.text)) 
         {

@@ -97,7 +97,7 @@ public class ThreadRandom
 
     public RarityType GetRandomRarity(RarityProbability[] rars)
     {
-        RarityType value = RarityType.baseRarity;
+        RarityType value = RarityType.Common;
         int rand = Int(1, 100);
         int currentprob = 0;
         for (int i = 0; i < rars.Length; i++)

@@ -58,7 +58,8 @@ public class Damage : ISpecialEffect, IDurationEffect
         container = new SimpleEffectContainer
         {
             stat = UnitStat.Health,
-            value = 0
+            value = 0,
+            activationType = EffectActivationType.OnBegin
         };
         isActive = false;
         pending = false;

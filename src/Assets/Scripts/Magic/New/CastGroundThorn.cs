@@ -19,7 +19,7 @@ public class CastGroundNeedle : NewSpell
         {
             Vector2 thornsPosition = (Vector2)PlayerManager.instancePlayer.transform.position + Vector2.down * 0.5f;
 
-            GroundThorn thorn = Instantiate(thornsPrefab.gameObject).GetComponent<GroundThorn>();
+            GroundThorn thorn = Object.Instantiate(thornsPrefab.gameObject).GetComponent<GroundThorn>();
             thorn.transform.position = thornsPosition;
             thorn.Inititalize(allDamage, atackSpeed);
 

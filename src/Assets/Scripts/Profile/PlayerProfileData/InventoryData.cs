@@ -145,7 +145,7 @@ public class ItemInventoryStateData
             {
                 EffectContainer effect = effectArray[i];
 
-                if (effect.activationType == EffectContainer.EffectActivation.Passive)
+                if (effect.activationType == EffectActivationType.Passive)
                 {
                     var passiveEffect = effect.passiveEffectFactory.GetEffect() as PassiveModifyStat;
 

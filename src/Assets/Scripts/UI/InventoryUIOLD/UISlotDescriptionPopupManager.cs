@@ -1,4 +1,3 @@
-using EventSystemController;
 using Localization;
 using UnityEngine;
 
@@ -170,7 +169,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
 
             foreach (CharacterType type in System.Enum.GetValues(typeof(CharacterType)))
                 if (item.charactersMask.HasFlag(type))
-                    window.usage.text += type.GetLocalizedCharacterType() + " ";
+                    window.usage.text += LocalizationManager.GetLocalizedCharacterType(type) + " ";
 
             window.stats.text = $"{window.StatsTitle}\n{equipable.EffectsDescription}";
             window.ToggleInfoForStatsItem();

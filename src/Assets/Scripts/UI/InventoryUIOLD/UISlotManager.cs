@@ -18,7 +18,7 @@ public class UISlotManager : UIScreenTemplate
     protected Slot currentSlotActive;
 
 
-    public void InitSlots(Slot[] anchorsSlot, Slot[] commonSlots, bool clearOld = false)
+    public void InitSlots(Slot[] anchorsSlot, Slot[] commonSlots = null, bool clearOld = false)
     {
         if (clearOld && activeSlots != null)
             foreach (var activeSlot in activeSlots)

@@ -221,7 +221,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
 	}
 	public bool IsShooting {
 		get {
-			return input.attack != AttackType.None;
+			return input.attack != Direction8.None;
         }
 	}
 	public virtual bool IsInDangerMode {

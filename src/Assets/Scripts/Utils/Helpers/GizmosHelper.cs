@@ -44,6 +44,9 @@ public class GizmosHelper : MonoBehaviour
     {
         Gizmos.color = pointColor;
         foreach (Vector3 p in points)
-            Gizmos.DrawSphere(p, pointRadius);
+        {
+            Gizmos.DrawLine(p + new Vector3(-pointRadius, 0f), p + new Vector3(pointRadius, 0f));
+            Gizmos.DrawLine(p + new Vector3(0f, -pointRadius), p + new Vector3(0f, pointRadius));
+        }
     }
 }

@@ -31,14 +31,10 @@ public static class PercentHelper
         return point != null ? point.item : null;
     }
 
-    // The item (the entry's "item" field, as GameObjectListPosition and the item lists have) of an entry picked by
-    // its percents
-    public static Object GetRandomItem<T>(T[] items, ThreadRandom random) where T : ListPoint
+    public static ItemData GetRandomItem(LootListItem[] items, ThreadRandom random)
     {
         var point = GetRandomPoint(items, random);
-        if (point == null) return null;
-        var field = point.GetType().GetField("item");
-        return field != null ? field.GetValue(point) as Object : null;
+        return point != null ? point.item : null;
     }
 
     // Sets the percents to add up to 100 keeping their proportions (equal parts when all are 0)

@@ -141,7 +141,7 @@ public static class ItemDroperHelper
         }
 
         var itemType = data.Type;
-        if ((itemType != ItemType.RangedWeaponBlueprint && itemType != ItemType.MeleeWeaponBlueprint) ||
+        if ((itemType != ItemType.WeaponBlueprint && itemType != ItemType.ItemBlueprint) ||
             !PlayerProfileController.HasBlueprint(data.Id, data.Type))
             return true;
 

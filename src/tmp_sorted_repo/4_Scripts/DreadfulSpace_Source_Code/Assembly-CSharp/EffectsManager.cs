@@ -557,7 +557,7 @@ public class EffectsManager {
 	private bool IsImmuneToDamageFromCharacterResists(Damage damage) {
 		if (damage.type == DamageType.None)
 			return false;
-		if (unit.effectImmunity != EffectImmunity.None && (unit.effectImmunity != EffectImmunity.None && (unit.effectImmunity & damageToImminuty[damage.type]) == damageToImminuty[damage.type])) {
+		if (unit.effectImmunity != EffectImmunity.None && (damageToImminuty.ContainsKey(damage.type) && (unit.effectImmunity & damageToImminuty[damage.type]) == damageToImminuty[damage.type])) {
 			return true;
 		}
 		if (unitStatsManager.GetCharacterResistValue(damage.type) == 100) {

@@ -15,6 +15,8 @@ public class ItemData : ScriptableObject
     public int nameId;
     public int descriptionId;
     public Sprite icon;
+    [Tooltip("Спрайт предмета на полу (если пусто - иконка)")]
+    public Sprite worldIcon;
     public RarityType rarity = RarityType.Common;
 
     [Header("Лут")]
@@ -31,6 +33,7 @@ public class ItemData : ScriptableObject
     public int limitItemsInPack = 1;
     public bool isEquipable;
     public bool isUsable;
+    [Tooltip("Предмет закрыт до первого поднятия")]
     public bool isLock;
 
     [Header("Торговля")]
@@ -39,6 +42,9 @@ public class ItemData : ScriptableObject
 
     [Tooltip("События при первом поднятии предмета")]
     public GamePlayEvent[] onPickupEvents;
+
+    private bool lockStateSaved;
+    private bool lockedAtStart;
 
     // A weapon assembled at the gun bench is made at run time from a blueprint and parts (see WeaponPartTools)
     [HideInInspector] public bool isComposite;
@@ -91,9 +97,28 @@ public class ItemData : ScriptableObject
     }
 
     /// <summary>
-    /// Called for every item when a new game starts (DataBaseManager.Restart): drops what a play left on the asset.
+    /// A locked item opens the first time it is picked up (ItemActionManager.TryAddItem).
+    /// </summary>
+    public void Unlock()
+    {
+        if (!lockStateSaved)
+        {
+            lockedAtStart = isLock;
+            lockStateSaved = true;
+        }
+        isLock = false;
+    }
+
+    /// <summary>
+    /// Called for every item when a new game starts (DataBaseManager.Restart): the items unlocked during the last
+    /// game are locked again.
     /// </summary>
     public virtual void Reset()
     {
+        if (lockStateSaved)
+        {
+            isLock = lockedAtStart;
+            lockStateSaved = false;
+        }
     }
 }

@@ -14,6 +14,23 @@ public struct RoomCoord : IEquatable<RoomCoord>
         this.y = y;
     }
 
+    /// <summary> The tile that holds the point </summary>
+    public static RoomCoord FromVector2(Vector2 p)
+    {
+        return new RoomCoord(Mathf.FloorToInt(p.x), Mathf.FloorToInt(p.y));
+    }
+
+    public static RoomCoord FromVector2Coords(float x, float y)
+    {
+        return new RoomCoord(Mathf.FloorToInt(x), Mathf.FloorToInt(y));
+    }
+
+    /// <summary> Whether the point lies on this tile </summary>
+    public bool ApproxEq(Vector2 p)
+    {
+        return Mathf.FloorToInt(p.x) == x && Mathf.FloorToInt(p.y) == y;
+    }
+
     public bool Equals(RoomCoord other)
     {
         return x == other.x && y == other.y;

@@ -68,7 +68,7 @@ public class UIIntelligenceScreen : UIScreenTemplate
 
         GlobalInputManager.SetActiveCursor(CursorType.UI);
         EnableInput();
-        Sounds.UISoundsManager.Instance.PlayUISound(Sounds.UISoundClipType.UIScreen);
+        UISoundsManager.Instance.PlayUISound(Sounds.UISoundClipType.UIScreen);
 
         OnShowWindow?.Invoke();
     }

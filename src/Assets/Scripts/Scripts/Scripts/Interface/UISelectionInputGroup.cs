@@ -32,6 +32,27 @@ public class UISelectionInputGroup :MonoBehaviour
         }
     }
 
+    public void AddButton(GameObject button)
+    {
+        if (buttons == null) buttons = new List<GameObject>();
+        if (button == null || buttons.Contains(button)) return;
+        buttons.Add(button);
+        if (navigationList != null && !navigationList.connections.Contains(button))
+        {
+            navigationList.connections.Add(button);
+        }
+    }
+
+    public void RemoveButton(GameObject button)
+    {
+        if (buttons != null) buttons.Remove(button);
+        if (navigationList != null) navigationList.connections.Remove(button);
+        if (currentSelectable != null && currentSelectable.gameObject == button)
+        {
+            currentSelectable = null;
+        }
+    }
+
     public void EnableGroup(GameObject firstSelectObject = null)
     {
         isWork = true;

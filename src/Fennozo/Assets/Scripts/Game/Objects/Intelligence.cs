@@ -23,7 +23,7 @@ public class Intelligence : PickableObject
         }
     }   
 
-    public void Initialize(string id, ThreadRandom random = null)
+    public void Initialize(string id = null, ThreadRandom random = null)
     {
         Type = PickableItemData.TypeItem.Intelligence;
         if (random != null)

@@ -22,7 +22,7 @@ public class Money : PickableObject
         }
     }
 
-    public void Initialize(string id, ThreadRandom random = null)
+    public void Initialize(string id = null, ThreadRandom random = null)
     {
         Type = PickableItemData.TypeItem.Money;
         if (random != null) guid = random.SeededGuid();

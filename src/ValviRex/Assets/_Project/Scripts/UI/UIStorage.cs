@@ -81,13 +81,13 @@ public class UIStorage : UIScreenTemplate
 	{
 		_inventorySystem = PlayerManager.instancePlayer.inventory;
 		_storageSystem = PlayerInventoryManager.GetCurrentStorageInventory();
-		inventorySlotManager.InitSlots(null, _inventorySystem.Bag.slots.ToArray(), addEmptySlot: true);
-		storageSlotManager.InitSlots(null, _storageSystem.slots.ToArray(), addEmptySlot: true);
+		inventorySlotManager.InitSlots(null, _inventorySystem.Bag.slots.ToArray(), clearOld: true);
+		storageSlotManager.InitSlots(null, _storageSystem.slots.ToArray(), clearOld: true);
 		_dropToStorageAction.isActive = false;
 		_droptoInventoryAction.isActive = false;
 		_storageSystem.OnAddNewSlot -= AddSlotToStorage;
 		_storageSystem.OnAddNewSlot += AddSlotToStorage;
-		GamePlayStateManager.Inst.SetPause(_pause: true);
+		GamePlayStateManager.Inst.SetPause(true);
 		GamePlayStateManager.Inst.DisableInput();
 		GlobalInputManager.SetActiveCursor(CursorType.UI);
 		AddButtonsToNavigation();

@@ -31,6 +31,7 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
 
     public virtual void Initialize(SlotItem slotItem, ThreadRandom random = null)
     {
+        Type = PickableItemData.TypeItem.Item;
         itemObj.item = slotItem;
         itemObj.Initialize();
 
@@ -211,7 +212,7 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
                 break;
             
             case ItemType.ItemBlueprint:
-            case ItemType.Blueprint:
+            case ItemType.WeaponBlueprint:
                 PlayerProfileController.AddBlueprint(data.Id, data.Type);
                 OnPickedUp();
                 break;

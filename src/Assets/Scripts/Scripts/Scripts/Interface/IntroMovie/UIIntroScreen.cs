@@ -183,7 +183,7 @@ public class UIIntroScreen : MonoBehaviour, IScreenShow
                          Finish();
                      });
                 }); 
-            }, time: 2f,isAutoHide:false);
+            }, time: 2f,clearOnEnd:false);
         });
     }
 

@@ -1,0 +1,2 @@
+/// <summary> Called when the spell of a door has vanished (DoorSpell.RemoveSpell) </summary>
+public delegate void DoorSpellVanishCallback();

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// Key of the battle screen that lights up while an interactive object's key hint is shown
+/// (InputKeyHighlighterActivator), with the name of that key.
+/// </summary>
+public class InputKeyHighlighter : MonoBehaviour
+{
+	public GameObject highlight;
+	public UIText keyName;
+
+	private InputKeyHighlighterActivator shownHint;
+
+	private void Update()
+	{
+		var hint = InputKeyHighlighterActivator.CurrentShown;
+		if (ReferenceEquals(hint, shownHint))
+		{
+			return;
+		}
+		shownHint = hint;
+
+		if (highlight != null)
+		{
+			highlight.SetActive(hint != null);
+		}
+		if (keyName != null)
+		{
+			keyName.SetText(hint != null ? hint.GetKeyName() : string.Empty);
+		}
+	}
+}
