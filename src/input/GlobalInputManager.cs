@@ -63,6 +63,11 @@ public class GlobalInputManager : MonoBehaviour
 			vibrationHandler = new VibrationHandler(SetVibration);
 		}
 
+		if (InputManager.Devices.Count == 0)
+		{
+			currentInputDeviceType = InputDeviceType.Keyboard;
+		}
+
 		InputManager.OnActiveDeviceChanged -= OnActiveDeviceChanged;
 		InputManager.OnActiveDeviceChanged += OnActiveDeviceChanged;
 		InputManager.OnDeviceDetached -= OnDeviceDetached;

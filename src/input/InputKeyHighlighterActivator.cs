@@ -18,11 +18,6 @@ public class InputKeyHighlighterActivator : MonoBehaviour
 
 	public bool isShown { get; private set; }
 
-	public InputActionType Action
-	{
-		get { return action; }
-	}
-
 	/// <summary> The hint shown last that is still shown, or null </summary>
 	public static InputKeyHighlighterActivator CurrentShown
 	{

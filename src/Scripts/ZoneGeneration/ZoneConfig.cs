@@ -13,6 +13,8 @@ public class ZoneConfig : ScriptableObject
     public int descriptionZone;
     [Tooltip("Путь к конфигу в Resources")]
     public string resourcePath;
+    [Tooltip("Миниатюра зоны (журнал квестов)")]
+    public Sprite mapMiniature;
 
     [Header("Комнаты")]
     public RoomConfig[] rooms = new RoomConfig[0];

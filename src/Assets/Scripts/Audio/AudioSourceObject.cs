@@ -35,16 +35,6 @@ namespace Sounds
             }
         }
 
-        public AudioType Type
-        {
-            get { return type; }
-        }
-
-        public float Volume
-        {
-            get { return volume; }
-        }
-
         public AudioClip Clip
         {
             get { return Source.clip; }

@@ -54,24 +54,12 @@ public class SoundManager : MonoBehaviour
     private AudioSourceObject music;
     private AudioClip musicClip;
     private AudioClip overrideClip;
-    private SpecialMusicType overrideType = SpecialMusicType.None;
     private bool isMusicMuted;
 
     /// <summary> Clip of the music playing now (null if none) </summary>
     public AudioClip CurrentMusic
     {
         get { return music != null && music.isPlaying ? music.Clip : null; }
-    }
-
-    /// <summary> Special music playing instead of the zone's (None if none) </summary>
-    public SpecialMusicType CurrentSpecialMusic
-    {
-        get { return overrideType; }
-    }
-
-    public bool IsMusicMuted
-    {
-        get { return isMusicMuted; }
     }
 
     private void Awake()
@@ -136,7 +124,7 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    /// <summary> Plays a special music instead of the current one until OverrideMusicReset </summary>
+    /// <summary> Plays a special music (battle, death...) instead of the current one until OverrideMusicReset </summary>
     public void OverrideMusic(AudioClip clip, SpecialMusicType type = SpecialMusicType.None)
     {
         if (clip == null)
@@ -144,7 +132,6 @@ public class SoundManager : MonoBehaviour
             return;
         }
         overrideClip = clip;
-        overrideType = type;
         isMusicMuted = false;
         PlayMusic(clip);
     }
@@ -157,7 +144,6 @@ public class SoundManager : MonoBehaviour
             return;
         }
         overrideClip = null;
-        overrideType = SpecialMusicType.None;
         if (!isMusicMuted)
         {
             PlayMusic(musicClip);

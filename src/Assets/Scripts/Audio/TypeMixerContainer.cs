@@ -33,12 +33,6 @@ namespace Sounds
         private float fadeTarget = 1f;
         private float fadeSpeed;
 
-        /// <summary> Fade of the whole mix (1 = full, 0 = silent) </summary>
-        public float MixFade
-        {
-            get { return fade; }
-        }
-
         private void Awake()
         {
             if (instance == null)

@@ -22,12 +22,6 @@ public class UnitSFX : MonoBehaviour
     private readonly List<AudioSourceObject> loopingSounds = new List<AudioSourceObject>();
     private FloorType floorType = FloorType.None;
 
-    /// <summary> Floor under the unit as its FloorSurfaceDetector reported it last </summary>
-    public FloorType CurrentFloorType
-    {
-        get { return floorType; }
-    }
-
     private void Awake()
     {
         if (floorDetector == null)

@@ -12,7 +12,7 @@ public class LiftTrigger : MonoBehaviour
 
     private void OnTriggerEnter(Collider col)
     {
-        if (!col.CompareTag("Player") || ZoneManager.sceneLoadMode != SceneLoadMode.Game)
+        if (!col.CompareTag("Player") || ZoneManager.sceneLoadMode != GameplaySceneLoadMode.Game)
             return;
 
         if (onLiftEnter != null)
