@@ -15,7 +15,7 @@ public class PlayerCharacterSettings
 	[Tooltip("Иконки заклинаний персонажа")]
 	public CharacterSpellsIcons spellsIconsSettings;
 	[Tooltip("Травмы персонажа")]
-	public TraumaSettings traumaSettings;
+	public TraumaSettings traumaSettings = new TraumaSettings { traumaEffects = new List<GlobalEffectsContainer>() };
 }
 
 /// <summary>
@@ -68,7 +68,12 @@ public class PlayerManager : MonoBehaviour
 		get
 		{
 			var settings = CurrentCharacterSettings;
-			return settings != null ? settings.traumaSettings : new TraumaSettings { traumaEffects = new List<GlobalEffectsContainer>() };
+			TraumaSettings trauma = settings != null ? settings.traumaSettings : new TraumaSettings();
+			if (trauma.traumaEffects == null)
+			{
+				trauma.traumaEffects = new List<GlobalEffectsContainer>();
+			}
+			return trauma;
 		}
 	}
 
@@ -258,6 +263,10 @@ public class PlayerManager : MonoBehaviour
 			playerObject.transform.SetParent(parent, true);
 		}
 		playerObject.name = prefab.name;
+		if (!playerObject.activeSelf)
+		{
+			playerObject.SetActive(true);
+		}
 
 		var player = playerObject.GetComponent<UnitPlayer>();
 		if (player == null)
