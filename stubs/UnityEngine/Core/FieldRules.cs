@@ -111,7 +111,8 @@ namespace UnityEngine
         }
     }
 
-    // finds a type by short or full name in every loaded assembly (the game's first)
+    // finds a type by short or full name in every loaded assembly (the game's first); the assemblies the loaded ones
+    // reference are loaded first, so the game's types are found before any of them was touched
     internal static class TypeFinder
     {
         static readonly ConcurrentDictionary<string, Type[]> s_ByName = new ConcurrentDictionary<string, Type[]>();
@@ -119,21 +120,48 @@ namespace UnityEngine
         internal static Type Find(string name, Type mustDerive)
         {
             if (string.IsNullOrEmpty(name)) return null;
-            var all = s_ByName.GetOrAdd(name, n =>
+            if (!s_ByName.TryGetValue(name, out var all))
             {
-                var r = new List<Type>();
-                foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    Type[] types;
-                    try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-                    foreach (var t in types)
-                        if (t != null && (t.FullName == n || t.Name == n)) r.Add(t);
-                }
-                r.Sort((a, b) => (a.Assembly == FieldRules.StubsAssembly ? 1 : 0) - (b.Assembly == FieldRules.StubsAssembly ? 1 : 0));
-                return r.ToArray();
-            });
+                LoadReferences();
+                all = Scan(name);
+                if (all.Length > 0) s_ByName[name] = all;   // misses are not cached: an assembly may load later
+            }
             foreach (var t in all) if (mustDerive == null || mustDerive.IsAssignableFrom(t)) return t;
             return null;
+        }
+
+        static Type[] Scan(string n)
+        {
+            var r = new List<Type>();
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (asm.IsDynamic) continue;
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                foreach (var t in types)
+                    if (t != null && (t.FullName == n || t.Name == n)) r.Add(t);
+            }
+            r.Sort((a, b) => (a.Assembly == FieldRules.StubsAssembly ? 1 : 0) - (b.Assembly == FieldRules.StubsAssembly ? 1 : 0));
+            return r.ToArray();
+        }
+
+        static void LoadReferences()
+        {
+            var loaded = new HashSet<string>();
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) loaded.Add(a.GetName().Name);
+            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            while (queue.Count > 0)
+            {
+                var asm = queue.Dequeue();
+                if (asm.IsDynamic) continue;
+                foreach (var rn in asm.GetReferencedAssemblies())
+                {
+                    var n = rn.Name;
+                    if (loaded.Contains(n) || n.StartsWith("System") || n.StartsWith("Microsoft") || n == "netstandard" || n == "mscorlib") continue;
+                    loaded.Add(n);
+                    try { queue.Enqueue(Assembly.Load(rn)); } catch (Exception) { }
+                }
+            }
         }
     }
 }

@@ -176,7 +176,7 @@ namespace UnityEngine
                     found = tr?.gameObject;
                 }
             }
-            if (found is GameObject go && !t.IsAssignableFrom(typeof(GameObject)))
+            if (found is GameObject go && (component != null || !t.IsAssignableFrom(typeof(GameObject))))
             {
                 var ct = component != null ? TypeFinder.Find(component, typeof(Component)) : t;
                 found = ct == null ? null : go.GetComponent(ct);

@@ -64,7 +64,7 @@ public class SpellFlipPlayer : UnitState, ISpellIndex
 
         player.moveHandler.SetVelocity(Vector2.zero);
         player.moveHandler.canControlVelocity = false;
-        player.body.velocity = velocity;
+        player.body.velocity = Vector3.zero;
 
         player.SetInvulnerability(true);
         player.SetAnimationMainState(AnimationStateName.Roll);
@@ -81,8 +81,14 @@ public class SpellFlipPlayer : UnitState, ISpellIndex
     {
         if (isFlipping)
         {
+            // the roll moves the body itself (the walk's drag would stop a pushed body at once)
+            float step = Mathf.Min(Time.deltaTime, Mathf.Max(0f, moveTime - elapsed));
             elapsed += Time.deltaTime;
-            player.body.velocity = elapsed < moveTime ? velocity : Vector3.zero;
+            player.body.velocity = Vector3.zero;
+            if (step > 0f)
+            {
+                player.transform.position += velocity * step;
+            }
 
             if (elapsed >= totalTime)
             {
