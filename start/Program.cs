@@ -25,7 +25,7 @@ public static class Program
 
     // the prefabs (src/Resources) that hold each scene's root objects
     static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura" };
-    static readonly string[] GameplayScene = { "Scenes/Gameplay", "Scenes/GameplayUI" };
+    static readonly string[] GameplayScene = { "Scenes/PUN2", "Scenes/MainMenuAura", "Scenes/Gameplay", "Zones/ZoneGeneration", "Zones/ZoneManager", "UI/ZoneMap/MiniMap", "Scenes/GameplayUI" };
 
     public static int Main(string[] args)
     {
@@ -65,10 +65,13 @@ public static class Program
         return 0;
     }
 
-    // the engine loads the game's scripts, then knows the scenes of the build
+    // the engine loads the game's scripts and the project's physics settings, then knows the scenes of the build
     public static void RegisterScenes()
     {
         System.Reflection.Assembly.Load("Game");
+        // layer collision matrix: a room's floor collider is for raycasts and the nav mesh only; nothing collides with it
+        int floor = LayerMask.NameToLayer("FloorCollider");
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(floor, layer);
         SceneManager.RegisterSceneBuilder("MainMenu", () => Build(MainMenuScene));
         SceneManager.RegisterSceneBuilder("Gameplay", () => Build(GameplayScene));
     }

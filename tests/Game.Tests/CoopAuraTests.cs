@@ -1,39 +1,34 @@
-using System.Linq;
 using AsusAuraEffects;
+using AsusAuraWrapper;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
-public class CoopAuraTests : GameTest
+public class CoopAuraTests : FreshGameTest
 {
-    readonly ITestOutputHelper o;
-    public CoopAuraTests(ITestOutputHelper o) { this.o = o; }
+    static AsusAuraDevice Keyboard => AsusAuraController.auraService.Devices[0];
+    static AsusAuraDevice Strip => AsusAuraController.auraService.Devices[1];
+    static uint Key(int x, int y) => Keyboard.Lights[y * Keyboard.Width + x];
 
-    static uint[] Keys => AsusAuraController.auraService.Devices[0].Lights;
-    string Row(int y) => string.Join(" ", Enumerable.Range(0, 24).Select(x => Keys[y * 24 + x].ToString("X6")));
-
+    // R1: the menu's Aura controller finds the per-key keyboard and the strip and takes them over; each time the main
+    // menu shows, every light flashes the menu's violet (35, 0, 67) and goes dark again; a GIF plays from the game folder
     [Fact]
-    public void Explore()
+    public void MenuFlashesEveryDeviceAndAGifPlaysFromTheGameFolder()
     {
-        SceneManager.LoadScene("MainMenu");
-        Frames(2);
+        ToMainMenu();
         var aura = AsusAuraController.Instance;
-        o.WriteLine($"{aura.IsActive} {AsusAuraController.isPerKeyKeyboard} {AsusAuraController.isDevices} {AsusAuraController.auraService.InSDKMode}");
-        o.WriteLine(Row(0));
-        aura.ProgressBar(Color.red);
-        for (int i = 0; i < 8; i++) { Seconds(0.05f); o.WriteLine(Row(2)); }
-        aura.AllowPermanentEffects();
-        aura.CircleFillFromOutside(50, Color.red);
-        Frames(3);
-        for (int y = 0; y < 6; y++) o.WriteLine(Row(y));
-        aura.LightFlash(Color.white);
-        for (int i = 0; i < 8; i++) { Seconds(0.1f); o.WriteLine(Row(0)); }
-        aura.LoadGif("a.gif");
+        Assert.True(aura.IsActive && AsusAuraController.isPerKeyKeyboard && AsusAuraController.isDevices);
+        Assert.True(AsusAuraController.auraService.InSDKMode);
+        Run("click Options");
+        Run("key Escape"); // back to the main menu
+        Seconds(0.25f);
+        Assert.Equal(0x230043u, Key(0, 0));
+        Assert.Equal(0x230043u, Strip.Lights[7]);
         Seconds(0.5f);
-        var kb = AsusAuraController.auraService.Devices[0];
-        o.WriteLine(string.Join(",", kb.AnimationLayers) + " " + kb.AnimationFrame);
-        aura.GameOverOfDamage(Color.red);
-        for (int i = 0; i < 10; i++) { Seconds(0.4f); o.WriteLine(Row(0)); }
+        Assert.Equal(0u, Key(10, 3));
+
+        aura.LoadGif("Aura/menu.gif");
+        Seconds(0.5f);
+        Assert.Equal(new[] { Application.dataPath + "/Aura/menu.gif" }, Keyboard.AnimationLayers);
+        Assert.InRange(Keyboard.AnimationFrame, 5, 20);
     }
 }

@@ -129,7 +129,7 @@ namespace UnityEngine
                 foreach (var c in batch)
                 {
                     c.m_InStartList = false;
-                    if (c.m_Destroyed || c.m_Started || !c.m_Running) continue;
+                    if (c.m_Destroyed || c.m_Started || !c.m_Running || c.m_DestroyPending || c.m_GameObject.m_DestroyPending) continue;
                     c.m_Started = true;
                     Messages.Call(c, c.m_Msgs.Start);
                 }
@@ -162,7 +162,7 @@ namespace UnityEngine
         internal static void QueueDestroy(Object o, float t)
         {
             if (t > 0f) s_TimedDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + t));
-            else s_DestroyQueue.Add(o);
+            else { s_DestroyQueue.Add(o); o.m_DestroyPending = true; }
         }
 
         internal static void FlushDestroyQueue()

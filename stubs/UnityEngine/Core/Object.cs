@@ -10,6 +10,7 @@ namespace UnityEngine
         static int s_NextId;
         int m_InstanceID;
         internal bool m_Destroyed;
+        internal bool m_DestroyPending; // Destroy was called: no Start for it (nor for its components) before it goes
         string m_Name = "";
 
         public Object() { m_InstanceID = ++s_NextId; }

@@ -38,7 +38,13 @@ namespace UnityEngine
             => RuntimeHelpersHash(a) <= RuntimeHelpersHash(b) ? (a, b) : (b, a);
         static int RuntimeHelpersHash(object o) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o);
 
-        public void Clear() => m_Pairs.Clear();
+        // the layer collision matrix (Unity's Physics settings): pairs of layers that neither collide nor trigger
+        readonly bool[] m_IgnoredLayers = new bool[32 * 32];
+        public void IgnoreLayers(int a, int b, bool ignore) { m_IgnoredLayers[a * 32 + b] = ignore; m_IgnoredLayers[b * 32 + a] = ignore; }
+        public bool AreLayersIgnored(int a, int b) => m_IgnoredLayers[a * 32 + b];
+        bool Ignored(Entry a, Entry b) => m_IgnoredLayers[a.col.GameObject.layer * 32 + b.col.GameObject.layer];
+
+        public void Clear() { m_Pairs.Clear(); Array.Clear(m_IgnoredLayers, 0, m_IgnoredLayers.Length); }
 
         struct Entry { public IShapeCollider col; public PhysicsShape shape; public Bounds bounds; public IPhysicsBody body; }
 
@@ -64,7 +70,7 @@ namespace UnityEngine
                 var shape = e.col.WorldShape();
                 foreach (var o in all)
                 {
-                    if (o.col == e.col || o.col.IsTriggerShape || o.body == e.body) continue;
+                    if (o.col == e.col || o.col.IsTriggerShape || o.body == e.body || Ignored(e, o)) continue;
                     if (!shape.bounds.Intersects(o.bounds)) continue;
                     if (!PhysicsShape.Overlap(shape, o.shape, out Vector3 n, out float depth, out _) || depth <= 1e-4f) continue;
                     bool bothDynamic = o.body != null && o.body.IsDynamic;
@@ -86,7 +92,7 @@ namespace UnityEngine
                 for (int j = 0; j < all.Count; j++)
                 {
                     var o = all[j];
-                    if (i == j || o.body == e.body) continue;
+                    if (i == j || o.body == e.body || Ignored(e, o)) continue;
                     if (o.body != null && j < i) continue;      // body-body pairs once
                     bool trigger = e.col.IsTriggerShape || o.col.IsTriggerShape;
                     if (!trigger && !e.body.IsDynamic && (o.body == null || !o.body.IsDynamic)) continue;

@@ -28,6 +28,10 @@ namespace UnityEngine
             EngineLoop.AfterReset += () => { s_World.Clear(); gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; };
         }
 
+        // Unity API: the layer collision matrix of the Physics settings (cleared by EngineLoop.Reset, as gravity)
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) => s_World.IgnoreLayers(layer1, layer2, ignore);
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_World.AreLayersIgnored(layer1, layer2);
+
         static IEnumerable<IShapeCollider> Colliders()
         {
             Collider.s_All.RemoveAll(c => c.m_Destroyed);

@@ -1,0 +1,98 @@
+using InControl;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class InputSoundTests : FreshGameTest
+{
+    static string Selected => EventSystem.current.currentSelectedGameObject?.name;
+    static UIScreenName Screen => UIScreenManager.Instance.currentScreenName;
+
+    // a key pressed for one frame, then released for one (a new press needs a frame with the key up between)
+    static void Key(string key)
+    {
+        Run("key " + key); Frames(1);
+    }
+
+    static void Tap(InputDevice pad, InputControlType control)
+    {
+        pad.Press(control); Frames(1); pad.Release(control); Frames(1);
+    }
+
+    // N1: the arrows move the selection along the main menu (past the hidden Continue), Enter clicks the selected button
+    [Fact]
+    public void ArrowsMoveAlongTheMenuAndEnterConfirms()
+    {
+        ToMainMenu();
+        Assert.Equal("NewStory", Selected);
+        Key("DownArrow");
+        Assert.Equal("Multiplayer", Selected);
+        Key("DownArrow");
+        Assert.Equal("Options", Selected);
+        Key("Return");
+        Assert.Equal(UIScreenName.GameOptions, Screen);
+    }
+
+    // N1: a pad's d-pad moves the selection and its A button clicks; the pad becomes the device in use (no cursor)
+    // until the mouse moves
+    [Fact]
+    public void PadTakesOverTheMenuUntilTheMouseMoves()
+    {
+        ToMainMenu();
+        Assert.True(Cursor.visible);
+        var pad = InputManager.SimulateGamepad();
+        Tap(pad, InputControlType.DPadDown);
+        Assert.Equal(InputDeviceType.XJoystick, GlobalInputManager.currentInputDeviceType);
+        Assert.False(Cursor.visible);
+        Assert.Equal("Multiplayer", Selected);
+        Tap(pad, InputControlType.DPadUp);
+        Tap(pad, InputControlType.Action1);
+        Assert.Equal(UIScreenName.CreateCharacter, Screen);
+        Input.SetMousePosition(new Vector3(100, 100));
+        Frames(1);
+        Assert.Equal(InputDeviceType.Keyboard, GlobalInputManager.currentInputDeviceType);
+        Assert.True(Cursor.visible);
+    }
+
+    // N1: a key rebound in Options > Controls is saved in the settings file and still moves the player after a restart
+    [Fact]
+    public void ReboundKeyIsKeptAfterARestart()
+    {
+        ToMainMenu();
+        Run("click Options");
+        Run("click Controls");
+        Run("click ItemTemplate(Clone)"); // the first action: move up (W)
+        Run("key K");
+        Assert.Equal("[ K ]", GameObject.Find("InputOptions/Content/ItemTemplate(Clone)/Key").GetComponent<UIText>().text);
+
+        Restart();
+        SceneManager.LoadScene("MainMenu");
+        Frames(2);
+        Input.SetKey(KeyCode.K, true);
+        Frames(1);
+        Assert.True(GlobalInputManager.PlayerActions.up.IsPressed);
+        Input.SetKey(KeyCode.K, false);
+        Input.SetKey(KeyCode.W, true);
+        Frames(1);
+        Assert.False(GlobalInputManager.PlayerActions.up.IsPressed);
+    }
+
+    // V3: the main menu plays its music at the settings' volumes (master 0.5 x music 1); the Volume slider at 0 mutes it
+    [Fact]
+    public void MenuMusicFollowsTheVolumeSetting()
+    {
+        ToMainMenu();
+        var music = SoundManager.Instance.GetPlayingSounds().Find(s => s.Clip == SoundManager.Instance.CurrentMusic).GetComponent<AudioSource>();
+        Assert.Equal("MainMenu", music.clip.name);
+        Assert.True(music.loop);
+        Seconds(1.5f); // faded in
+        Assert.Equal(0.5f, music.volume, 3);
+        Run("click Options");
+        GameObject.Find("GameOptions/Content/Volume").GetComponent<Slider>().value = 0f;
+        Frames(1);
+        Assert.True(music.mute);
+        Assert.Equal(0f, music.volume);
+    }
+}

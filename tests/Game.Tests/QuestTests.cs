@@ -1,0 +1,125 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using GamePlayEvents;
+using Xunit;
+using PPC = PlayerProfileController;
+
+public class QuestTests : FreshGameTest
+{
+    class Starter : IAnswerCallback { public string called; public void Call(string callback) => called = callback; }
+
+    // a new story from the main menu: the test zone is built, a key closes the loading screen, the battle screen shows
+    static void StartStory()
+    {
+        ToMainMenu();
+        Run("click NewStory");
+        Run("click StartGame");
+        for (int i = 0; i < 30 && GameplayUIManager.Inst?.currentActiveelement != "Battle"; i++) { Seconds(1); Run("key Space"); }
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+    }
+
+    static string[] Listed(string list) => GameObject.Find("GameplayUI/Canvas/Quests/Content/" + list + "/List")
+        .GetComponentsInChildren<UIQuestEntry>().Select(e => e.questName.text).ToArray();
+
+    // Q1: entering the first room starts and tracks the main quest and marks the lever; using the lever completes it
+    // and starts the next one; the quest log (J) lists both; the saved profile keeps them.
+    [Fact]
+    public void TheTestZoneLeadsThroughTheMainStory()
+    {
+        StartStory();
+        Assert.True(PPC.IsEventActive("MainStory", "FindTheArchive"));
+        Assert.Equal("FindTheArchive", PPC.Profile.trackedQuest.name);
+        var lever = Object.FindObjectOfType<UseRoomObjectEventTrigger>();
+        Assert.True(lever.GetComponent<RoomItem>().isQuestObject);
+
+        PlayerManager.instancePlayer.transform.position = lever.transform.position;
+        Frames(2);
+        Run("key E");
+        Assert.True(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
+        Assert.True(PPC.IsEventActive("MainStory", "ReadTheDiary"));
+        Assert.Equal("ReadTheDiary", PPC.Profile.trackedQuest.name);
+        Assert.False(lever.GetComponent<RoomItem>().isQuestObject);
+
+        Run("key J");
+        Assert.Equal("Quests", GameplayUIManager.Inst.currentActiveelement);
+        Assert.Equal(new[] { "Read the diary" }, Listed("ActiveQuests"));
+        Assert.Contains("The archive holds a diary", GameObject.Find("QuestDescription(Clone)/Text").GetComponent<UIText>().text);
+        Assert.Null(Run("click CompleteButton"));
+        Assert.Equal(new[] { "Find the archive" }, Listed("CompleteQuests"));
+
+        Game.SaveGame();
+        PPC.Initialize();
+        Assert.True(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
+        Assert.True(PPC.IsEventActive("MainStory", "ReadTheDiary"));
+    }
+
+    // Q1: an event runs only in the quest state it asks for: a quest is completed only while active, the story
+    // starts only once.
+    [Fact]
+    public void QuestEventsHoldToTheirConditions()
+    {
+        GameInitializer.InitGame();
+        PPC.SetUserProfile(PlayerProfileData.GetDefault());
+        void RunEvent(string name) => Resources.Load<GamePlayEvent>("Quests/Events/" + name).Run();
+
+        RunEvent("CompleteFindTheArchive");
+        Assert.False(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
+        RunEvent("StartMainStory");
+        RunEvent("CompleteFindTheArchive");
+        RunEvent("StartMainStory");
+        Assert.False(PPC.IsEventActive("MainStory", "FindTheArchive"));
+        Assert.True(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
+    }
+
+    // Q2: the intro comics after the logos: paged on (E), answer 1 clicked; its callback runs after the subscriber's
+    // delay and the answer's page follows; the last page closes the comics and the main menu shows.
+    [Fact]
+    public void IntroComicsAnswerRunsItsCallback()
+    {
+        SceneManager.LoadScene("MainMenu");
+        Seconds(4.5f);
+        var comics = ComicsController.Instance;
+        string called = null;
+        comics.AddSubscriber("IntroComics", "intro_accepted", s => called = s, 0.5f);
+        Assert.Equal("0", comics.CurrentComics.Cursor);
+
+        Run("key E");
+        Assert.Equal(2, UIComicsWindow.inst.ContentObject.NumAnswers);
+        Assert.Equal("1) Go in", GameObject.Find("Answer #1/Text").GetComponent<UIText>().text);
+        Assert.Null(Run("click Answer #1"));
+        Assert.Equal("Accepted", comics.CurrentComics.Cursor);
+        Assert.Null(called);
+        Seconds(0.6f);
+        Assert.Equal("intro_accepted", called);
+
+        Run("key E");
+        Frames(1);
+        Assert.Null(comics.CurrentComics);
+        Assert.True(PPC.IsComicsViewed("IntroComics"));
+        Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
+    }
+
+    // Q2: a dialog shows the answers the player can afford, numbered; the clicked one calls its starter back and
+    // the battle screen returns.
+    [Fact]
+    public void DialogShowsItsAnswers()
+    {
+        StartStory();
+        var starter = new Starter();
+        EventDialogManager.StartDialog(new DialogProperty { labelId = 40001, messageId = 40102, answers = new[] {
+            new DialogAnswer { answerId = 40103, callback = "go_in" },
+            new DialogAnswer { answerId = 40104, inventroyCondition = new DialogInventoryData { money = 1000 } },
+            new DialogAnswer { answerId = 40104, callback = "back" } } }, starter);
+        Seconds(1);
+        Assert.Equal("Dialog", GameplayUIManager.Inst.currentActiveelement);
+        var answers = GameObject.Find("GameplayUI/Canvas/Dialog/Window/Answers").GetComponentsInChildren<UIDialogItem>();
+        Assert.Equal(new[] { "1) Go in", "2) Turn back" }, answers.Select(a => a.text.text));
+
+        Assert.Null(Run("click AnswerItem(Clone)"));
+        Seconds(1);
+        Assert.Equal("go_in", starter.called);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+    }
+}
