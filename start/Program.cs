@@ -24,7 +24,7 @@ public static class Program
     const float FrameTime = 1f / 60f;
 
     // the prefabs (src/Resources) that hold each scene's root objects
-    static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura" };
+    static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura", "Scenes/MainMenuCamera", "Sounds/SoundManager", "Scenes/PUN2" };
     static readonly string[] GameplayScene = { "Scenes/PUN2", "Scenes/MainMenuAura", "Scenes/Gameplay", "Zones/ZoneGeneration", "Zones/ZoneManager", "UI/ZoneMap/MiniMap", "Scenes/GameplayUI" };
 
     public static int Main(string[] args)

@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
 using AsusAuraEffects;
 using AsusAuraWrapper;
+using Photon.Pun;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class CoopAuraTests : FreshGameTest
@@ -8,6 +12,91 @@ public class CoopAuraTests : FreshGameTest
     static AsusAuraDevice Keyboard => AsusAuraController.auraService.Devices[0];
     static AsusAuraDevice Strip => AsusAuraController.auraService.Devices[1];
     static uint Key(int x, int y) => Keyboard.Lights[y * Keyboard.Width + x];
+    static bool BrightRed(uint light) => light >= 0xC00000 && (light & 0xFFFF) == 0;
+    static PUN2Controller P2C => PUN2Controller.Instance;
+
+    static void Hit(float value)
+    {
+        var player = PlayerManager.instancePlayer;
+        player.SetDamage(new Damage { value = value, type = DamageType.Physical, method = DamageMethod.Melee }, player.transform.position);
+    }
+
+    // the connection states the controller goes through in that time (one sample a frame)
+    static List<string> States(float seconds)
+    {
+        var states = new List<string> { P2C._connectionState };
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            Frames(1);
+            if (states[^1] != P2C._connectionState) states.Add(P2C._connectionState);
+        }
+        return states;
+    }
+
+    // the menu's multiplayer screens are not in the game's code: this does what they would do - connect, pick the
+    // Professor, create a game and load the gameplay scene when it is joined
+    static void StartCoopGame()
+    {
+        ToMainMenu();
+        P2C.SetInMenuState();
+        Assert.Equal(new[] { "P2CConnectingToServer", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, States(1));
+        PlayerProfileController.CurrentCharacter = CharacterType.Professor;
+        P2C.CreateAndJoinGame(joined => { if (joined) SceneLoader.LoadGamePlayScene(); });
+        Seconds(3);
+        Run("key Return"); // the loading screen
+        Seconds(1);
+    }
+
+    // K1: a created game is joined and the zone is played in multiplayer mode; the enemies' ownership events make this
+    // client the Hall enemy's owner and a KillEnemy event kills it; another player's drop event drops the item here;
+    // leaving goes back to the menu and the lobby
+    [Fact]
+    public void CoopGameRunsTheZoneWithItsEvents()
+    {
+        StartCoopGame();
+        Assert.Equal("P2CInGame", P2C._connectionState);
+        Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
+        Assert.Equal(0, PhotonNetwork.CurrentRoom.CustomProperties["ZoneIdx"]);
+        Assert.True(P2C.eventsOn);
+        Assert.Equal("Professor", PlayerManager.instancePlayer.name.Replace("(Clone)", ""));
+
+        var hall = ZoneManager.Instance.roomCatalog[1];
+        ZoneManager.Instance.JumpToRoom(hall);
+        Seconds(2);
+        var enemy = hall.enemyList[0];
+        PUN2Controller.enemyEvents.RaiseKillEnemyEvent(enemy.Guid, hall.Number);
+        Frames(2);
+        Assert.True(enemy.isDead);
+
+        PhotonNetwork.RaiseEvent((byte)PUN2CustomEvents.PlayerDropsItem,
+            new object[] { hall.Number, hall.transform.position, "AidKit_Small", "b7c0a2f4-1e1d-4c3a-9f7e-0d5b8a6c2e11" }, P2C.ReOptsAll, P2C.CommonSendOpts);
+        Frames(2);
+        Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
+
+        P2C.LeaveGameToMenu();
+        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, States(2));
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.InRoom);
+    }
+
+    // K1: a connection lost in the game waits 2 s, connects again, joins the same game and reloads the zone
+    [Fact]
+    public void LostConnectionRejoinsTheSameGame()
+    {
+        StartCoopGame();
+        var game = PhotonNetwork.CurrentRoom.Name;
+        var player = PlayerManager.instancePlayer;
+        PhotonNetwork.SimulateDisconnect(Photon.Realtime.DisconnectCause.ClientTimeout);
+        Assert.Equal(new[] { "P2CInGame", "P2CWaitBeforeReconnect", "P2CConnectingToServer", "P2CWaitBeforeJoinLobby",
+            "P2CJoiningLobby", "P2CJoinByNameOrCreateGame", "P2CInGame" }, States(3)); // InLobby goes on in its first frame
+        Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
+        Seconds(3);
+        Run("key Return");
+        Seconds(1);
+        Assert.True(player == null);
+        Assert.NotNull(PlayerManager.instancePlayer);
+        Assert.True(P2C.eventsOn);
+    }
 
     // R1: the menu's Aura controller finds the per-key keyboard and the strip and takes them over; each time the main
     // menu shows, every light flashes the menu's violet (35, 0, 67) and goes dark again; a GIF plays from the game folder
@@ -30,5 +119,32 @@ public class CoopAuraTests : FreshGameTest
         Seconds(0.5f);
         Assert.Equal(new[] { Application.dataPath + "/Aura/menu.gif" }, Keyboard.AnimationLayers);
         Assert.InRange(Keyboard.AnimationFrame, 5, 20);
+    }
+
+    // R1: a zone's loading fills every light with dark violet; in play a hit flashes every device red, then the keyboard
+    // shows the health lost closing in from its edges (60 of 100 lost: edges lit, centre dark); death plays the game over
+    [Fact]
+    public void LoadingHealthHitsAndDeathLightTheDevices()
+    {
+        ToMainMenu();
+        Run("click NewStory");
+        Run("click StartGame");
+        Seconds(3);
+        Assert.True(Keyboard.Lights.All(l => l == 0x230043u) && Strip.Lights.All(l => l == 0x230043u));
+        Run("key Return");
+        Seconds(1);
+
+        Hit(10); // the story starts at 50 of 100
+        Seconds(0.3f);
+        Assert.True(BrightRed(Key(12, 3)) && BrightRed(Strip.Lights[0]));
+        Seconds(0.5f);
+        Assert.Equal(0x990000u, Key(0, 0));
+        Assert.Equal(0u, Key(12, 3));
+
+        Hit(1000);
+        Seconds(0.6f);
+        Assert.True(Keyboard.Lights.All(l => l == 0xFF0000u));
+        Seconds(3.5f);
+        Assert.True(Keyboard.Lights.All(l => l == 0u));
     }
 }

@@ -22,6 +22,41 @@ public class EffectsHudTests : FreshGameTest
     static string Text(string path) => GameObject.Find(path)?.GetComponent<UIText>()?.text;
 
     [Fact]
+    public void Explore2()
+    {
+        ToZone();
+        var p = PlayerManager.instancePlayer;
+        const string H = "GameplayUI/Canvas/Battle/HealthFlask/Text";
+        o.WriteLine("health " + Text(H));
+        o.WriteLine("add " + Run("add_item AidKit_Small"));
+        Frames(2);
+        o.WriteLine(Run("key Alpha1") ?? "-"); Frames(3);
+        o.WriteLine("after aid health " + Text(H) + " hp " + p.playerStatsManager.health.Value);
+        var cam = Camera.main; var cm = CameraManager.Instance;
+        p.SetDamage(new Damage { type = DamageType.Physical, value = 10 }, p.transform.position);
+        Frames(2);
+        o.WriteLine($"hit: health {Text(H)} cam local {cam.transform.localPosition}");
+        Seconds(0.5f);
+        o.WriteLine($"later: cam local {cam.transform.localPosition}");
+        Config.debug.OpenWorldMap = true;
+        try {
+            Run("key M"); Frames(2);
+            o.WriteLine("screen " + GameplayUIManager.Inst.currentActiveelement + " map shown " + (GameObject.Find("GameplayUI/Canvas/WorldMap") != null) + " item " + (GameObject.Find("GameplayUI/Canvas/WorldMap/Content/Items/TestZone") != null));
+            Run("key Return"); Frames(2);
+            o.WriteLine("selected " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject + " zone " + Text("GameplayUI/Canvas/WorldMap/Content/Panel/ZoneName"));
+            o.WriteLine("go " + (Run("click Go") ?? "-")); Frames(2);
+            o.WriteLine("request " + Text("UIRequestScreen(Clone)/Window/Text"));
+            o.WriteLine("yes " + (Run("click Yes") ?? "-"));
+            Seconds(3);
+            o.WriteLine("scene " + SceneManager.GetActiveScene().name + " zone " + MissionController.currentMission.zoneList.CurrentZone.name);
+        } finally { Config.debug.OpenWorldMap = false; }
+        p.playerStatsManager.AddStatValue(UnitStat.Health, -1000);
+        Frames(2);
+        o.WriteLine($"dead {p.isDead} size {cam.orthographicSize}"); Seconds(1.2f);
+        o.WriteLine($"dead {p.isDead} size {cam.orthographicSize} screen {GameplayUIManager.Inst.currentActiveelement}");
+    }
+
+    [Fact]
     public void Explore()
     {
         ToZone();

@@ -1,42 +1,160 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+// The gameplay scene and the run of a zone (jobs Z3, P2, P3, D1): a new story started from the menu builds the test
+// zone (Entrance -> Hall with a Ghoul -> Exit) and places the player; the loading screen closes on a key press.
 public class GameplayTests : GameTest
 {
-    static void L(string s) => System.Console.WriteLine("=== " + s);
-    [Fact]
-    public void Explore()
+    static void StartNewStory()
     {
-        var w = new StreamWriter("/tmp/explore.log") { AutoFlush = true };
-        System.Console.SetOut(w);
         SceneManager.LoadScene("MainMenu");
         Seconds(1);
         var profile = PlayerProfileData.GetDefault();
         profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
-        L("StartNewMission");
         MissionController.StartNewMission(profile);
+        CloseLoadingScreen();
+    }
+
+    static void CloseLoadingScreen()
+    {
         Seconds(3);
         Run("key Return");
+        Seconds(3); // the prologue character first stands up from his chair
+
+    }
+
+    static UnitPlayer Player => PlayerManager.instancePlayer;
+    static Room[] Rooms => ZoneManager.Instance.roomCatalog;
+
+    // walks (WASD) into the exit trigger of the first door of the player's room, until another room is entered
+    static void WalkThroughDoor()
+    {
+        var from = Player.currentRoom;
+        var target = from.GetComponentsInChildren<Door>(true)[0].GetComponentsInChildren<BoxCollider>(true)[0].bounds.center;
+        for (int i = 0; i < 600 && Player.currentRoom == from; i++)
+        {
+            var d = target - Player.transform.position;
+            Input.SetKey(KeyCode.D, d.x > 0.1f); Input.SetKey(KeyCode.A, d.x < -0.1f);
+            Input.SetKey(KeyCode.W, d.y > 0.1f); Input.SetKey(KeyCode.S, d.y < -0.1f);
+            Frames(1);
+        }
+        Input.ResetInputAxes();
+        Seconds(1);
+    }
+
+    static void Kill(UnitEnemy enemy) =>
+        enemy.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Ranged }, enemy.transform.position);
+
+    // Z3: the zone is built, the player placed in its first room with the HUD and the zone music; walking through the
+    // door enters the Hall, whose living Ghoul locks the doors by a spell until it dies
+    [Fact]
+    public void NewStoryRunsTheZone()
+    {
+        StartNewStory();
+        Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
+        Assert.Equal(RoomType.First, Player.currentRoom.RoomType);
+        Assert.Same(Player.currentRoom, ZoneManager.Instance.actualLocation);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        Assert.Contains(SoundManager.Instance.GetPlayingSounds(), s => s.Clip.name == "Theme");
+
+        WalkThroughDoor();
+        var hall = Player.currentRoom;
+        Assert.Equal("Hall", hall.RoomName);
+        Assert.False(hall.IsComplete);
+        Assert.All(hall.GetComponentsInChildren<Door>(), d => Assert.Equal(DoorState.MagicallyClosed, d.state));
+
+        Kill(hall.enemyList.Single());
+        Seconds(1);
+        Assert.True(hall.IsComplete);
+        Assert.DoesNotContain(hall.GetComponentsInChildren<Door>(), d => d.state == DoorState.MagicallyClosed);
+    }
+
+    // P2: save_zone_progress keeps the seed, the player's room and place and the cleared rooms; continuing the story
+    // rebuilds the same zone with the player there and the dead Ghoul gone
+    [Fact]
+    public void SavedZoneProgressIsRestored()
+    {
+        StartNewStory();
+        WalkThroughDoor();
+        Kill(Player.currentRoom.enemyList.Single());
+        Seconds(1);
+        int seed = ZoneGeneration.ZoneGenerationManager.Instance.CurrentSeed;
+        var place = Player.transform.position;
+        Assert.Equal("", Run("save_zone_progress"));
+
+        MissionController.ContinueMission();
+        CloseLoadingScreen();
+        Assert.Equal(seed, ZoneGeneration.ZoneGenerationManager.Instance.CurrentSeed);
+        Assert.Equal("Hall", Player.currentRoom.RoomName);
+        Assert.Equal(place, Player.transform.position);
+        Assert.True(Player.currentRoom.IsComplete);
+        Assert.False(Player.currentRoom.GetComponentInChildren<UnitEnemy>(true).gameObject.activeSelf);
+    }
+
+    // P3: the zone's exit (zone_completed, as the exit portal) saves and loads the save room zone
+    [Fact]
+    public void LeavingTheZoneLeadsToTheSaveRoom()
+    {
+        StartNewStory();
+        Assert.Equal("", Run("zone_completed"));
+        CloseLoadingScreen();
+        Assert.Equal(ZonesManager.SafeZone.path, MissionController.currentMission.zoneList.CurrentZone.path);
+        Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
+        Assert.Equal("Ship", Player.currentRoom.RoomName);
+        Assert.Equal(ZonesManager.SafeZone.path, SaveSystem.LoadUserCurrentProfile().mission.zoneList.CurrentZone.path);
+    }
+
+    // P3: death shows the Die screen, whose Restart reloads the zone with a living player; Escape pauses the game
+    // until Continue; the win screen opens
+    [Fact]
+    public void DeathPauseAndWinScreens()
+    {
+        StartNewStory();
+        Run("key Escape");
+        Assert.Equal(UIScreenName.Pause, GameplayUIManager.Inst.currentScreenName);
+        Assert.Equal(0, Time.timeScale);
+        Run("click Continue");
+        Frames(1);
+        Assert.Equal(UIScreenName.Battle, GameplayUIManager.Inst.currentScreenName);
+        Assert.Equal(1, Time.timeScale);
+
+        Player.DebugDie(DamageType.Physical);
         Seconds(3);
-        var pl = PlayerManager.instancePlayer;
-        var rooms = ZoneManager.Instance.roomCatalog;
-        var hall = rooms[1];
-        L("hall enemies " + hall.enemyList.Count + " " + string.Join(",", hall.enemyList.Select(e => e.name + " " + e.currentState + " " + e.transform.position)));
-        var door = rooms[0].GetComponentsInChildren<Door>(true)[0];
-        L("door " + door.name + " state " + door.state + " at " + door.transform.position + " player " + pl.transform.position);
-        ZoneManager.Instance.JumpToRoom(hall);
-        Seconds(2);
-        L("in " + pl.currentRoom.Name + " complete " + hall.IsComplete + " doors " + string.Join(",", hall.GetComponentsInChildren<Door>(true).Select(d => d.name + ":" + d.state)));
-        var e0 = hall.enemyList[0];
-        for (int i = 0; i < 10; i++) { Seconds(0.5f); L("enemy " + e0.currentState + " " + e0.transform.position + " player " + pl.transform.position + " hp " + pl.playerStatsManager.health.Value + " t " + Time.time + " ts " + Time.timeScale + " seen " + e0.IsPlayerSeen()); }
-        e0.TestDamage();
-        Seconds(2);
-        L("enemy dead " + e0.isDead + " complete " + hall.IsComplete + " doors " + string.Join(",", hall.GetComponentsInChildren<Door>(true).Select(d => d.name + ":" + d.state)));
-        Seconds(8);
-        L("doors " + string.Join(",", hall.GetComponentsInChildren<Door>(true).Select(d => d.name + ":" + d.state)));
-        L(Run("show_enemies_list"));
+        Assert.True(Player.isDead);
+        Assert.Equal(UIScreenName.Die, GameplayUIManager.Inst.currentScreenName);
+        Run("click Restart");
+        CloseLoadingScreen();
+        Assert.False(Player.isDead);
+        Assert.Equal(RoomType.First, Player.currentRoom.RoomType);
+
+        Assert.Equal("success", Run("open_winscreen"));
+        Assert.True(GameObject.Find("Win").activeInHierarchy);
+    }
+
+    // D1: the console commands of the gameplay scene answer as their code says, wrong arguments included
+    [Fact]
+    public void ConsoleCommandsAnswer()
+    {
+        StartNewStory();
+        int money = Player.resources.Money;
+        Assert.Equal("successful", Run("add_money 50"));
+        Assert.Equal(money + 50, Player.resources.Money);
+        Assert.Equal("Press number in command.", Run("add_money lots"));
+        Assert.Equal("successful", Run("add_item AidKit_Small"));
+        Assert.Equal("This item not find in data base.", Run("add_item Nothing"));
+        Assert.Equal("Not enough indecies", Run("quest_add 1"));
+        Assert.Equal("Wrong indecies", Run("quest_complete a b"));
+        Assert.Equal("", Run("set_frame_rate 30"));
+        Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal("failed", Run("gachivement_set key"));
+        Assert.Equal("successful", Run("gachivement_set key,value"));
+        Assert.Equal("result :value", Run("gachivement_get key"));
+        Assert.Equal("enemies: \nGhoul \n", Run("show_enemies_list"));
+        Assert.Equal("enemies: \nGhoul \nGhoul \n", Run("reroll_enemies_list"));
+        Assert.Equal("Unknown command: fly", Run("fly"));
+        Assert.Equal("exit successful", Run("exit_game"));
+        Assert.True(EngineLoop.QuitRequested);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using InControl;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -9,6 +10,19 @@ public class InputSoundTests : FreshGameTest
 {
     static string Selected => EventSystem.current.currentSelectedGameObject?.name;
     static UIScreenName Screen => UIScreenManager.Instance.currentScreenName;
+
+    static List<AudioSource> Playing => SoundManager.Instance.GetPlayingSounds().ConvertAll(s => s.GetComponent<AudioSource>());
+
+    // a new story from the menu, in play once the loading screen is closed with a key and the player stood up
+    static void StartStory()
+    {
+        ToMainMenu();
+        Run("click NewStory");
+        Run("click StartGame");
+        Seconds(3);
+        Run("key Return");
+        Seconds(3);
+    }
 
     // a key pressed for one frame, then released for one (a new press needs a frame with the key up between)
     static void Key(string key)
@@ -94,5 +108,46 @@ public class InputSoundTests : FreshGameTest
         Frames(1);
         Assert.True(music.mute);
         Assert.Equal(0f, music.volume);
+    }
+
+    // N1: a held W walks the player up the screen; the player's death rumbles the pad in use (0.8) for half a second
+    [Fact]
+    public void WMovesThePlayerAndDeathRumblesThePad()
+    {
+        StartStory();
+        var player = PlayerManager.instancePlayer;
+        var start = player.transform.position;
+        Input.SetKey(KeyCode.W, true);
+        Seconds(0.5f);
+        Input.SetKey(KeyCode.W, false);
+        Assert.True(player.transform.position.y > start.y + 0.5f);
+        Assert.Equal(start.x, player.transform.position.x, 2);
+
+        var pad = InputManager.SimulateGamepad();
+        Tap(pad, InputControlType.Action4);
+        player.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Melee }, start);
+        Frames(2);
+        Assert.Equal(0.8f, pad.LeftMotor);
+        Seconds(0.6f);
+        Assert.Equal(0f, pad.LeftMotor);
+    }
+
+    // V3: in the zone its song plays at the settings' volume, steps on the Entrance's wooden floor sound wood, and the
+    // quest log (J) opens with the interface's screen sound
+    [Fact]
+    public void ZoneSongStepsOnWoodAndScreenSound()
+    {
+        StartStory();
+        var song = Playing.Find(s => s.loop);
+        Assert.Equal("Theme", song.clip.name);
+        Assert.Equal(0.5f, song.volume, 3);
+        var heard = new HashSet<string>();
+        Input.SetKey(KeyCode.W, true);
+        for (int i = 0; i < 60; i++) { Frames(1); Playing.ForEach(s => heard.Add(s.clip.name)); }
+        Input.SetKey(KeyCode.W, false);
+        Assert.Contains(heard, name => name.StartsWith("Wood"));
+        Run("key J");
+        var screenSound = Playing.Find(s => s.clip.name == "ScreenOpen");
+        Assert.Equal(0.5f, screenSound.volume, 3);
     }
 }

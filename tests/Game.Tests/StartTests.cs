@@ -13,6 +13,7 @@ public abstract class FreshGameTest : GameTest
     protected static void Restart()
     {
         EngineLoop.Reset();
+        Program.RegisterScenes();   // the start again: scenes and the project's physics settings (Reset cleared them)
         Game.state = GameState.None;
         GameInitializer.isInitialized = false;
         UISelectDifficultyScreen.currentSelectDifficulty = GameDifficultyType.Normal;

@@ -1,65 +1,170 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using ZoneGeneration;
 using Xunit;
-using Xunit.Abstractions;
 
-public class ZoneTests : GameTest
+// Zone jobs, played from the start: new story -> the test zone (Entrance, 1-2 Halls with a Ghoul, Exit).
+public class ZoneTests : FreshGameTest
 {
-    readonly ITestOutputHelper o;
-    public ZoneTests(ITestOutputHelper o) { this.o = o; }
-
-    static ZoneGenerationManager Zgm()
+    static void ToZone()
     {
-        Object.Instantiate(Resources.Load<GameObject>("Zones/ZoneGeneration"));
-        return ZoneGenerationManager.Instance;
+        ToMainMenu();
+        Run("click NewStory");
+        Run("click StartGame");
+        Seconds(10);
+        Run("key Return");
+        Seconds(1);
     }
 
-    static string Plan(ZoneGenerationManager zgm, int seed)
+    static ZoneManager Zm => ZoneManager.Instance;
+    static UnitPlayer Player => PlayerManager.instancePlayer;
+
+    static string Layout(ZoneGenerationState s) =>
+        string.Join(";", s.rooms.Select(r => r.config.roomName + r.pos)) + "|" + string.Join(";", s.corridors.Select(c => c.rect));
+
+    static string Plan(int seed)
     {
-        bool done = false;
-        var zcr = new ZoneConfigResource { name = "TestZone", path = "Zones/TestZone/TestZone" }; zcr.LoadConfig();
-        zgm.PlanZoneForPreview(zcr, true, seed, () => done = true);
-        for (int i = 0; i < 600 && !done; i++) Frames(1);
-        Assert.True(done);
-        var s = zgm.curZoneState;
-        return string.Join(";", s.rooms.Select(r => r.config.roomName + "@" + r.pos)) + "|" + string.Join(";", s.corridors.Select(c => c.rect.ToString()));
+        string layout = null;
+        var zgm = ZoneGenerationManager.Instance;
+        zgm.PlanZoneForPreview(Zm.ZoneConfig, true, seed, () => layout = Layout(zgm.curZoneState));
+        for (int i = 0; i < 300 && layout == null; i++) Frames(1);
+        return layout;
     }
 
-    static string Tree(Transform t, int depth, int max)
-    {
-        var s = new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " (off)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "] x" + t.childCount + "\n";
-        if (depth < max) foreach (Transform c in t) s += Tree(c, depth + 1, max);
-        return s;
-    }
-
+    // Z1: planned in a thread (Config.maxThreads), the zone has the layout its seed gives on the main thread;
+    // another seed plans another layout
     [Fact]
-    public void Explore()
+    public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
-        var zgm = Zgm();
-        o.WriteLine("7: " + Plan(zgm, 7));
-        bool built = false; int f = 0;
-        zgm.BuildCurrentZone(() => built = true);
-        for (; f < 600 && !built; f++) Frames(1);
-        o.WriteLine("built " + built + " in " + f);
-        var rooms = zgm.curZoneRooms;
-        var room = rooms[1];
-        room.gameObject.SetActive(true); room.HasPlayer = true;
-        var door = room.Doors[0];
-        o.WriteLine("door " + door.name + " " + door.state + " spell=" + door.spell?.gameObject.activeSelf);
-        door.SpellLock();
-        Frames(2);
-        o.WriteLine("locked " + door.state + " spell=" + door.spell.gameObject.activeSelf + " closed=" + door.closed.activeSelf + "\n" + Tree(door.transform, 0, 3));
-        Frames(30);
-        o.WriteLine("tentacle " + door.spell.GetComponentInChildren<DoorTentacle>().GetComponent<SpriteRenderer>().color);
-        door.RemoveLockingSpell();
-        for (int k = 0; k < 5; k++) { Frames(15); o.WriteLine(k + " " + door.state + " spell=" + door.spell.gameObject.activeSelf + " " + door.spell.GetComponentInChildren<DoorTentacle>(true).GetComponent<SpriteRenderer>().color); }
-        door.Open();
-        o.WriteLine("open " + door.state + " opened=" + door.opened.activeSelf + " closed=" + door.closed.activeSelf);
-        var lever = rooms[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>(true);
-        o.WriteLine("lever " + lever + " used=" + lever?.isUsed);
-        rooms[0].gameObject.SetActive(true);
-        try { lever.Use(null); } catch (System.Exception e) { o.WriteLine("use: " + e); }
-        o.WriteLine("lever used=" + lever.isUsed);
+        Config.maxThreads = 2;
+        try { ToZone(); } finally { Config.maxThreads = 0; }
+        var zgm = ZoneGenerationManager.Instance;
+        string played = Layout(zgm.curZoneState);
+        Assert.Equal(played, Plan(zgm.CurrentSeed));
+        Assert.NotEqual(Plan(1), Plan(7));
+    }
+
+    // Z2: every planned room is in the scene with its floor and walls; its doors are joined in pairs to the next
+    // rooms by corridors; the Exit holds the lift
+    [Fact]
+    public void ZoneIsBuiltWithRoomsDoorsAndCorridors()
+    {
+        ToZone();
+        var state = ZoneGenerationManager.Instance.curZoneState;
+        Assert.All(state.rooms, r =>
+        {
+            Assert.Equal(r.config.rect.width * r.config.rect.height, r.room.FloorContainer.childCount);
+            Assert.NotEqual(0, r.room.WallsContainer.childCount);
+            Assert.NotEmpty(r.room.Doors);
+            Assert.All(r.room.Doors, d => Assert.Same(d, d.ConnectedDoor.ConnectedDoor));
+        });
+        Assert.Equal(state.rooms.Count - 1, state.corridors.Count(c => c.corridor != null));
+        Assert.NotNull(state.rooms.Last().room.GetComponentInChildren<TestLift>(true));
+    }
+
+    // Z4: a room with a live monster locks its doors by a spell (tentacles fade in, a mouth or eyes) that keeps the
+    // player in; when the monster dies the spell fades, and the door the player steps into opens to the next room
+    [Fact]
+    public void SpellLockedDoorOpensWhenTheMonsterDies()
+    {
+        ToZone();
+        var hall = Zm.roomCatalog.First(r => r.config.roomName == "Hall");
+        Zm.JumpToRoom(hall);
+        Seconds(1);
+        var door = hall.Doors[0];
+        Assert.All(hall.Doors, d => Assert.Equal(DoorState.MagicallyClosed, d.state));
+        Assert.Equal(DoorSpell.alpha, door.spell.GetComponentInChildren<DoorTentacle>().GetComponent<SpriteRenderer>().color.a);
+        Assert.NotNull(door.spell.GetComponentInChildren<DoorSpellElement>());
+        StepInto(door);
+        Assert.Same(hall, Player.currentRoom);
+
+        var monster = hall.enemyList[0];
+        monster.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Ranged }, monster.transform.position);
+        Seconds(1.5f);
+        Assert.False(door.spell.gameObject.activeSelf);
+        Player.transform.position = hall.transform.position;
+        Seconds(0.5f);
+        StepInto(door);
+        Assert.Equal(DoorState.Open, door.state);
+        Assert.Same(door.ConnectedRoom, Player.currentRoom);
+    }
+
+    static void StepInto(Door door)
+    {
+        Player.transform.position = door.exitTrigger.bounds.center;
+        Seconds(1);
+    }
+
+    // Z5: the player walks up to the Entrance's lever and presses the use key: the lever is used and its event runs
+    // (the quest "Find the archive" completes)
+    [Fact]
+    public void PlayerUsesTheLever()
+    {
+        ToZone();
+        var lever = Zm.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
+        Seconds(3); // the player stands up
+        Hold(KeyCode.A, 0.65f);
+        Hold(KeyCode.W, 0.2f);
+        Assert.Same(lever, Player.triggerIteractiveObjects.Current);
+        Run("key E");
+        Assert.True(lever.isUsed);
+        Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
+    }
+
+    static void Hold(KeyCode key, float seconds)
+    {
+        Input.SetKey(key, true);
+        Seconds(seconds);
+        Input.SetKey(key, false);
+        Frames(1);
+    }
+
+    // M1: the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
+    // and the "open map" effect shows them all with their corridors
+    [Fact]
+    public void MapShowsVisitedRoomsThenAllRooms()
+    {
+        ToZone();
+        var contents = GameObject.Find("GameplayUI/Canvas/Battle/MicroMap/Viewport/Contents").transform;
+        bool[] Shown(string part) => contents.Find(part).Cast<Transform>().Select(t => t.gameObject.activeSelf).ToArray();
+        int n = Zm.roomCatalog.Length;
+        Assert.Equal(new[] { true }.Concat(Enumerable.Repeat(false, n - 1)), Shown("Rooms"));
+
+        Zm.JumpToRoom(Zm.roomCatalog[1]);
+        Seconds(1);
+        Assert.Equal(new[] { true, true }, Shown("Rooms").Take(2));
+        Assert.Contains(false, Shown("Rooms"));
+
+        Player.SetEffect(new EffectFactory { effectType = SpecialEffectType.OpenMap }.GetEffect(), Player.transform.position);
+        Seconds(1);
+        Assert.All(Shown("Rooms").Concat(Shown("Corridors")), Assert.True);
+    }
+
+    // E2: the gameplay scene played directly (not from the menu) plays the test zone ("Test" mode); with a
+    // RoomTestSceneIndicator in the scene it builds only the room under test, with all its doors ("TestRoom" mode)
+    [Fact]
+    public void GameplaySceneAloneBuildsTheTestZoneOrTheTestRoom()
+    {
+        SceneLoader.isGamePlaySceneLoaded = false; // as at the start
+        SceneManager.LoadScene("Gameplay");
+        Seconds(3);
+        Assert.Equal(GameplaySceneLoadMode.Test, ZoneManager.sceneLoadMode);
+        Assert.Equal(RoomType.First, ((Room)Zm.actualLocation).config.type);
+        Assert.Same(Zm.actualLocation, Player.currentRoom);
+
+        void addIndicator(Scene s, LoadSceneMode m) => new GameObject("RoomTest").AddComponent<RoomTestSceneIndicator>();
+        SceneManager.sceneLoaded += addIndicator;
+        try
+        {
+            SceneManager.LoadScene("Gameplay");
+            Seconds(3);
+        }
+        finally { SceneManager.sceneLoaded -= addIndicator; }
+        Assert.Equal(GameplaySceneLoadMode.TestRoom, ZoneManager.sceneLoadMode);
+        var room = Assert.Single(ZoneGenerationManager.Instance.curZoneRooms);
+        Assert.Equal("Hall", room.config.roomName);
+        Assert.Equal(4, room.Doors.Length);
+        Assert.Same(room, Player.currentRoom);
     }
 }

@@ -1066,11 +1066,11 @@ public class ZoneManager : MonoBehaviour
         room.isAliveMonsterInSaveData = data.isLiveMonsters;
         if (!data.isLiveMonsters)
         {
-            foreach (var spawnMonsterPoint in room.EnemiesContainer.GetComponentsInChildren<MonsterSpawnPoint>()) {
+            foreach (var spawnMonsterPoint in room.EnemiesContainer.GetComponentsInChildren<MonsterSpawnPoint>(true)) {
                 spawnMonsterPoint.gameObject.SetActive(false);
             }
 
-            foreach (var unitMonster in room.EnemiesContainer.GetComponentsInChildren<UnitEnemy>()) {
+            foreach (var unitMonster in room.EnemiesContainer.GetComponentsInChildren<UnitEnemy>(true)) {
                 unitMonster.gameObject.SetActive(false);
             }
         }
