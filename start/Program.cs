@@ -25,7 +25,7 @@ public static class Program
 
     // the prefabs (src/Resources) that hold each scene's root objects
     static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura", "Scenes/MainMenuCamera", "Sounds/SoundManager", "Scenes/PUN2" };
-    static readonly string[] GameplayScene = { "Scenes/PUN2", "Scenes/MainMenuAura", "Scenes/Gameplay", "Zones/ZoneGeneration", "Zones/ZoneManager", "UI/ZoneMap/MiniMap", "Scenes/GameplayUI" };
+    static readonly string[] GameplayScene = { "Scenes/PUN2", "Scenes/MainMenuAura", "Scenes/Gameplay", "Zones/ZoneGeneration", "Zones/ZoneManager", "Scenes/GameplayUI" };
 
     public static int Main(string[] args)
     {

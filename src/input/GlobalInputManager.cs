@@ -115,6 +115,24 @@ public class GlobalInputManager : MonoBehaviour
 		return action;
 	}
 
+	/// <summary> The keys pressed in this frame are used up: no action of either set reads them again in this frame,
+	/// nor while they are held (a screen shown by a key is not closed by it, whatever the order in which the
+	/// interface and the gameplay read their keys) </summary>
+	public static void ConsumeInput()
+	{
+		ConsumePressed(InterfaceActions);
+		ConsumePressed(PlayerActions);
+	}
+
+	private static void ConsumePressed(PlayerActionSet set)
+	{
+		if (set == null) return;
+		foreach (var action in set.Actions)
+		{
+			if (action.WasPressed) action.ClearInputState();
+		}
+	}
+
 	public static void SetActiveCursor(CursorType type)
 	{
 		activeCursor = type;

@@ -8,7 +8,7 @@ namespace InControl
     public class OneAxisInputControl
     {
         float value, lastValue, rawValue;
-        bool state, lastState;
+        bool state, lastState, cleared;
 
         // A value at or below this (in magnitude) does not count as pressed.
         public float StateThreshold { get; set; }
@@ -28,15 +28,18 @@ namespace InControl
             value = newValue;
             rawValue = newRawValue;
             state = Math.Abs(newValue) > StateThreshold;
+            if (cleared) { lastValue = value; lastState = state; cleared = false; }
         }
 
         internal void CommitWithValue(float newValue) => CommitWithValue(newValue, newValue);
 
-        // Forget the current state: nothing pressed, no edge this frame.
+        // Forget the current state: nothing pressed, no edge this frame; as InControl, the next commit gives no edge
+        // either (a key still held then is pressed, not newly pressed).
         public void ClearInputState()
         {
             value = lastValue = rawValue = 0f;
             state = lastState = false;
+            cleared = true;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace InControl
 {
     public class TwoAxisInputControl
     {
-        bool state, lastState;
+        bool state, lastState, cleared;
 
         public float X { get; private set; }
         public float Y { get; private set; }
@@ -22,12 +22,14 @@ namespace InControl
             X = x;
             Y = y;
             state = x != 0f || y != 0f;
+            if (cleared) { lastState = state; cleared = false; }
         }
 
         public void ClearInputState()
         {
             X = Y = 0f;
             state = lastState = false;
+            cleared = true;
         }
     }
 }

@@ -33,15 +33,17 @@ public class CoopAuraTests : FreshGameTest
         return states;
     }
 
-    // the menu's multiplayer screens are not in the game's code: this does what they would do - connect, pick the
-    // Professor, create a game and load the gameplay scene when it is joined
+    // the menu's multiplayer screens: connect, pick the Professor, create a game (loaded when it is joined)
     static void StartCoopGame()
     {
         ToMainMenu();
-        P2C.SetInMenuState();
+        Run("click Multiplayer");
         Assert.Equal(new[] { "P2CConnectingToServer", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, States(1));
-        PlayerProfileController.CurrentCharacter = CharacterType.Professor;
-        P2C.CreateAndJoinGame(joined => { if (joined) SceneLoader.LoadGamePlayScene(); });
+        Run("click Character");
+        Assert.Null(Run("click Item 1: Professor"));
+        Run("click Play");
+        Run("click CreateGame");
+        Run("click Create");
         Seconds(3);
         Run("key Return"); // the loading screen
         Seconds(1);
@@ -74,7 +76,7 @@ public class CoopAuraTests : FreshGameTest
         Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
 
         P2C.LeaveGameToMenu();
-        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, States(2));
+        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CInLobby" }, States(2)); // the lobby is joined in the menu's first frame
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(PhotonNetwork.InRoom);
     }

@@ -1,96 +1,171 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// B7 status effects, V1 camera, H1 battle HUD, W1 world map: in the gameplay scene of a new mission (test zone).
 public class EffectsHudTests : FreshGameTest
 {
-    readonly ITestOutputHelper o;
-    public EffectsHudTests(ITestOutputHelper o) { this.o = o; }
+    const string Hud = "GameplayUI/Canvas/Battle/";
 
-    static void ToZone()
+    static UnitPlayer Play(CharacterType character = CharacterType.MummyPrologue)
     {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
-        Seconds(10);
+        SceneManager.LoadScene("MainMenu");
+        Seconds(1);
+        var profile = PlayerProfileData.GetDefault();
+        if (character != CharacterType.MummyPrologue) profile.characters.Add(CharacterSaveData.GetDefault(character));
+        profile.profileSettings.characterSelected = character;
+        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
+        MissionController.StartNewMission(profile);
+        Seconds(3);
         Run("key Return");
-        Seconds(1);
+        Seconds(3);
+        return PlayerManager.instancePlayer;
     }
 
-    static string Text(string path) => GameObject.Find(path)?.GetComponent<UIText>()?.text;
-
-    [Fact]
-    public void Explore2()
+    // the player enters the hall, whose enemy waits there
+    static UnitEnemy HallEnemy()
     {
-        ToZone();
-        var p = PlayerManager.instancePlayer;
-        const string H = "GameplayUI/Canvas/Battle/HealthFlask/Text";
-        o.WriteLine("health " + Text(H));
-        o.WriteLine("add " + Run("add_item AidKit_Small"));
+        var hall = System.Array.Find(ZoneManager.Instance.roomCatalog, r => r.config.roomName == "Hall");
+        ZoneManager.Instance.JumpToRoom(hall);
+        Frames(1);
+        return hall.enemyList[0];
+    }
+
+    static ISpecialEffect Effect(SpecialEffectType type, UnitStat stat = UnitStat.Health, float value = 0, float duration = 0) =>
+        new EffectFactory { effectType = type, stat = stat, value = value, duration = duration }.GetEffect();
+
+    static string Text(string path) => GameObject.Find(path).GetComponent<UIText>().text;
+
+    // B7: a timed buff raises the stat for its time, then ends
+    [Fact]
+    public void TimedEffectChangesStatThenEnds()
+    {
+        var player = Play();
+        var stats = player.playerStatsManager;
+        float speed = stats.GetStatTotalValue(UnitStat.MovementSpeed);
+        player.SetEffect(Effect(SpecialEffectType.ModifyStat, UnitStat.MovementSpeed, 2, 3), player.Center);
         Frames(2);
-        o.WriteLine(Run("key Alpha1") ?? "-"); Frames(3);
-        o.WriteLine("after aid health " + Text(H) + " hp " + p.playerStatsManager.health.Value);
-        var cam = Camera.main; var cm = CameraManager.Instance;
-        p.SetDamage(new Damage { type = DamageType.Physical, value = 10 }, p.transform.position);
+        Assert.Equal(speed + 2, stats.GetStatTotalValue(UnitStat.MovementSpeed));
+        Seconds(3);
+        Assert.Equal(speed, stats.GetStatTotalValue(UnitStat.MovementSpeed));
+        Assert.Empty(player.GetEffectManager().GetAllEffects());
+    }
+
+    // B7: a stun holds the enemy for its time; an immune enemy refuses the stun and the damage of its element
+    [Fact]
+    public void ImmunityStopsEffects()
+    {
+        Play();
+        var enemy = HallEnemy();
+        enemy.SetEffect(Effect(SpecialEffectType.Stun, duration: 2), enemy.Center);
         Frames(2);
-        o.WriteLine($"hit: health {Text(H)} cam local {cam.transform.localPosition}");
+        Assert.True(enemy.isFrozen);
+        Seconds(2);
+        Assert.False(enemy.isFrozen);
+
+        enemy.effectImmunity = EffectImmunity.Stun | EffectImmunity.Fire;
+        float health = enemy.unitStatsManager.health.Value;
+        enemy.SetEffect(Effect(SpecialEffectType.Stun, duration: 2), enemy.Center);
+        enemy.SetDamage(new Damage { type = DamageType.Fire, value = 5 }, enemy.Center);
+        Frames(2);
+        Assert.False(enemy.isFrozen);
+        Assert.Equal(health, enemy.unitStatsManager.health.Value);
+        enemy.SetDamage(new Damage { type = DamageType.Physical, value = 5 }, enemy.Center);
+        Frames(2);
+        Assert.Equal(health - 5, enemy.unitStatsManager.health.Value);
+    }
+
+    // B7: a global effect (a curse) holds its effects on every unit it is put on until it is removed
+    [Fact]
+    public void GlobalEffectReachesEveryUnit()
+    {
+        var player = Play();
+        var enemy = HallEnemy();
+        var curse = new GlobalEffectsContainer { name = GlobalEffectName.DagonCurse, effects = new[] { new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.Sight, value = -1 } } };
+        var stats = new UnitStatsManager[] { player.playerStatsManager, enemy.unitStatsManager };
+        var sight = System.Array.ConvertAll(stats, s => s.GetStatTotalValue(UnitStat.Sight));
+        player.SetEffect(curse.GetCopy(), player.Center);
+        enemy.SetEffect(curse.GetCopy(), enemy.Center);
+        Seconds(5);
+        for (int i = 0; i < 2; i++) Assert.Equal(sight[i] - 1, stats[i].GetStatTotalValue(UnitStat.Sight));
+        player.GetEffectManager().RemoveGlobalEffect(GlobalEffectName.DagonCurse);
+        Frames(2);
+        Assert.Equal(sight[0], stats[0].GetStatTotalValue(UnitStat.Sight));
+        Assert.Equal(sight[1] - 1, stats[1].GetStatTotalValue(UnitStat.Sight));
+    }
+
+    // V1: the camera follows the walking player, shakes on a hit and settles, and zooms in on his death
+    [Fact]
+    public void CameraFollowsShakesAndZooms()
+    {
+        var player = Play();
+        var root = CameraManager.Instance.transform;
+        var cam = Camera.main;
+        float y = root.position.y, size = cam.orthographicSize;
+        Input.SetKey(KeyCode.W, true); Seconds(1); Input.SetKey(KeyCode.W, false);
+        Seconds(1);
+        Assert.True(root.position.y > y + 1, "camera at " + root.position);
+        Assert.Equal(player.transform.position.y, root.position.y, 1);
+        player.SetDamage(new Damage { type = DamageType.Physical, value = 5 }, player.Center);
+        Frames(2);
+        Assert.NotEqual(Vector3.zero, cam.transform.localPosition);
         Seconds(0.5f);
-        o.WriteLine($"later: cam local {cam.transform.localPosition}");
-        Config.debug.OpenWorldMap = true;
-        try {
-            Run("key M"); Frames(2);
-            o.WriteLine("screen " + GameplayUIManager.Inst.currentActiveelement + " map shown " + (GameObject.Find("GameplayUI/Canvas/WorldMap") != null) + " item " + (GameObject.Find("GameplayUI/Canvas/WorldMap/Content/Items/TestZone") != null));
-            Run("key Return"); Frames(2);
-            o.WriteLine("selected " + UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject + " zone " + Text("GameplayUI/Canvas/WorldMap/Content/Panel/ZoneName"));
-            o.WriteLine("go " + (Run("click Go") ?? "-")); Frames(2);
-            o.WriteLine("request " + Text("UIRequestScreen(Clone)/Window/Text"));
-            o.WriteLine("yes " + (Run("click Yes") ?? "-"));
-            Seconds(3);
-            o.WriteLine("scene " + SceneManager.GetActiveScene().name + " zone " + MissionController.currentMission.zoneList.CurrentZone.name);
-        } finally { Config.debug.OpenWorldMap = false; }
-        p.playerStatsManager.AddStatValue(UnitStat.Health, -1000);
-        Frames(2);
-        o.WriteLine($"dead {p.isDead} size {cam.orthographicSize}"); Seconds(1.2f);
-        o.WriteLine($"dead {p.isDead} size {cam.orthographicSize} screen {GameplayUIManager.Inst.currentActiveelement}");
+        Assert.Equal(Vector3.zero, cam.transform.localPosition);
+        player.SetDamage(new Damage { type = DamageType.Physical, value = 1000 }, player.Center);
+        Seconds(1.5f);
+        Assert.Equal(size / 2, cam.orthographicSize, 2);
     }
 
+    // H1: the battle HUD shows the health and the magazine and follows a hit, a heal (aid kit: +25) and a shot
     [Fact]
-    public void Explore()
+    public void HudFollowsHealthAndAmmo()
     {
-        ToZone();
-        var p = PlayerManager.instancePlayer;
-        o.WriteLine($"scene {SceneManager.GetActiveScene().name} player {p} state {p?.currentState} screen {GameplayUIManager.Inst?.currentActiveelement}");
-        o.WriteLine($"health {Text("GameplayUI/Canvas/Battle/HealthFlask/Text")} ammo {Text("GameplayUI/Canvas/Battle/Ammo/View/Text")} armor {Text("GameplayUI/Canvas/Battle/ArmorFlask/Text")}");
-        var cm = CameraManager.Instance; var cam = Camera.main;
-        o.WriteLine($"cam root {cm?.transform.position} cam local {cam?.transform.localPosition} size {cam?.orthographicSize} player pos {p?.transform.position} follow {!cm?.isNotFollowToPlayer}");
-        var stats = p.playerStatsManager;
-        o.WriteLine($"speed {stats.GetStatTotalValue(UnitStat.MovementSpeed)} hp {stats.GetStatTotalValue(UnitStat.Health)}");
-        o.WriteLine("weapon " + p.rangedWeapon + " item " + p.ActiveWeaponItem?.data?.Id + " ammo " + p.ActiveWeaponItem?.state?.ammoResidual);
-        Input.SetKey(KeyCode.D, true); Seconds(2); Input.SetKey(KeyCode.D, false); Frames(2);
-        o.WriteLine($"after walk: cam root {cm?.transform.position} player pos {p?.transform.position} follow {!cm?.isNotFollowToPlayer} room {ZoneManager.Instance.actualLocation?.GetBoundsForCameraWC().left},{ZoneManager.Instance.actualLocation?.GetBoundsForCameraWC().right} adjust {ZoneManager.Instance.actualLocation?.AdjustCamera}");
-        var st = p.playerStatsManager;
-        p.SetEffect(new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.MovementSpeed, value = 2, duration = 3 }.GetEffect(), p.transform.position);
+        var player = Play(CharacterType.Professor);
+        float max = player.playerStatsManager.healthLimit.Value;
+        int magazine = player.rangedWeapon.parameters.MagazineSize;
+        Assert.Equal($"{max}/{max}", Text(Hud + "HealthFlask/Text"));
+        Assert.Equal($"{magazine}/{magazine}", Text(Hud + "Ammo/View/Text"));
+        player.SetDamage(new Damage { type = DamageType.Physical, value = 40 }, player.Center);
         Frames(2);
-        o.WriteLine($"buff: speed {st.GetStatTotalValue(UnitStat.MovementSpeed)} effects {p.GetEffectManager().GetAllEffects().Count}");
-        Seconds(3.2f);
-        o.WriteLine($"after: speed {st.GetStatTotalValue(UnitStat.MovementSpeed)} effects {p.GetEffectManager().GetAllEffects().Count}");
-        p.effectImmunity = EffectImmunity.Stun;
-        p.SetEffect(new EffectFactory { effectType = SpecialEffectType.Stun, duration = 2 }.GetEffect(), p.transform.position);
+        Assert.Equal($"{max - 40}/{max}", Text(Hud + "HealthFlask/Text"));
+        Run("add_item AidKit_Small");
+        Run("key Alpha1");
         Frames(2);
-        o.WriteLine($"stun immune: frozen {p.isFrozen} effects {p.GetEffectManager().GetAllEffects().Count}");
-        p.effectImmunity = EffectImmunity.None;
-        p.SetEffect(new EffectFactory { effectType = SpecialEffectType.Stun, duration = 2 }.GetEffect(), p.transform.position);
+        Assert.Equal($"{max - 15}/{max}", Text(Hud + "HealthFlask/Text"));
+        Input.SetKey(KeyCode.Mouse0, true); Frames(1); Input.SetKey(KeyCode.Mouse0, false);
         Frames(2);
-        o.WriteLine($"stun: frozen {p.isFrozen} effects {p.GetEffectManager().GetAllEffects().Count}");
-        Seconds(2.2f);
-        o.WriteLine($"stun after: frozen {p.isFrozen} effects {p.GetEffectManager().GetAllEffects().Count}");
-        var c = new GlobalEffectsContainer { name = GlobalEffectName.DagonCurse, effects = new[] { new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.Sight, value = -1 } } };
-        float sight = st.GetStatTotalValue(UnitStat.Sight);
-        p.SetEffect(c.GetCopy(), p.transform.position);
-        Seconds(1);
-        o.WriteLine($"curse: sight {sight} -> {st.GetStatTotalValue(UnitStat.Sight)} global {p.GetEffectManager().IsGlobalEffect(GlobalEffectName.DagonCurse)}");
-        o.WriteLine("enemies " + string.Join(",", Object.FindObjectsOfType<UnitEnemy>().Select(e => e.name)));
+        Assert.Equal($"{magazine - 1}/{magazine}", Text(Hud + "Ammo/View/Text"));
+    }
+
+    // W1: M opens the world map once its quest is done; Return picks the next zone shown; Go leaves at once from the ship,
+    // but from a zone it first warns that the progress is lost (Yes travels)
+    [Fact]
+    public void WorldMapTravelsToChosenZone()
+    {
+        Play();
+        Run("key M");
+        Frames(1);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        PlayerProfileController.AddCompletedEvent("Hub quests", "ExploreOffice_checkMap");
+        Assert.StartsWith("Ship", Travel(2, true));
+        Assert.Equal("SaveRoom", MissionController.currentMission.zoneList.CurrentZone.name);
+        Assert.StartsWith("Entrance", Travel(1, false));
+        Assert.Equal("TestZone", MissionController.currentMission.zoneList.CurrentZone.name);
+    }
+
+    // opens the world map, picks its n-th zone shown, goes there (answering Yes when asked); the room the player is in then
+    static string Travel(int item, bool warned)
+    {
+        var player = PlayerManager.instancePlayer;
+        Run("key M");
+        Frames(1);
+        for (int i = 0; i < item; i++) { Run("key Return"); Frames(1); }
+        Assert.Null(Run("click Go"));
+        Assert.Equal(warned, Run("click Yes") == null);
+        Seconds(3);
+        Run("key Return");
+        Seconds(3);
+        Assert.True(player == null);
+        return PlayerManager.instancePlayer.currentRoom.Name;
     }
 }

@@ -70,7 +70,7 @@ public class InputSoundTests : FreshGameTest
         Assert.True(Cursor.visible);
     }
 
-    // N1: a key rebound in Options > Controls is saved in the settings file and still moves the player after a restart
+    // N1: a key rebound in Options > Controls is saved in the settings file and still moves up after a restart (W no more)
     [Fact]
     public void ReboundKeyIsKeptAfterARestart()
     {
@@ -98,9 +98,8 @@ public class InputSoundTests : FreshGameTest
     public void MenuMusicFollowsTheVolumeSetting()
     {
         ToMainMenu();
-        var music = SoundManager.Instance.GetPlayingSounds().Find(s => s.Clip == SoundManager.Instance.CurrentMusic).GetComponent<AudioSource>();
+        var music = Playing.Find(s => s.loop);
         Assert.Equal("MainMenu", music.clip.name);
-        Assert.True(music.loop);
         Seconds(1.5f); // faded in
         Assert.Equal(0.5f, music.volume, 3);
         Run("click Options");

@@ -157,6 +157,11 @@ namespace Photon.Pun
 				CurrentLobby = lobby;
 				NetworkClientState = ClientState.JoinedLobby;
 				Each<ILobbyCallbacks>(c => c.OnJoinedLobby());
+			});
+			// the room list is an event of its own that follows the answer (Photon's GameList)
+			Later(() =>
+			{
+				if (!InLobby) return;
 				var list = new List<RoomInfo>();
 				foreach (var room in serverRooms.Values)
 					if (room.IsVisible && room.lobby.SameAs(lobby)) list.Add(new RoomInfo(room, false));

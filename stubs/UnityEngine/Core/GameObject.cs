@@ -99,7 +99,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return null;
+            if (!includeInactive && !m_ActiveSelf) return null;   // as Unity: objects under an inactive parent are searched
             var c = GetComponent(type);
             if (c != null) return c;
             foreach (var ch in m_Transform.m_Children)
@@ -116,8 +116,7 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
-            if (!includeInactive && !activeInHierarchy) return;
-            CollectInChildren(includeInactive, results);
+            CollectInChildren(includeInactive, results);   // as Unity: the object itself is searched even when inactive
         }
         void CollectInChildren<T>(bool includeInactive, List<T> results)
         {

@@ -6,7 +6,11 @@ using UnityEngine;
 /// <summary>
 /// Base of every screen of the interface. A screen is shown and hidden by a UIScreenManager (UIMainMenuManager in
 /// the menu, GameplayUIManager in play): Show activates its view and calls OnShow, Hide calls OnHide and deactivates
-/// the view (or, for a screen left visible under a branch screen, only stops it taking clicks).
+/// the view (or, for a screen left visible under a branch screen, only stops it taking clicks). The view is the
+/// screen's own object unless a view is set (a screen that keeps working while hidden, e.g. the minimap updating the
+/// battle screen's micro map, hides only its view).
+/// The key pressed to show a screen is used up (GlobalInputManager.ConsumeInput): it does not also reach what reads
+/// the keys after the screen in that frame, e.g. the gameplay opening again the screen that a key just closed.
 /// While its input is enabled the screen answers to its interface keys (InitInputActions), shows their hints
 /// (InitDescriptionKey) and lets the gamepad move between its buttons (navigation).
 /// A screen that sets isControlInput enables and disables its input itself; the others get it on Show.
@@ -15,6 +19,9 @@ public class UIScreenTemplate : MonoBehaviour
 {
     /// <summary> The screen enables its input itself (EnableInput in OnShow, DisableInput on close) </summary>
     protected bool isControlInput;
+
+    [Tooltip("What Show/Hide activate and deactivate (empty: the screen's own object)")]
+    [SerializeField] private GameObject view;
 
     private UIScreenInputAction[] inputActions = new UIScreenInputAction[0];
     private UIScreenDescriptionInpuKey[] descriptionKeys = new UIScreenDescriptionInpuKey[0];
@@ -61,12 +68,14 @@ public class UIScreenTemplate : MonoBehaviour
 
     public bool IsActive()
     {
-        return isShown && gameObject.activeInHierarchy;
+        return isShown && View.activeInHierarchy;
     }
 
     public void Show(UIScreenArgs screenArgs = null)
     {
+        GlobalInputManager.ConsumeInput();
         gameObject.SetActive(true);
+        View.SetActive(true);
         SetViewInteractable(true);
         isShown = true;
 
@@ -89,13 +98,15 @@ public class UIScreenTemplate : MonoBehaviour
 
         if (isHideView)
         {
-            gameObject.SetActive(false);
+            View.SetActive(false);
         }
         else
         {
             SetViewInteractable(false);
         }
     }
+
+    private GameObject View => view != null ? view : gameObject;
 
     protected virtual void OnShow(UIScreenArgs screenArgs = null)
     {

@@ -55,7 +55,7 @@ public class CameraManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Back to the start of a zone: base size, no offset, no effect running, following nothing.
+	/// Back to the start of a zone: base size, no offset, no effect running, following the player (if there is one).
 	/// </summary>
 	public void Init()
 	{
@@ -82,6 +82,7 @@ public class CameraManager : MonoBehaviour
 
 		disableFollow = false;
 		SetBaseSize();
+		FollowPlayer();
 	}
 
 	private void LateUpdate()
