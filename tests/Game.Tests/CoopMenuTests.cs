@@ -90,4 +90,21 @@ public class CoopMenuTests : FreshGameTest
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
     }
+
+    // K1: the co-op default character, the Detective, walks with a key in the game the menu created
+    [Fact]
+    public void DetectiveWalksInACreatedGame()
+    {
+        ToMultiplayerStart();
+        Run("click CreateGame");
+        Run("click Create");
+        EnterGame();
+        var detective = PlayerManager.instancePlayer;
+        var start = detective.transform.position;
+        Input.SetKey(KeyCode.D, true);
+        Seconds(0.5f);
+        Assert.IsType<MovePlayer>(detective.currentState);
+        Input.SetKey(KeyCode.D, false);
+        Assert.True(detective.transform.position.x > start.x + 1, "moved to " + detective.transform.position);
+    }
 }

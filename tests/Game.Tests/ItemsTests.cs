@@ -1,17 +1,229 @@
+using System.IO;
+using System.Linq;
+using InventorySystem;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-public class ItemsTests : GameTest
+public class ItemsTests : FreshGameTest
 {
-    [Fact]
-    public void GunBenchMergesPartStats()
+    // a new story in the test zone, as the menu's New story starts it; the player stands in its first room, whose
+    // chest, altar, storage and shop are the zone's objects
+    static UnitPlayer Play(System.Action<PlayerProfileData> profileSetup = null)
     {
         GameInitializer.InitGame();
-        var gun = WeaponPartTools.GetWeaponFromParts("Pistol Blueprint", new[] { "Pistol Frame", "Long Barrel", "Drum Magazine" });
-        var p = gun.weaponParams;
-        Assert.Equal(12, p.GetParamValueByType(WeaponStatType.MagazineSize));
-        Assert.Equal(9, p.GetParamValueByType(WeaponStatType.ShotRange));
-        Assert.Equal(2, p.GetParamValueByType(WeaponStatType.RateOfFire));
-        Assert.Equal(10, p.GetParamValueByType(WeaponStatType.Damage));
+        var profile = PlayerProfileData.GetDefault();
+        profile.mission = new PlayerProfileMission(new ZoneList(new ZoneConfigResource { name = "TestZone", path = "Zones/TestZone/TestZone" }));
+        profileSetup?.Invoke(profile);
+        MissionController.StartNewMission(profile);
+        Seconds(3);
+        Run("key Return");
+        Seconds(3);
+        return PlayerManager.instancePlayer;
+    }
+
+    static string[] Bag(UnitPlayer p) => p.inventory.Bag.slots.Where(s => s.IsBusy).Select(s => s.Item.data.Id + " x" + s.Item.amount).ToArray();
+
+    // walks up to a thing (holding the move keys) and presses the use key
+    static void UseAt(UnitPlayer p, Vector3 target)
+    {
+        for (int i = 0; i < 300 && Vector2.Distance(p.transform.position, target) > 0.2f; i++)
+        {
+            var d = target - p.transform.position;
+            Input.SetKey(KeyCode.D, d.x > 0.1f); Input.SetKey(KeyCode.A, d.x < -0.1f);
+            Input.SetKey(KeyCode.W, d.y > 0.1f); Input.SetKey(KeyCode.S, d.y < -0.1f);
+            Frames(1);
+        }
+        Input.ResetInputAxes();
+        Run("key E");
+        Frames(1);
+    }
+
+    string Saves() => string.Concat(Directory.GetFiles(DataPath, "*_PlayerProfile.conf", SearchOption.AllDirectories).Select(File.ReadAllText));
+
+    // G1: building the zone filled its chest with loot, money and intelligence; the player walks to it, opens it
+    // with the use key and picks up all that falls out: items to the inventory (recipes learnt), money, intelligence.
+    [Fact]
+    public void ChestLootIsPickedUp()
+    {
+        var p = Play();
+        var chest = Object.FindObjectOfType<Chest>();
+        var loot = chest.ZoneItems.Select(i => DataBaseManager.GetItem(i.id)).ToArray();
+        (int money, int intelligence) = (chest.moneyAmount, chest.intelligenceAmount);
+        Assert.NotEmpty(loot);
+        Assert.True(money > 0 && intelligence > 0);
+
+        UseAt(p, chest.transform.position);
+        Assert.True(chest.open);
+        Seconds(1);
+        foreach (var item in Object.FindObjectsOfType<PickableObject>()) UseAt(p, item.transform.position);
+
+        Assert.Empty(Object.FindObjectsOfType<PickableObject>());
+        Assert.All(loot, i => Assert.True(p.inventory.HasItem(i.Id) || PlayerProfileController.HasBlueprint(i.Id, i.Type), i.Id));
+        Assert.Equal((money, intelligence), (p.resources.Money, p.resources.Intelligence));
+    }
+
+    // I1: the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen;
+    // there the Apply key (Return) takes the chosen hat off into the bag and puts it on again, the health limit
+    // following; Escape goes back to the battle.
+    [Fact]
+    public void BeltAndInventoryScreen()
+    {
+        var p = Play();
+        var stats = p.playerStatsManager;
+        Assert.Equal("successful", Run("add_item AidKit_Small,AidKit_Small,Leather Hat"));
+        var belt = p.inventory.Equip.beltSlots[0];
+        stats.AddStatValue(UnitStat.Health, -50);
+        float hurt = stats.health.Value;
+        Run("key Alpha1");
+        Frames(1);
+        Assert.Equal(hurt + 25, stats.health.Value);
+        Assert.Equal(1, belt.Item.amount);
+
+        float limit = stats.healthLimit.Value;
+        Run("key I");
+        Assert.Equal(UIScreenName.Inventory, GameplayUIManager.Inst.currentScreenName);
+        Assert.Null(Run("click Inventory/Content/Equip/Head/ItemSlot(Clone)"));
+        Run("key Return");
+        Frames(1);
+        Assert.Equal(new[] { "Leather Hat x1" }, Bag(p));
+        Assert.Equal(limit - 10, stats.healthLimit.Value);
+        Assert.Null(Run("click Inventory/Content/Bag/ItemSlot(Clone)"));
+        Run("key Return");
+        Frames(1);
+        Assert.Empty(Bag(p));
+        Assert.Equal(limit, stats.healthLimit.Value);
+        Run("key Escape");
+        Assert.Equal(UIScreenName.Battle, GameplayUIManager.Inst.currentScreenName);
+    }
+
+    // I2: the zone's storage opens with the use key; the Apply key moves the chosen ring from the bag to the base
+    // storage, and closing saves the game and spends the storage. Arriving in the save room recycles the leather of
+    // the bag into the storage's resources.
+    [Fact]
+    public void StorageAndRecycling()
+    {
+        var p = Play();
+        Run("add_item Gold Ring,Scraps of leather,Scraps of leather");
+        var box = Object.FindObjectOfType<DisposableStorage>();
+        UseAt(p, box.transform.position);
+        Assert.Equal(UIScreenName.Storage, GameplayUIManager.Inst.currentScreenName);
+        Assert.Null(Run("click Storage/Content/Inventory/Bag/ItemSlot(Clone)"));
+        Run("key Return");
+        Run("key Escape");
+        Assert.True(PlayerInventoryManager.GetCurrentStorageInventory().ContainItem("Gold Ring"));
+        Assert.Equal(new[] { "Scraps of leather x2" }, Bag(p));
+        Assert.False(box.gameObject.activeSelf);
+        Assert.Contains("Gold Ring", Saves());
+
+        Run("zone_completed");
+        Seconds(3);
+        Run("key Return");
+        Seconds(1);
+        Assert.Equal(2, PlayerInventoryManager.GetCurrentStorageInventory().GetResources().leather.Value);
+        Assert.Empty(Bag(PlayerManager.instancePlayer));
+        Assert.Contains("\"Scraps of leather\",\"amount\":2", Saves());
+    }
+
+    // C2: the pistol blueprint takes a frame, a barrel and a magazine; the gun gets the blank's stats plus the parts'.
+    // Without its main part the blueprint cannot be assembled.
+    [Fact]
+    public void GunFromParts()
+    {
+        GameInitializer.InitGame();
+        var bp = (RangedWeaponBlueprint)DataBaseManager.GetItem("Pistol Blueprint");
+        var parts = new[] { "Pistol Frame", "Long Barrel", "Drum Magazine" }.Select(id => (WeaponPart)DataBaseManager.GetItem(id)).ToArray();
+        Assert.True(WeaponPartTools.CanAssembleWeaponFromBlueprint(bp, parts));
+        Assert.False(WeaponPartTools.CanAssembleWeaponFromBlueprint(bp, parts.Skip(1).ToArray()));
+
+        var gun = WeaponPartTools.GetWeaponFromParts(bp, parts).weaponParams;
+        Assert.Equal(12, gun.GetParamValueByType(WeaponStatType.MagazineSize));
+        Assert.Equal(9, gun.GetParamValueByType(WeaponStatType.ShotRange));
+        Assert.Equal(2, gun.GetParamValueByType(WeaponStatType.RateOfFire));
+        Assert.Equal(10, gun.GetParamValueByType(WeaponStatType.Damage));
+    }
+
+    // C1: with the recipe learnt and its leather and wool in the base, the printer's Craft button makes an aid kit
+    // into the bag and spends them; a second press is refused ("Not enough items") and changes nothing.
+    [Fact]
+    public void CraftFromBlueprint()
+    {
+        var p = Play();
+        PlayerProfileController.AddBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint);
+        var res = PlayerInventoryManager.GetCurrentStorageInventory().GetResources();
+        res.leather.Value = 3;
+        res.wool.Value = 1;
+        GameplayUIManager.Inst.Show(UIScreenName.CraftScreen);
+        ((UICraftingWindow)GameplayUIManager.Inst.GetScreen(UIScreenName.CraftScreen)).SelectRecipe("Recipe AidKit_Small");
+        Assert.Null(Run("click Craft/Content/Run"));
+        Seconds(2);
+        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
+        Assert.Equal((1, 0), (res.leather.Value, res.wool.Value));
+
+        Run("click Craft/Content/Run");
+        Seconds(2);
+        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
+        Assert.Equal(1, res.leather.Value);
+        Assert.Contains(Object.FindObjectsOfType<UIText>(), t => t.text == Localization.LocalizationManager.GetText(118));
+    }
+
+    // C3: the zone's shop opens with the use key; it sells at the item's value (not without the money for it), 10 %
+    // less to a player wearing the leather coat, and buys a ring from the bag at half its value.
+    [Fact]
+    public void ShopBuysAndSells()
+    {
+        var p = Play();
+        UseAt(p, Object.FindObjectOfType<ShopInZone>().transform.position);
+        var stock = Object.FindObjectOfType<UIShopSlotItem>();
+        int value = stock.Item.data.moneySellValue;
+        Run("click ShopSlot(Clone)/Buy");
+        Assert.False(p.inventory.HasItem(stock.Item.data.Id));
+
+        Run("add_money 100");
+        Run("click ShopSlot(Clone)/Buy");
+        Assert.Equal(100 - value, p.resources.Money);
+        Assert.True(p.inventory.HasItem(stock.Item.data.Id));
+
+        Run("click Shop/Content/Quit");
+        Run("add_item Leather Coat,Gold Ring");
+        Run("key E");
+        Run("click ShopSlot(Clone)/Buy");
+        Assert.Equal(100 - value - (int)(value * 0.9f), p.resources.Money);
+
+        var ring = Object.FindObjectsOfType<UISlotItem>().First(s => s.slot.Item?.data.Id == "Gold Ring");
+        UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(ring.gameObject);
+        Run("click Shop/Content/Sell");
+        Assert.Equal(100 - value - (int)(value * 0.9f) + 55, p.resources.Money);
+        Assert.DoesNotContain("Gold Ring x1", Bag(p));
+    }
+
+    // C5: on the intelligence screen, the Learn button of an unlocked perk spends its cost in intelligence and raises
+    // its level; then it is off while the intelligence left is short of the cost.
+    [Fact]
+    public void PerkUpgradeSpendsIntelligence()
+    {
+        var p = Play(profile => profile.perksSaveData.SetPerkLevel(UnitStat.HealthLimit, 0));
+        Run("add_intelligence 60");
+        GameplayUIManager.Inst.Show(UIScreenName.Intelligence);
+        var learn = GameObject.Find("Intelligence/Content/Perks/HealthLimit/Learned/Learn").GetComponent<Button>();
+        Assert.True(learn.interactable);
+
+        Assert.Null(Run("click Intelligence/Content/Perks/HealthLimit/Learned/Learn"));
+        Assert.Equal(10, p.resources.Intelligence);
+        Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
+        Assert.False(learn.interactable);
+    }
+
+    // C6: the zone's altar, used with the use key, puts its curse on the player and drops one of its rewards.
+    [Fact]
+    public void AltarCursesAndRewards()
+    {
+        var p = Play();
+        var altar = Object.FindObjectOfType<Altar>();
+        UseAt(p, altar.transform.position);
+
+        Assert.True(altar.isActivate);
+        Assert.True(p.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
+        Assert.Contains(Object.FindObjectOfType<PickableObject>().itemObj.item.data.Id, new[] { "Leather Coat", "Gold Ring" });
     }
 }

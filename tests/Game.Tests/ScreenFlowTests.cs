@@ -56,6 +56,13 @@ public class ScreenFlowTests : FreshGameTest
         ToZone();
         for (int order = 0; order < 2; order++)
         {
+            if (order == 1)
+            {
+                // the interface keys are now read after the gameplay's
+                Object.Destroy(GameObject.Find("GlobalInputManager"));
+                Frames(1);
+                GlobalInputManager.Initialize();
+            }
             foreach (var (key, screen) in new[] { (KeyCode.J, UIScreenName.Quests), (KeyCode.Escape, UIScreenName.Pause) })
             {
                 Press(key);
@@ -64,10 +71,6 @@ public class ScreenFlowTests : FreshGameTest
                 Assert.Equal(UIScreenName.Battle, Screen);
                 Assert.Equal(1, Time.timeScale);
             }
-            // the interface keys are now read after the gameplay's
-            Object.Destroy(GameObject.Find("GlobalInputManager"));
-            Frames(1);
-            GlobalInputManager.Initialize();
         }
     }
 

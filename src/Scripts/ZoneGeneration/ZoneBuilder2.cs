@@ -32,7 +32,7 @@ public class ZoneBuilder {
 			BuildFloorCollider(() => {
 				BuildAndConnectDoorsAndScheduleCorridors();
 
-				ZoneGenerationManager.Instance.StartCoroutine(PostprocessRooms(onFinishBuildZone));
+				BuildCorridors(() => ZoneGenerationManager.Instance.StartCoroutine(PostprocessRooms(onFinishBuildZone)));
 			});
 		});
 	}

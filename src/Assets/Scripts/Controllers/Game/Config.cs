@@ -39,9 +39,10 @@ public static class Config
 	/// <summary> The language used instead of the system's one on the first start (None = the system's) </summary>
 	public static GameLanguage systemLanguageOverride = GameLanguage.None;
 
-	/// <summary> The shortest corridor of any zone, in tiles, along each axis </summary>
-	public static int minHorzCorridorLength = 3;
-	public static int minVertCorridorLength = 3;
+	/// <summary> The shortest corridor of any zone, in tiles, along each axis (a bridge leaves 2 tiles empty at each
+	/// end, so 6 holds one two-tile section) </summary>
+	public static int minHorzCorridorLength = 6;
+	public static int minVertCorridorLength = 6;
 
 	public static int GetMinCorridorLength(LineDir corridorDir)
 	{

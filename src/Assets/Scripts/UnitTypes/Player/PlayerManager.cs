@@ -93,7 +93,6 @@ public class PlayerManager : MonoBehaviour
 		if (Inst == this)
 		{
 			Inst = null;
-			instancePlayer = null;
 		}
 	}
 

@@ -138,7 +138,7 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = zc.bridgeStyle.sH[hFloorTileCount],
             parent = floorContainer,
-            position = new Vector2(x + 1, y + 0.5f),
+            position = Iso(x + 1, y + 0.5f),
             isLocalPosition = true
         });
 
@@ -151,7 +151,7 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = zc.bridgeStyle.hsH,
             parent = floorContainer,
-            position = new Vector2(x + 0.5f, y + 1),
+            position = Iso(x + 0.5f, y + 1),
             isLocalPosition = true
         });
     }
@@ -165,7 +165,7 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = zc.bridgeStyle.sV[vFloorTileCount],
             parent = floorContainer,
-            position = new Vector2(x + 1, y + 1),
+            position = Iso(x + 1, y + 1),
             isLocalPosition = true
         });
 
@@ -178,7 +178,7 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = zc.bridgeStyle.hsV,
             parent = floorContainer,
-            position = new Vector3(x + 1, y + 0.5f + z, z),
+            position = Iso(x + 1, y + 0.5f + z),
             isLocalPosition = true
         });
     }
@@ -193,7 +193,7 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = colliderPrefab,
             parent = colliderContainer,
-            position = new Vector3(x + 0.5f, y, 0),
+            position = Iso(x + 0.5f, y),
             isLocalPosition = true
         });
     }
@@ -349,10 +349,13 @@ public class BridgeBuilder : CorridorBuilder
         {
             prefab = prefab,
             parent = floorContainer,
-            position = new Vector3(x + 1, y + 0.5f + -0.001f, -0.001f),
+            position = Iso(x + 1, y + 0.5f + -0.001f),
             isLocalPosition = true
         });
     }
+
+    // a tile point of the zone in the isometric world, where the rooms put theirs (the Instantiator lays it on the floor)
+    Vector2 Iso(float x, float y) => cor.disp.prevRoomDoor.roomDisposition.config.iPos(x, y);
 
     void GenerateContainers()
     {
