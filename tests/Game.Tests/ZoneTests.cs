@@ -46,7 +46,8 @@ public class ZoneTests : FreshGameTest
     }
 
     // Z2: every planned room is in the scene with its floor and walls; its doors are joined in pairs to the next
-    // rooms by corridors that hold their bridge sections (the Entrance's shown); the Exit holds the lift
+    // rooms by corridors that hold their bridge sections between the two doors (the Entrance's corridor shown);
+    // the Exit holds the lift
     [Fact]
     public void ZoneIsBuiltWithRoomsDoorsAndCorridors()
     {
@@ -60,7 +61,13 @@ public class ZoneTests : FreshGameTest
             Assert.All(r.room.Doors, d => Assert.Same(d, d.ConnectedDoor.ConnectedDoor));
         });
         Assert.Equal(state.rooms.Count - 1, state.corridors.Count(c => c.corridor != null));
-        Assert.All(state.corridors, c => Assert.StartsWith("BridgeSection", c.corridor.transform.Find("Floor").GetChild(0).name));
+        Assert.All(state.corridors, c =>
+        {
+            var section = c.corridor.transform.Find("Floor").GetChild(0);
+            Assert.StartsWith("BridgeSection", section.name);
+            Vector2 a = c.doors[0].door.transform.position, b = c.doors[1].door.transform.position, p = section.position;
+            Assert.InRange(Vector2.Distance(a, p) + Vector2.Distance(p, b) - Vector2.Distance(a, b), 0, 0.5f); // between its doors
+        });
         Assert.True(state.rooms[0].room.GetCorridors()[0].gameObject.activeSelf);
         Assert.NotNull(state.rooms.Last().room.GetComponentInChildren<TestLift>(true));
     }
