@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using AsusAuraEffects;
 using AsusAuraWrapper;
@@ -7,46 +6,21 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class CoopAuraTests : FreshGameTest
+public class CoopAuraTests : GameTest
 {
     static AsusAuraDevice Keyboard => AsusAuraController.auraService.Devices[0];
     static AsusAuraDevice Strip => AsusAuraController.auraService.Devices[1];
     static uint Key(int x, int y) => Keyboard.Lights[y * Keyboard.Width + x];
     static bool BrightRed(uint light) => light >= 0xC00000 && (light & 0xFFFF) == 0;
-    static PUN2Controller P2C => PUN2Controller.Instance;
-
-    static void Hit(float value)
-    {
-        var player = PlayerManager.instancePlayer;
-        player.SetDamage(new Damage { value = value, type = DamageType.Physical, method = DamageMethod.Melee }, player.transform.position);
-    }
-
-    // the connection states the controller goes through in that time (one sample a frame)
-    static List<string> States(float seconds)
-    {
-        var states = new List<string> { P2C._connectionState };
-        for (int i = 0; i < seconds * 60; i++)
-        {
-            Frames(1);
-            if (states[^1] != P2C._connectionState) states.Add(P2C._connectionState);
-        }
-        return states;
-    }
 
     // the menu's multiplayer screens: connect, pick the Professor, create a game (loaded when it is joined)
     static void StartCoopGame()
     {
-        ToMainMenu();
-        Run("click Multiplayer");
-        Assert.Equal(new[] { "P2CConnectingToServer", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, States(1));
+        ToLobby();
         Run("click Character");
         Assert.Null(Run("click Item 1: Professor"));
         Run("click Play");
-        Run("click CreateGame");
-        Run("click Create");
-        Seconds(3);
-        Run("key Return"); // the loading screen
-        Seconds(1);
+        CreateCoopGame();
     }
 
     // K1: a created game is joined and the zone is played in multiplayer mode; the enemies' ownership events make this
@@ -60,7 +34,7 @@ public class CoopAuraTests : FreshGameTest
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
         Assert.Equal(0, PhotonNetwork.CurrentRoom.CustomProperties["ZoneIdx"]);
         Assert.True(P2C.eventsOn);
-        Assert.Equal("Professor", PlayerManager.instancePlayer.name.Replace("(Clone)", ""));
+        Assert.Equal("Professor", Player.name.Replace("(Clone)", ""));
 
         var hall = ZoneManager.Instance.roomCatalog[1];
         ZoneManager.Instance.JumpToRoom(hall);
@@ -76,7 +50,7 @@ public class CoopAuraTests : FreshGameTest
         Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
 
         P2C.LeaveGameToMenu();
-        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CInLobby" }, States(2)); // the lobby is joined in the menu's first frame
+        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CInLobby" }, ConnectionStates(2)); // the lobby is joined in the menu's first frame
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(PhotonNetwork.InRoom);
     }
@@ -87,16 +61,14 @@ public class CoopAuraTests : FreshGameTest
     {
         StartCoopGame();
         var game = PhotonNetwork.CurrentRoom.Name;
-        var player = PlayerManager.instancePlayer;
+        var player = Player;
         PhotonNetwork.SimulateDisconnect(Photon.Realtime.DisconnectCause.ClientTimeout);
         Assert.Equal(new[] { "P2CInGame", "P2CWaitBeforeReconnect", "P2CConnectingToServer", "P2CWaitBeforeJoinLobby",
-            "P2CJoiningLobby", "P2CJoinByNameOrCreateGame", "P2CInGame" }, States(3)); // InLobby goes on in its first frame
+            "P2CJoiningLobby", "P2CJoinByNameOrCreateGame", "P2CInGame" }, ConnectionStates(3)); // InLobby goes on in its first frame
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
-        Seconds(3);
-        Run("key Return");
-        Seconds(1);
+        CloseLoadingScreen(1);
         Assert.True(player == null);
-        Assert.NotNull(PlayerManager.instancePlayer);
+        Assert.NotNull(Player);
         Assert.True(P2C.eventsOn);
     }
 
@@ -128,22 +100,20 @@ public class CoopAuraTests : FreshGameTest
     [Fact]
     public void LoadingHealthHitsAndDeathLightTheDevices()
     {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
+        ClickNewStory();
         Seconds(3);
         Assert.True(Keyboard.Lights.All(l => l == 0x230043u) && Strip.Lights.All(l => l == 0x230043u));
         Run("key Return");
         Seconds(1);
 
-        Hit(10); // the story starts at 50 of 100
+        Hit(Player, 10); // the story starts at 50 of 100
         Seconds(0.3f);
         Assert.True(BrightRed(Key(12, 3)) && BrightRed(Strip.Lights[0]));
         Seconds(0.5f);
         Assert.Equal(0x990000u, Key(0, 0));
         Assert.Equal(0u, Key(12, 3));
 
-        Hit(1000);
+        Hit(Player, 1000);
         Seconds(0.6f);
         Assert.True(Keyboard.Lights.All(l => l == 0xFF0000u));
         Seconds(3.5f);

@@ -1,42 +1,18 @@
-using System.Collections.Generic;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class CoopMenuTests : FreshGameTest
+public class CoopMenuTests : GameTest
 {
     const string Canvas = "MainMenuScene/Canvas/";
-    static PUN2Controller P2C => PUN2Controller.Instance;
-
-    // the connection states the controller goes through in that time (one sample a frame)
-    static List<string> States(float seconds)
-    {
-        var states = new List<string> { P2C._connectionState };
-        for (int i = 0; i < seconds * 60; i++)
-        {
-            Frames(1);
-            if (states[^1] != P2C._connectionState) states.Add(P2C._connectionState);
-        }
-        return states;
-    }
 
     // Multiplayer connects to the lobby; the default profile plays the Detective
     static void ToMultiplayerStart()
     {
-        ToMainMenu();
-        Run("click Multiplayer");
-        Seconds(1);
-        Assert.Equal("P2CInLobby", P2C._connectionState);
+        ToLobby();
         Assert.Null(Run("click Play"));
         Assert.Equal("Detective", GameObject.Find(Canvas + "MultiplayerStart/Character").GetComponent<UIText>().text);
-    }
-
-    static void EnterGame()
-    {
-        Seconds(3);
-        Run("key Return"); // the loading screen
-        Seconds(1);
     }
 
     // K1: the menu creates a game and enters it; the zone runs in multiplayer mode with the player spawned through
@@ -48,11 +24,11 @@ public class CoopMenuTests : FreshGameTest
         Run("click CreateGame");
         Assert.Null(Run("click Create"));
         Assert.True(Shown(Canvas + "MultiplayerCreateGame/Progress"));
-        Assert.Equal(new[] { "P2CCreateGame", "P2CInGame" }, States(0.5f));
-        EnterGame();
+        Assert.Equal(new[] { "P2CCreateGame", "P2CInGame" }, ConnectionStates(0.5f));
+        CloseLoadingScreen(1);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
-        Assert.Equal("Detective", PlayerManager.instancePlayer.name);
-        Assert.Equal(1001, PlayerManager.instancePlayer.photonView.ViewID);
+        Assert.Equal("Detective", Player.name);
+        Assert.Equal(1001, Player.photonView.ViewID);
 
         PhotonNetwork.RaiseEvent((byte)PUN2CustomEvents.Win, null, P2C.ReOptsAll, P2C.CommonSendOpts);
         Frames(2);
@@ -75,9 +51,7 @@ public class CoopMenuTests : FreshGameTest
         Assert.True(Shown(Canvas + "MultiplayerStart"));
         Assert.False(PhotonNetwork.InRoom);
 
-        Run("click CreateGame");
-        Run("click Create");
-        EnterGame();
+        CreateCoopGame();
         var game = PhotonNetwork.CurrentRoom.Name;
         P2C.LeaveGameToMenu();
         Seconds(1);
@@ -85,8 +59,8 @@ public class CoopMenuTests : FreshGameTest
         Run("click Play");
         Run("click JoinGame");
         Assert.Null(Run("click " + game));
-        Assert.Equal(new[] { "P2CJoinGame", "P2CInGame" }, States(0.5f));
-        EnterGame();
+        Assert.Equal(new[] { "P2CJoinGame", "P2CInGame" }, ConnectionStates(0.5f));
+        CloseLoadingScreen(1);
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
     }
@@ -96,10 +70,8 @@ public class CoopMenuTests : FreshGameTest
     public void DetectiveWalksInACreatedGame()
     {
         ToMultiplayerStart();
-        Run("click CreateGame");
-        Run("click Create");
-        EnterGame();
-        var detective = PlayerManager.instancePlayer;
+        CreateCoopGame();
+        var detective = Player;
         var start = detective.transform.position;
         Input.SetKey(KeyCode.D, true);
         Seconds(0.5f);

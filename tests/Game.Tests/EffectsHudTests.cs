@@ -1,35 +1,10 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // B7 status effects, V1 camera, H1 battle HUD, W1 world map: in the gameplay scene of a new mission (test zone).
-public class EffectsHudTests : FreshGameTest
+public class EffectsHudTests : GameTest
 {
     const string Hud = "GameplayUI/Canvas/Battle/";
-
-    static UnitPlayer Play(CharacterType character = CharacterType.MummyPrologue)
-    {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(1);
-        var profile = PlayerProfileData.GetDefault();
-        if (character != CharacterType.MummyPrologue) profile.characters.Add(CharacterSaveData.GetDefault(character));
-        profile.profileSettings.characterSelected = character;
-        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
-        MissionController.StartNewMission(profile);
-        Seconds(3);
-        Run("key Return");
-        Seconds(3);
-        return PlayerManager.instancePlayer;
-    }
-
-    // the player enters the hall, whose enemy waits there
-    static UnitEnemy HallEnemy()
-    {
-        var hall = System.Array.Find(ZoneManager.Instance.roomCatalog, r => r.config.roomName == "Hall");
-        ZoneManager.Instance.JumpToRoom(hall);
-        Frames(1);
-        return hall.enemyList[0];
-    }
 
     static ISpecialEffect Effect(SpecialEffectType type, UnitStat stat = UnitStat.Health, float value = 0, float duration = 0) =>
         new EffectFactory { effectType = type, stat = stat, value = value, duration = duration }.GetEffect();
@@ -40,7 +15,7 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void TimedEffectChangesStatThenEnds()
     {
-        var player = Play();
+        var player = PlayNewMission();
         var stats = player.playerStatsManager;
         float speed = stats.GetStatTotalValue(UnitStat.MovementSpeed);
         player.SetEffect(Effect(SpecialEffectType.ModifyStat, UnitStat.MovementSpeed, 2, 3), player.Center);
@@ -55,8 +30,8 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void ImmunityStopsEffects()
     {
-        Play();
-        var enemy = HallEnemy();
+        PlayNewMission();
+        var enemy = ToHall().enemyList[0];
         enemy.SetEffect(Effect(SpecialEffectType.Stun, duration: 2), enemy.Center);
         Frames(2);
         Assert.True(enemy.isFrozen);
@@ -79,8 +54,8 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void GlobalEffectReachesEveryUnit()
     {
-        var player = Play();
-        var enemy = HallEnemy();
+        var player = PlayNewMission();
+        var enemy = ToHall().enemyList[0];
         var curse = new GlobalEffectsContainer { name = GlobalEffectName.DagonCurse, effects = new[] { new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.Sight, value = -1 } } };
         var stats = new UnitStatsManager[] { player.playerStatsManager, enemy.unitStatsManager };
         var sight = System.Array.ConvertAll(stats, s => s.GetStatTotalValue(UnitStat.Sight));
@@ -98,11 +73,11 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void CameraFollowsShakesAndZooms()
     {
-        var player = Play();
+        var player = PlayNewMission();
         var root = CameraManager.Instance.transform;
         var cam = Camera.main;
         float y = root.position.y, size = cam.orthographicSize;
-        Input.SetKey(KeyCode.W, true); Seconds(1); Input.SetKey(KeyCode.W, false);
+        Hold(KeyCode.W, 1);
         Seconds(1);
         Assert.True(root.position.y > y + 1, "camera at " + root.position);
         Assert.Equal(player.transform.position.y, root.position.y, 1);
@@ -120,7 +95,7 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void HudFollowsHealthAndAmmo()
     {
-        var player = Play(CharacterType.Professor);
+        var player = PlayNewMission(CharacterType.Professor);
         float max = player.playerStatsManager.healthLimit.Value;
         int magazine = player.rangedWeapon.parameters.MagazineSize;
         Assert.Equal($"{max}/{max}", Text(Hud + "HealthFlask/Text"));
@@ -142,7 +117,7 @@ public class EffectsHudTests : FreshGameTest
     [Fact]
     public void WorldMapTravelsToChosenZone()
     {
-        Play();
+        PlayNewMission();
         Run("key M");
         Frames(1);
         Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
@@ -156,16 +131,14 @@ public class EffectsHudTests : FreshGameTest
     // opens the world map, picks its n-th zone shown, goes there (answering Yes when asked); the room the player is in then
     static string Travel(int item, bool warned)
     {
-        var player = PlayerManager.instancePlayer;
+        var player = Player;
         Run("key M");
         Frames(1);
         for (int i = 0; i < item; i++) { Run("key Return"); Frames(1); }
         Assert.Null(Run("click Go"));
         Assert.Equal(warned, Run("click Yes") == null);
-        Seconds(3);
-        Run("key Return");
-        Seconds(3);
+        CloseLoadingScreen();
         Assert.True(player == null);
-        return PlayerManager.instancePlayer.currentRoom.Name;
+        return Player.currentRoom.Name;
     }
 }

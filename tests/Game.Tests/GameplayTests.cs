@@ -7,52 +7,21 @@ using Xunit;
 // zone (Entrance -> Hall with a Ghoul -> Exit) and places the player; the loading screen closes on a key press.
 public class GameplayTests : GameTest
 {
-    static void StartNewStory()
-    {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(1);
-        var profile = PlayerProfileData.GetDefault();
-        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
-        MissionController.StartNewMission(profile);
-        CloseLoadingScreen();
-    }
-
-    static void CloseLoadingScreen()
-    {
-        Seconds(3);
-        Run("key Return");
-        Seconds(3); // the prologue character first stands up from his chair
-
-    }
-
-    static UnitPlayer Player => PlayerManager.instancePlayer;
-    static Room[] Rooms => ZoneManager.Instance.roomCatalog;
-
     // walks (WASD) into the exit trigger of the first door of the player's room, until another room is entered
     static void WalkThroughDoor()
     {
         var from = Player.currentRoom;
         var target = from.GetComponentsInChildren<Door>(true)[0].GetComponentsInChildren<BoxCollider>(true)[0].bounds.center;
-        for (int i = 0; i < 600 && Player.currentRoom == from; i++)
-        {
-            var d = target - Player.transform.position;
-            Input.SetKey(KeyCode.D, d.x > 0.1f); Input.SetKey(KeyCode.A, d.x < -0.1f);
-            Input.SetKey(KeyCode.W, d.y > 0.1f); Input.SetKey(KeyCode.S, d.y < -0.1f);
-            Frames(1);
-        }
-        Input.ResetInputAxes();
+        WalkTo(target, () => Player.currentRoom != from, 600);
         Seconds(1);
     }
-
-    static void Kill(UnitEnemy enemy) =>
-        enemy.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Ranged }, enemy.transform.position);
 
     // Z3: the zone is built, the player placed in its first room with the HUD and the zone music; walking through the
     // door enters the Hall, whose living Ghoul locks the doors by a spell until it dies
     [Fact]
     public void NewStoryRunsTheZone()
     {
-        StartNewStory();
+        PlayNewMission();
         Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
         Assert.Equal(RoomType.First, Player.currentRoom.RoomType);
         Assert.Same(Player.currentRoom, ZoneManager.Instance.actualLocation);
@@ -65,7 +34,7 @@ public class GameplayTests : GameTest
         Assert.False(hall.IsComplete);
         Assert.All(hall.GetComponentsInChildren<Door>(), d => Assert.Equal(DoorState.MagicallyClosed, d.state));
 
-        Kill(hall.enemyList.Single());
+        Hit(hall.enemyList.Single(), 1000, DamageMethod.Ranged);
         Seconds(1);
         Assert.True(hall.IsComplete);
         Assert.DoesNotContain(hall.GetComponentsInChildren<Door>(), d => d.state == DoorState.MagicallyClosed);
@@ -76,9 +45,9 @@ public class GameplayTests : GameTest
     [Fact]
     public void SavedZoneProgressIsRestored()
     {
-        StartNewStory();
+        PlayNewMission();
         WalkThroughDoor();
-        Kill(Player.currentRoom.enemyList.Single());
+        Hit(Player.currentRoom.enemyList.Single(), 1000, DamageMethod.Ranged);
         Seconds(1);
         int seed = ZoneGeneration.ZoneGenerationManager.Instance.CurrentSeed;
         var place = Player.transform.position;
@@ -97,7 +66,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void LeavingTheZoneLeadsToTheSaveRoom()
     {
-        StartNewStory();
+        PlayNewMission();
         Assert.Equal("", Run("zone_completed"));
         CloseLoadingScreen();
         Assert.Equal(ZonesManager.SafeZone.path, MissionController.currentMission.zoneList.CurrentZone.path);
@@ -111,7 +80,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void DeathPauseAndWinScreens()
     {
-        StartNewStory();
+        PlayNewMission();
         Run("key Escape");
         Assert.Equal(UIScreenName.Pause, GameplayUIManager.Inst.currentScreenName);
         Assert.Equal(0, Time.timeScale);
@@ -137,7 +106,7 @@ public class GameplayTests : GameTest
     [Fact]
     public void ConsoleCommandsAnswer()
     {
-        StartNewStory();
+        PlayNewMission();
         int money = Player.resources.Money;
         Assert.Equal("successful", Run("add_money 50"));
         Assert.Equal(money + 50, Player.resources.Money);

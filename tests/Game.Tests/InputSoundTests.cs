@@ -6,29 +6,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class InputSoundTests : FreshGameTest
+public class InputSoundTests : GameTest
 {
     static string Selected => EventSystem.current.currentSelectedGameObject?.name;
     static UIScreenName Screen => UIScreenManager.Instance.currentScreenName;
 
     static List<AudioSource> Playing => SoundManager.Instance.GetPlayingSounds().ConvertAll(s => s.GetComponent<AudioSource>());
-
-    // a new story from the menu, in play once the loading screen is closed with a key and the player stood up
-    static void StartStory()
-    {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
-        Seconds(3);
-        Run("key Return");
-        Seconds(3);
-    }
-
-    // a key pressed for one frame, then released for one (a new press needs a frame with the key up between)
-    static void Key(string key)
-    {
-        Run("key " + key); Frames(1);
-    }
 
     static void Tap(InputDevice pad, InputControlType control)
     {
@@ -41,11 +24,11 @@ public class InputSoundTests : FreshGameTest
     {
         ToMainMenu();
         Assert.Equal("NewStory", Selected);
-        Key("DownArrow");
+        Press("DownArrow");
         Assert.Equal("Multiplayer", Selected);
-        Key("DownArrow");
+        Press("DownArrow");
         Assert.Equal("Options", Selected);
-        Key("Return");
+        Press("Return");
         Assert.Equal(UIScreenName.GameOptions, Screen);
     }
 
@@ -113,12 +96,10 @@ public class InputSoundTests : FreshGameTest
     [Fact]
     public void WMovesThePlayerAndDeathRumblesThePad()
     {
-        StartStory();
-        var player = PlayerManager.instancePlayer;
+        PlayNewStoryFromMenu();
+        var player = Player;
         var start = player.transform.position;
-        Input.SetKey(KeyCode.W, true);
-        Seconds(0.5f);
-        Input.SetKey(KeyCode.W, false);
+        Hold(KeyCode.W, 0.5f);
         Assert.True(player.transform.position.y > start.y + 0.5f);
         Assert.Equal(start.x, player.transform.position.x, 2);
 
@@ -136,7 +117,7 @@ public class InputSoundTests : FreshGameTest
     [Fact]
     public void ZoneSongStepsOnWoodAndScreenSound()
     {
-        StartStory();
+        PlayNewStoryFromMenu();
         var song = Playing.Find(s => s.loop);
         Assert.Equal("Theme", song.clip.name);
         Assert.Equal(0.5f, song.volume, 3);

@@ -5,38 +5,17 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class ItemsTests : FreshGameTest
+// G1, I1, I2, C1-C3, C5, C6: a new mission in the test zone; the player stands in its first room, whose chest, altar,
+// storage and shop are the zone's objects
+public class ItemsTests : GameTest
 {
-    // a new story in the test zone, as the menu's New story starts it; the player stands in its first room, whose
-    // chest, altar, storage and shop are the zone's objects
-    static UnitPlayer Play(System.Action<PlayerProfileData> profileSetup = null)
-    {
-        GameInitializer.InitGame();
-        var profile = PlayerProfileData.GetDefault();
-        profile.mission = new PlayerProfileMission(new ZoneList(new ZoneConfigResource { name = "TestZone", path = "Zones/TestZone/TestZone" }));
-        profileSetup?.Invoke(profile);
-        MissionController.StartNewMission(profile);
-        Seconds(3);
-        Run("key Return");
-        Seconds(3);
-        return PlayerManager.instancePlayer;
-    }
-
     static string[] Bag(UnitPlayer p) => p.inventory.Bag.slots.Where(s => s.IsBusy).Select(s => s.Item.data.Id + " x" + s.Item.amount).ToArray();
 
     // walks up to a thing (holding the move keys) and presses the use key
-    static void UseAt(UnitPlayer p, Vector3 target)
+    static void UseAt(Vector3 target)
     {
-        for (int i = 0; i < 300 && Vector2.Distance(p.transform.position, target) > 0.2f; i++)
-        {
-            var d = target - p.transform.position;
-            Input.SetKey(KeyCode.D, d.x > 0.1f); Input.SetKey(KeyCode.A, d.x < -0.1f);
-            Input.SetKey(KeyCode.W, d.y > 0.1f); Input.SetKey(KeyCode.S, d.y < -0.1f);
-            Frames(1);
-        }
-        Input.ResetInputAxes();
-        Run("key E");
-        Frames(1);
+        WalkTo(target, () => Vector2.Distance(Player.transform.position, target) <= 0.2f, 300);
+        Press("E");
     }
 
     string Saves() => string.Concat(Directory.GetFiles(DataPath, "*_PlayerProfile.conf", SearchOption.AllDirectories).Select(File.ReadAllText));
@@ -46,17 +25,17 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void ChestLootIsPickedUp()
     {
-        var p = Play();
+        var p = PlayNewMission();
         var chest = Object.FindObjectOfType<Chest>();
         var loot = chest.ZoneItems.Select(i => DataBaseManager.GetItem(i.id)).ToArray();
         (int money, int intelligence) = (chest.moneyAmount, chest.intelligenceAmount);
         Assert.NotEmpty(loot);
         Assert.True(money > 0 && intelligence > 0);
 
-        UseAt(p, chest.transform.position);
+        UseAt(chest.transform.position);
         Assert.True(chest.open);
         Seconds(1);
-        foreach (var item in Object.FindObjectsOfType<PickableObject>()) UseAt(p, item.transform.position);
+        foreach (var item in Object.FindObjectsOfType<PickableObject>()) UseAt(item.transform.position);
 
         Assert.Empty(Object.FindObjectsOfType<PickableObject>());
         Assert.All(loot, i => Assert.True(p.inventory.HasItem(i.Id) || PlayerProfileController.HasBlueprint(i.Id, i.Type), i.Id));
@@ -69,7 +48,7 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void BeltAndInventoryScreen()
     {
-        var p = Play();
+        var p = PlayNewMission();
         var stats = p.playerStatsManager;
         Assert.Equal("successful", Run("add_item AidKit_Small,AidKit_Small,Leather Hat"));
         var belt = p.inventory.Equip.beltSlots[0];
@@ -103,10 +82,10 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void StorageAndRecycling()
     {
-        var p = Play();
+        var p = PlayNewMission();
         Run("add_item Gold Ring,Scraps of leather,Scraps of leather");
         var box = Object.FindObjectOfType<DisposableStorage>();
-        UseAt(p, box.transform.position);
+        UseAt(box.transform.position);
         Assert.Equal(UIScreenName.Storage, GameplayUIManager.Inst.currentScreenName);
         Assert.Null(Run("click Storage/Content/Inventory/Bag/ItemSlot(Clone)"));
         Run("key Return");
@@ -121,7 +100,7 @@ public class ItemsTests : FreshGameTest
         Run("key Return");
         Seconds(1);
         Assert.Equal(2, PlayerInventoryManager.GetCurrentStorageInventory().GetResources().leather.Value);
-        Assert.Empty(Bag(PlayerManager.instancePlayer));
+        Assert.Empty(Bag(Player));
         Assert.Contains("\"Scraps of leather\",\"amount\":2", Saves());
     }
 
@@ -148,7 +127,7 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void CraftFromBlueprint()
     {
-        var p = Play();
+        var p = PlayNewMission();
         PlayerProfileController.AddBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint);
         var res = PlayerInventoryManager.GetCurrentStorageInventory().GetResources();
         res.leather.Value = 3;
@@ -172,8 +151,8 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void ShopBuysAndSells()
     {
-        var p = Play();
-        UseAt(p, Object.FindObjectOfType<ShopInZone>().transform.position);
+        var p = PlayNewMission();
+        UseAt(Object.FindObjectOfType<ShopInZone>().transform.position);
         var stock = Object.FindObjectOfType<UIShopSlotItem>();
         int value = stock.Item.data.moneySellValue;
         Run("click ShopSlot(Clone)/Buy");
@@ -202,7 +181,7 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void PerkUpgradeSpendsIntelligence()
     {
-        var p = Play(profile => profile.perksSaveData.SetPerkLevel(UnitStat.HealthLimit, 0));
+        var p = PlayNewMission(profileSetup: profile => profile.perksSaveData.SetPerkLevel(UnitStat.HealthLimit, 0));
         Run("add_intelligence 60");
         GameplayUIManager.Inst.Show(UIScreenName.Intelligence);
         var learn = GameObject.Find("Intelligence/Content/Perks/HealthLimit/Learned/Learn").GetComponent<Button>();
@@ -218,9 +197,9 @@ public class ItemsTests : FreshGameTest
     [Fact]
     public void AltarCursesAndRewards()
     {
-        var p = Play();
+        var p = PlayNewMission();
         var altar = Object.FindObjectOfType<Altar>();
-        UseAt(p, altar.transform.position);
+        UseAt(altar.transform.position);
 
         Assert.True(altar.isActivate);
         Assert.True(p.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));

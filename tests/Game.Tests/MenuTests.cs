@@ -9,21 +9,15 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class MenuTests : FreshGameTest
+public class MenuTests : GameTest
 {
     const string Menu = "MainMenuScene/Canvas/MainMenu/Content/";
-
-    static void Boot()
-    {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(1);
-    }
 
     // S2: the studio logos, then the intro comics (localised), then the menu; no Continue without a story.
     [Fact]
     public void StartShowsLogosThenTheIntroComicsThenTheMenu()
     {
-        Boot();
+        LoadMainMenu();
         Assert.True(Shown("MainMenuScene/Canvas/Studios"));
         Assert.False(Shown("MainMenuScene/Canvas/MainMenu"));
         Seconds(5);
@@ -79,7 +73,7 @@ public class MenuTests : FreshGameTest
         Assert.Null(Run("click GameOptions/Content/Back"));
         Assert.True(Shown(Menu + "Options"));
         Restart();
-        Boot();
+        LoadMainMenu();
         Assert.Equal(0.2f, SoundSettingsController.currentSetting.volume);
     }
 
@@ -87,13 +81,13 @@ public class MenuTests : FreshGameTest
     [Fact]
     public void RussianChangesTextsAndFontsAndIsKept()
     {
-        Boot();
+        LoadMainMenu();
         var label = new GameObject("Label", typeof(TextMeshPro), typeof(FontSubstituter)).GetComponent<TextMeshPro>();
         LocalizationManager.ChangeLanguage(GameLanguage.Russian);
         Assert.Equal("Вы уверены, что хотите выйти?", LocalizationManager.GetText(479));
         Assert.Equal("Main Cyrillic SDF", label.font.name);
         Restart();
-        Boot();
+        LoadMainMenu();
         Assert.Equal(GameLanguage.Russian, LocalizationManager.currentLanguage);
     }
 
@@ -101,7 +95,7 @@ public class MenuTests : FreshGameTest
     [Fact]
     public void AchievementUnlocksAndResetClearsIt()
     {
-        Boot();
+        LoadMainMenu();
         var store = new Steamworks.Data.Achievement("CRAFT_YOUR_FIRST_ITEM_AT_A_WORKBENCH");
         AchievementsController.achievements.craftFirstItem.Unlock();
         Assert.True(AchievementsController.achievements.craftFirstItem.IsUnlocked);
@@ -117,12 +111,7 @@ public class MenuTests : FreshGameTest
     [Fact]
     public void StoryIsSavedAndContinuedAfterARestart()
     {
-        Boot();
-        var profile = PlayerProfileData.GetDefault();
-        profile.profileSettings.profileName = "Keeper";
-        profile.money = 120;
-        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
-        MissionController.StartNewMission(profile);
+        StartNewMission(profileSetup: profile => { profile.profileSettings.profileName = "Keeper"; profile.money = 120; });
         AchievementsController.achievements.craftFirstItem.Unlock();
         Assert.True(File.Exists(SaveFile(StringHelper.GetHashString("Keeper") + "_PlayerProfile.conf")));
         Restart();

@@ -1,24 +1,13 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GamePlayEvents;
 using Xunit;
 using PPC = PlayerProfileController;
 
-public class QuestTests : FreshGameTest
+public class QuestTests : GameTest
 {
     class Starter : IAnswerCallback { public string called; public void Call(string callback) => called = callback; }
-
-    // a new story from the main menu: the test zone is built, a key closes the loading screen, the battle screen shows
-    static void StartStory()
-    {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
-        for (int i = 0; i < 30 && GameplayUIManager.Inst?.currentActiveelement != "Battle"; i++) { Seconds(1); Run("key Space"); }
-        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
-    }
 
     static string[] Listed(string list) => GameObject.Find("GameplayUI/Canvas/Quests/Content/" + list + "/List")
         .GetComponentsInChildren<UIQuestEntry>().Select(e => e.questName.text).ToArray();
@@ -28,13 +17,14 @@ public class QuestTests : FreshGameTest
     [Fact]
     public void TheTestZoneLeadsThroughTheMainStory()
     {
-        StartStory();
+        PlayNewStoryFromMenu();
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
         Assert.True(PPC.IsEventActive("MainStory", "FindTheArchive"));
         Assert.Equal("FindTheArchive", PPC.Profile.trackedQuest.name);
         var lever = Object.FindObjectOfType<UseRoomObjectEventTrigger>();
         Assert.True(lever.GetComponent<RoomItem>().isQuestObject);
 
-        PlayerManager.instancePlayer.transform.position = lever.transform.position;
+        Player.transform.position = lever.transform.position;
         Frames(2);
         Run("key E");
         Assert.True(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
@@ -106,7 +96,8 @@ public class QuestTests : FreshGameTest
     [Fact]
     public void DialogShowsItsAnswers()
     {
-        StartStory();
+        PlayNewStoryFromMenu();
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
         var starter = new Starter();
         EventDialogManager.StartDialog(new DialogProperty { labelId = 40001, messageId = 40102, answers = new[] {
             new DialogAnswer { answerId = 40103, callback = "go_in" },

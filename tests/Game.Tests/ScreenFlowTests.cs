@@ -2,38 +2,16 @@ using UnityEngine;
 using Xunit;
 
 // Screens and walls met while playing from the start: new story -> the test zone's Entrance.
-public class ScreenFlowTests : FreshGameTest
+public class ScreenFlowTests : GameTest
 {
-    static void ToZone()
-    {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
-        Seconds(10);
-        Run("key Return");
-        Seconds(3); // the player stands up
-    }
-
-    static UnitPlayer Player => PlayerManager.instancePlayer;
     static UIScreenName Screen => GameplayUIManager.Inst.currentScreenName;
-
-    // a player's key press: down for a few frames, then up
-    static void Press(KeyCode key) => Hold(key, 0.1f);
-
-    static void Hold(KeyCode key, float seconds)
-    {
-        Input.SetKey(key, true);
-        Seconds(seconds);
-        Input.SetKey(key, false);
-        Frames(1);
-    }
 
     // Tab opens the full map and closes it again; hidden, the map keeps moving the player's mark on the battle
     // screen's micro map
     [Fact]
     public void MapKeyOpensAndClosesTheMapAndTheMicroMapKeepsUpdating()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         Press(KeyCode.Tab);
         Assert.Equal(UIScreenName.Map, Screen);
         Assert.True(Shown("GameplayUI/Canvas/MiniMap/Paper/Viewport/Contents/Rooms"));
@@ -53,7 +31,7 @@ public class ScreenFlowTests : FreshGameTest
     [Fact]
     public void KeyThatClosesAScreenDoesNotOpenItAgain()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         for (int order = 0; order < 2; order++)
         {
             if (order == 1)
@@ -78,7 +56,7 @@ public class ScreenFlowTests : FreshGameTest
     [Fact]
     public void WallsKeepThePlayerInTheRoom()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         var room = Player.currentRoom;
         var middle = Player.transform.position;
         foreach (var key in new[] { KeyCode.A, KeyCode.W, KeyCode.D, KeyCode.S })

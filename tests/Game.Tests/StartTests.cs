@@ -1,48 +1,15 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// A new run of the game: besides the engine (reset by GameTest), the game's own statics start as in a new process.
-public abstract class FreshGameTest : GameTest
-{
-    protected FreshGameTest() => Restart();
-
-    // quits and starts again on the same game folder (the saves stay)
-    protected static void Restart()
-    {
-        EngineLoop.Reset();
-        Program.RegisterScenes();   // the start again: scenes and the project's physics settings (Reset cleared them)
-        Game.state = GameState.None;
-        GameInitializer.isInitialized = false;
-        UISelectDifficultyScreen.currentSelectDifficulty = GameDifficultyType.Normal;
-        foreach (var t in new[] { typeof(Options.SoundSettingsController), typeof(Options.GraphicsSettingsController) })
-            t.GetField("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-    }
-
-    protected static bool Shown(string path) => GameObject.Find(path) != null;
-
-    // the start: logos, then the intro comics, paged with Next until it closes; then the main menu
-    protected static void ToMainMenu()
-    {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(6);
-        for (int i = 0; i < 3; i++) { Assert.Null(Run("click Dialogues/Next")); Seconds(1); }
-        Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
-    }
-
-    protected string SaveFile(string name) => Path.Combine(DataPath, "Save", name);
-}
-
-public class StartTests : FreshGameTest
+public class StartTests : GameTest
 {
     // S1: loading the main menu initialises the game (items, localisation, settings and achievement files, store).
     [Fact]
     public void MainMenuInitialisesTheGame()
     {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(1);
+        LoadMainMenu();
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(Game.isNeedInitializeGame);
         Assert.NotNull(DataBaseManager.GetItem("AidKit_Small"));

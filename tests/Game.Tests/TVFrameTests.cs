@@ -2,14 +2,16 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class TVFrameTests : FreshGameTest
+public class TVFrameTests : GameTest
 {
     // S2/U1: the menu is drawn on the TV (UIMainMenuTV); a click on the TV frame's screen (MainMenuTVFrame's converter,
-    // set up in its Start) is carried to the menu button at the same place of the TV picture.
+    // set up in its Start) is carried to the menu button at the same place of the TV picture. The frame's on animation
+    // (its event TVOn) has played the TV's on effect: the glitch over the TV picture is off.
     [Fact]
     public void ClickOnTheTVFrameReachesTheMenuButton()
     {
         ToMainMenu();
+        Assert.False(UIMainMenuTV.Inst.disableViewEffect.enabled);
         var screen = GameObject.Find("MainMenuScene/TVFrame/Screen");
         var feedback = GameObject.Find("MainMenuScene/Canvas/MainMenu/Content/Feedback");
         // the frame's screen is the middle half of the display and shows the whole TV picture

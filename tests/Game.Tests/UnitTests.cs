@@ -1,43 +1,10 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // B1-B6, V2, X1: units in the gameplay scene, started as a new mission; the player plays with keys and the mouse.
 public class UnitTests : GameTest
 {
-    static UnitPlayer Play(CharacterType character = CharacterType.MummyPrologue)
-    {
-        SceneManager.LoadScene("MainMenu");
-        Seconds(1);
-        var profile = PlayerProfileData.GetDefault();
-        if (character != CharacterType.MummyPrologue) profile.characters.Add(CharacterSaveData.GetDefault(character));
-        profile.profileSettings.characterSelected = character;
-        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
-        MissionController.StartNewMission(profile);
-        Seconds(3);
-        Run("key Return");
-        Seconds(3);
-        return PlayerManager.instancePlayer;
-    }
-
-    // a key pressed for one frame; the player acts on it in the next frame
-    static void Press(string key) { Run("key " + key); Frames(1); }
-
-    static void Hold(KeyCode key, float seconds) { Input.SetKey(key, true); Seconds(seconds); Input.SetKey(key, false); }
-
-    static void Hit(Unit unit, float value) => unit.SetDamage(new Damage { type = DamageType.Physical, method = DamageMethod.Melee, value = value }, unit.transform.position);
-
-    // the player enters the hall, where an enemy waits
-    static UnitEnemy ToHall()
-    {
-        var hall = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == "Hall");
-        ZoneManager.Instance.JumpToRoom(hall);
-        Frames(1);
-        return hall.enemyList[0];
-    }
-
     // runs frames until the condition holds (at most some seconds); tells whether it held
     static bool Until(System.Func<bool> condition, float seconds = 5)
     {
@@ -51,7 +18,7 @@ public class UnitTests : GameTest
     [Fact]
     public void PlayerWalksAndDiesAtZeroHealth()
     {
-        var player = Play();
+        var player = PlayNewMission();
         var start = player.transform.position;
         Hold(KeyCode.D, 0.5f);
         Assert.True(player.transform.position.x > start.x + 1, "moved to " + player.transform.position);
@@ -77,7 +44,7 @@ public class UnitTests : GameTest
     [Fact]
     public void MadnessKillsAfterTheDeathAnimation()
     {
-        var player = Play();
+        var player = PlayNewMission();
         ChangeMind(player, -60);
         Frames(2);
         Assert.Equal(0.6f, UIMadnessController.Instance.TargetValue, 3);
@@ -94,7 +61,7 @@ public class UnitTests : GameTest
     [Fact]
     public void ProfessorSummonsPet()
     {
-        var professor = (Professor)Play(CharacterType.Professor);
+        var professor = (Professor)PlayNewMission(CharacterType.Professor);
         float energy = professor.playerStatsManager.energy.Value;
         Press("Space");
         Assert.NotNull(professor.CurrentPet);
@@ -106,7 +73,7 @@ public class UnitTests : GameTest
     [Fact]
     public void SummonRefusedWithoutEnergyOrWhilePetLives()
     {
-        var professor = (Professor)Play(CharacterType.Professor);
+        var professor = (Professor)PlayNewMission(CharacterType.Professor);
         var energy = professor.playerStatsManager.energy;
         professor.playerStatsManager.SetStatValue(UnitStat.Energy, professor.petSummonEnergyCost - 1);
         Press("Space");
@@ -122,8 +89,8 @@ public class UnitTests : GameTest
     [Fact]
     public void BulletAndMeleeDamageEnemy()
     {
-        Play(CharacterType.Professor);
-        var enemy = ToHall();
+        PlayNewMission(CharacterType.Professor);
+        var enemy = ToHall().enemyList[0];
         Assert.True(Until(() => enemy.currentState is CommonMeleeAttack));
         Input.SetMousePosition(Camera.main.WorldToScreenPoint(enemy.transform.position + Vector3.up * 0.5f));
         Hold(KeyCode.Mouse0, 0.1f);
@@ -138,8 +105,8 @@ public class UnitTests : GameTest
     [Fact]
     public void EnemyChasesStrikesAndDies()
     {
-        var player = Play();
-        var enemy = ToHall();
+        var player = PlayNewMission();
+        var enemy = ToHall().enemyList[0];
         Assert.IsType<CommonIdleState>(enemy.currentState);
         Seconds(0.5f);
         Assert.IsType<CommonMeleeChase>(enemy.currentState);
@@ -156,8 +123,8 @@ public class UnitTests : GameTest
     [Fact]
     public void PetFightsAndFollows()
     {
-        var professor = (Professor)Play(CharacterType.Professor);
-        var enemy = ToHall();
+        var professor = (Professor)PlayNewMission(CharacterType.Professor);
+        var enemy = ToHall().enemyList[0];
         Press("Space");
         var pet = professor.CurrentPet;
         Assert.True(Until(() => enemy.isDead));
@@ -170,7 +137,7 @@ public class UnitTests : GameTest
     [Fact]
     public void TrapHurtsPlayerSteppingOnIt()
     {
-        var player = Play();
+        var player = PlayNewMission();
         Object.Instantiate(Resources.Load<GameObject>("Units/Traps/NeedleTrap"), player.transform.position + Vector3.right * 2, Quaternion.identity, player.transform.parent);
         float health = player.playerStatsManager.health.Value;
         Frames(2);
@@ -184,7 +151,7 @@ public class UnitTests : GameTest
     [Fact]
     public void SkeletonFollowsPlayerState()
     {
-        var player = Play();
+        var player = PlayNewMission();
         var skeleton = player.skeletAnim;
         Input.SetKey(KeyCode.A, true);
         Seconds(0.3f);
@@ -199,7 +166,7 @@ public class UnitTests : GameTest
     [Fact]
     public void CharacterScreenChangesPlayer()
     {
-        var player = Play();
+        var player = PlayNewMission();
         var screen = GameObject.Find("Canvas").transform.Find("CharacterSelect").GetComponent<UICharacterSelectScreen>();
         screen.Init();
         UIScreenManager.Instance.ShowBranchScreen(screen, true);
@@ -207,7 +174,7 @@ public class UnitTests : GameTest
         EventSystem.current.SetSelectedGameObject(GameObject.Find("CharacterSelect/Buttons/Professor"));
         Assert.Null(Run("click CharacterSelect/Buttons/Professor"));
         Frames(2);
-        var professor = PlayerManager.instancePlayer;
+        var professor = Player;
         Assert.IsType<Professor>(professor);
         Assert.Equal(player.transform.position, professor.transform.position);
         Assert.Equal(CharacterType.Professor, PlayerProfileController.CurrentCharacter);

@@ -5,20 +5,9 @@ using ZoneGeneration;
 using Xunit;
 
 // Zone jobs, played from the start: new story -> the test zone (Entrance, 1-2 Halls with a Ghoul, Exit).
-public class ZoneTests : FreshGameTest
+public class ZoneTests : GameTest
 {
-    static void ToZone()
-    {
-        ToMainMenu();
-        Run("click NewStory");
-        Run("click StartGame");
-        Seconds(10);
-        Run("key Return");
-        Seconds(1);
-    }
-
     static ZoneManager Zm => ZoneManager.Instance;
-    static UnitPlayer Player => PlayerManager.instancePlayer;
 
     static string Layout(ZoneGenerationState s) =>
         string.Join(";", s.rooms.Select(r => r.config.roomName + r.pos)) + "|" + string.Join(";", s.corridors.Select(c => c.rect));
@@ -38,7 +27,7 @@ public class ZoneTests : FreshGameTest
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
         Config.maxThreads = 2;
-        try { ToZone(); } finally { Config.maxThreads = 0; }
+        try { PlayNewStoryFromMenu(); } finally { Config.maxThreads = 0; }
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));
@@ -51,7 +40,7 @@ public class ZoneTests : FreshGameTest
     [Fact]
     public void ZoneIsBuiltWithRoomsDoorsAndCorridors()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         var state = ZoneGenerationManager.Instance.curZoneState;
         Assert.All(state.rooms, r =>
         {
@@ -77,9 +66,8 @@ public class ZoneTests : FreshGameTest
     [Fact]
     public void SpellLockedDoorOpensWhenTheMonsterDies()
     {
-        ToZone();
-        var hall = Zm.roomCatalog.First(r => r.config.roomName == "Hall");
-        Zm.JumpToRoom(hall);
+        PlayNewStoryFromMenu();
+        var hall = ToHall();
         Seconds(1);
         var door = hall.Doors[0];
         Assert.All(hall.Doors, d => Assert.Equal(DoorState.MagicallyClosed, d.state));
@@ -89,7 +77,7 @@ public class ZoneTests : FreshGameTest
         Assert.Same(hall, Player.currentRoom);
 
         var monster = hall.enemyList[0];
-        monster.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Ranged }, monster.transform.position);
+        Hit(monster, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
         Assert.False(door.spell.gameObject.activeSelf);
         Player.transform.position = hall.transform.position;
@@ -110,23 +98,16 @@ public class ZoneTests : FreshGameTest
     [Fact]
     public void PlayerUsesTheLever()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         var lever = Zm.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
-        Seconds(3); // the player stands up
         Hold(KeyCode.A, 0.65f);
+        Frames(1);
         Hold(KeyCode.W, 0.2f);
+        Frames(1);
         Assert.Same(lever, Player.triggerIteractiveObjects.Current);
         Run("key E");
         Assert.True(lever.isUsed);
         Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
-    }
-
-    static void Hold(KeyCode key, float seconds)
-    {
-        Input.SetKey(key, true);
-        Seconds(seconds);
-        Input.SetKey(key, false);
-        Frames(1);
     }
 
     // M1: the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
@@ -134,7 +115,7 @@ public class ZoneTests : FreshGameTest
     [Fact]
     public void MapShowsVisitedRoomsThenAllRooms()
     {
-        ToZone();
+        PlayNewStoryFromMenu();
         var contents = GameObject.Find("GameplayUI/Canvas/Battle/MicroMap/Viewport/Contents").transform;
         bool[] Shown(string part) => contents.Find(part).Cast<Transform>().Select(t => t.gameObject.activeSelf).ToArray();
         int n = Zm.roomCatalog.Length;

@@ -1,15 +1,28 @@
 // Stand-in for Unity's AnimationClip, RuntimeAnimatorController and AnimatorOverrideController (UnityEngine): a clip
 // is a named asset with a length (a blank placeholder clip lasts 1 s); a controller lists its clips, each one being a
 // state named after the clip; an override controller swaps clips of another controller while keeping its states.
+// A clip's events (time in seconds, in time order) are sent by the Animator playing it (see Animator.FireEvents).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public int intParameter { get; set; }
+        public float floatParameter { get; set; }
+        public string stringParameter { get; set; }
+        public Object objectReferenceParameter { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         [SerializeField] float m_Length = 1f;
+        [SerializeField] AnimationEvent[] m_Events = new AnimationEvent[0];
 
         public float length => m_Length;
+        public AnimationEvent[] events { get => m_Events; set => m_Events = value ?? new AnimationEvent[0]; }
     }
 
     public class RuntimeAnimatorController : Object

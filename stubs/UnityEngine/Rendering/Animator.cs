@@ -2,6 +2,7 @@
 // current state of the base layer (set by Play; at start the controller's first clip) whose normalized time moves
 // with the frame loop by speed / clip length (1 s when the state has no clip), and the controller it runs. There is
 // no transition graph: parameters are held for the game to read, states change only through Play.
+// The current clip's events are sent (SendMessage to the Animator's GameObject) as its time passes them, each loop.
 // Disabling resets state and parameters, as Unity does. Nothing is animated.
 using System.Collections.Generic;
 using System.Text;
@@ -158,7 +159,31 @@ namespace UnityEngine
             if (m_Controller == null) return;
             EnsureState();
             float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            float from = m_NormalizedTime;
             m_NormalizedTime += dt * speed / StateLength;
+            FireEvents(from, m_NormalizedTime);
+        }
+
+        // Events whose time (in any loop) lies in (from, to] - time 0 too when the state starts - in time order; the
+        // argument is the parameter the event sets (object, string, float or int, in that order). A callback that
+        // changes the state or disables the animator stops the rest.
+        void FireEvents(float from, float to)
+        {
+            var state = m_StateClip;
+            var clip = state != null ? m_Controller.ClipOf(state) : null;
+            if (clip == null || clip.events.Length == 0 || to <= from) return;
+            float len = StateLength;
+            for (int loop = Mathf.Max(0, Mathf.FloorToInt(from)); loop <= Mathf.FloorToInt(to); loop++)
+                foreach (var e in clip.events)
+                {
+                    float n = loop + e.time / len;
+                    if (!(n > from || n == 0f && from == 0f) || n > to) continue;
+                    if (!m_HasState || m_StateClip != state) return;
+                    object arg = e.objectReferenceParameter != null ? e.objectReferenceParameter
+                        : !string.IsNullOrEmpty(e.stringParameter) ? e.stringParameter
+                        : e.floatParameter != 0f ? e.floatParameter : e.intParameter != 0 ? (object)e.intParameter : null;
+                    gameObject.SendMessage(e.functionName, arg);
+                }
         }
 
         void OnDisable()
