@@ -215,13 +215,7 @@ namespace Photon.Pun
 			Later(() =>
 			{
 				serverRooms.TryGetValue(roomName, out var room);
-				if (!CanJoin(room, out short code, out string message))
-				{
-					NetworkClientState = previous;
-					Each<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(code, message));
-					return;
-				}
-				Enter(room, false);
+				EnterOrFail(room, previous);
 			});
 			return true;
 		}
@@ -266,13 +260,7 @@ namespace Photon.Pun
 					CreateOnServer(roomName, roomOptions, lobby, previous);
 					return;
 				}
-				if (!CanJoin(room, out short code, out string message))
-				{
-					NetworkClientState = previous;
-					Each<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(code, message));
-					return;
-				}
-				Enter(room, false);
+				EnterOrFail(room, previous);
 			});
 			return true;
 		}
@@ -335,6 +323,18 @@ namespace Photon.Pun
 			NetworkClientState = ClientState.Joining;
 			Later(() => Enter(room, true));
 			return true;
+		}
+
+		// the server's answer to a join: in the room, or back to the previous state with the reason
+		private static void EnterOrFail(Room room, ClientState previous)
+		{
+			if (CanJoin(room, out short code, out string message))
+			{
+				Enter(room, false);
+				return;
+			}
+			NetworkClientState = previous;
+			Each<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(code, message));
 		}
 
 		private static bool CanJoin(Room room, out short code, out string message)
