@@ -6,72 +6,72 @@ using UnityEngine.UI;
 /// </summary>
 public class UIAmmoCounter : MonoBehaviour
 {
-    public GameObject view;
-    public UIText ammoText;
-    public Image fillBar;
+	public GameObject view;
+	public UIText ammoText;
+	public Image fillBar;
 
-    private int shownAmmo = -1;
-    private int shownMagazine = -1;
+	private int shownAmmo = -1;
+	private int shownMagazine = -1;
 
-    public void Initialize()
-    {
-        SetNewAmmo();
-    }
+	public void Initialize()
+	{
+		SetNewAmmo();
+	}
 
-    /// <summary> The weapon changed: show its magazine </summary>
-    public void SetNewAmmo()
-    {
-        shownAmmo = -1;
-        shownMagazine = -1;
-        Refresh();
-    }
+	/// <summary> The weapon changed: show its magazine </summary>
+	public void SetNewAmmo()
+	{
+		shownAmmo = -1;
+		shownMagazine = -1;
+		Refresh();
+	}
 
-    void Update()
-    {
-        Refresh();
-    }
+	void Update()
+	{
+		Refresh();
+	}
 
-    private void Refresh()
-    {
-        var player = PlayerManager.instancePlayer;
-        if (player == null)
-        {
-            return;
-        }
+	private void Refresh()
+	{
+		var player = PlayerManager.instancePlayer;
+		if (player == null)
+		{
+			return;
+		}
 
-        var weaponItem = player.ActiveWeaponItem;
-        var weapon = player.rangedWeapon;
-        bool hasMagazine = weaponItem != null && weaponItem.state != null && weapon != null && weapon.parameters != null
-            && weapon.parameters.MagazineSize > 0;
+		var weaponItem = player.ActiveWeaponItem;
+		var weapon = player.rangedWeapon;
+		bool hasMagazine = weaponItem != null && weaponItem.state != null && weapon != null && weapon.parameters != null
+			&& weapon.parameters.MagazineSize > 0;
 
-        if (view != null && view.activeSelf != hasMagazine)
-        {
-            view.SetActive(hasMagazine);
-        }
+		if (view != null && view.activeSelf != hasMagazine)
+		{
+			view.SetActive(hasMagazine);
+		}
 
-        if (!hasMagazine)
-        {
-            shownAmmo = -1;
-            return;
-        }
+		if (!hasMagazine)
+		{
+			shownAmmo = -1;
+			return;
+		}
 
-        int ammo = weaponItem.state.ammoResidual;
-        int magazine = weapon.parameters.MagazineSize;
-        if (ammo == shownAmmo && magazine == shownMagazine)
-        {
-            return;
-        }
+		int ammo = weaponItem.state.ammoResidual;
+		int magazine = weapon.parameters.MagazineSize;
+		if (ammo == shownAmmo && magazine == shownMagazine)
+		{
+			return;
+		}
 
-        shownAmmo = ammo;
-        shownMagazine = magazine;
+		shownAmmo = ammo;
+		shownMagazine = magazine;
 
-        if (ammoText != null)
-        {
-            ammoText.SetText(ammo + "/" + magazine);
-        }
-        if (fillBar != null)
-        {
-            fillBar.fillAmount = Mathf.Clamp01((float)ammo / magazine);
-        }
-    }
+		if (ammoText != null)
+		{
+			ammoText.SetText(ammo + "/" + magazine);
+		}
+		if (fillBar != null)
+		{
+			fillBar.fillAmount = Mathf.Clamp01((float)ammo / magazine);
+		}
+	}
 }

@@ -6,28 +6,28 @@ using UnityEngine.UI;
 /// </summary>
 public class UIEffectItem : MonoBehaviour
 {
-    public Image back;
-    public Image filledIco;
+	public Image back;
+	public Image filledIco;
 
-    public ISpecialEffect effect { get; private set; }
+	public ISpecialEffect effect { get; private set; }
 
-    public void Init(Sprite icon, ISpecialEffect effect)
-    {
-        InitForInventory(icon, 1f, effect);
-    }
+	public void Init(Sprite icon, ISpecialEffect effect)
+	{
+		InitForInventory(icon, 1f, effect);
+	}
 
-    /// <summary> Copy of an item of the battle screen shown in the inventory </summary>
-    public void InitForInventory(Sprite icon, float fillAmount, ISpecialEffect effect)
-    {
-        this.effect = effect;
-        if (back != null)
-        {
-            back.sprite = icon;
-        }
-        if (filledIco != null)
-        {
-            filledIco.sprite = icon;
-            filledIco.fillAmount = fillAmount;
-        }
-    }
+	/// <summary> Copy of an item of the battle screen shown in the inventory </summary>
+	public void InitForInventory(Sprite icon, float fillAmount, ISpecialEffect effect)
+	{
+		this.effect = effect;
+		if (back != null)
+		{
+			back.sprite = icon;
+		}
+		if (filledIco != null)
+		{
+			filledIco.sprite = icon;
+			filledIco.fillAmount = fillAmount;
+		}
+	}
 }

@@ -6,40 +6,40 @@ using UnityEngine;
 /// </summary>
 public class UIQuestsPanel : MonoBehaviour
 {
-    public GameObject view;
-    public UIText questName;
+	public GameObject view;
+	public UIText questName;
 
-    private bool isSubscribed;
+	private bool isSubscribed;
 
-    public void Init()
-    {
-        if (!isSubscribed)
-        {
-            isSubscribed = true;
-            PlayerProfileController.OnQuestTracked += ShowQuest;
-        }
+	public void Init()
+	{
+		if (!isSubscribed)
+		{
+			isSubscribed = true;
+			PlayerProfileController.OnQuestTracked += ShowQuest;
+		}
 
-        var profile = PlayerProfileController.Profile;
-        ShowQuest(profile != null ? profile.trackedQuest : null);
-    }
+		var profile = PlayerProfileController.Profile;
+		ShowQuest(profile != null ? profile.trackedQuest : null);
+	}
 
-    private void ShowQuest(QuestEventData quest)
-    {
-        if (view != null)
-        {
-            view.SetActive(quest != null);
-        }
-        if (quest != null && questName != null)
-        {
-            questName.SetText(LocalizationManager.GetText(quest.locNameId));
-        }
-    }
+	private void ShowQuest(QuestEventData quest)
+	{
+		if (view != null)
+		{
+			view.SetActive(quest != null);
+		}
+		if (quest != null && questName != null)
+		{
+			questName.SetText(LocalizationManager.GetText(quest.locNameId));
+		}
+	}
 
-    void OnDestroy()
-    {
-        if (isSubscribed)
-        {
-            PlayerProfileController.OnQuestTracked -= ShowQuest;
-        }
-    }
+	void OnDestroy()
+	{
+		if (isSubscribed)
+		{
+			PlayerProfileController.OnQuestTracked -= ShowQuest;
+		}
+	}
 }
