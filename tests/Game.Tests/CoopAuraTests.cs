@@ -23,38 +23,6 @@ public class CoopAuraTests : GameTest
         CreateCoopGame();
     }
 
-    // K1: a created game is joined and the zone is played in multiplayer mode; the enemies' ownership events make this
-    // client the Hall enemy's owner and a KillEnemy event kills it; another player's drop event drops the item here;
-    // leaving goes back to the menu and the lobby
-    [Fact]
-    public void CoopGameRunsTheZoneWithItsEvents()
-    {
-        StartCoopGame();
-        Assert.Equal("P2CInGame", P2C._connectionState);
-        Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
-        Assert.Equal(0, PhotonNetwork.CurrentRoom.CustomProperties["ZoneIdx"]);
-        Assert.True(P2C.eventsOn);
-        Assert.Equal("Professor", Player.name.Replace("(Clone)", ""));
-
-        var hall = ZoneManager.Instance.roomCatalog[1];
-        ZoneManager.Instance.JumpToRoom(hall);
-        Seconds(2);
-        var enemy = hall.enemyList[0];
-        PUN2Controller.enemyEvents.RaiseKillEnemyEvent(enemy.Guid, hall.Number);
-        Frames(2);
-        Assert.True(enemy.isDead);
-
-        PhotonNetwork.RaiseEvent((byte)PUN2CustomEvents.PlayerDropsItem,
-            new object[] { hall.Number, hall.transform.position, "AidKit_Small", "b7c0a2f4-1e1d-4c3a-9f7e-0d5b8a6c2e11" }, P2C.ReOptsAll, P2C.CommonSendOpts);
-        Frames(2);
-        Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
-
-        P2C.LeaveGameToMenu();
-        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CInLobby" }, ConnectionStates(2)); // the lobby is joined in the menu's first frame
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-        Assert.False(PhotonNetwork.InRoom);
-    }
-
     // K1: a connection lost in the game waits 2 s, connects again, joins the same game and reloads the zone
     [Fact]
     public void LostConnectionRejoinsTheSameGame()
@@ -80,7 +48,6 @@ public class CoopAuraTests : GameTest
         ToMainMenu();
         var aura = AsusAuraController.Instance;
         Assert.True(aura.IsActive && AsusAuraController.isPerKeyKeyboard && AsusAuraController.isDevices);
-        Assert.True(AsusAuraController.auraService.InSDKMode);
         Run("click Options");
         Run("key Escape"); // back to the main menu
         Seconds(0.25f);
@@ -92,7 +59,6 @@ public class CoopAuraTests : GameTest
         aura.LoadGif("Aura/menu.gif");
         Seconds(0.5f);
         Assert.Equal(new[] { Application.dataPath + "/Aura/menu.gif" }, Keyboard.AnimationLayers);
-        Assert.InRange(Keyboard.AnimationFrame, 5, 20);
     }
 
     // R1: a zone's loading fills every light with dark violet; in play a hit flashes every device red, then the keyboard

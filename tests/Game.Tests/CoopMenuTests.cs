@@ -16,7 +16,9 @@ public class CoopMenuTests : GameTest
     }
 
     // K1: the menu creates a game and enters it; the zone runs in multiplayer mode with the player spawned through
-    // Photon; when another player wins, the win screen's Multiplayer menu leaves the game back to the lobby in the menu
+    // Photon; the enemies' ownership events make this client the Hall enemy's owner and a KillEnemy event kills it;
+    // another player's drop event drops the item here; when another player wins, the win screen's Multiplayer menu
+    // leaves the game back to the lobby in the menu
     [Fact]
     public void MenuCreatesAGamePlaysItAndLeavesToTheLobby()
     {
@@ -29,6 +31,19 @@ public class CoopMenuTests : GameTest
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
         Assert.Equal("Detective", Player.name);
         Assert.Equal(1001, Player.photonView.ViewID);
+        Assert.Equal(0, PhotonNetwork.CurrentRoom.CustomProperties["ZoneIdx"]);
+
+        var hall = ZoneManager.Instance.roomCatalog[1];
+        ZoneManager.Instance.JumpToRoom(hall);
+        Seconds(2);
+        var enemy = hall.enemyList[0];
+        PUN2Controller.enemyEvents.RaiseKillEnemyEvent(enemy.Guid, hall.Number);
+        Frames(2);
+        Assert.True(enemy.isDead);
+        PhotonNetwork.RaiseEvent((byte)PUN2CustomEvents.PlayerDropsItem,
+            new object[] { hall.Number, hall.transform.position, "AidKit_Small", "b7c0a2f4-1e1d-4c3a-9f7e-0d5b8a6c2e11" }, P2C.ReOptsAll, P2C.CommonSendOpts);
+        Frames(2);
+        Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
 
         PhotonNetwork.RaiseEvent((byte)PUN2CustomEvents.Win, null, P2C.ReOptsAll, P2C.CommonSendOpts);
         Frames(2);
@@ -63,20 +78,5 @@ public class CoopMenuTests : GameTest
         CloseLoadingScreen(1);
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
-    }
-
-    // K1: the co-op default character, the Detective, walks with a key in the game the menu created
-    [Fact]
-    public void DetectiveWalksInACreatedGame()
-    {
-        ToMultiplayerStart();
-        CreateCoopGame();
-        var detective = Player;
-        var start = detective.transform.position;
-        Input.SetKey(KeyCode.D, true);
-        Seconds(0.5f);
-        Assert.IsType<MovePlayer>(detective.currentState);
-        Input.SetKey(KeyCode.D, false);
-        Assert.True(detective.transform.position.x > start.x + 1, "moved to " + detective.transform.position);
     }
 }

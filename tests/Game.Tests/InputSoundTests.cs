@@ -11,7 +11,7 @@ public class InputSoundTests : GameTest
     static string Selected => EventSystem.current.currentSelectedGameObject?.name;
     static UIScreenName Screen => UIScreenManager.Instance.currentScreenName;
 
-    static List<AudioSource> Playing => SoundManager.Instance.GetPlayingSounds().ConvertAll(s => s.GetComponent<AudioSource>());
+    static List<AudioSource> Playing => new List<AudioSource>(Object.FindObjectsOfType<AudioSource>()).FindAll(s => s.isPlaying);
 
     static void Tap(InputDevice pad, InputControlType control)
     {
@@ -90,26 +90,6 @@ public class InputSoundTests : GameTest
         Frames(1);
         Assert.True(music.mute);
         Assert.Equal(0f, music.volume);
-    }
-
-    // N1: a held W walks the player up the screen; the player's death rumbles the pad in use (0.8) for half a second
-    [Fact]
-    public void WMovesThePlayerAndDeathRumblesThePad()
-    {
-        PlayNewStoryFromMenu();
-        var player = Player;
-        var start = player.transform.position;
-        Hold(KeyCode.W, 0.5f);
-        Assert.True(player.transform.position.y > start.y + 0.5f);
-        Assert.Equal(start.x, player.transform.position.x, 2);
-
-        var pad = InputManager.SimulateGamepad();
-        Tap(pad, InputControlType.Action4);
-        player.SetDamage(new Damage { value = 1000, type = DamageType.Physical, method = DamageMethod.Melee }, start);
-        Frames(2);
-        Assert.Equal(0.8f, pad.LeftMotor);
-        Seconds(0.6f);
-        Assert.Equal(0f, pad.LeftMotor);
     }
 
     // V3: in the zone its song plays at the settings' volume, steps on the Entrance's wooden floor sound wood, and the

@@ -1,3 +1,4 @@
+using InControl;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -14,7 +15,8 @@ public class UnitTests : GameTest
 
     static float Hp(UnitEnemy e) => e.unitStatsManager.health.Value;
 
-    // B1: the player walks with the keys, loses health to a hit and dies at zero health (death screen)
+    // B1, N1: the player walks with the keys, loses health to a hit and dies at zero health (death screen); the death
+    // rumbles the pad in use (0.8) for half a second
     [Fact]
     public void PlayerWalksAndDiesAtZeroHealth()
     {
@@ -30,8 +32,14 @@ public class UnitTests : GameTest
         Hit(player, 10);
         Frames(2);
         Assert.Equal(health - 10, player.playerStatsManager.health.Value);
+        var pad = InputManager.SimulateGamepad();
+        pad.Press(InputControlType.Action4); Frames(1); pad.Release(InputControlType.Action4); Frames(1);
         Hit(player, 1000);
-        Seconds(3);
+        Frames(2);
+        Assert.Equal(0.8f, pad.LeftMotor);
+        Seconds(0.6f);
+        Assert.Equal(0f, pad.LeftMotor);
+        Seconds(2.4f);
         Assert.True(player.isDead);
         Assert.Equal("Die", GameplayUIManager.Inst.currentActiveelement);
     }

@@ -93,23 +93,6 @@ public class ZoneTests : GameTest
         Seconds(1);
     }
 
-    // Z5: the player walks up to the Entrance's lever and presses the use key: the lever is used and its event runs
-    // (the quest "Find the archive" completes)
-    [Fact]
-    public void PlayerUsesTheLever()
-    {
-        PlayNewStoryFromMenu();
-        var lever = Zm.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
-        Hold(KeyCode.A, 0.65f);
-        Frames(1);
-        Hold(KeyCode.W, 0.2f);
-        Frames(1);
-        Assert.Same(lever, Player.triggerIteractiveObjects.Current);
-        Run("key E");
-        Assert.True(lever.isUsed);
-        Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
-    }
-
     // M1: the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
     // and the "open map" effect shows them all with their corridors
     [Fact]

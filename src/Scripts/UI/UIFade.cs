@@ -36,12 +36,7 @@ public class UIFade : MonoBehaviour
         StartCoroutine(BeginFadeOut(callBack, targetColor, time, clearOnEnd));
     }
 
-    public void FadeIn()
-    {
-        FadeIn(null);
-    }
-
-    public void FadeIn(Action callBack)
+    public void FadeIn(Action callBack = null)
     {
         StopAllCoroutines();
         transform.SetAsLastSibling();

@@ -107,12 +107,6 @@ public class SoundManager : MonoBehaviour
         return free;
     }
 
-    /// <summary> Sounds playing now (music included) </summary>
-    public List<AudioSourceObject> GetPlayingSounds()
-    {
-        return sources.FindAll(s => s != null && s.isPlaying);
-    }
-
     /// <summary> The music to play (zone, room, menu); waits while a special music plays </summary>
     public void StartMusic(AudioClip clip)
     {

@@ -156,11 +156,6 @@ public class CameraManager : MonoBehaviour
 		offsetEffect.SetOffset(offset, speed);
 	}
 
-	public void ResetOffset()
-	{
-		offsetEffect.Reset();
-	}
-
 	/// <summary>
 	/// Chromatic aberrations pulsing faster and stronger with the level of madness.
 	/// </summary>

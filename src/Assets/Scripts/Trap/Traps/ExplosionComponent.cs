@@ -60,14 +60,6 @@ public class ExplosionComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes the explosion possible again (a reused trap).
-    /// </summary>
-    public void ResetExplosion()
-    {
-        Exploded = false;
-    }
-
-    /// <summary>
     /// Every unit with a collider within radius of center gets each damage (and effect) once.
     /// </summary>
     public static List<Unit> DamageArea(Vector3 center, float radius, LayerMask mask, List<Damage> damages,
