@@ -172,8 +172,8 @@ public class ZoneManager : MonoBehaviour
         {
             PlayerProfileController.SwitchMode(PlayerProfileController.ProfileMode.SinglePlayer);
 
-            allZoneConfigs = new ZoneConfigResource[] { MissionController.currentMission.zoneList.CurrentZone };
-            currentZoneConfig = MissionController.currentMission.zoneList.CurrentZone;
+            allZoneConfigs = GetZoneLevels(MissionController.currentMission.zoneList.CurrentZone);
+            currentZoneConfig = GetCurrentZoneConfig(allZoneConfigs, MissionController.currentMission.zoneList.CurrentZone);
 
             LoadAsyncAllZoneConfigs(allZoneConfigs, StartGenerationOfZones);
         }
@@ -219,7 +219,7 @@ public class ZoneManager : MonoBehaviour
 
             // Старая зона - для совместимости
             PlayerProfileController.Profile.mission = new PlayerProfileMission(new ZoneList(testZone));
-            allZoneConfigs = new ZoneConfigResource[] { testZone };
+            allZoneConfigs = GetZoneLevels(testZone);
             currentZoneConfig = testZone;
             LoadAsyncAllZoneConfigs(allZoneConfigs, StartGenerationOfZones);
         }
@@ -699,6 +699,14 @@ public class ZoneManager : MonoBehaviour
 
         // Zone not found
         return zones[0];
+    }
+
+    // Уровни зоны, соединённые лифтами: тестовая зона и её этажи, если зона - одна из них
+    private ZoneConfigResource[] GetZoneLevels(ZoneConfigResource zone)
+    {
+        var levels = new List<ZoneConfigResource> { testZone };
+        levels.AddRange(testZoneFloors);
+        return levels.Exists(level => level.path == zone.path) ? levels.ToArray() : new ZoneConfigResource[] { zone };
     }
 
     private GameplaySceneLoadMode GetGameplaySceneLoadMode()
@@ -1197,10 +1205,15 @@ public class ZoneManager : MonoBehaviour
         battleMusicState = BattleMusicState.Stopped;
     }
 
-    private void SwitchZone(ZoneGeneration.LiftLocation destLiftLocation)
+    public void SwitchZone(ZoneGeneration.LiftLocation destLiftLocation)
     {
         currentZoneConfig = destLiftLocation.zoneGenerator.zoneConfigResource;
+        MissionController.currentMission.zoneList.currentZone = currentZoneConfig;
         ZoneGeneration.ZoneGenerationManager.Instance.SwitchZone(destLiftLocation);
+
+        // Игрок выходит из лифта в комнате, куда тот приехал
+        JumpToRoom(destLiftLocation.room);
+        PlayerManager.instancePlayer.transform.position = destLiftLocation.lift.position;
     }
 
     private IEnumerator ToggleInvisibility()

@@ -436,6 +436,7 @@ public class ZoneGenerationManager : MonoBehaviour {
 
 	private ILift[] GetZoneLifts () {
 		List<ILift> zoneLifts = new List<ILift>();
+		zoneLifts.AddRange(curZoneGen.zoneContainer.GetComponentsInChildren<ILift>(true));
 		return zoneLifts.ToArray();
 	}
 
@@ -576,7 +577,18 @@ public class ZoneGenerationManager : MonoBehaviour {
 	private ZoneConfigResource GetZoneConnectedByLift(ILift lift) {
 		ZoneConfigResource zoneConfigResource = curZoneGen.zoneConfigResource;
 		foreach ( ZoneConfigResource zcr in ZoneManager.Instance.AllZoneConfigs ) {
-
+			if ( zcr == zoneConfigResource ) {
+				continue;
+			}
+			// зона, в комнатах которой стоит лифт, с которым соединяет этот
+			foreach ( RoomConfig roomConfig in zcr.zoneConfig.rooms ) {
+				foreach ( RoomObject roomObject in roomConfig.objects ) {
+					ILift connectedLift = roomObject.prefab.GetComponent<ILift>();
+					if ( connectedLift != null && connectedLift.Id == lift.connectsTo ) {
+						return zcr;
+					}
+				}
+			}
 		}
 		return null;
 	}
@@ -619,6 +631,14 @@ public class ZoneGenerationManager : MonoBehaviour {
 	#region LIFT-2
 
 	public LiftLocation GetLift ( string id, LiftDir liftDir ) {
+		ZoneGenerator[] zoneGens = liftDir == LiftDir.Up ? higherZones : lowerZones;
+		foreach ( ZoneGenerator zoneGen in zoneGens ) {
+			foreach ( ILift lift in zoneGen.zoneContainer.GetComponentsInChildren<ILift>(true) ) {
+				if ( lift.Id == id ) {
+					return new LiftLocation { room = lift.room, zoneGenerator = zoneGen, lift = lift };
+				}
+			}
+		}
 		return null;
 	}
 

@@ -142,7 +142,21 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
         if (isEntered || isInReceiveMode)
             return;
 
+        // Лифт, с которым соединяет этот, - в зоне выше или ниже
+        var destLift = ZoneGeneration.ZoneGenerationManager.Instance.GetLift(connectsTo, direction.side);
+        if (destLift == null)
+            return;
+
         isEntered = true;
+
+        destLift.lift.SetReceiveMode();
+        LiftPlayer(destLift.lift.position, () =>
+        {
+            ZoneManager.Instance.SwitchZone(destLift);
+            destLift.lift.ResetReceiveMode();
+            // Лифт возвращается на свой этаж
+            Reset();
+        });
     }
     #endregion
 
