@@ -18,8 +18,8 @@ public class LiftTests : GameTest
     }
 
     // both levels are planned and built with the zone; the player walks onto the Exit's lift and arrives at the upper
-    // level's lift (and stays there), the save keeps that level, and after Continue he steps off, walks back on and
-    // rides down to the Exit's lift
+    // level's lift (and stays there); he saves, steps off, walks back on and rides down to the Exit's lift; the save
+    // kept the upper level: Continue plays it, with the test zone built below
     [Fact]
     public void PlayerRidesTheLiftUpAndBack()
     {
@@ -27,19 +27,21 @@ public class LiftTests : GameTest
         Assert.NotNull(GameObject.Find("TestZoneUpper").GetComponentInChildren<TestLift>(true));
         Zm.JumpToRoom(Zm.roomCatalog.Single(r => r.RoomName == "Exit"));
         Seconds(1);
+        var exitLift = RoomLift.position;
         RideLift();
         Seconds(4);
         Assert.Equal(("TestZoneUpper", "Landing"), (Zm.ZoneConfig.name, Player.currentRoom.RoomName));
         Assert.InRange(Vector2.Distance(Player.transform.position, RoomLift.position), 0, 0.1f);
-
         Assert.Equal("", Run("save_zone_progress"));
-        MissionController.ContinueMission();
-        CloseLoadingScreen();
-        Assert.Equal(("TestZoneUpper", "Landing"), (Zm.ZoneConfig.name, Player.currentRoom.RoomName));
 
         WalkTo(RoomLift.position + Vector3.down * 2, () => false, 60);
         RideLift();
         Assert.Equal(("TestZone", "Exit"), (Zm.ZoneConfig.name, Player.currentRoom.RoomName));
-        Assert.InRange(Vector2.Distance(Player.transform.position, RoomLift.position), 0, 0.1f);
+        Assert.InRange(Vector2.Distance(Player.transform.position, exitLift), 0, 0.1f);
+
+        MissionController.ContinueMission();
+        CloseLoadingScreen();
+        Assert.Equal(("TestZoneUpper", "Landing"), (Zm.ZoneConfig.name, Player.currentRoom.RoomName));
+        Assert.NotNull(GameObject.Find("TestZone").GetComponentInChildren<TestLift>(true));
     }
 }
