@@ -10,8 +10,10 @@ using UnityEngine;
 /// changes, shows the cursor a screen asks for (system cursor for the UI, the battle screen's aim cursor), raises
 /// OnRebindingSuccessful when an action's bindings change and rumbles the pad (Vibration).
 /// Initialize (GameInitializer) makes the sets, gives the player actions the bindings kept in the global settings and
-/// starts the object that updates everything once a frame.
+/// starts the object that updates everything once a frame, ahead of the scene's scripts and the event system: a key the
+/// interface reads (E on a comics page) has acted before the event system submits with it.
 /// </summary>
+[DefaultExecutionOrder(-100)]
 public class GlobalInputManager : MonoBehaviour
 {
 	public static InterfaceActionsKeys InterfaceActions { get; private set; }

@@ -1,11 +1,20 @@
 // Stand-in for Unity's script attributes (UnityEngine): serialization markers and inspector hints the game puts on
-// its classes and fields. SerializeField and RequireComponent are acted on (serialization, AddComponent).
+// its classes and fields. SerializeField, RequireComponent and DefaultExecutionOrder are acted on (serialization,
+// AddComponent, the order of the frame's updates).
 using System;
 
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
+
+    // the behaviour's place in each frame's Update/LateUpdate/FixedUpdate: lower runs first (0 = default)
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public int order { get; }
+        public DefaultExecutionOrder(int order) { this.order = order; }
+    }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class HideInInspector : Attribute { }

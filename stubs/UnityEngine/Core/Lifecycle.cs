@@ -82,7 +82,13 @@ namespace UnityEngine
         {
             c.m_Running = true;
             var ms = c.m_Msgs;
-            if (ms.HasFrame && !c.m_InRunList) { c.m_InRunList = true; RunList.Add(c); }
+            if (ms.HasFrame && !c.m_InRunList)
+            {
+                c.m_InRunList = true;
+                int at = RunList.Count;
+                while (at > 0 && RunList[at - 1].m_Msgs.Order > ms.Order) at--;
+                RunList.Insert(at, c);
+            }
             if (!c.m_Started)
             {
                 if (!ms.NeedsStart) c.m_Started = true;

@@ -17,6 +17,7 @@ namespace UnityEngine
         readonly ConcurrentDictionary<string, MethodInfo[]> m_ByName = new ConcurrentDictionary<string, MethodInfo[]>();
         public readonly MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
         public readonly bool HasFrame, NeedsStart;
+        public readonly int Order;
 
         MessageSet(Type t)
         {
@@ -26,6 +27,7 @@ namespace UnityEngine
             OnDisable = Find0("OnDisable"); OnDestroy = Find0("OnDestroy");
             HasFrame = Update != null || LateUpdate != null || FixedUpdate != null;
             NeedsStart = Start != null || HasFrame;
+            Order = (t.GetCustomAttribute(typeof(DefaultExecutionOrder), true) as DefaultExecutionOrder)?.order ?? 0;
         }
 
         public static MessageSet Get(Type t) => s_Cache.GetOrAdd(t, x => new MessageSet(x));
