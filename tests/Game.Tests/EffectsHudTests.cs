@@ -69,23 +69,26 @@ public class EffectsHudTests : GameTest
         Assert.Equal(sight[1] - 1, stats[1].GetStatTotalValue(UnitStat.Sight));
     }
 
-    // V1: the camera follows the walking player, shakes on a hit and settles, and zooms in on his death
+    // V1: the camera follows the player walking sideways and keeps him in view, shakes and glitches on a hit and
+    // settles, and zooms in on his death
     [Fact]
     public void CameraFollowsShakesAndZooms()
     {
         var player = PlayNewMission();
         var root = CameraManager.Instance.transform;
         var cam = Camera.main;
-        float y = root.position.y, size = cam.orthographicSize;
-        Hold(KeyCode.W, 1);
+        float x = root.position.x, size = cam.orthographicSize;
+        Hold(KeyCode.A, 3);
         Seconds(1);
-        Assert.True(root.position.y > y + 1, "camera at " + root.position);
-        Assert.Equal(player.transform.position.y, root.position.y, 1);
+        Assert.True(root.position.x < x, "camera at " + root.position);
+        Assert.True(Mathf.Abs(player.transform.position.x - root.position.x) < size * cam.aspect - 1, "player at " + player.transform.position);
         player.SetDamage(new Damage { type = DamageType.Physical, value = 5 }, player.Center);
         Frames(2);
         Assert.NotEqual(Vector3.zero, cam.transform.localPosition);
+        Assert.True(cam.GetComponent<CameraFilterPack_FX_Glitch3>()._Glitch > 0);
         Seconds(0.5f);
         Assert.Equal(Vector3.zero, cam.transform.localPosition);
+        Assert.Equal(0, cam.GetComponent<CameraFilterPack_FX_Glitch3>()._Glitch);
         player.SetDamage(new Damage { type = DamageType.Physical, value = 1000 }, player.Center);
         Seconds(1.5f);
         Assert.Equal(size / 2, cam.orthographicSize, 2);

@@ -23,4 +23,21 @@ public class HudTests : GameTest
         Assert.Null(comics.CurrentComics);
         Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
     }
+
+    // U1: a yes/no request by keys: Yes is selected, the right arrow goes to No, Return answers; Return on Yes quits
+    [Fact]
+    public void RequestIsAnsweredByKeys()
+    {
+        ToMainMenu();
+        Run("click Exit");
+        Assert.Equal("Yes", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+        Press("RightArrow");
+        Press("Return");
+        Assert.False(Shown("UIRequestScreen(Clone)/Window"));
+        Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
+        Run("click Exit");
+        Press("Return");
+        Seconds(2);
+        Assert.True(EngineLoop.QuitRequested);
+    }
 }

@@ -1159,7 +1159,7 @@ public class Room : MonoBehaviour, ILocation {
 	}
 
 	public LocationBounds GetBoundsForCameraWC() {
-		Rect rect = _roomRect;
+		Rect rect = _isoRect;
 		Vector2 pos = GlobalPos;
 		// для камеры не учитываем высоту стен
 		return new LocationBounds {
