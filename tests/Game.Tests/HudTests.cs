@@ -1,10 +1,94 @@
+using System.Linq;
+using Localization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // H1 HUD pieces, V1 camera, U1 requests, L1 language, Q2 comics: what issue 28 found missing or acting twice.
 public class HudTests : GameTest
 {
+    const string Hud = "GameplayUI/Canvas/Battle/";
+
+    static string Text(string path) => GameObject.Find(path).GetComponent<TMPro.TMP_Text>().text;
+
+    // H1: the battle HUD of the Professor: his weapon's icon; money and intelligence following the chest's loot
+    // picked up; the pet's icon with its health and time to live once it is summoned; a unit message over the player
+    // when a hit leaves him low on health, gone after its time
+    [Fact]
+    public void HudShowsMoneyPetMessageAndWeapon()
+    {
+        var professor = (Professor)PlayNewMission(CharacterType.Professor);
+        Assert.True(GameObject.Find(Hud + "Weapon/Icon").GetComponent<Image>().enabled);
+        Assert.Equal(("0", "0"), (Text(Hud + "MoneyAndIntelligence/Money"), Text(Hud + "MoneyAndIntelligence/Intelligence")));
+        var chest = Object.FindObjectOfType<Chest>();
+        UseAt(chest.transform.position);
+        Seconds(1);
+        foreach (var item in Object.FindObjectsOfType<PickableObject>()) UseAt(item.transform.position);
+        Assert.True(professor.resources.Money > 0);
+        Assert.Equal((professor.resources.Money.ToString(), professor.resources.Intelligence.ToString()),
+            (Text(Hud + "MoneyAndIntelligence/Money"), Text(Hud + "MoneyAndIntelligence/Intelligence")));
+
+        Assert.Equal(0, GameObject.Find(Hud + "PetIco").GetComponent<CanvasGroup>().alpha);
+        Press("Space");
+        var pet = professor.CurrentPet.statsManager;
+        Assert.Equal(1, GameObject.Find(Hud + "PetIco").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal($"{(int)pet.GetStatTotalValue(UnitStat.Health)}/{(int)pet.GetStatTotalValue(UnitStat.HealthLimit)}", Text(Hud + "PetIco/Text"));
+        string timer = Text(Hud + "PetIco/Timer");
+        Seconds(1);
+        Assert.NotEqual(timer, Text(Hud + "PetIco/Timer"));
+
+        Hit(professor, professor.playerStatsManager.health.Value * 0.8f);
+        Frames(2);
+        var message = Object.FindObjectOfType<UIUnitMessage>();
+        Assert.Equal("I won't last long like this.", message.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Seconds(2.5f);
+        Assert.False(message.gameObject.activeSelf);
+    }
+
+    static void UseAt(Vector3 target)
+    {
+        WalkTo(target, () => Vector2.Distance(Player.transform.position, target) <= 0.2f, 300);
+        Press("E");
+    }
+
+    // H1: cinema_effect turns the cinema bars of the battle screen on, and again off
+    [Fact]
+    public void CinemaEffectTurnsBarsOnAndOff()
+    {
+        PlayNewMission();
+        Assert.False(Shown(Hud + "CinemaEffect/Bars"));
+        Run("cinema_effect");
+        Assert.True(Shown(Hud + "CinemaEffect/Bars"));
+        Run("cinema_effect");
+        Assert.False(Shown(Hud + "CinemaEffect/Bars"));
+    }
+
+    // L1: the language switched in the options changes the texts the menu builds (the controls list, the exit
+    // request) and is kept after a restart
+    [Fact]
+    public void LanguageSwitchedInOptionsIsKept()
+    {
+        ToMainMenu();
+        Run("click Options");
+        Assert.Equal("English", Text("MainMenuScene/Canvas/GameOptions/Content/Language/Label"));
+        Run("click Language/Right");
+        Assert.Equal("Russian", Text("MainMenuScene/Canvas/GameOptions/Content/Language/Label"));
+        Run("click Controls");
+        var actions = Object.FindObjectsOfType<OptionInputItem>().Select(i => i.transform.Find("Action").GetComponent<UIText>().text).ToArray();
+        Assert.Contains("Идти влево", actions);
+        Assert.DoesNotContain(LocalizationManager.GetText(1), actions);
+        Run("click InputOptions/Content/Back");
+        Run("click GameOptions/Content/Back");
+        Run("click Exit");
+        Assert.Equal("Вы уверены, что хотите выйти?", Text("UIRequestScreen(Clone)/Window/Text"));
+        Run("click No");
+
+        Restart();
+        LoadMainMenu();
+        Assert.Equal(GameLanguage.Russian, LocalizationManager.currentLanguage);
+        Assert.Equal("Идти влево", LocalizationManager.GetText(302));
+    }
     // Q2: the intro comics by keys: E pages on, the arrows highlight an answer, one E answers it and its page shows
     // (the press does not also turn that page); the next E closes the comics
     [Fact]

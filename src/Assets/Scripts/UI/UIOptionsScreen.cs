@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Localization;
 using Options;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,7 +8,8 @@ namespace LowDefBattle
 {
     /// <summary>
     /// Options screen (UIScreenName.GameOptions), from the main menu or the pause: sound volumes and brightness
-    /// change at once and are saved when the screen closes; the graphics and key bindings windows open from it.
+    /// change at once and are saved when the screen closes; the language changes at once (LocalizationManager saves
+    /// it); the graphics and key bindings windows open from it.
     /// </summary>
     public class UIOptionsScreen : UIScreenTemplate
     {
@@ -18,6 +21,7 @@ namespace LowDefBattle
         public Slider sfx;
         public Slider environment;
         public Slider brightness;
+        public UIHorizontalSwitcher language;
 
         public UIGraphicOptionWindow graphicOptions;
         public UIInputOptionWindow inputOptions;
@@ -45,6 +49,11 @@ namespace LowDefBattle
                 {
                     brightness.onValueChanged.AddListener(ChangeBrightness);
                 }
+            }
+
+            if (language != null)
+            {
+                InitLanguages();
             }
         }
 
@@ -117,7 +126,23 @@ namespace LowDefBattle
                 SetSlider(brightness, graphics.brightness);
             }
 
+            if (language != null)
+            {
+                language.SetCurrentOption(language.options.FindIndex(option => option.value == (int)LocalizationManager.currentLanguage));
+            }
+
             isViewUpdating = false;
+        }
+
+        // the languages of the text database
+        private void InitLanguages()
+        {
+            language.options = new List<StringIntPair>();
+            foreach (var texts in Resources.Load<LocalizationDatabaseBase>("Localization/LocalizationDatabaseBase").texts)
+            {
+                language.options.Add(new StringIntPair((int)texts.language, texts.language.ToString()));
+            }
+            language.Init(index => LocalizationManager.ChangeLanguage((GameLanguage)language.options[index].value));
         }
 
         private void Listen(Slider slider, System.Action<float> setValue)

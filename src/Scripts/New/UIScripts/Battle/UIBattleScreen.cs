@@ -22,6 +22,7 @@ public class UIBattleScreen : UIScreenTemplate
 	public UIMindView mindView;
 	public InputKeyHighlighter inputKeyHighlighter;
 	public UIBattleQuestMarkers questMarkers;
+	public UIMoneyAndInvestigate moneyAndInvestigate;
 
 	public bool isShow;
 	public static bool isSkeepActivatedInput;
@@ -127,6 +128,7 @@ public class UIBattleScreen : UIScreenTemplate
 		vitalityFlask.ChangeCurrentAmount(statsManager.energy.Value);
 
 		OnWeaponChangedActions();
+		moneyAndInvestigate.Init();
 
 		GamePlayInputHandler.Inst.OnInventoryUse += OpenInventory;
 		GamePlayInputHandler.Inst.OnQuestsUse += OpenQuests;

@@ -55,6 +55,11 @@ public class UIInputOptionWindow : UIScreenTemplate
 
         foreach (var action in actions.Actions)
         {
+            if (actions.IsActionIgnoredBinding(action))
+            {
+                // fixed keys (menu, left click, scroll): not rebound here
+                continue;
+            }
             var item = Instantiate(itemPrefab, content != null ? content : transform);
             item.gameObject.SetActive(true);
             item.Init(this, action);
