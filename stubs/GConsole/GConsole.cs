@@ -1,6 +1,7 @@
 // Stand-in for GConsole (the in-game developer console): commands registered with AddCommand; a typed line is split
 // into the command name and the rest (its argument), the command's handler runs with the argument and its answer is
-// returned. The console window is not drawn; isOpen says whether it would be open.
+// returned; an exception thrown by the handler is logged and the console goes on. The console window is not drawn;
+// isOpen says whether it would be open.
 using System;
 using System.Collections.Generic;
 
@@ -21,7 +22,7 @@ public static class GConsole
 		commands[name] = new Command { description = description, handler = handler };
 	}
 
-	// Stand-in-only: runs one typed line ("command arg1 arg2 ...") and returns the command's answer.
+	// Stand-in-only: runs one typed line ("command arg1 arg2 ...") and returns the command's answer (null when it threw).
 	public static string Eval(string line)
 	{
 		line = (line ?? "").Trim();
@@ -31,7 +32,15 @@ public static class GConsole
 		string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
 		if (!commands.TryGetValue(name, out var command))
 			return "Unknown command: " + name;
-		return command.handler(arg);
+		try
+		{
+			return command.handler(arg);
+		}
+		catch (Exception e)
+		{
+			UnityEngine.Debug.LogException(e);
+			return null;
+		}
 	}
 }
 

@@ -50,7 +50,7 @@ public class CoopAuraTests : GameTest
         Assert.Contains(Object.FindObjectsOfType<PickableObject>(), p => p.name.StartsWith("DroppedItem"));
 
         P2C.LeaveGameToMenu();
-        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CInLobby" }, ConnectionStates(2)); // the lobby is joined in the menu's first frame
+        Assert.Equal(new[] { "P2CLeavingGame", "P2CWaitBeforeJoinLobby", "P2CJoiningLobby", "P2CInLobby" }, ConnectionStates(2));
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(PhotonNetwork.InRoom);
     }

@@ -1,19 +1,18 @@
 // Stand-in for PUN2's PhotonNetwork (Photon.Pun), second part: callback targets, the incoming queue that the frame loop
-// dispatches (EngineLoop.BeforeUpdate), events raised in the room, custom property updates, network time, networked
-// instantiation and level loading.
+// dispatches (EngineLoop.BeforeUpdate), events raised in the room, custom property updates, network time and networked
+// instantiation.
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Photon.Pun
 {
 	public static partial class PhotonNetwork
 	{
 		private static readonly List<object> callbackTargets = new List<object>();
-		private static readonly Queue<(int epoch, Action action)> incoming = new Queue<(int, Action)>();
+		private static readonly Queue<(int epoch, int frame, Action action)> incoming = new Queue<(int, int, Action)>();
 		// Bumped when the connection ends: what was still on its way from the server is dropped.
 		private static int connectionEpoch;
 		private static int lastViewId;
@@ -32,7 +31,6 @@ namespace Photon.Pun
 			serverRooms.Clear();
 			CurrentRoom = null;
 			CurrentLobby = null;
-			offlineMode = false;
 			NetworkClientState = ClientState.PeerCreated;
 			IsMessageQueueRunning = true;
 			LocalPlayer.ActorNumber = -1;
@@ -59,10 +57,11 @@ namespace Photon.Pun
 				if (target is T t && callbackTargets.Contains(target)) call(t);
 		}
 
-		// Something the server answers: dispatched on a later frame, in order.
+		// Something the server answers, after a round trip: the request goes out at the end of this frame, the answer is in
+		// on the next and the service loop dispatches it on the frame after, in order.
 		private static void Later(Action action)
 		{
-			incoming.Enqueue((connectionEpoch, action));
+			incoming.Enqueue((connectionEpoch, UnityEngine.Time.frameCount + 2, action));
 			EngineLoop.BeforeUpdate -= Dispatch;
 			EngineLoop.BeforeUpdate += Dispatch;
 		}
@@ -78,16 +77,15 @@ namespace Photon.Pun
 		{
 			if (!IsMessageQueueRunning) return;
 			CloseExpiredRooms();
-			for (int n = incoming.Count; n > 0 && IsMessageQueueRunning; n--)
+			while (incoming.Count > 0 && incoming.Peek().frame <= UnityEngine.Time.frameCount && IsMessageQueueRunning)
 			{
-				var (epoch, action) = incoming.Dequeue();
+				var (epoch, _, action) = incoming.Dequeue();
 				if (epoch == connectionEpoch) action();
 			}
 		}
 
 		// Network time (seconds), the same for every client of the room; here it follows the frame loop's clock.
 		public static double Time => UnityEngine.Time.unscaledTime;
-		public static int ServerTimestamp => (int)(UnityEngine.Time.unscaledTime * 1000);
 
 		public static bool RaiseEvent(byte eventCode, object eventContent, RaiseEventOptions raiseEventOptions, SendOptions sendOptions)
 		{
@@ -102,8 +100,7 @@ namespace Photon.Pun
 				: options.Receivers == ReceiverGroup.All || (options.Receivers == ReceiverGroup.MasterClient && IsMasterClient);
 			if (!toLocal) return true;
 			var data = new EventData { Code = eventCode, CustomData = eventContent, Sender = LocalPlayer.ActorNumber };
-			if (offlineMode) DeliverEvent(data);
-			else LaterInRoom(() => DeliverEvent(data));
+			LaterInRoom(() => DeliverEvent(data));
 			return true;
 		}
 
@@ -176,9 +173,5 @@ namespace Photon.Pun
 			} while (PhotonView.Find(id) != null);
 			return id;
 		}
-
-		public static void LoadLevel(string levelName) => SceneManager.LoadScene(levelName);
-
-		public static void LoadLevel(int levelNumber) => SceneManager.LoadScene(levelNumber);
 	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for PUN2's PhotonNetwork (Photon.Pun) together with the Photon game server, for ONE LOCAL PEER that calls no
 // address: connecting, the lobby, creating / joining / leaving rooms all succeed (or fail as the server would: a taken
-// name, a missing, closed or full room) and answer through the callbacks a frame later, via EngineLoop.BeforeUpdate,
-// moving NetworkClientState along the way. The "server" keeps the rooms this peer created (a room closes when its last
-// player leaves, after its EmptyRoomTtl); the lobby's room list shows them. OfflineMode makes rooms without connecting.
+// name, a missing, closed or full room) and answer through the callbacks a round trip later (two frames), via
+// EngineLoop.BeforeUpdate, moving NetworkClientState along the way. The "server" keeps the rooms this peer created (a
+// room closes when its last player leaves, after its EmptyRoomTtl); the lobby's room list shows them.
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -19,9 +19,6 @@ namespace Photon.Pun
 		public static readonly Player LocalPlayer = new Player(true, Guid.NewGuid().ToString());
 
 		public static string GameVersion { get; set; }
-		public static int SendRate { get; set; } = 30;
-		public static int SerializationRate { get; set; } = 10;
-		public static bool AutomaticallySyncScene { get; set; }
 		// While false, nothing that arrives from the server is dispatched (callbacks, events): it waits in the queue.
 		public static bool IsMessageQueueRunning { get; set; } = true;
 
@@ -31,7 +28,6 @@ namespace Photon.Pun
 
 		// The game server's rooms (by name).
 		private static readonly Dictionary<string, Room> serverRooms = new Dictionary<string, Room>();
-		private static bool offlineMode;
 
 		public static string NickName
 		{
@@ -39,7 +35,7 @@ namespace Photon.Pun
 			set => LocalPlayer.NickName = value ?? "";
 		}
 
-		public static bool IsConnected => offlineMode || NetworkClientState switch
+		public static bool IsConnected => NetworkClientState switch
 		{
 			ClientState.PeerCreated or ClientState.Disconnected or ClientState.ConnectingToMasterServer => false,
 			_ => true
@@ -53,52 +49,20 @@ namespace Photon.Pun
 
 		public static bool InLobby => NetworkClientState == ClientState.JoinedLobby;
 		public static bool InRoom => CurrentRoom != null && NetworkClientState == ClientState.Joined;
-		public static bool IsMasterClient => offlineMode || (CurrentRoom != null && CurrentRoom.MasterClientId == LocalPlayer.ActorNumber);
+		public static bool IsMasterClient => CurrentRoom != null && CurrentRoom.MasterClientId == LocalPlayer.ActorNumber;
 		public static Player MasterClient => CurrentRoom != null && CurrentRoom.Players.TryGetValue(CurrentRoom.MasterClientId, out var p) ? p : null;
-		public static Player[] PlayerList => CurrentRoom == null ? new Player[0] : SortedPlayers(false);
-		public static Player[] PlayerListOthers => CurrentRoom == null ? new Player[0] : SortedPlayers(true);
-		public static int CountOfRooms => serverRooms.Count;
+		public static Player[] PlayerList => CurrentRoom == null ? new Player[0] : SortedPlayers();
 
-		private static Player[] SortedPlayers(bool othersOnly)
+		private static Player[] SortedPlayers()
 		{
-			var list = new List<Player>();
-			foreach (var p in CurrentRoom.Players.Values)
-				if (!othersOnly || !p.IsLocal) list.Add(p);
+			var list = new List<Player>(CurrentRoom.Players.Values);
 			list.Sort((a, b) => a.ActorNumber.CompareTo(b.ActorNumber));
 			return list.ToArray();
 		}
 
-		public static bool OfflineMode
-		{
-			get => offlineMode;
-			set
-			{
-				if (value == offlineMode) return;
-				if (value && IsConnected)
-				{
-					Debug.LogError("PhotonNetwork: can't start OFFLINE mode while connected.");
-					return;
-				}
-				connectionEpoch++;
-				if (value)
-				{
-					offlineMode = true;
-					NetworkClientState = ClientState.ConnectedToMasterServer;
-					Later(() => Each<IConnectionCallbacks>(c => c.OnConnectedToMaster()));
-				}
-				else
-				{
-					// Ending offline mode is a disconnect (the offline room goes with it).
-					offlineMode = false;
-					NetworkClientState = ClientState.Disconnecting;
-					Later(() => LoseConnection(DisconnectCause.DisconnectByClientLogic));
-				}
-			}
-		}
-
 		public static bool ConnectUsingSettings()
 		{
-			if (offlineMode || (NetworkClientState != ClientState.PeerCreated && NetworkClientState != ClientState.Disconnected))
+			if (NetworkClientState != ClientState.PeerCreated && NetworkClientState != ClientState.Disconnected)
 			{
 				Debug.LogWarning("PhotonNetwork.ConnectUsingSettings() failed: can only connect while disconnected. Current state: " + NetworkClientState);
 				return false;
@@ -115,11 +79,6 @@ namespace Photon.Pun
 
 		public static void Disconnect()
 		{
-			if (offlineMode)
-			{
-				OfflineMode = false;
-				return;
-			}
 			if (!IsConnected && NetworkClientState != ClientState.ConnectingToMasterServer) return;
 			connectionEpoch++;
 			NetworkClientState = ClientState.Disconnecting;
@@ -130,7 +89,7 @@ namespace Photon.Pun
 		// out of its room and lobby, Disconnected, and OnDisconnected(cause) is called.
 		public static void SimulateDisconnect(DisconnectCause cause)
 		{
-			if (offlineMode || (!IsConnected && NetworkClientState != ClientState.ConnectingToMasterServer)) return;
+			if (!IsConnected && NetworkClientState != ClientState.ConnectingToMasterServer) return;
 			connectionEpoch++;
 			Later(() => LoseConnection(cause));
 		}
@@ -145,9 +104,9 @@ namespace Photon.Pun
 
 		public static bool JoinLobby(TypedLobby typedLobby = null)
 		{
-			if (offlineMode || (NetworkClientState != ClientState.ConnectedToMasterServer && NetworkClientState != ClientState.JoinedLobby))
+			if (NetworkClientState != ClientState.ConnectedToMasterServer && NetworkClientState != ClientState.JoinedLobby)
 			{
-				Debug.LogError("PhotonNetwork.JoinLobby() failed: the client must be connected to the master server (not offline). Current state: " + NetworkClientState);
+				Debug.LogError("PhotonNetwork.JoinLobby() failed: the client must be connected to the master server. Current state: " + NetworkClientState);
 				return false;
 			}
 			var lobby = typedLobby ?? TypedLobby.Default;
@@ -170,21 +129,9 @@ namespace Photon.Pun
 			return true;
 		}
 
-		public static bool LeaveLobby()
-		{
-			if (!InLobby) return false;
-			Later(() =>
-			{
-				if (!InLobby) return;
-				NetworkClientState = ClientState.ConnectedToMasterServer;
-				Each<ILobbyCallbacks>(c => c.OnLeftLobby());
-			});
-			return true;
-		}
-
 		private static bool CanMatchmake(string operation)
 		{
-			if (offlineMode || NetworkClientState == ClientState.ConnectedToMasterServer || NetworkClientState == ClientState.JoinedLobby)
+			if (NetworkClientState == ClientState.ConnectedToMasterServer || NetworkClientState == ClientState.JoinedLobby)
 				return true;
 			Debug.LogError("PhotonNetwork." + operation + "() failed: the client is not on the master server, ready for matchmaking. Current state: " + NetworkClientState);
 			return false;
@@ -193,7 +140,6 @@ namespace Photon.Pun
 		public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null, string[] expectedUsers = null)
 		{
 			if (!CanMatchmake("CreateRoom")) return false;
-			if (offlineMode) return EnterOfflineRoom(roomName, roomOptions);
 			var previous = NetworkClientState;
 			var lobby = typedLobby ?? CurrentLobby;
 			NetworkClientState = ClientState.Joining;
@@ -209,7 +155,6 @@ namespace Photon.Pun
 				return false;
 			}
 			if (!CanMatchmake("JoinRoom")) return false;
-			if (offlineMode) return EnterOfflineRoom(roomName, null);
 			var previous = NetworkClientState;
 			NetworkClientState = ClientState.Joining;
 			Later(() =>
@@ -223,7 +168,6 @@ namespace Photon.Pun
 		public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties = null, byte expectedMaxPlayers = 0)
 		{
 			if (!CanMatchmake("JoinRandomRoom")) return false;
-			if (offlineMode) return EnterOfflineRoom(null, null);
 			var previous = NetworkClientState;
 			var lobby = CurrentLobby;
 			NetworkClientState = ClientState.Joining;
@@ -249,7 +193,6 @@ namespace Photon.Pun
 				return false;
 			}
 			if (!CanMatchmake("JoinOrCreateRoom")) return false;
-			if (offlineMode) return EnterOfflineRoom(roomName, roomOptions);
 			var previous = NetworkClientState;
 			var lobby = typedLobby ?? CurrentLobby;
 			NetworkClientState = ClientState.Joining;
@@ -270,7 +213,6 @@ namespace Photon.Pun
 			string roomName = null, RoomOptions roomOptions = null, string[] expectedUsers = null)
 		{
 			if (!CanMatchmake("JoinRandomOrCreateRoom")) return false;
-			if (offlineMode) return EnterOfflineRoom(roomName, roomOptions);
 			var previous = NetworkClientState;
 			var lobby = typedLobby ?? CurrentLobby;
 			NetworkClientState = ClientState.Joining;
@@ -312,17 +254,9 @@ namespace Photon.Pun
 				Each<IMatchmakingCallbacks>(c => c.OnCreateRoomFailed(32766, "A game with the specified id already exist."));
 				return;
 			}
-			var room = new Room(roomName, options, lobby, false);
+			var room = new Room(roomName, options, lobby);
 			serverRooms[roomName] = room;
 			Enter(room, true);
-		}
-
-		private static bool EnterOfflineRoom(string roomName, RoomOptions options)
-		{
-			var room = new Room(roomName ?? "offline room", options, null, true);
-			NetworkClientState = ClientState.Joining;
-			Later(() => Enter(room, true));
-			return true;
 		}
 
 		// the server's answer to a join: in the room, or back to the previous state with the reason
@@ -381,7 +315,7 @@ namespace Photon.Pun
 			room.Players.Remove(LocalPlayer.ActorNumber);
 			LocalPlayer.ActorNumber = -1;
 			CurrentRoom = null;
-			if (room.offline || room.PlayerCount > 0) return;
+			if (room.PlayerCount > 0) return;
 			if (room.emptyRoomTtl <= 0) serverRooms.Remove(room.Name);
 			else room.emptySince = Time;
 		}

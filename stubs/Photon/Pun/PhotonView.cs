@@ -58,12 +58,6 @@ namespace Photon.Pun
 
 		public static PhotonView Get(Component component) => component == null ? null : component.GetComponentInParent<PhotonView>();
 
-		public void TransferOwnership(Player newOwner) => OwnerActorNr = newOwner?.ActorNumber ?? 0;
-
-		public void TransferOwnership(int newOwnerId) => OwnerActorNr = newOwnerId;
-
-		public void RequestOwnership() => OwnerActorNr = PhotonNetwork.LocalPlayer.ActorNumber;
-
 		private void OnDestroy()
 		{
 			if (viewId != 0 && views.TryGetValue(viewId, out var v) && v == this) views.Remove(viewId);
@@ -83,8 +77,7 @@ namespace Photon.Pun
 					break;
 				case RpcTarget.AllViaServer:
 				case RpcTarget.AllBufferedViaServer:
-					if (PhotonNetwork.OfflineMode) ExecuteRpc(methodName, parameters);
-					else PhotonNetwork.LaterInRoom(() => { if (this != null) ExecuteRpc(methodName, parameters); });
+					PhotonNetwork.LaterInRoom(() => { if (this != null) ExecuteRpc(methodName, parameters); });
 					break;
 			}
 		}

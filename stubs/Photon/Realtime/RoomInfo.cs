@@ -45,11 +45,10 @@ namespace Photon.Realtime
 		public string[] PropertiesListedInLobby { get; private set; }
 		internal readonly TypedLobby lobby;
 		internal readonly int emptyRoomTtl;
-		internal readonly bool offline;
 		internal int lastActorNumber;
 		internal double emptySince = -1;
 
-		internal Room(string name, RoomOptions options, TypedLobby lobby, bool offline)
+		internal Room(string name, RoomOptions options, TypedLobby lobby)
 		{
 			options ??= new RoomOptions();
 			Name = name;
@@ -60,7 +59,6 @@ namespace Photon.Realtime
 			PropertiesListedInLobby = options.CustomRoomPropertiesForLobby;
 			if (options.CustomRoomProperties != null) PhotonNetwork.Merge(CustomProperties, options.CustomRoomProperties);
 			this.lobby = lobby ?? TypedLobby.Default;
-			this.offline = offline;
 		}
 
 		public override int PlayerCount => Players.Count;
