@@ -1,6 +1,6 @@
 // Stand-in for the Asus Aura SDK Unity wrapper's AsusAuraService (namespace AsusAuraWrapper): the devices attached to
 // the machine are not rebuilt; this service holds two of them - a per-key keyboard and one other device - whose lights
-// keep the colours the game sets (0xRRGGBB per light), and the GIF layers loaded onto a device.
+// keep the colours the game sets (0xRRGGBB per light), and the GIF layers loaded onto a device (from files that exist).
 using System.Collections.Generic;
 
 namespace AsusAuraWrapper
@@ -74,8 +74,10 @@ namespace AsusAuraWrapper
 			d.AnimationFrame = 0;
 		}
 
+		// The SDK opens the file: a path with no file makes no layer.
 		public void CreateDevAnimationFullFrameLayerWithGIF(uint type, string gifPath, bool loop)
 		{
+			if (!System.IO.File.Exists(gifPath)) return;
 			Find(type)?.AnimationLayers.Add(gifPath);
 		}
 

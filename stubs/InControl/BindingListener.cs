@@ -1,6 +1,7 @@
 // Part of the InControl stand-in: the per-set listener behind PlayerAction.ListenForBinding. Each frame it looks for
-// a key (with the modifiers held), mouse button / wheel, or gamepad control that went down since listening began
-// (inputs already held then must be released first), checks it against the listen options and adds it to the action.
+// a key (with the modifiers held), mouse button, or gamepad control that went down since listening began (inputs
+// already held then must be released first); one already bound in the set is refused (listening goes on), otherwise
+// it is added to the action or replaces the listen options' binding.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,7 +14,6 @@ namespace InControl
         BindingSource trigger; // the single input that completed the last find (blocked until released)
 
         static readonly Mouse[] mouseButtons = { Mouse.LeftButton, Mouse.RightButton, Mouse.MiddleButton, Mouse.Button4, Mouse.Button5 };
-        static readonly Mouse[] mouseWheel = { Mouse.PositiveScrollWheel, Mouse.NegativeScrollWheel };
 
         public void Begin(InputDevice device)
         {
@@ -25,13 +25,10 @@ namespace InControl
 
         IEnumerable<BindingSource> Candidates(BindingListenOptions options, InputDevice device)
         {
-            if (options == null || options.IncludeKeys)
-                foreach (var key in KeyInfo.ListenableKeys()) yield return new KeyBindingSource(key);
+            foreach (var key in KeyInfo.ListenableKeys()) yield return new KeyBindingSource(key);
             if (options == null || options.IncludeMouseButtons)
                 foreach (var m in mouseButtons) yield return new MouseBindingSource(m);
-            if (options == null || options.IncludeMouseScrollWheel)
-                foreach (var m in mouseWheel) yield return new MouseBindingSource(m);
-            if ((options == null || options.IncludeControllers) && device != null && device != InputDevice.Null)
+            if (device != null && device != InputDevice.Null)
                 foreach (InputControlType type in System.Enum.GetValues(typeof(InputControlType)))
                     if (type != InputControlType.None) yield return new DeviceBindingSource(type);
         }
@@ -44,40 +41,16 @@ namespace InControl
             if (found == null) return;
             if (trigger != null) blocked.Add(trigger);
 
-            if (options.OnBindingFound != null && !options.OnBindingFound(action, found)) return;
             if (!action.IsListeningForBinding) return;
 
             bool replacing = options.ReplaceBinding != null && action.HasBinding(options.ReplaceBinding);
-            if (action.HasBinding(found) && !(replacing && options.ReplaceBinding == found))
-            {
-                options.OnBindingRejected?.Invoke(action, found, BindingSourceRejectionType.DuplicateBindingOnAction);
-                return;
-            }
-            var others = set.Actions.Where(a => a != action && a.HasBinding(found)).ToList();
-            if (others.Count > 0)
-            {
-                if (options.UnsetDuplicateBindingsOnSet)
-                    foreach (var other in others) other.RemoveBinding(found);
-                else if (!options.AllowDuplicateBindingsPerSet)
-                {
-                    options.OnBindingRejected?.Invoke(action, found, BindingSourceRejectionType.DuplicateBindingOnActionSet);
-                    return;
-                }
-            }
+            if (action.HasBinding(found) && !(replacing && options.ReplaceBinding == found)) return;
+            if (set.Actions.Any(a => a != action && a.HasBinding(found))) return;
 
             if (replacing)
                 action.ReplaceBinding(options.ReplaceBinding, found);
             else
-            {
-                if (options.MaxAllowedBindingsPerType > 0)
-                {
-                    var sameType = action.Bindings.Where(b => b.BindingSourceType == found.BindingSourceType).ToList();
-                    for (int i = 0; i <= sameType.Count - options.MaxAllowedBindingsPerType; i++) action.RemoveBinding(sameType[i]);
-                }
-                if (options.MaxAllowedBindings > 0)
-                    while (action.Bindings.Count >= options.MaxAllowedBindings) action.RemoveBindingAt(0);
                 action.AddBinding(found);
-            }
             set.listenWithAction = null;
             options.OnBindingAdded?.Invoke(action, found);
             options.OnBindingEnded?.Invoke(action);

@@ -56,18 +56,6 @@ namespace InControl
             OnDeviceAttached?.Invoke(device);
         }
 
-        public static void DetachDevice(InputDevice device)
-        {
-            if (!devices.Remove(device)) return;
-            device.IsAttached = false;
-            OnDeviceDetached?.Invoke(device);
-            if (activeDevice == device)
-            {
-                activeDevice = null;
-                OnActiveDeviceChanged?.Invoke(InputDevice.Null);
-            }
-        }
-
         // Stand-in only: attaches a new gamepad (an Xbox-style controller) and returns it.
         public static InputDevice SimulateGamepad(string name = "Simulated Gamepad")
         {

@@ -67,14 +67,6 @@ namespace InControl
 
         public bool HasBinding(BindingSource binding) => binding != null && bindings.Contains(binding);
 
-        public void RemoveBinding(BindingSource binding)
-        {
-            int index = bindings.IndexOf(binding);
-            if (index >= 0) bindings.RemoveAt(index);
-        }
-
-        public void RemoveBindingAt(int index) => bindings.RemoveAt(index);
-
         public void ClearBindings() => bindings.Clear();
 
         public void ResetBindings()

@@ -1,4 +1,4 @@
-// Stand-in for InControl's PlayerActionSet: a group of PlayerActions (plus one- and two-axis actions made of them)
+// Stand-in for InControl's PlayerActionSet: a group of PlayerActions (plus two-axis actions made of them)
 // updated once a frame by InputManager, reading gamepad bindings from Device (or the active device, or the most
 // recently used of IncludeDevices). Save() writes the bindings as text (one line per action: name, then its bindings,
 // tab-separated, e.g. "Use\tKey:E\tDevice:Action1"), Load(text) puts them back.
@@ -13,7 +13,6 @@ namespace InControl
     public abstract class PlayerActionSet
     {
         readonly List<PlayerAction> actions = new List<PlayerAction>();
-        readonly List<PlayerOneAxisAction> oneAxisActions = new List<PlayerOneAxisAction>();
         readonly List<PlayerTwoAxisAction> twoAxisActions = new List<PlayerTwoAxisAction>();
         readonly BindingListener listener = new BindingListener();
         internal PlayerAction listenWithAction;
@@ -61,13 +60,6 @@ namespace InControl
             actions.Add(action);
         }
 
-        public PlayerOneAxisAction CreateOneAxisPlayerAction(PlayerAction negativeAction, PlayerAction positiveAction)
-        {
-            var action = new PlayerOneAxisAction(negativeAction, positiveAction);
-            oneAxisActions.Add(action);
-            return action;
-        }
-
         public PlayerTwoAxisAction CreateTwoAxisPlayerAction(PlayerAction negativeXAction, PlayerAction positiveXAction,
             PlayerAction negativeYAction, PlayerAction positiveYAction)
         {
@@ -87,7 +79,6 @@ namespace InControl
         public void ClearInputState()
         {
             foreach (var action in actions) action.ClearInputState();
-            foreach (var action in oneAxisActions) action.ClearInputState();
             foreach (var action in twoAxisActions) action.ClearInputState();
         }
 
@@ -159,7 +150,6 @@ namespace InControl
             bool listening = listenWithAction != null;
             if (listening) listener.Update(this, listenWithAction, device);
             foreach (var action in actions) action.Update(device, Enabled && !listening);
-            foreach (var action in oneAxisActions) action.Update();
             foreach (var action in twoAxisActions) action.Update();
         }
     }

@@ -1,21 +1,7 @@
-// Stand-in for InControl's PlayerOneAxisAction (positive minus negative action) and PlayerTwoAxisAction (X from
-// left/right actions, Y from down/up actions), recomputed each frame after the actions they are made of.
+// Stand-in for InControl's PlayerTwoAxisAction (X from left/right actions, Y from down/up actions), recomputed each
+// frame after the actions it is made of.
 namespace InControl
 {
-    public class PlayerOneAxisAction : OneAxisInputControl
-    {
-        public PlayerAction NegativeAction { get; }
-        public PlayerAction PositiveAction { get; }
-
-        internal PlayerOneAxisAction(PlayerAction negativeAction, PlayerAction positiveAction)
-        {
-            NegativeAction = negativeAction;
-            PositiveAction = positiveAction;
-        }
-
-        internal void Update() => CommitWithValue(PositiveAction.Value - NegativeAction.Value);
-    }
-
     public class PlayerTwoAxisAction : TwoAxisInputControl
     {
         public PlayerAction NegativeXAction { get; }

@@ -1,5 +1,5 @@
 // Stand-in for Facepunch.Steamworks' SteamClient (namespace Steamworks): the Steam client connection. Steam is a store
-// service, not rebuilt: Init starts the in-memory client, Shutdown stops it.
+// service, not rebuilt: Init starts the in-memory client.
 namespace Steamworks
 {
 	public static class SteamClient
@@ -9,16 +9,6 @@ namespace Steamworks
 		public static void Init(uint appid, bool asyncCallbacks = true)
 		{
 			IsValid = true;
-		}
-
-		public static void Shutdown()
-		{
-			IsValid = false;
-		}
-
-		// No Steam process sends callbacks here; the game still pumps them every frame.
-		public static void RunCallbacks()
-		{
 		}
 	}
 }

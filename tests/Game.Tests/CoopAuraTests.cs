@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using AsusAuraEffects;
 using AsusAuraWrapper;
@@ -73,7 +74,7 @@ public class CoopAuraTests : GameTest
     }
 
     // R1: the menu's Aura controller finds the per-key keyboard and the strip and takes them over; each time the main
-    // menu shows, every light flashes the menu's violet (35, 0, 67) and goes dark again; a GIF plays from the game folder
+    // menu shows, every light flashes the menu's violet (35, 0, 67) and goes dark again; a GIF in the game folder plays
     [Fact]
     public void MenuFlashesEveryDeviceAndAGifPlaysFromTheGameFolder()
     {
@@ -89,6 +90,8 @@ public class CoopAuraTests : GameTest
         Seconds(0.5f);
         Assert.Equal(0u, Key(10, 3));
 
+        Directory.CreateDirectory(Path.Combine(DataPath, "Aura"));
+        File.WriteAllBytes(Path.Combine(DataPath, "Aura", "menu.gif"), System.Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7"));
         aura.LoadGif("Aura/menu.gif");
         Seconds(0.5f);
         Assert.Equal(new[] { Application.dataPath + "/Aura/menu.gif" }, Keyboard.AnimationLayers);

@@ -12,7 +12,7 @@ namespace Spine.Unity
     {
         public AtlasAssetBase[] atlasAssets = new AtlasAssetBase[0];
 
-        // stand-in data (see CONTRACTS.md): the blank skeleton's animations
+        // stand-in data (see ../shared/DESIGN.md): the blank skeleton's animations
         public float defaultDuration = 0.5f;
         public List<BlankAnimation> animations = new List<BlankAnimation>();
 

@@ -1,5 +1,5 @@
 // Stand-in only (no Unity counterpart): the engine's player loop, driven by the start and the tests. One call of
-// Frame runs one frame in Unity's order (see /work/tools/CONTRACTS.md "Frame loop").
+// Frame runs one frame in Unity's order (see ../shared/DESIGN.md, "The Unity stand-in").
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Resources (UnityEngine): loads the game's data from the JSON files under Resources next to
-// the assemblies (format in /work/tools/CONTRACTS.md): ScriptableObjects, prefabs (kept as inactive templates in no
+// the assemblies (see ../shared/DESIGN.md): ScriptableObjects, prefabs (kept as inactive templates in no
 // scene); art with no file is a blank placeholder of the asked type. Assets are cached per path.
 using System;
 using System.Collections.Generic;

@@ -44,16 +44,6 @@ namespace StorePlatfroms
 
 			SteamUserStats.RequestCurrentStats();
 			DebugHelper.Green("Steam client initialized");
-
-			// Achievements unlocked while the store was not reachable are reported now
-			if (AchievementsController.achievements != null)
-			{
-				foreach (Achievement achievement in GetAchievements(AchievementsController.achievements))
-				{
-					if (achievement.IsUnlocked)
-						UnlockAchievement(achievement.Id);
-				}
-			}
 #endif
 		}
 
