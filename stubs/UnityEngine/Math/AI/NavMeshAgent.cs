@@ -1,5 +1,5 @@
 // Stand-in for Unity's NavMeshAgent (UnityEngine.AI): walks in a straight line toward its destination at its speed
-// each frame (the whole world counts as nav mesh), turning toward its motion when updateRotation is on.
+// each frame (straight over anything, not kept to the nav mesh), turning toward its motion when updateRotation is on.
 using System;
 
 namespace UnityEngine.AI
