@@ -36,6 +36,15 @@ public class GameplayUIManager : UIScreenManager
         Inst = this;
         HideElements();
         base.Init();
+        // an element that is a screen (the character switch) is initialised with the screens
+        foreach (var element in elements)
+        {
+            var screen = element.view != null ? element.view.GetComponent<UIScreenTemplate>() : null;
+            if (screen != null)
+            {
+                screen.Init();
+            }
+        }
     }
 
     public override void Show(UIScreenName screenName, UIScreenArgs screenArgs = null)
@@ -68,6 +77,12 @@ public class GameplayUIManager : UIScreenManager
         currentActiveelement = elementName;
         currentElement = element;
         element.view.SetActive(true);
+        var elementScreen = element.view.GetComponent<UIScreenTemplate>();
+        if (elementScreen != null)
+        {
+            // shown over the hidden battle screen; the next Show hides it again
+            ShowBranchScreen(elementScreen, true);
+        }
         foreach (var showable in element.view.GetComponents<IScreenShow>())
         {
             showable.StartShow();
