@@ -79,4 +79,94 @@ public class SaveRoomTests : GameTest
         Assert.Equal(new[] { "AidKit_Big", "AidKit_Small", "Leather Hat" }, Stored());
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UISlotItem>().Count(s => s.slot.IsBusy && s.GetComponentsInParent<Transform>().Any(t => t.name == "Items")));
     }
+
+    // I2: an item taken from the home storage into the bag is recycled into the storage's resources; the resources
+    // panel shows them on the recycler's TV, which turns on
+    [Fact]
+    public void RecyclerTurnsItemsIntoResources()
+    {
+        var p = PlayInSaveRoom(profile => profile.storage.data = new[] { new ItemInventoryData("Scraps of leather") { amount = 2 } });
+        Use("HomeStorage(Clone)");
+        ClickSlot("Storage/Content/Storage", "Scraps of leather");
+        Press("Return");
+        Press("Escape");
+        Assert.Equal(new[] { "Scraps of leather x2" }, Bag(p));
+
+        Use("Recycler(Clone)");
+        Assert.Empty(Bag(p));
+        Assert.Equal(2, PlayerInventoryManager.GetCurrentStorageInventory().GetResources().leather.Value);
+        Assert.True(Shown("Storage/Content/Resources") && !Shown("Storage/Content/Storage"));
+        Assert.Equal("2", GameObject.Find("Storage/Content/Resources/Leather/Amount").GetComponent<UIText>().text);
+        Seconds(2);
+        Assert.True(UIRecycleFrame.Inst.isActive);
+        Assert.True(GameObject.Find("RecycleTV").GetComponent<Animator>().enabled);
+    }
+
+    // C1: the printer opens the crafting screen; the learnt recipe, picked, is crafted from the storage's leather and
+    // wool; a second one is refused for want of them
+    [Fact]
+    public void PrinterCraftsFromResources()
+    {
+        var p = PlayInSaveRoom(profile => { profile.storage.resources.leather.amount = 3; profile.storage.resources.wool.amount = 1; });
+        PlayerProfileController.AddBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint);
+        Use("Printer(Clone)");
+        Assert.Equal(UIScreenName.CraftScreen, GameplayUIManager.Inst.currentScreenName);
+        EventSystem.current.SetSelectedGameObject(UnityEngine.Object.FindObjectOfType<CraftRecipeTemplate>().gameObject);
+        Assert.Null(Run("click Craft/Content/Run"));
+        Seconds(2);
+        var res = PlayerInventoryManager.GetCurrentStorageInventory().GetResources();
+        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
+        Assert.Equal((1, 0), (res.leather.Value, res.wool.Value));
+        Run("click Craft/Content/Run");
+        Seconds(2);
+        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UIText>(), t => t.text == Localization.LocalizationManager.GetText(118));
+    }
+
+    // C5: the perk board opens the intelligence screen; the occult notes unlock a perk, whose Learn spends its cost in
+    // intelligence; then Learn is refused while the intelligence left is short
+    [Fact]
+    public void PerkBoardLearnsPerks()
+    {
+        const string perk = "Intelligence/Content/Perks/HealthLimit/";
+        var p = PlayInSaveRoom(profile => { profile.intelligence = 60; Give(profile, "Occult Notes"); });
+        Use("PerkBoard(Clone)");
+        Assert.Equal(UIScreenName.Intelligence, GameplayUIManager.Inst.currentScreenName);
+        Assert.Null(Run("click " + perk + "Locked/Unlock"));
+        Assert.Empty(Bag(p));
+        Assert.Null(Run("click " + perk + "Learned/Learn"));
+        Assert.Equal(10, p.resources.Intelligence);
+        Run("click " + perk + "Learned/Learn");
+        Assert.Equal(10, p.resources.Intelligence);
+        Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
+    }
+
+    // C3: the base shop sells for intelligence: the occult notes go to the bag, the recipe is learnt
+    [Fact]
+    public void BaseShopSellsForIntelligence()
+    {
+        var p = PlayInSaveRoom(profile => profile.intelligence = 70);
+        Use("BaseShop(Clone)");
+        var slots = UnityEngine.Object.FindObjectsOfType<UIShopSlotItem>();
+        foreach (var id in new[] { "Occult Notes", "Recipe AidKit_Small" })
+            ExecuteEvents.Execute(slots.First(s => s.Item.data.Id == id).transform.Find("Buy").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Assert.Equal(10, p.resources.Intelligence);
+        Assert.Equal(new[] { "Occult Notes x1" }, Bag(p));
+        Assert.True(PlayerProfileController.HasBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint));
+    }
+
+    // X1: the character switch opens the character screen; the Professor picked replaces the Detective
+    [Fact]
+    public void CharacterSwitchChangesInvestigator()
+    {
+        var detective = PlayInSaveRoom();
+        Use("CharacterSwitch(Clone)");
+        Assert.Equal("CharacterSelect", GameplayUIManager.Inst.currentActiveelement);
+        EventSystem.current.SetSelectedGameObject(GameObject.Find("CharacterSelect/Buttons/Professor"));
+        Assert.Null(Run("click CharacterSelect/Buttons/Professor"));
+        Frames(2);
+        Assert.IsType<Professor>(Player);
+        Assert.True(detective == null);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+    }
 }
