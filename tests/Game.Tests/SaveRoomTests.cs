@@ -100,6 +100,9 @@ public class SaveRoomTests : GameTest
         Seconds(2);
         Assert.True(UIRecycleFrame.Inst.isActive);
         Assert.True(GameObject.Find("RecycleTV").GetComponent<Animator>().enabled);
+        Press("Escape");
+        Seconds(2);
+        Assert.False(UIRecycleFrame.Inst.isActive);
     }
 
     // C1: the printer opens the crafting screen; the learnt recipe, picked, is crafted from the storage's leather and
@@ -168,5 +171,29 @@ public class SaveRoomTests : GameTest
         Assert.IsType<Professor>(Player);
         Assert.True(detective == null);
         Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+    }
+
+    // C2: the gun bench shows on its TV; with the pistol blueprint picked, Place puts the frame, barrel and magazine
+    // of the bag in the bench and the stats show what they merge to; Assemble makes the pistol; Escape turns the TV off
+    [Fact]
+    public void GunBenchAssemblesAPistol()
+    {
+        const string bench = "GunBenchTV/Content/";
+        var p = PlayInSaveRoom(profile => Give(profile, "Pistol Frame", "Long Barrel", "Drum Magazine"));
+        PlayerProfileController.AddBlueprint("Pistol Blueprint", ItemType.WeaponBlueprint);
+        Use("GunBench(Clone)");
+        Seconds(2.5f);
+        EventSystem.current.SetSelectedGameObject(UnityEngine.Object.FindObjectOfType<UIWeaponBlueprintTemplate>().gameObject);
+        Assert.Null(Run("click " + bench + "Place"));
+        Assert.Empty(Bag(p));
+        string Stat(string name) => GameObject.Find(bench + "Stats/" + name).GetComponent<UIText>().text;
+        Assert.Equal(new[] { "10.0", "12", "3.0" }, new[] { "Damage", "Magazine", "Range" }.Select(Stat));
+        Assert.Null(Run("click " + bench + "Run"));
+        var gun = (WeaponData)p.inventory.Bag.slots.Single(s => s.IsBusy).Item.data;
+        Assert.Equal(12, gun.weaponParams.GetParamValueByType(WeaponStatType.MagazineSize));
+        Press("Escape");
+        Seconds(2);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        Assert.False(UIGunBenchFrame.Inst.isActive);
     }
 }

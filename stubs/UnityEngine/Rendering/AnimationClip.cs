@@ -1,6 +1,7 @@
 // Stand-in for Unity's AnimationClip, RuntimeAnimatorController and AnimatorOverrideController (UnityEngine): a clip
 // is a named asset with a length (a blank placeholder clip lasts 1 s); a controller lists its clips, each one being a
 // state named after the clip; an override controller swaps clips of another controller while keeping its states.
+// Transitions are from any state: a trigger of that name starts the state of that clip.
 // A clip's events (time in seconds, in time order) are sent by the Animator playing it (see Animator.FireEvents).
 using System.Collections.Generic;
 
@@ -28,8 +29,24 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         [SerializeField] AnimationClip[] clips = new AnimationClip[0];
+        [SerializeField] TriggerTransition[] transitions = new TriggerTransition[0];
+
+        [System.Serializable]
+        class TriggerTransition
+        {
+            public string trigger;
+            public AnimationClip clip;
+        }
 
         internal virtual AnimationClip[] OriginalClips => clips ?? new AnimationClip[0];
+
+        // The state a trigger leads to; null if none.
+        internal virtual AnimationClip TransitionOn(int triggerHash)
+        {
+            foreach (var t in transitions ?? new TriggerTransition[0])
+                if (t != null && t.clip != null && Animator.StringToHash(t.trigger) == triggerHash) return t.clip;
+            return null;
+        }
 
         // The clip played by a state (the state being named after its original clip).
         internal virtual AnimationClip ClipOf(AnimationClip original) => original;
@@ -64,6 +81,8 @@ namespace UnityEngine
         public AnimatorOverrideController(RuntimeAnimatorController controller) { m_Base = controller; }
 
         internal override AnimationClip[] OriginalClips => m_Base != null ? m_Base.OriginalClips : new AnimationClip[0];
+
+        internal override AnimationClip TransitionOn(int triggerHash) => m_Base != null ? m_Base.TransitionOn(triggerHash) : null;
 
         internal override AnimationClip ClipOf(AnimationClip original)
         {

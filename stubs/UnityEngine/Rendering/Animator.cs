@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator (UnityEngine): a parameter table (bools, triggers, ints, floats by name hash), the
 // current state of the base layer (set by Play; at start the controller's first clip) whose normalized time moves
-// with the frame loop by speed / clip length (1 s when the state has no clip), and the controller it runs. There is
-// no transition graph: parameters are held for the game to read, states change only through Play.
+// with the frame loop by speed / clip length (1 s when the state has no clip), and the controller it runs. The only
+// transitions are the controller's trigger ones (from any state); otherwise parameters are held for the game to read
+// and states change through Play.
 // The current clip's events are sent (SendMessage to the Animator's GameObject) as its time passes them, each loop.
 // Disabling resets state and parameters, as Unity does. Nothing is animated.
 using System.Collections.Generic;
@@ -77,8 +78,18 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => m_Bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => m_Bools[id] = value;
-        public void SetTrigger(string name) => m_Bools[StringToHash(name)] = true;
-        public void SetTrigger(int id) => m_Bools[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id)
+        {
+            m_Bools[id] = true;
+            var to = m_Controller != null ? m_Controller.TransitionOn(id) : null;
+            if (to == null) return;
+            // the transition takes the trigger
+            m_Bools.Remove(id);
+            EnsureState();
+            EnterState(StringToHash(to.name));
+            m_NormalizedTime = 0f;
+        }
         public void SetInteger(string name, int value) => m_Ints[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => m_Ints[id] = value;
         public void SetFloat(string name, float value) => m_Floats[StringToHash(name)] = value;
