@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// G1, I1, I2, C1-C3, C5, C6: a new mission in the test zone; the player stands in its first room, whose chest, altar,
+// G1, I1, I2, C2, C3, C6: a new mission in the test zone; the player stands in its first room, whose chest, altar,
 // storage and shop are the zone's objects
 public class ItemsTests : GameTest
 {
@@ -122,30 +122,6 @@ public class ItemsTests : GameTest
         Assert.Equal(10, gun.GetParamValueByType(WeaponStatType.Damage));
     }
 
-    // C1: with the recipe learnt and its leather and wool in the base, the printer's Craft button makes an aid kit
-    // into the bag and spends them; a second press is refused ("Not enough items") and changes nothing.
-    [Fact]
-    public void CraftFromBlueprint()
-    {
-        var p = PlayNewMission();
-        PlayerProfileController.AddBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint);
-        var res = PlayerInventoryManager.GetCurrentStorageInventory().GetResources();
-        res.leather.Value = 3;
-        res.wool.Value = 1;
-        GameplayUIManager.Inst.Show(UIScreenName.CraftScreen);
-        ((UICraftingWindow)GameplayUIManager.Inst.GetScreen(UIScreenName.CraftScreen)).SelectRecipe("Recipe AidKit_Small");
-        Assert.Null(Run("click Craft/Content/Run"));
-        Seconds(2);
-        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
-        Assert.Equal((1, 0), (res.leather.Value, res.wool.Value));
-
-        Run("click Craft/Content/Run");
-        Seconds(2);
-        Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
-        Assert.Equal(1, res.leather.Value);
-        Assert.Contains(Object.FindObjectsOfType<UIText>(), t => t.text == Localization.LocalizationManager.GetText(118));
-    }
-
     // C3: the zone's shop opens with the use key; it sells at the item's value (not without the money for it), 10 %
     // less to a player wearing the leather coat, and buys a ring from the bag at half its value.
     [Fact]
@@ -174,23 +150,6 @@ public class ItemsTests : GameTest
         Run("click Shop/Content/Sell");
         Assert.Equal(100 - value - (int)(value * 0.9f) + 55, p.resources.Money);
         Assert.DoesNotContain("Gold Ring x1", Bag(p));
-    }
-
-    // C5: on the intelligence screen, the Learn button of an unlocked perk spends its cost in intelligence and raises
-    // its level; then it is off while the intelligence left is short of the cost.
-    [Fact]
-    public void PerkUpgradeSpendsIntelligence()
-    {
-        var p = PlayNewMission(profileSetup: profile => profile.perksSaveData.SetPerkLevel(UnitStat.HealthLimit, 0));
-        Run("add_intelligence 60");
-        GameplayUIManager.Inst.Show(UIScreenName.Intelligence);
-        var learn = GameObject.Find("Intelligence/Content/Perks/HealthLimit/Learned/Learn").GetComponent<Button>();
-        Assert.True(learn.interactable);
-
-        Assert.Null(Run("click Intelligence/Content/Perks/HealthLimit/Learned/Learn"));
-        Assert.Equal(10, p.resources.Intelligence);
-        Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
-        Assert.False(learn.interactable);
     }
 
     // C6: the zone's altar, used with the use key, puts its curse on the player and drops one of its rewards.

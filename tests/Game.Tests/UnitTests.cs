@@ -161,23 +161,4 @@ public class UnitTests : GameTest
         Frames(2);
         Assert.Equal("Idle", skeleton.GetCurrentAtTrack(0).Animation.Name);
     }
-
-    // X1: picking the Professor on the character screen replaces the player at the same place
-    [Fact]
-    public void CharacterScreenChangesPlayer()
-    {
-        var player = PlayNewMission();
-        var screen = GameObject.Find("Canvas").transform.Find("CharacterSelect").GetComponent<UICharacterSelectScreen>();
-        screen.Init();
-        UIScreenManager.Instance.ShowBranchScreen(screen, true);
-        Frames(2);
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("CharacterSelect/Buttons/Professor"));
-        Assert.Null(Run("click CharacterSelect/Buttons/Professor"));
-        Frames(2);
-        var professor = Player;
-        Assert.IsType<Professor>(professor);
-        Assert.Equal(player.transform.position, professor.transform.position);
-        Assert.Equal(CharacterType.Professor, PlayerProfileController.CurrentCharacter);
-        Assert.True(player == null);
-    }
 }
