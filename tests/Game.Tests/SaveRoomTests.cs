@@ -47,8 +47,9 @@ public class SaveRoomTests : GameTest
         ExecuteEvents.Execute(slot.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // I2: the home storage takes two items from the bag (Return) and gives one back; closing saves; the storage opens
-    // again and again, and after a trip to the test zone and back the items are still there.
+    // I2, W1: the home storage takes two items from the bag (Return) and gives one back; closing saves. The map table
+    // marks the map as checked and opens the world map, which travels to the test zone; back in the ship (pause, Save
+    // room) the storage opens again with the items still there.
     [Fact]
     public void HomeStorageKeepsItems()
     {
@@ -66,6 +67,8 @@ public class SaveRoomTests : GameTest
         Assert.Equal(new[] { "Gold Ring x1" }, Bag(p));
 
         Use("MapTable(Clone)");
+        Assert.True(PlayerProfileController.IsEventCompleted("Hub quests", "ExploreOffice_checkMap"));
+        Assert.Equal(UIScreenName.WorldMap, GameplayUIManager.Inst.currentScreenName);
         Press("Return");
         Assert.Null(Run("click Go"));
         CloseLoadingScreen();
