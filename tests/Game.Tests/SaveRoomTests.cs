@@ -161,14 +161,16 @@ public class SaveRoomTests : GameTest
         Assert.True(PlayerProfileController.HasBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint));
     }
 
-    // X1: the character switch opens the character screen; the Professor picked replaces the Detective
+    // X1: the character switch opens the character screen; the Professor, picked with the arrow keys and clicked,
+    // replaces the Detective
     [Fact]
     public void CharacterSwitchChangesInvestigator()
     {
         var detective = PlayInSaveRoom();
         Use("CharacterSwitch(Clone)");
         Assert.Equal("CharacterSelect", GameplayUIManager.Inst.currentActiveelement);
-        EventSystem.current.SetSelectedGameObject(GameObject.Find("CharacterSelect/Buttons/Professor"));
+        Press("RightArrow");
+        Press("RightArrow");
         Assert.Null(Run("click CharacterSelect/Buttons/Professor"));
         Frames(2);
         Assert.IsType<Professor>(Player);
