@@ -3,15 +3,28 @@
 // written: each builder instantiates the prefabs that hold the scene's objects), loads "MainMenu" and runs frames.
 // Each typed line goes to the game's console (GConsole) and its answer is printed; besides:
 //   key NAME     presses that key (UnityEngine.KeyCode name) for one frame
-//   click NAME   clicks the active button of that name (or path), as a player would
+//   down NAME    holds that key down through the following lines and waits until `up NAME` releases it
+//   mouse X Y    moves the mouse to that screen point (pixels from the bottom left)
+//   type TEXT    types those characters in one frame (Input.inputString; the focused input field takes them)
+//   pad CONTROL  presses that control (InControl.InputControlType name) of a gamepad for one frame; the gamepad is
+//                plugged in on first use
+//   click NAME   clicks the active button of that name (or path) as a mouse does: pointer down, up, click
+//   look         prints what a player would see and hear now, one line each: the screens shown (panels of a root
+//                canvas), the visible texts, the images filled below full (fill amount) with their paths, the
+//                camera's position and size, the clips playing, the gamepad's rumble, the Aura devices' colours
 //   wait SECONDS runs that many seconds of frames before the next line (for piped input)
 //   quit         ends
 // Tests run the same way: RegisterScenes, then Run(line).
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using InControl;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -22,6 +35,8 @@ using Object = UnityEngine.Object;
 public static class Program
 {
     const float FrameTime = 1f / 60f;
+
+    static InputDevice pad;
 
     // the prefabs (src/Resources) that hold each scene's root objects
     static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura", "Scenes/MainMenuCamera", "Sounds/SoundManager", "Scenes/PUN2" };
@@ -104,11 +119,39 @@ public static class Program
                 EngineLoop.Frame(FrameTime);
                 Input.SetKey(key, false);
                 return null;
+            case "down":
+            case "up":
+                if (!Enum.TryParse(arg, true, out KeyCode held)) return "No key " + arg;
+                Input.SetKey(held, word == "down");
+                return null;
+            case "mouse":
+                var xy = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                if (xy.Length != 2 || !float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+                    || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y)) return "mouse X Y";
+                Input.SetMousePosition(new Vector3(x, y));
+                return null;
+            case "type":
+                Input.SetInputString(arg);
+                EngineLoop.Frame(FrameTime);
+                return null;
+            case "pad":
+                if (!Enum.TryParse(arg, true, out InputControlType control)) return "No control " + arg;
+                if (pad == null || !pad.IsAttached) pad = InputManager.SimulateGamepad();
+                pad.Press(control);
+                EngineLoop.Frame(FrameTime);
+                pad.Release(control);
+                EngineLoop.Frame(FrameTime);
+                return null;
             case "click":
                 var button = FindButton(arg);
                 if (button == null) return "No active button " + arg;
-                ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+                ExecuteEvents.Execute(button, pointer, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.Execute(button, pointer, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(button, pointer, ExecuteEvents.pointerClickHandler);
                 return null;
+            case "look":
+                return Look();
         }
         return GConsole.Eval(line);
     }
@@ -123,6 +166,51 @@ public static class Program
         }
         return null;
     }
+
+    // what the screen, the speakers, the gamepad and the Aura lights give out now
+    static string Look()
+    {
+        var lines = new List<string>();
+        foreach (var canvas in Object.FindObjectsOfType<Canvas>())
+        {
+            if (canvas.transform.parent != null && canvas.transform.parent.GetComponentInParent<Canvas>() != null) continue;
+            foreach (Transform panel in canvas.transform)
+                if (Visible(panel.gameObject) && (!panel.TryGetComponent<Graphic>(out var back) || back.color.a > 0f)) lines.Add("screen " + PathOf(panel));
+        }
+        foreach (var text in Object.FindObjectsOfType<TMP_Text>())
+            if (text.enabled && text.color.a > 0f && Visible(text.gameObject) && !string.IsNullOrEmpty(text.text)) lines.Add("text " + PathOf(text.transform) + ": " + text.text);
+        foreach (var image in Object.FindObjectsOfType<Image>())
+            if (image.enabled && image.color.a > 0f && Visible(image.gameObject) && image.fillAmount < 1f) lines.Add("fill " + PathOf(image.transform) + ": " + Number(image.fillAmount));
+        var camera = Camera.main;
+        if (camera != null)
+            lines.Add("camera " + PathOf(camera.transform) + ": at " + Number(camera.transform.position.x) + " " + Number(camera.transform.position.y)
+                + " " + Number(camera.transform.position.z) + (camera.orthographic ? ", size " + Number(camera.orthographicSize) : ", field of view " + Number(camera.fieldOfView)));
+        foreach (var source in Object.FindObjectsOfType<AudioSource>())
+            if (source.isPlaying && source.clip != null)
+                lines.Add("sound " + PathOf(source.transform) + ": " + source.clip.name + (source.loop ? " (loop)" : "") + ", volume " + Number(source.mute ? 0f : source.volume));
+        foreach (var device in InputManager.Devices)
+            lines.Add("rumble " + device.Name + ": " + Number(device.LeftMotor) + " " + Number(device.RightMotor));
+        var aura = AsusAuraEffects.AsusAuraController.auraService;
+        if (aura != null)
+            foreach (var device in aura.Devices)
+                lines.Add("aura " + device.Type + ": " + string.Join(" ", device.Lights.GroupBy(c => c).Select(g => g.Key.ToString("X6") + " x" + g.Count())));
+        return string.Join(Environment.NewLine, lines);
+    }
+
+    // an active object that no disabled canvas or transparent canvas group above it hides
+    static bool Visible(GameObject go)
+    {
+        if (!go.activeInHierarchy) return false;
+        for (var t = go.transform; t != null; t = t.parent)
+        {
+            if (t.TryGetComponent<Canvas>(out var canvas) && !canvas.enabled) return false;
+            foreach (var group in t.GetComponents<CanvasGroup>())
+                if (group.enabled && group.alpha <= 0f) return false;
+        }
+        return true;
+    }
+
+    static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 }

@@ -1,5 +1,6 @@
 // Stand-in for TextMeshPro's TMP_InputField (TMPro): the entered text (shown in textComponent), whether the field
-// takes input (ActivateInputField / DeactivateInputField) and the caret position. Nothing is typed into it here.
+// takes input (ActivateInputField / DeactivateInputField) and the caret position. While it takes input, the
+// characters typed in a frame (Input.inputString) go in at the caret.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,6 +36,15 @@ namespace TMPro
         }
 
         public void DeactivateInputField() => m_AllowInput = false;
+
+        void LateUpdate()
+        {
+            string typed = Input.inputString;
+            if (!m_AllowInput || typed.Length == 0) return;
+            int caret = m_CaretPosition;
+            text = m_Text.Insert(caret, typed);
+            m_CaretPosition = caret + typed.Length;
+        }
 
         public void MoveTextEnd(bool shift) => m_CaretPosition = m_Text.Length;
         public void MoveToEndOfLine(bool shift, bool ctrl)

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input (UnityEngine): keyboard/mouse/axis state that the start and tests set through the
-// stand-in-only setters below; "down"/"up" edges last until the end of the frame (EngineLoop.AfterLateUpdate).
+// stand-in-only setters below; "down"/"up" edges and the typed characters last until the end of the frame
+// (EngineLoop.AfterLateUpdate).
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +15,7 @@ namespace UnityEngine
         static Vector3 s_MousePosition;
         static Vector2 s_MouseDelta;
         static Vector2 s_Scroll;
+        static string s_InputString = "";
         static bool s_Hooked;
 
         static void Hook()
@@ -31,6 +33,7 @@ namespace UnityEngine
             s_Up.Clear();
             s_MouseDelta = Vector2.zero;
             s_Scroll = Vector2.zero;
+            s_InputString = "";
         }
 
         // ---- stand-in-only setters ----
@@ -49,6 +52,8 @@ namespace UnityEngine
             s_MouseDelta += (Vector2)(position - s_MousePosition);
             s_MousePosition = position;
         }
+        /// Characters typed this frame (inputString).
+        public static void SetInputString(string typed) { Hook(); s_InputString = typed ?? ""; }
         public static void SetMouseScrollDelta(Vector2 delta) { Hook(); s_Scroll = delta; }
         /// Holds an axis at a value until set again (overrides keys and mouse for that axis).
         public static void SetAxis(string axisName, float value) { Hook(); s_Axes[axisName] = value; }
@@ -73,6 +78,7 @@ namespace UnityEngine
         public static bool anyKeyDown => s_Down.Count > 0;
         public static Vector3 mousePosition => s_MousePosition;
         public static Vector2 mouseScrollDelta => s_Scroll;
+        public static string inputString => s_InputString;
 
         public static float GetAxisRaw(string axisName)
         {

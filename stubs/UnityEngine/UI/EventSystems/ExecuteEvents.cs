@@ -1,6 +1,6 @@
 // Stand-in for Unity's ExecuteEvents (UnityEngine.EventSystems): sends an event to the handler components of a
-// GameObject (the enabled ones, on an active object). The start clicks a button with
-// Execute(go, new PointerEventData(EventSystem.current), pointerClickHandler).
+// GameObject (the enabled ones, on an active object). The start clicks a button as a mouse does: pointer down, up,
+// then click (Execute(go, new PointerEventData(EventSystem.current), pointerDownHandler) and so on).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -9,6 +9,8 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);

@@ -1,11 +1,12 @@
 // Stand-in for Unity's Slider (UnityEngine.UI): a value kept within [minValue, maxValue], re-clamped when the limits
-// change; onValueChanged reports each change.
+// change; onValueChanged reports each change. While selected, a move left or right steps it by a tenth of its range.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IMoveHandler
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -24,6 +25,14 @@ namespace UnityEngine.UI
         {
             get => m_Value;
             set => Set(value);
+        }
+
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            float step = (m_MaxValue - m_MinValue) * 0.1f;
+            if (eventData.moveDir == MoveDirection.Left) Set(m_Value - step);
+            else if (eventData.moveDir == MoveDirection.Right) Set(m_Value + step);
         }
 
         void Set(float input)

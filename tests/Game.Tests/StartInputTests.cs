@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The start passes on what a player does (held keys, the mouse, typed text, the gamepad, clicks that select) and its
+// `look` shows what a player would see and hear.
+public class StartInputTests : GameTest
+{
+    const string Hud = "GameplayUI/Canvas/Battle/";
+
+    static float Health => Player.playerStatsManager.health.Value;
+
+    static void WaitUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++) Seconds(0.1f);
+    }
+
+    // held keys walk the player until released, two at once diagonally; in the hall the ghoul hits him: `look` shows the
+    // health text and bar fall with the hit and rise with an aid kit, and the pad's rumble on death
+    [Fact]
+    public void HeldKeysWalkAndLookShowsHitsHealingAndTheDeathRumble()
+    {
+        PlayNewStoryFromMenu();
+        var look = Run("look");
+        Assert.Contains($"text {Hud}HealthFlask/Text: 50/100", look);
+        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.5", look);
+        var start = Player.transform.position;
+        Run("down D");
+        Seconds(0.5f);
+        Run("up D");
+        Seconds(0.1f);
+        var stop = Player.transform.position;
+        Assert.True(stop.x > start.x + 1 && stop.y == start.y, "walked to " + stop);
+        Seconds(0.5f);
+        Assert.Equal(stop, Player.transform.position);
+        Run("down A");
+        Seconds(0.5f);
+        Run("up A");
+        Run("down W");
+        Run("down A");
+        Seconds(0.5f);
+        Assert.True(Player.transform.position.x < start.x - 1 && Player.transform.position.y > start.y + 0.5f, "walked to " + Player.transform.position);
+        Run("up W");
+        Run("up A");
+        ToHall();
+        WaitUntil(() => Health < 50);
+        look = Run("look");
+        Assert.Contains($"text {Hud}HealthFlask/Text: 40/100", look);
+        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.4", look);
+        Run("add_item AidKit_Small");
+        Run("key Alpha1");
+        Seconds(0.3f);
+        look = Run("look");
+        Assert.Contains($"text {Hud}HealthFlask/Text: 65/100", look);
+        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.65", look);
+
+        Run("pad LeftStickUp");
+        Assert.Contains("rumble Simulated Gamepad: 0 0", Run("look"));
+        WaitUntil(() => Health <= 0);
+        Seconds(0.1f);
+        Assert.Contains("rumble Simulated Gamepad: 0.8 0.8", Run("look"));
+        Seconds(0.6f);
+        Assert.Contains("rumble Simulated Gamepad: 0 0", Run("look"));
+    }
+
+    // the co-op Detective's gun fires toward the mouse (above him, then below); `look` shows the magazine after a shot
+    [Fact]
+    public void MouseAimsTheShotAndLookShowsTheAmmo()
+    {
+        ToLobby();
+        Run("click Play");
+        CreateCoopGame();
+        Seconds(1); // the gun's first reload
+        var at = Camera.main.WorldToScreenPoint(Player.transform.position);
+        foreach (float dy in new[] { 300f, -300f })
+        {
+            Run(FormattableString.Invariant($"mouse {at.x} {at.y + dy}"));
+            Run("down Mouse0");
+            Frames(1);
+            Run("up Mouse0");
+            var bullets = UnityEngine.Object.FindObjectsOfType<Bullet>();
+            Assert.NotEmpty(bullets);
+            Assert.All(bullets, b => Assert.True(b.transform.right.y * dy > 0)); // they fly along their right
+            if (dy > 0)
+            {
+                Frames(1);
+                var look = Run("look");
+                Assert.Contains($"text {Hud}Ammo/View/Text: 1/2", look);
+                Assert.Contains($"fill {Hud}Ammo/View/Fill: 0.5", look);
+            }
+            Seconds(1);
+        }
+    }
+
+    // a name typed into the new story's name field is the profile's name; with none typed the code gives one
+    [Fact]
+    public void TypedNameIsTheNewStorysProfileName()
+    {
+        foreach (var typed in new[] { "", "Alice" })
+        {
+            Restart();
+            ToMainMenu();
+            Run("click NewStory");
+            Run("click Name");
+            Run("type " + typed);
+            Run("key Return");
+            Run("click StartGame");
+            Seconds(2);
+            Assert.Matches(typed == "" ? "^player[0-9]+$" : "^Alice$", PlayerProfileController.Profile.profileSettings.profileName);
+        }
+    }
+
+    // the pad moves through the main menu and opens the options; there a clicked volume slider moves with the arrows,
+    // is saved on Back, and `look` hears the menu music at the new volume
+    [Fact]
+    public void PadOpensOptionsWhereArrowsMoveTheVolumeThatIsSaved()
+    {
+        ToMainMenu();
+        Assert.Contains("sound SoundManager/Sound 0: MainMenu (loop), volume 0.5", Run("look"));
+        Run("pad DPadDown");
+        Run("pad DPadDown");
+        Run("pad Action1");
+        Assert.Contains("screen MainMenuScene/Canvas/GameOptions", Run("look"));
+        Run("click Volume");
+        Run("key LeftArrow");
+        Seconds(0.2f);
+        Run("key LeftArrow");
+        Run("click GameOptions/Content/Back");
+        Assert.Contains("\"volume\":0.3,", File.ReadAllText(SaveFile("GlobalSettings.conf")));
+        Assert.Contains("sound SoundManager/Sound 0: MainMenu (loop), volume 0.3", Run("look"));
+    }
+}
