@@ -113,11 +113,12 @@ public abstract class GameTest : IDisposable
         return Player;
     }
 
-    // the zone loads, a key closes the loading screen; then some time to settle (the prologue character first stands
-    // up from his chair)
+    // the zone loads, a key closes the loading screen once it says the zone is ready (the planning threads take real
+    // time); then some time to settle (the prologue character first stands up from his chair)
     protected static void CloseLoadingScreen(float settleSeconds = 3)
     {
         Seconds(3);
+        for (int i = 0; i < 300 && !Shown("LoadingScreen(Clone)/StatusPanel/LoadingComplete"); i++) { System.Threading.Thread.Sleep(10); Frames(1); }
         Run("key Return");
         Seconds(settleSeconds);
     }

@@ -26,8 +26,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
-        Config.maxThreads = 2;
-        try { PlayNewStoryFromMenu(); } finally { Config.maxThreads = 0; }
+        PlayNewStoryFromMenu();
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));

@@ -31,7 +31,7 @@ public static class Config
 	public static DebugSettings debug = new DebugSettings();
 
 	/// <summary> Zone planning threads: 0 = plan on the main thread, spread over frames </summary>
-	public static int maxThreads = 0;
+	public static int maxThreads = 2;
 
 	/// <summary> Load Application.dataPath/SaveOverride.conf when there is no current profile </summary>
 	public static bool useSaveOverride = false;
