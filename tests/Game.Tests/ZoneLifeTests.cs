@@ -51,4 +51,117 @@ public class ZoneLifeTests : GameTest
         Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
         Assert.False(arrow.activeInHierarchy);
     }
+
+    // the player enters the study; its comics plays, and is skipped (Escape) unless asked
+    static Room ToStudy(bool skipComics = true)
+    {
+        var study = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == "Study");
+        ZoneManager.Instance.JumpToRoom(study);
+        Seconds(1);
+        if (skipComics) { Run("key Escape"); Seconds(1); }
+        return study;
+    }
+
+    static System.Collections.Generic.List<AudioSource> Playing => SoundManager.Instance.GetPlayingSounds().ConvertAll(s => s.GetComponent<AudioSource>());
+
+    // entering the study plays its comics: paged on, "Read" chosen, its page follows, the last page closes it
+    [Fact]
+    public void StudyComicsPlaysOnEntering()
+    {
+        PlayNewStoryFromMenu();
+        ToStudy(false);
+        var comics = ComicsController.Instance;
+        Assert.Equal("StudyComics", comics.CurrentComics.comicsID);
+        Run("key E");
+        Assert.Equal("1) Read", GameObject.Find("Answer #1/Text").GetComponent<UIText>().text);
+        Assert.Null(Run("click Answer #1"));
+        Assert.Equal("Read", comics.CurrentComics.Cursor);
+        Seconds(1);
+        Run("key E");
+        Seconds(1);
+        Assert.Null(comics.CurrentComics);
+        Assert.True(PlayerProfileController.IsComicsViewed("StudyComics"));
+    }
+
+    // the stranger in the study talks when used: his dialogue's answers are offered, and "Show me what you are"
+    // turns him into the monster he is
+    [Fact]
+    public void StrangerTalksAndShowsWhatHeIs()
+    {
+        PlayNewStoryFromMenu();
+        ToStudy();
+        var stranger = UnityEngine.Object.FindObjectOfType<UnitNPC_Old>();
+        Assert.Null(ComicsController.Instance.CurrentComics);
+        WalkTo(stranger.transform.position, () => Player.triggerIteractiveObjects.Current is UnitNPC_Old, 300);
+        Run("key E");
+        Seconds(1);
+        Assert.Equal("Dialog", GameplayUIManager.Inst.currentActiveelement);
+        var answers = GameObject.Find("GameplayUI/Canvas/Dialog/Window/Answers").GetComponentsInChildren<UIDialogItem>();
+        Assert.Equal(new[] { "1) Show me what you are", "2) I will leave you be" }, answers.Select(a => a.text.text));
+
+        Assert.Null(Run("click AnswerItem(Clone)"));
+        Seconds(1);
+        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        Assert.False(stranger.gameObject.activeSelf);
+        var monster = UnityEngine.Object.FindObjectsOfType<UnitEnemy>().Single(e => e.name.StartsWith("Ghoul") && !e.isDead && ((Vector2)(e.transform.position - stranger.transform.position)).magnitude < 0.5f);
+        Assert.NotNull(monster);
+    }
+
+    static System.Collections.Generic.HashSet<string> HeardWalking(KeyCode key)
+    {
+        var heard = new System.Collections.Generic.HashSet<string>();
+        Input.SetKey(key, true);
+        for (int i = 0; i < 60; i++) { Frames(1); Playing.ForEach(s => heard.Add(s.clip.name)); }
+        Input.SetKey(key, false);
+        return heard;
+    }
+
+    // the study's clock ticks on; steps sound wood on the Entrance's wooden floor, carpet on the study's floor
+    [Fact]
+    public void ClockTicksAndStepsFollowTheFloor()
+    {
+        PlayNewStoryFromMenu();
+        Assert.Contains(HeardWalking(KeyCode.W), name => name.StartsWith("Wood"));
+        ToStudy();
+        Assert.Contains(Playing, s => s.clip.name == "ClockTicking" && s.loop);
+        var heard = HeardWalking(KeyCode.S);
+        Assert.Contains(heard, name => name.StartsWith("Carpet"));
+        Assert.DoesNotContain(heard, name => name.StartsWith("Wood"));
+    }
+
+    // the study's crate breaks under blows: it is gone, its remnants lie in its place and it sounds breaking
+    [Fact]
+    public void CrateBreaks()
+    {
+        PlayNewStoryFromMenu();
+        ToStudy();
+        var crate = UnityEngine.Object.FindObjectOfType<RoomProperty>();
+        Hit(crate, 10);
+        Assert.True(crate.gameObject.activeSelf);
+        Hit(crate, 10);
+        Assert.Contains(Playing, s => s.clip.name == "CrateBreak");
+        Seconds(1);
+        Assert.False(crate.gameObject.activeSelf);
+        var remnants = GameObject.Find(crate.name + "_remnants");
+        Assert.Equal("CrateBroken", remnants.GetComponent<SpriteRenderer>().sprite.name);
+    }
+
+    // two builds of the zone: the study's random decor (stains, paper, rubble, loose pages) and its candle light differ
+    [Fact]
+    public void DecorAndLightsVaryBetweenBuilds()
+    {
+        (string decor, float light) Study()
+        {
+            PlayNewMission();
+            var study = ToStudy();
+            var stains = study.StainsContainer.Cast<Transform>().Select(t => t.name + (t.position - study.transform.position));
+            var sprites = new[] { "Rubble", "Papers" }.Select(n => study.GetComponentsInChildren<SpriteRenderer>().First(r => r.name.StartsWith(n)))
+                .Select(r => r.sprite.name + r.transform.localScale.x);
+            return (string.Join(";", stains.Concat(sprites)), study.GetComponentInChildren<LightFlicker>().GetComponent<UnityEngine.Experimental.Rendering.Universal.Light2D>().intensity);
+        }
+        var first = Study();
+        var second = Study();
+        Assert.NotEqual(first.decor, second.decor);
+        Assert.NotEqual(first.light, second.light);
+    }
 }

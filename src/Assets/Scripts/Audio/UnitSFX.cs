@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// Sounds of a unit (player, enemy, pet) or of an object (trap, bullet), played at its position: its own clips per
 /// SoundClipType (set in the inspector) or clips its callers give. Steps sound after the floor under the unit
-/// (FootstepSettings, with the floor type its FloorSurfaceDetector reports) when there are steps for that floor.
+/// (FootstepSettings, with the floor type its FloorSurfaceDetector reports, else the floor of the player's room or
+/// corridor) when there are steps for that floor.
 /// Looping sounds are returned to be stopped with StopLoopingSound; they all stop when the unit is disabled.
 /// </summary>
 public class UnitSFX : MonoBehaviour
@@ -109,18 +110,26 @@ public class UnitSFX : MonoBehaviour
 
     private AudioClip[] GetFloorSteps()
     {
-        if (footstepSettings == null || footstepSettings.characterFootsteps == null || floorType == FloorType.None)
+        var type = floorType != FloorType.None ? floorType : LocationFloorType();
+        if (footstepSettings == null || footstepSettings.characterFootsteps == null || type == FloorType.None)
         {
             return null;
         }
         foreach (var steps in footstepSettings.characterFootsteps)
         {
-            if (steps.floorType == floorType && steps.stepsSounds != null && steps.stepsSounds.Length > 0)
+            if (steps.floorType == type && steps.stepsSounds != null && steps.stepsSounds.Length > 0)
             {
                 return steps.stepsSounds;
             }
         }
         return null;
+    }
+
+    // no floor object under the unit: the floor of the room or corridor the player is in
+    private static FloorType LocationFloorType()
+    {
+        var location = ZoneManager.Instance != null ? ZoneManager.Instance.actualLocation : null;
+        return location != null ? location.FloorType : FloorType.None;
     }
 
     private AudioSourceObject Play(AudioClip[] clips, PlaybackType playback, Sounds.AudioType audioType, float clipVolume)

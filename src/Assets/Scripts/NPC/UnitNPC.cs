@@ -118,7 +118,7 @@ public class UnitNPC_Old : Unit, IInteractiveItem, IAnswerCallback
 
     public Vector3 position => transform.position;
 
-    public bool isActivate => isCanBeUsed;
+    public bool isActivate => !isCanBeUsed;
 
     #endregion
 

@@ -263,6 +263,7 @@ public class Room : MonoBehaviour, ILocation {
 		GenerateContainers();
 		RecreateEmptyTileMap();
 		ChooseDefaultFloorSprite();
+		SetFloorType();
 		
 		SetObjectContainersActive(false); // Не показываем объекты в комнате, пока не будет построен весь уровень через ZoneManager.OnZoneGenerated. Иначе начинать генерацию объектов комнаты по представлению игрока нельзя.
 
@@ -827,6 +828,20 @@ public class Room : MonoBehaviour, ILocation {
 
 	protected void ChooseDefaultFloorSprite() {
 		conf.roomStyle.RandomizeFloorIndex();
+	}
+
+	// Тип пола комнаты (звук шагов) - по спрайтам пола её стиля в настройках тайлов
+	protected void SetFloorType() {
+		FloorTileSettings = Resources.Load<FloorTileSettings>("Sounds/FloorTileSettings");
+		if (FloorTileSettings == null || conf.roomStyle.floorSprites == null) {
+			return;
+		}
+		foreach (FloorTileMap tileMap in FloorTileSettings.floorTileTypeList) {
+			if (Array.IndexOf(conf.roomStyle.floorSprites, tileMap.sprite) >= 0) {
+				FloorType = tileMap.type;
+				return;
+			}
+		}
 	}
 
 	protected void GenerateContainers() {
