@@ -146,21 +146,24 @@ public class ZoneLifeTests : GameTest
         Assert.Equal("CrateBroken", remnants.GetComponent<SpriteRenderer>().sprite.name);
     }
 
-    // two builds of the zone: the study's random decor (stains, paper, rubble, loose pages) and its candle light differ
+    // two builds of the zone: the random decor (the Entrance's stains and paper, the study's rubble and loose pages) and
+    // the study's candle light differ
     [Fact]
     public void DecorAndLightsVaryBetweenBuilds()
     {
         (string decor, float light) Study()
         {
             PlayNewMission();
+            var entrance = Player.currentRoom;
+            var stains = entrance.StainsContainer.Cast<Transform>().Select(t => t.name + (t.position - entrance.transform.position));
             var study = ToStudy();
-            var stains = study.StainsContainer.Cast<Transform>().Select(t => t.name + (t.position - study.transform.position));
             var sprites = new[] { "Rubble", "Papers" }.Select(n => study.GetComponentsInChildren<SpriteRenderer>().First(r => r.name.StartsWith(n)))
                 .Select(r => r.sprite.name + r.transform.localScale.x);
             return (string.Join(";", stains.Concat(sprites)), study.GetComponentInChildren<LightFlicker>().GetComponent<UnityEngine.Experimental.Rendering.Universal.Light2D>().intensity);
         }
         var first = Study();
         var second = Study();
+        Assert.Contains("Stain", first.decor);
         Assert.NotEqual(first.decor, second.decor);
         Assert.NotEqual(first.light, second.light);
     }
