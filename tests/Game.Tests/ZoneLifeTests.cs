@@ -30,10 +30,10 @@ public class ZoneLifeTests : GameTest
         Assert.Equal("Zone planner 0 (TestZone)", planned.thread);
     }
 
-    // the tracked quest's arrow shows toward the lever, nearer as the player walks to it; it goes when the lever
-    // completes the quest
+    // the tracked quest's arrow shows toward the lever, nearer as the player walks to it; when the lever completes the
+    // quest the arrow leads on to the next quest's diary in the study, and goes when the diary is read
     [Fact]
-    public void QuestArrowLeadsToTheLeverUntilTheQuestIsDone()
+    public void QuestArrowLeadsToEachQuestObjectUntilItsQuestIsDone()
     {
         PlayNewStoryFromMenu();
         var arrow = GameObject.Find("GameplayUI/Canvas/Battle/QuestMarkers/CurrentActiveMarker");
@@ -44,11 +44,20 @@ public class ZoneLifeTests : GameTest
         Frames(1);
         Assert.True(float.Parse(distance.text) < far);
 
-        var lever = UnityEngine.Object.FindObjectOfType<GamePlayEvents.UseRoomObjectEventTrigger>();
+        var lever = ZoneManager.Instance.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
         WalkTo(lever.transform.position, () => Player.triggerIteractiveObjects.Current != null, 120);
         Run("key E");
         Frames(1);
         Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
+        Assert.True(arrow.activeInHierarchy);
+        Assert.NotEqual("", distance.text);
+
+        var diary = ToStudy().GetComponentInChildren<QuestMarker>();
+        Assert.Equal("ReadTheDiary", diary.QuestName);
+        WalkTo(diary.transform.position, () => Player.triggerIteractiveObjects.Current != null, 300);
+        Run("key E");
+        Frames(1);
+        Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "ReadTheDiary"));
         Assert.False(arrow.activeInHierarchy);
     }
 
