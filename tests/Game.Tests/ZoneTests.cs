@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using ZoneGeneration;
 using Xunit;
 
-// Zone jobs, played from the start: new story -> the test zone (Entrance, 1-2 Halls with a Ghoul, Exit).
+// Zone jobs, played from the start: new story -> the test zone (Entrance, the Hall with a Ghoul, the Study, Exit).
 public class ZoneTests : GameTest
 {
     static ZoneManager Zm => ZoneManager.Instance;
