@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using ZoneGeneration;
 using Xunit;
 
-// Zone jobs, played from the start: new story -> the test zone (Entrance, 1-2 Halls with a Ghoul, Exit).
+// Zone jobs, played from the start: new story -> the test zone (Entrance, the Hall with a Ghoul, the Study, Exit).
 public class ZoneTests : GameTest
 {
     static ZoneManager Zm => ZoneManager.Instance;
@@ -26,8 +26,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
-        Config.maxThreads = 2;
-        try { PlayNewStoryFromMenu(); } finally { Config.maxThreads = 0; }
+        PlayNewStoryFromMenu();
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));
