@@ -71,7 +71,7 @@ public class ZoneLifeTests : GameTest
         return study;
     }
 
-    static System.Collections.Generic.List<AudioSource> Playing => SoundManager.Instance.GetPlayingSounds().ConvertAll(s => s.GetComponent<AudioSource>());
+    static System.Collections.Generic.List<AudioSource> Playing => new System.Collections.Generic.List<AudioSource>(UnityEngine.Object.FindObjectsOfType<AudioSource>()).FindAll(s => s.isPlaying);
 
     // entering the study plays its comics: paged on, "Read" chosen, its page follows, the last page closes it
     [Fact]
