@@ -77,7 +77,7 @@ public abstract class GameTest : IDisposable
         Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
     }
 
-    // New story and Start game clicked in the main menu: the mission's zone (the test zone) loads behind the loading screen
+    // New story and Start game clicked in the main menu: the story's first zone (the prologue) loads behind the loading screen
     protected static void ClickNewStory()
     {
         ToMainMenu();
@@ -92,7 +92,7 @@ public abstract class GameTest : IDisposable
         CloseLoadingScreen();
     }
 
-    // the main menu loaded, then a new mission in its start zone (the test zone) started with the default profile
+    // the main menu loaded, then a new mission in the test zone started with the default profile
     // playing the character, changed by profileSetup
     protected static void StartNewMission(CharacterType character = CharacterType.MummyPrologue, Action<PlayerProfileData> profileSetup = null)
     {
@@ -100,7 +100,7 @@ public abstract class GameTest : IDisposable
         var profile = PlayerProfileData.GetDefault();
         if (character != CharacterType.MummyPrologue) profile.characters.Add(CharacterSaveData.GetDefault(character));
         profile.profileSettings.characterSelected = character;
-        profile.mission = new PlayerProfileMission(new ZoneList(UIMainMenuManager.Inst.startZone));
+        profile.mission = new PlayerProfileMission(new ZoneList(new ZoneConfigResource { name = "TestZone", path = "Zones/TestZone/TestZone" }));
         profileSetup?.Invoke(profile);
         MissionController.StartNewMission(profile);
     }

@@ -117,7 +117,7 @@ public class InputSoundTests : GameTest
     [Fact]
     public void ZoneSongStepsOnWoodAndScreenSound()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var song = Playing.Find(s => s.loop);
         Assert.Equal("Theme", song.clip.name);
         Assert.Equal(0.5f, song.volume, 3);

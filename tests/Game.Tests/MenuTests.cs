@@ -42,7 +42,7 @@ public class MenuTests : GameTest
         Assert.NotNull(Object.FindObjectOfType<UILoadingScreen>());
         var settings = PlayerProfileController.Profile.profileSettings;
         Assert.Equal(("Randolph", GameDifficultyType.Hard), (settings.profileName, settings.gameDifficultyType));
-        Assert.Equal("TestZone", MissionController.currentMission.zoneList.CurrentZone.name);
+        Assert.Equal("Prologue", MissionController.currentMission.zoneList.CurrentZone.name);
     }
 
     // U1: Exit asks first; No goes back to the menu, Yes fades out and quits.

@@ -17,7 +17,7 @@ public class QuestTests : GameTest
     [Fact]
     public void TheTestZoneLeadsThroughTheMainStory()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
         Assert.True(PPC.IsEventActive("MainStory", "FindTheArchive"));
         Assert.Equal("FindTheArchive", PPC.Profile.trackedQuest.name);

@@ -27,7 +27,7 @@ public class ZoneTests : GameTest
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
         Config.maxThreads = 2;
-        try { PlayNewStoryFromMenu(); } finally { Config.maxThreads = 0; }
+        try { PlayNewMission(); } finally { Config.maxThreads = 0; }
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));
@@ -40,7 +40,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void ZoneIsBuiltWithRoomsDoorsAndCorridors()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var state = ZoneGenerationManager.Instance.curZoneState;
         Assert.All(state.rooms, r =>
         {
@@ -66,7 +66,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void SpellLockedDoorOpensWhenTheMonsterDies()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var hall = ToHall();
         Seconds(1);
         var door = hall.Doors[0];
@@ -98,7 +98,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void PlayerUsesTheLever()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var lever = Zm.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
         Hold(KeyCode.A, 0.65f);
         Frames(1);
