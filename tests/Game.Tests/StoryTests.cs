@@ -2,7 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The story as a player plays it: the prologue Mummy walks the first zone out to the save room.
+// The story as a player plays it: the prologue Mummy walks the first zone out to the save room; in co-op every
+// investigator plays with his ability and dodges.
 public class StoryTests : GameTest
 {
     // a new story from the menu: the Mummy stands up in the prologue's first room, walks (WASD) through the doors
@@ -28,5 +29,34 @@ public class StoryTests : GameTest
         CloseLoadingScreen();
         Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
         Assert.Equal("Ship", Player.currentRoom.RoomName);
+    }
+
+    // each investigator picked on the multiplayer screen starts the created game's zone as his own class; the dodge
+    // key (left Shift) rolls him a few units, and his ability key (Space) spends his energy on it
+    [Fact]
+    public void EachCoopInvestigatorUsesHisAbilityAndDodges()
+    {
+        var names = new SelectableCharacterList().Select(c => c.type.ToString()).ToArray();
+        for (int i = 0; i < names.Length; i++)
+        {
+            if (i > 0) Restart();
+            ToLobby();
+            Run("click Character");
+            Assert.Null(Run($"click Item {i}: {names[i]}"));
+            Run("click Play");
+            CreateCoopGame();
+            var player = Player;
+            Assert.Equal(names[i], player.charType.ToString());
+
+            var start = player.transform.position;
+            Press(KeyCode.LeftShift);
+            Seconds(0.5f);
+            Assert.True(Vector3.Distance(start, player.transform.position) > 2, names[i] + " rolled to " + player.transform.position);
+
+            float energy = player.playerStatsManager.energy.Value;
+            Press(KeyCode.Space);
+            Seconds(0.5f);
+            Assert.True(player.playerStatsManager.energy.Value < energy - 10, names[i] + " spent no energy");
+        }
     }
 }

@@ -50,6 +50,7 @@ public class AlienistPC : UnitPlayer
 
         FaceDirection = Direction8.DownRight;
         AddStatesToDic(idleState, moveState, meleeState, deathState);
+        AddDodgeState(idleState, moveState);
         ChangeState(idleState);
 
         rangedWeapon.OnReloadStart += ReloadStart;

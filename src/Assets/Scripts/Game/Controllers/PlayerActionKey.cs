@@ -22,6 +22,7 @@ public class PlayerActionKey : PlayerActionSet
     public PlayerAction spell1;
     public PlayerAction spell2;
     public PlayerAction spell3;
+    public PlayerAction dodge;
     public PlayerAction belt1;
     public PlayerAction belt2;
     public PlayerAction belt3;
@@ -86,6 +87,7 @@ public class PlayerActionKey : PlayerActionSet
         spell1 = CreatePlayerAction(InputActionType.Ability1.ToString());
         spell2 = CreatePlayerAction(InputActionType.Ability2.ToString());
         spell3 = CreatePlayerAction(InputActionType.Ability3.ToString());
+        dodge = CreatePlayerAction(InputActionType.Dodge.ToString());
 
         belt1 = CreatePlayerAction(InputActionType.Belt1.ToString());
         belt2 = CreatePlayerAction(InputActionType.Belt2.ToString());
@@ -128,6 +130,7 @@ public class PlayerActionKey : PlayerActionSet
         spell1.AddDefaultBinding(Key.Q);
         spell2.AddDefaultBinding(Key.Space);
         spell3.AddDefaultBinding(Mouse.RightButton);
+        dodge.AddDefaultBinding(Key.LeftShift);
 
         belt1.AddDefaultBinding(Key.Key1);
         belt2.AddDefaultBinding(Key.Key2);
@@ -176,6 +179,7 @@ public class PlayerActionKey : PlayerActionSet
         spell1.AddDefaultBinding(InputControlType.LeftTrigger);
         spell2.AddDefaultBinding(InputControlType.RightTrigger);
         spell3.AddDefaultBinding(InputControlType.LeftBumper);
+        dodge.AddDefaultBinding(InputControlType.RightStickButton);
         belt1.AddDefaultBinding(InputControlType.DPadUp);
         belt2.AddDefaultBinding(InputControlType.DPadRight);
         belt3.AddDefaultBinding(InputControlType.DPadDown);

@@ -170,6 +170,8 @@ public class UnitStateInput
             result.spell = 1;
         else if (input.spell3.WasPressed)
             result.spell = 2;
+        else if (input.dodge.WasPressed)
+            result.spell = UnitPlayer.DodgeSpell;
 
         if (input.belt1.WasPressed)
             result.useBelt = 0;

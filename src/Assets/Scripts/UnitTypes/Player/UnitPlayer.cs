@@ -8,7 +8,7 @@ using UI;
 using UI.Map;
 using UnityEngine;
 
-public class UnitPlayer : Unit, IChangeState, IHitPosition {
+public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 
 	public delegate void OnCollision(Collision collider);
 	public delegate void OnTrigger(Collider collider);
@@ -88,6 +88,8 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
 	public float hitSfxDelay = 3f;
 	[Tooltip("Звук переката")]
 	public AudioClip[] flipSound;
+	[Tooltip("Слот кувырка (клавиша кувырка)")]
+	public int dodgeSlot = DodgeSpell;
 	[Tooltip("Звук воскрешения")]
 	public AudioClip[] resurrectSound;
 	[Tooltip("Звуки безумия (в порядке увеличения частоты сердечных сокращений)")]
@@ -108,6 +110,8 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
 	protected UnitState deathState;
 
 	public UnitStateInput input = new UnitStateInput();
+	// номер «заклинания» клавиши кувырка (после трёх клавиш способностей; у неё нет иконки на панели заклинаний)
+	public const int DodgeSpell = 3;
 	public static bool debugInvulnerability = false;
 
 	[HideInInspector] public Direction8 lastAttackDirection;
@@ -840,6 +844,26 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition {
     public void InvokeOnRollEndEvents() {
         OnRollEnd?.Invoke();
     }
+
+	// кувырок (SpellFlipPlayer) на клавише кувырка, по характеристикам уклонения игрока: из данных состояний и обратно
+	protected void AddDodgeState(params UnitState[] states) {
+		var dodgeState = new SpellFlipPlayer(this, this, null) { SpellIndex = dodgeSlot };
+		foreach (var state in states) {
+			state.AddLinks(dodgeState);
+		}
+		dodgeState.AddLinks(states);
+		AddStatesToDic(dodgeState);
+	}
+
+	float IFlipProps.DistanceFlip {
+		get => playerStatsManager.dodgeDistance.Value;
+		set => playerStatsManager.SetStatValue(UnitStat.DodgeDistance, value);
+	}
+	float IFlipProps.SpeedFleep {
+		get => playerStatsManager.dodgeSpeed.Value;
+		set => playerStatsManager.SetStatValue(UnitStat.DodgeSpeed, value);
+	}
+	float IFlipProps.minTimeFlip { get; set; }
 
     public void ShowParasitesEscapingOnDeath(Action callback) {
 		PlayerManager pm = PlayerManager.Inst;

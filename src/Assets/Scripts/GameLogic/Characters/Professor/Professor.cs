@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The Professor: shoots, strikes in melee and summons an allied creature (a pet) that fights for him
 /// for its time to live; a new one can be summoned when the previous one died and the cooldown passed.
+/// The Detective is this class with no pet: he throws a grenade instead.
 /// </summary>
 public class Professor : UnitPlayer
 {
@@ -23,6 +24,16 @@ public class Professor : UnitPlayer
 	[Tooltip("Расстояние появления питомца от профессора, юнитов")]
 	public float petSpawnDistance = 1.5f;
 
+	[Header("Бросок гранаты")]
+	[Tooltip("Слот заклинания")]
+	public int throwSlot = 1;
+	[Tooltip("Дальность броска, юнитов")]
+	public float throwRange = 6f;
+	[Tooltip("Стоимость, единиц энергии")]
+	public float throwEnergyCost = 15f;
+	[Tooltip("Бросаемая граната")]
+	public GameObject throwPrefab;
+
 	[Space(15)]
 	public string _currentStateName;
 
@@ -33,6 +44,7 @@ public class Professor : UnitPlayer
 
 	private UnitState moveState;
 	private UnitState meleeState;
+	private ThrowState throwState;
 
 	public override bool CanSwapWeapons
 	{
@@ -46,16 +58,21 @@ public class Professor : UnitPlayer
 		idleState = new IdlePlayer(this);
 		moveState = new MovePlayer(this);
 		meleeState = new SpellMeleePlayer(this);
+		throwState = new ThrowState(this, throwRange, throwEnergyCost);
+		throwState.throwPrefab = throwPrefab;
 		deathState = new DiePlayer(this);
 
-		idleState.AddLinks(meleeState, moveState);
-		moveState.AddLinks(meleeState, idleState);
-		meleeState.AddLinks(meleeState, moveState, idleState);
+		idleState.AddLinks(meleeState, throwState, moveState);
+		moveState.AddLinks(meleeState, throwState, idleState);
+		meleeState.AddLinks(meleeState, throwState, moveState, idleState);
+		throwState.AddLinks(meleeState, moveState, idleState);
 
 		((ISpellIndex)meleeState).SpellIndex = meleeSlot;
+		throwState.SpellIndex = throwSlot;
 
 		FaceDirection = Direction8.DownRight;
-		AddStatesToDic(idleState, moveState, meleeState, deathState);
+		AddStatesToDic(idleState, moveState, meleeState, throwState, deathState);
+		AddDodgeState(idleState, moveState);
 		ChangeState(idleState);
 
 		if (rangedWeapon != null)

@@ -89,6 +89,7 @@ public class Witch : UnitPlayer
 
 		FaceDirection = Direction8.DownRight;
 		AddStatesToDic(idleState, moveState, meleeState, teleportState, throwState, deathState);
+		AddDodgeState(idleState, moveState);
 		ChangeState(idleState);
 
 		if (rangedWeapon != null)

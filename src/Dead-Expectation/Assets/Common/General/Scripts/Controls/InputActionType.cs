@@ -33,5 +33,6 @@ public enum InputActionType
     Mouse2,
     MouseScroll,
     Legend,
-    HighlightPickable
+    HighlightPickable,
+    Dodge
 }

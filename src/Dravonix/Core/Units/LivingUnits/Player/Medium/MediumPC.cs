@@ -96,6 +96,7 @@ public class MediumPC : UnitPlayer
 
 		FaceDirection = Direction8.DownRight;
 		AddStatesToDic(idleState, moveState, meleeState, summonState, deathState);
+		AddDodgeState(idleState, moveState);
 		ChangeState(idleState);
 
 		rangedWeapon.OnReloadStart += ReloadStart;

@@ -69,7 +69,10 @@ public class SpellFlipPlayer : UnitState, ISpellIndex
         player.SetInvulnerability(true);
         player.SetAnimationMainState(AnimationStateName.Roll);
         player.InvokeOnRollBeginEvents();
-        player.InvokeSpellStartedEvents(SpellIndex, totalTime + Cooldown);
+        if (SpellIndex != UnitPlayer.DodgeSpell) // the dodge key has no spell icon
+        {
+            player.InvokeSpellStartedEvents(SpellIndex, totalTime + Cooldown);
+        }
 
         if (flipShadow != null)
         {
