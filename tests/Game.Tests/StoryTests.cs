@@ -59,4 +59,23 @@ public class StoryTests : GameTest
             Assert.True(player.playerStatsManager.energy.Value < energy - 10, names[i] + " spent no energy");
         }
     }
+
+    // the roll shields the investigator from harm while it lasts; the next one waits for the dodge cooldown
+    [Fact]
+    public void RollShieldsAndWaitsForItsCooldown()
+    {
+        var player = PlayNewMission(CharacterType.Professor);
+        float health = player.playerStatsManager.health.Value;
+        Press(KeyCode.LeftShift);
+        Assert.IsType<SpellFlipPlayer>(player.currentState);
+        Hit(player, 10);
+        Frames(2);
+        Assert.Equal(health, player.playerStatsManager.health.Value);
+        Seconds(0.4f);
+        Press(KeyCode.LeftShift);
+        Assert.IsNotType<SpellFlipPlayer>(player.currentState);
+        Seconds(1);
+        Press(KeyCode.LeftShift);
+        Assert.IsType<SpellFlipPlayer>(player.currentState);
+    }
 }
