@@ -78,4 +78,22 @@ public class StoryTests : GameTest
         Press(KeyCode.LeftShift);
         Assert.IsType<SpellFlipPlayer>(player.currentState);
     }
+
+    // the Detective's grenades are the items of his special slot: a throw spends one; with none left, none is thrown
+    [Fact]
+    public void DetectiveThrowsHisGrenadesUntilNoneIsLeft()
+    {
+        var detective = PlayNewMission(CharacterType.Detective);
+        var grenades = detective.inventory.Equip.SpecialSlot;
+        Assert.Equal(("Grenade", 5), (grenades.Item.data.name, grenades.Item.amount));
+        Press(KeyCode.Space);
+        Seconds(1);
+        Assert.Equal(4, grenades.Item.amount);
+
+        grenades.RemoveItemInSlot();
+        float energy = detective.playerStatsManager.energy.Value;
+        Press(KeyCode.Space);
+        Seconds(1);
+        Assert.True(detective.playerStatsManager.energy.Value >= energy);
+    }
 }

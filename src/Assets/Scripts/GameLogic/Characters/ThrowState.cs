@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The player throws an object (a grenade, a trap: an IThrowable prefab) toward the aim, at most throwRange away,
-/// for energyCost energy. The object leaves the hand on the animation event throwTrigger (or at the end of the
-/// throw animation). In aim mode the player aims while the spell key is held and throws when it is released.
+/// for energyCost energy and one item of his special slot (the grenades, bones or traps he carries). The object
+/// leaves the hand on the animation event throwTrigger (or at the end of the throw animation). In aim mode the player
+/// aims while the spell key is held and throws when it is released.
 /// </summary>
 public class ThrowState : UnitState, ISpellIndex
 {
@@ -50,6 +51,12 @@ public class ThrowState : UnitState, ISpellIndex
             if (player.playerStatsManager.energy.Value < energyCost)
             {
                 LowEnergyMessage.Send();
+                return false;
+            }
+
+            if (!player.inventory.Equip.SpecialSlot.IsBusy)
+            {
+                GameUIMessages.TryDisplayTextInQueue(118, Color.white);
                 return false;
             }
 
@@ -143,6 +150,7 @@ public class ThrowState : UnitState, ISpellIndex
         thrown = true;
 
         player.playerStatsManager.AddStatValue(UnitStat.Energy, -energyCost);
+        player.inventory.Equip.SpecialSlot.RemoveOneItemInSlot();
         player.InvokeSpellStartedEvents(SpellIndex, 0f);
 
         Vector3 aim = player.input.attackVector;
