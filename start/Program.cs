@@ -69,9 +69,10 @@ public static class Program
     public static void RegisterScenes()
     {
         System.Reflection.Assembly.Load("Game");
-        // layer collision matrix: a room's floor collider is for raycasts and the nav mesh only; nothing collides with it
-        int floor = LayerMask.NameToLayer("FloorCollider");
-        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(floor, layer);
+        // layer collision matrix: a room's floor collider is for raycasts and the nav mesh, and for thrown (ballistic)
+        // objects to land on; nothing else collides with it
+        int floor = LayerMask.NameToLayer("FloorCollider"), ballistic = LayerMask.NameToLayer("BallisticBullets");
+        for (int layer = 0; layer < 32; layer++) Physics.IgnoreLayerCollision(floor, layer, layer != ballistic);
         SceneManager.RegisterSceneBuilder("MainMenu", () => Build(MainMenuScene));
         SceneManager.RegisterSceneBuilder("Gameplay", () => Build(GameplayScene));
     }
