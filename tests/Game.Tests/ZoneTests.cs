@@ -26,7 +26,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));
@@ -39,7 +39,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void ZoneIsBuiltWithRoomsDoorsAndCorridors()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var state = ZoneGenerationManager.Instance.curZoneState;
         Assert.All(state.rooms, r =>
         {
@@ -65,7 +65,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void SpellLockedDoorOpensWhenTheMonsterDies()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var hall = ToHall();
         Seconds(1);
         var door = hall.Doors[0];
