@@ -14,6 +14,9 @@ public class ExitTests : GameTest
         ZoneManager.Instance.JumpToRoom(exit);
         Seconds(1.5f); // the portal opens
         var portal = exit.GetComponentInChildren<PortalExit>().GetComponent<UnityEngine.BoxCollider>().bounds.center;
+        var lift = exit.GetComponentInChildren<TestLift>().transform.position;
+        Player.transform.position = portal + (portal - lift).normalized; // beside the portal, away from the room's lift
+        Frames(1);
         WalkTo(portal, () => !Player.Renderer.enabled, 300);
         Assert.False(Player.Renderer.enabled);
         Seconds(1.5f);

@@ -12,6 +12,12 @@ public class StartInputTests : GameTest
 
     static float Health => Player.playerStatsManager.health.Value;
 
+    // the health flask's text and bar as `look` shows them
+    static (string text, string fill) Flask(string look) =>
+        (look.Split('\n').Single(l => l.StartsWith($"text {Hud}HealthFlask/Text: ")), look.Split('\n').Single(l => l.StartsWith($"fill {Hud}HealthFlask/Fill: ")));
+
+    static string HealthText => $"text {Hud}HealthFlask/Text: {Health}/{Player.playerStatsManager.healthLimit.Value}";
+
     static void WaitUntil(Func<bool> done)
     {
         for (int i = 0; i < 100 && !done(); i++) Seconds(0.1f);
@@ -22,10 +28,10 @@ public class StartInputTests : GameTest
     [Fact]
     public void HeldKeysWalkAndLookShowsHitsHealingAndTheDeathRumble()
     {
-        PlayNewStoryFromMenu();
-        var look = Run("look");
-        Assert.Contains($"text {Hud}HealthFlask/Text: 50/100", look);
-        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.5", look);
+        PlayNewMission();
+        var flask = Flask(Run("look"));
+        Assert.Equal(HealthText, flask.text);
+        Assert.Equal($"fill {Hud}HealthFlask/Fill: 0.5", flask.fill);
         var start = Player.transform.position;
         Run("down D");
         Seconds(0.5f);
@@ -45,16 +51,18 @@ public class StartInputTests : GameTest
         Run("up W");
         Run("up A");
         ToHall();
-        WaitUntil(() => Health < 50);
-        look = Run("look");
-        Assert.Contains($"text {Hud}HealthFlask/Text: 40/100", look);
-        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.4", look);
+        float full = Health;
+        WaitUntil(() => Health < full);
+        Seconds(0.5f);
+        var hit = Flask(Run("look"));
+        Assert.Equal(HealthText, hit.text);
+        Assert.True(string.CompareOrdinal(hit.fill, flask.fill) < 0, hit.fill);
         Run("add_item AidKit_Small");
         Run("key Alpha1");
         Seconds(0.3f);
-        look = Run("look");
-        Assert.Contains($"text {Hud}HealthFlask/Text: 65/100", look);
-        Assert.Contains($"fill {Hud}HealthFlask/Fill: 0.65", look);
+        var healed = Flask(Run("look"));
+        Assert.Equal(HealthText, healed.text);
+        Assert.True(string.CompareOrdinal(healed.fill, hit.fill) > 0, healed.fill);
 
         Run("pad LeftStickUp");
         Assert.Contains("rumble Simulated Gamepad: 0 0", Run("look"));

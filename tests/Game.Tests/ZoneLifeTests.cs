@@ -25,7 +25,7 @@ public class ZoneLifeTests : GameTest
         var console = System.Console.Out;
         var log = new ThreadsOfLines();
         System.Console.SetOut(log);
-        try { PlayNewStoryFromMenu(); } finally { System.Console.SetOut(console); }
+        try { PlayNewMission(); } finally { System.Console.SetOut(console); }
         var planned = log.lines.First(l => l.line.StartsWith("Planned room count"));
         Assert.Equal("Zone planner 0 (TestZone)", planned.thread);
     }
@@ -35,7 +35,7 @@ public class ZoneLifeTests : GameTest
     [Fact]
     public void QuestArrowLeadsToEachQuestObjectUntilItsQuestIsDone()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var arrow = GameObject.Find("GameplayUI/Canvas/Battle/QuestMarkers/CurrentActiveMarker");
         var distance = arrow.transform.Find("Distance").GetComponent<UIText>();
         Assert.True(arrow.activeInHierarchy);
@@ -77,7 +77,7 @@ public class ZoneLifeTests : GameTest
     [Fact]
     public void StudyComicsPlaysOnEntering()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         ToStudy(false);
         var comics = ComicsController.Instance;
         Assert.Equal("StudyComics", comics.CurrentComics.comicsID);
@@ -97,7 +97,7 @@ public class ZoneLifeTests : GameTest
     [Fact]
     public void StrangerTalksAndShowsWhatHeIs()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         ToStudy();
         var stranger = UnityEngine.Object.FindObjectOfType<UnitNPC_Old>();
         Assert.Null(ComicsController.Instance.CurrentComics);
@@ -129,7 +129,7 @@ public class ZoneLifeTests : GameTest
     [Fact]
     public void ClockTicksAndStepsFollowTheFloor()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         Assert.Contains(HeardWalking(KeyCode.W), name => name.StartsWith("Wood"));
         ToStudy();
         Assert.Contains(Playing, s => s.clip.name == "ClockTicking" && s.loop);
@@ -142,7 +142,7 @@ public class ZoneLifeTests : GameTest
     [Fact]
     public void CrateBreaks()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         ToStudy();
         var crate = UnityEngine.Object.FindObjectOfType<RoomProperty>();
         Hit(crate, 10);

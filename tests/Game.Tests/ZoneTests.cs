@@ -97,7 +97,7 @@ public class ZoneTests : GameTest
     [Fact]
     public void MapShowsVisitedRoomsThenAllRooms()
     {
-        PlayNewStoryFromMenu();
+        PlayNewMission();
         var contents = GameObject.Find("GameplayUI/Canvas/Battle/MicroMap/Viewport/Contents").transform;
         bool[] Shown(string part) => contents.Find(part).Cast<Transform>().Select(t => t.gameObject.activeSelf).ToArray();
         int n = Zm.roomCatalog.Length;

@@ -92,6 +92,7 @@ namespace Localization
 				case "HighlightPickable": return 730;
 				case "WorldMap": return 1218;
 				case "Quests": return 1219;
+				case "Dodge": return 1272;
 			}
 			DebugHelper.Red($"Id not found for action: {actionName}. Corresponding key name is: {keyName}");
 			return 1;

@@ -18,7 +18,9 @@ public class UIDescriptionInputPanel : MonoBehaviour
         {
             if (_instance == null)
             {
-                _instance = FindObjectOfType<UIDescriptionInputPanel>();
+                // a scene being unloaded may destroy the panel before the widgets that still hide their keys in it
+                var found = FindObjectOfType<UIDescriptionInputPanel>();
+                if (found != null) _instance = found;
             }
             return _instance;
         }
@@ -47,14 +49,6 @@ public class UIDescriptionInputPanel : MonoBehaviour
     void Awake()
     {
         _instance = this;
-    }
-
-    void OnDestroy()
-    {
-        if (_instance == this)
-        {
-            _instance = null;
-        }
     }
 
     public void ShowDescriptionsKey(DesciptionKey[] keys)
