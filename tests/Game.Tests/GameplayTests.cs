@@ -34,7 +34,7 @@ public class GameplayTests : GameTest
         Assert.False(hall.IsComplete);
         Assert.All(hall.GetComponentsInChildren<Door>(), d => Assert.Equal(DoorState.MagicallyClosed, d.state));
 
-        Hit(hall.enemyList.Single(), 1000, DamageMethod.Ranged);
+        foreach (var enemy in hall.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1);
         Assert.True(hall.IsComplete);
         Assert.DoesNotContain(hall.GetComponentsInChildren<Door>(), d => d.state == DoorState.MagicallyClosed);
@@ -47,7 +47,7 @@ public class GameplayTests : GameTest
     {
         PlayNewMission();
         WalkThroughDoor();
-        Hit(Player.currentRoom.enemyList.Single(), 1000, DamageMethod.Ranged);
+        foreach (var enemy in Player.currentRoom.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1);
         int seed = ZoneGeneration.ZoneGenerationManager.Instance.CurrentSeed;
         var place = Player.transform.position;
@@ -120,8 +120,8 @@ public class GameplayTests : GameTest
         Assert.Equal("failed", Run("gachivement_set key"));
         Assert.Equal("successful", Run("gachivement_set key,value"));
         Assert.Equal("result :value", Run("gachivement_get key"));
-        Assert.Equal("enemies: \nGhoul \n", Run("show_enemies_list"));
-        Assert.Equal("enemies: \nGhoul \nGhoul \n", Run("reroll_enemies_list"));
+        Assert.Equal("enemies: \nGhoul \nCultist \n", Run("show_enemies_list"));
+        Assert.Equal("enemies: \nGhoul \nCultist \n", Run("reroll_enemies_list"));
         Assert.Equal("Unknown command: fly", Run("fly"));
         Assert.Equal("exit successful", Run("exit_game"));
         Assert.True(EngineLoop.QuitRequested);

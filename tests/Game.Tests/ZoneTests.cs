@@ -76,8 +76,7 @@ public class ZoneTests : GameTest
         StepInto(door);
         Assert.Same(hall, Player.currentRoom);
 
-        var monster = hall.enemyList[0];
-        Hit(monster, 1000, DamageMethod.Ranged);
+        foreach (var monster in hall.enemyList.ToArray()) Hit(monster, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
         Assert.False(door.spell.gameObject.activeSelf);
         Player.transform.position = hall.transform.position;

@@ -240,6 +240,7 @@ public class ZoneGenerationManager : MonoBehaviour {
 
 	public void GenerateZoneMonsterList () {
 		ZoneMonstersList[] zonePossibleMonsters = ZoneManager.Instance.ZoneConfig.zoneConfig.zonePossibleMonsters;
+		possibleEnemies.Clear();
 		if ( zonePossibleMonsters == null || zonePossibleMonsters.Length == 0 ) {
 			return;
 		}
