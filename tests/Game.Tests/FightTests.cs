@@ -28,4 +28,49 @@ public class FightTests : GameTest
         Seconds(1);
         Assert.Same(door.ConnectedRoom, Player.currentRoom);
     }
+
+    static float Health => Player.playerStatsManager.health.Value;
+
+    // the player in the Hall with its monsters dead, at its middle
+    static Room ToClearedHall()
+    {
+        var hall = ToHall();
+        foreach (var enemy in hall.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
+        Seconds(1.5f);
+        Player.transform.position = hall.transform.position;
+        Frames(2);
+        return hall;
+    }
+
+    static void WalkOnto(Component trap) => WalkTo(trap.transform.position, () => Vector2.Distance(Player.transform.position, trap.transform.position) < 0.2f, 600);
+
+    // B6: the Hall's needle trap and fire trap hurt the player who steps on them
+    [Fact]
+    public void TwoTrapKindsHurtThePlayer()
+    {
+        PlayNewMission(CharacterType.Professor);
+        var hall = ToClearedHall();
+        float health = Health;
+        WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
+        Frames(2);
+        Assert.Equal(health - 15, Health);
+        WalkOnto(hall.GetComponentInChildren<FireTrap>());
+        Frames(2);
+        Assert.True(Health < health - 15, "health " + Health);
+    }
+
+    // E1: the needle trap slows the player for three seconds, then his speed comes back
+    [Fact]
+    public void TimedEffectChangesSpeedThenEnds()
+    {
+        PlayNewMission(CharacterType.Professor);
+        var hall = ToClearedHall();
+        var speed = Player.playerStatsManager.movementSpeed;
+        float normal = speed.Value;
+        WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
+        Frames(2);
+        Assert.Equal(normal - 2, speed.Value);
+        Seconds(3.5f);
+        Assert.Equal(normal, speed.Value);
+    }
 }
