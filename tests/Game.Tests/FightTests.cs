@@ -73,4 +73,23 @@ public class FightTests : GameTest
         Seconds(3.5f);
         Assert.Equal(normal, speed.Value);
     }
+
+    // C6: the altar's curse lowers the health limit, and the player still bears it in the next zone (the save room)
+    [Fact]
+    public void AltarCurseIsKeptInTheNextZone()
+    {
+        var player = PlayNewMission(CharacterType.Professor);
+        float limit = player.playerStatsManager.healthLimit.Value;
+        var altar = Object.FindObjectOfType<Altar>();
+        WalkTo(altar.transform.position, () => Vector2.Distance(Player.transform.position, altar.transform.position) <= 0.2f, 300);
+        Press("E");
+        Frames(2);
+        Assert.Equal(limit - 25, player.playerStatsManager.healthLimit.Value);
+
+        Assert.Equal("", Run("zone_completed"));
+        CloseLoadingScreen();
+        Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
+        Assert.True(Player.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
+        Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
+    }
 }

@@ -997,6 +997,10 @@ public class ZoneManager : MonoBehaviour
                     ItemActionManager.TryAddItem(item);
             }
         var pl = PlayerManager.instancePlayer;
+        var globalState = MissionController.currentMission?.zoneList.globalState;
+        if (globalState?.currentGlobalEffects != null)
+            foreach (var globalEffect in globalState.currentGlobalEffects)
+                pl.GetEffectManager().SetEffect(globalEffect.GetCopy());
         pl.UpdateEffectsManager();
 
         pl.playerStatsManager.SetMainStatsValuesFromProfile();
