@@ -92,4 +92,29 @@ public class FightTests : GameTest
         Assert.True(Player.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
         Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
+
+    static void ClearRoom(string name)
+    {
+        var room = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == name);
+        ZoneManager.Instance.JumpToRoom(room);
+        Seconds(3); // the co-op game hands the room's monsters to their owner
+        foreach (var enemy in room.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
+        Seconds(1.5f);
+        Assert.True(room.IsComplete);
+    }
+
+    // K1: in a co-op game, clearing the Hall wins nothing; clearing the co-op zone's last room shows the multiplayer
+    // win screen
+    [Fact]
+    public void LastCoopRoomClearedShowsTheMultiplayerWin()
+    {
+        ToLobby();
+        Assert.Null(Run("click Play"));
+        CreateCoopGame();
+        Assert.Equal("CoopZone", MissionController.currentMission.zoneList.CurrentZone.name);
+        ClearRoom("Hall");
+        Assert.NotEqual(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
+        ClearRoom("CoopExit");
+        Assert.Equal(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
+    }
 }
