@@ -29,6 +29,66 @@ public class FightTests : GameTest
         Assert.Same(door.ConnectedRoom, Player.currentRoom);
     }
 
+    // runs frames until the condition holds (at most some seconds); tells whether it held
+    static bool Until(System.Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++) Frames(1);
+        return condition();
+    }
+
+    // the player aims the mouse at the enemy and shoots until it dies (a few shots, a reload)
+    static void ShootDead(UnitEnemy enemy)
+    {
+        for (int i = 0; i < 30 && !enemy.isDead; i++)
+        {
+            Input.SetMousePosition(Camera.main.WorldToScreenPoint(enemy.transform.position + Vector3.up * 0.5f));
+            Hold(KeyCode.Mouse0, 0.1f);
+            Seconds(0.4f);
+        }
+    }
+
+    // B4: the Hall's Ghoul notices the player, chases and strikes him; its Cultist takes a place and shoots at him;
+    // both die to his shots
+    [Fact]
+    public void TwoEnemyKindsFightThroughTheirStatesAndDieToShots()
+    {
+        PlayNewMission(CharacterType.Professor);
+        var hall = ToHall();
+        var ghoul = hall.enemyList.OfType<CommonMeleeEnemy>().Single();
+        var cultist = hall.enemyList.OfType<CommonRangedEnemy>().Single();
+        Assert.IsType<CommonIdleState>(ghoul.currentState);
+        Assert.IsType<CommonIdleState>(cultist.currentState);
+        float health = Health;
+        Assert.True(Until(() => ghoul.currentState is CommonMeleeChase, 1));
+        Assert.True(Until(() => cultist.currentState is RandomSequenceRangedAttack, 3));
+        Assert.True(Until(() => ghoul.currentState is CommonMeleeAttack, 5));
+        Assert.True(Until(() => Health < health, 3));
+
+        ShootDead(ghoul);
+        ShootDead(cultist);
+        Seconds(1);
+        Assert.IsType<CommonDeath>(ghoul.currentState);
+        Assert.IsType<CommonDeath>(cultist.currentState);
+        Assert.True(hall.IsComplete);
+    }
+
+    // B1: the Cultist's bolts drive the player's mind down until madness sets in: the screen darkens and the madness
+    // whispers play
+    [Fact]
+    public void CultistDrivesTheMindDownToMadness()
+    {
+        PlayNewMission(CharacterType.Professor);
+        var hall = ToHall();
+        Hit(hall.enemyList.OfType<CommonMeleeEnemy>().Single(), 1000, DamageMethod.Ranged);
+        var mind = Player.playerStatsManager.mind;
+        bool Mad() => SoundManager.Instance.GetPlayingSounds().Any(s => s.Clip.name == "Whispers" || s.Clip.name == "Screams");
+        Assert.False(Mad());
+        Assert.True(Until(Mad, 15), "mind " + mind.Value);
+        Assert.InRange(mind.Value, 0.1f, 20);
+        Assert.True(UIMadnessController.Instance.TargetValue >= 0.8f);
+        Assert.False(Player.isDead);
+    }
+
     static float Health => Player.playerStatsManager.health.Value;
 
     // the player in the Hall with its monsters dead, at its middle

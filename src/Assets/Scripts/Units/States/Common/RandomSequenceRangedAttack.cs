@@ -132,7 +132,7 @@ public class RandomSequenceRangedAttack : EnemyStateBase
     {
         started = true;
         if (PlayerAlive)
-            baseAngle = AngleHelper.Vector2EulerZ((Vector2)(enemy.closestPlayer.Center - enemy.GetShootPosition()));
+            baseAngle = AngleHelper.Vector2EulerZIsometric((Vector2)(enemy.closestPlayer.VisualCenter - enemy.GetShootPosition()));
     }
 
     private void Done()
@@ -185,7 +185,7 @@ public class RandomSequenceRangedAttack : EnemyStateBase
         if (!PlayerAlive) return;
         Vector3 shootPos = enemy.GetShootPosition();
         float dirAngle = data.relativeToShootDir
-            ? AngleHelper.Vector2EulerZ((Vector2)(enemy.closestPlayer.Center - shootPos))
+            ? AngleHelper.Vector2EulerZIsometric((Vector2)(enemy.closestPlayer.VisualCenter - shootPos))
             : baseAngle;
         float finalAngle = dirAngle + angle;
         Vector3 barrel = shootPos + (Vector3)AngleHelper.GetPos(Vector2.zero, finalAngle, distance);
