@@ -119,6 +119,20 @@ public class FightTests : GameTest
         Assert.True(Health < health - 15, "health " + Health);
     }
 
+    // B6: the Hall's summoning trap, stepped on, summons a Ghoul into the cleared room, which locks again and hunts him
+    [Fact]
+    public void SummonerTrapSummonsAGhoul()
+    {
+        PlayNewMission(CharacterType.Professor);
+        var hall = ToClearedHall();
+        Assert.True(hall.IsComplete);
+        WalkOnto(hall.GetComponentInChildren<EnemySpawnerTrap>());
+        Seconds(1);
+        var ghoul = hall.enemyList.Single(e => !e.isDead);
+        Assert.False(hall.IsComplete);
+        Assert.True(ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack);
+    }
+
     // E1: the needle trap slows the player for three seconds, then his speed comes back
     [Fact]
     public void TimedEffectChangesSpeedThenEnds()
