@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Fights in the combat zone (the test zone's Hall: a Ghoul and a Cultist, two traps), played from the start with the
-// Professor, who shoots.
+// Fights in the combat zone (the test zone's Hall: a Ghoul and a Cultist, a needle, a fire and a summoning trap), played
+// with the Professor, who shoots; the altar's curse; the co-op zone's last room.
 public class FightTests : GameTest
 {
     // Z4: the Hall's doors, spell-locked while its monsters live, keep the player in when he walks into them; when the
