@@ -39,7 +39,7 @@ public class GameplayTests : GameTest
     {
         PlayNewMission();
         WalkThroughDoor();
-        Hit(Player.currentRoom.enemyList.Single(), 1000, DamageMethod.Ranged);
+        foreach (var enemy in Player.currentRoom.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1);
         int seed = ZoneGeneration.ZoneGenerationManager.Instance.CurrentSeed;
         var place = Player.transform.position;
@@ -99,8 +99,8 @@ public class GameplayTests : GameTest
         Assert.Equal("failed", Run("gachivement_set key"));
         Assert.Equal("successful", Run("gachivement_set key,value"));
         Assert.Equal("result :value", Run("gachivement_get key"));
-        Assert.Equal("enemies: \nGhoul \n", Run("show_enemies_list"));
-        Assert.Equal("enemies: \nGhoul \nGhoul \n", Run("reroll_enemies_list"));
+        Assert.Equal("enemies: \nGhoul \nCultist \n", Run("show_enemies_list"));
+        Assert.Equal("enemies: \nGhoul \nCultist \n", Run("reroll_enemies_list"));
         Assert.Equal("exit successful", Run("exit_game"));
         Assert.True(EngineLoop.QuitRequested);
     }
