@@ -81,7 +81,7 @@ public class FightTests : GameTest
         var hall = ToHall();
         Hit(hall.enemyList.OfType<CommonMeleeEnemy>().Single(), 1000, DamageMethod.Ranged);
         var mind = Player.playerStatsManager.mind;
-        bool Mad() => SoundManager.Instance.GetPlayingSounds().Any(s => s.Clip.name == "Whispers" || s.Clip.name == "Screams");
+        bool Mad() => Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && (s.clip.name == "Whispers" || s.clip.name == "Screams"));
         Assert.False(Mad());
         Assert.True(Until(Mad, 15), "mind " + mind.Value);
         Assert.InRange(mind.Value, 0.1f, 20);

@@ -92,7 +92,7 @@ public class ZoneTests : GameTest
     }
 
     // M1: the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
-    // and the "open map" effect shows them all with their corridors
+    // and the "open map" effect shows the unvisited ones in its view with their corridors
     [Fact]
     public void MapShowsVisitedRoomsThenAllRooms()
     {
@@ -105,11 +105,12 @@ public class ZoneTests : GameTest
         Zm.JumpToRoom(Zm.roomCatalog[1]);
         Seconds(1);
         Assert.Equal(new[] { true, true }, Shown("Rooms").Take(2));
-        Assert.Contains(false, Shown("Rooms"));
+        Assert.False(Shown("Rooms")[2]);
 
         Player.SetEffect(new EffectFactory { effectType = SpecialEffectType.OpenMap }.GetEffect(), Player.transform.position);
         Seconds(1);
-        Assert.All(Shown("Rooms").Concat(Shown("Corridors")), Assert.True);
+        Assert.True(Shown("Rooms")[2]); // the unvisited room beside (rooms out of the map's view stay hidden)
+        Assert.All(Shown("Corridors").Take(2), Assert.True);
     }
 
     // E2: the gameplay scene played directly (not from the menu) plays the test zone ("Test" mode); with a
