@@ -12,7 +12,7 @@
 //   look         prints what a player would see and hear now, one line each: the screens shown (panels of a root
 //                canvas), the visible texts, the images filled below full (fill amount) with their paths, the
 //                camera's position and size, the clips playing, the gamepad's rumble, the Aura devices' colours
-//   wait SECONDS runs that many seconds of frames before the next line (for piped input)
+//   wait SECONDS runs that many seconds of frames (in real time) before the next line (for piped input)
 //   quit         ends
 // Tests run the same way: RegisterScenes, then Run(line).
 using System;
@@ -38,6 +38,10 @@ public static class Program
 
     static InputDevice pad;
 
+    // the start runs frames in real time, as the engine does (threads, such as the zone planners, keep pace with the
+    // frames); tests run them back to back
+    static bool realTime;
+
     // the prefabs (src/Resources) that hold each scene's root objects
     static readonly string[] MainMenuScene = { "Scenes/MainMenu", "Scenes/MainMenuAura", "Scenes/MainMenuCamera", "Sounds/SoundManager", "Scenes/PUN2" };
     static readonly string[] GameplayScene = { "Scenes/PUN2", "Scenes/MainMenuAura", "Scenes/Gameplay", "Zones/ZoneGeneration", "Zones/ZoneManager", "Scenes/GameplayUI" };
@@ -50,6 +54,7 @@ public static class Program
         System.Console.WriteLine("Game data folder: " + Application.dataPath);
 
         RegisterScenes();
+        realTime = true;
         SceneManager.LoadScene("MainMenu");
 
         var lines = new BlockingCollection<string>();
@@ -112,7 +117,13 @@ public static class Program
         {
             case "wait":
                 float seconds = float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s) ? s : 1f;
-                for (int i = 0; i < Mathf.CeilToInt(seconds / FrameTime) && !EngineLoop.QuitRequested; i++) EngineLoop.Frame(FrameTime);
+                var clock = Stopwatch.StartNew();
+                for (int i = 0; i < Mathf.CeilToInt(seconds / FrameTime) && !EngineLoop.QuitRequested; i++)
+                {
+                    EngineLoop.Frame(FrameTime);
+                    int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+                    if (realTime && ahead > 0) Thread.Sleep(ahead);
+                }
                 return null;
             case "key":
                 if (!Enum.TryParse(arg, true, out KeyCode key)) return "No key " + arg;
