@@ -7,7 +7,7 @@ using Xunit;
 public class StoryTests : GameTest
 {
     // a new story from the menu: the Mummy stands up in the prologue's first room, walks (WASD) through the doors
-    // to the room with the exit portal and into it, and the mission goes on to the save room
+    // to the room with the exit portal (the main story starts there) and into it; the mission goes on to the save room
     [Fact]
     public void MummyWalksThePrologueToTheSaveRoom()
     {
@@ -29,6 +29,7 @@ public class StoryTests : GameTest
         CloseLoadingScreen();
         Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
         Assert.Equal("Ship", Player.currentRoom.RoomName);
+        Assert.True(PlayerProfileController.IsEventActive("MainStory", "FindTheArchive")); // the world map leads on
     }
 
     // each investigator picked on the multiplayer screen starts the created game's zone as his own class; the dodge
