@@ -144,9 +144,6 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
 
         // Лифт, с которым соединяет этот, - в зоне выше или ниже
         var destLift = ZoneGeneration.ZoneGenerationManager.Instance.GetLift(connectsTo, direction.side);
-        if (destLift == null)
-            return;
-
         isEntered = true;
 
         destLift.lift.SetReceiveMode();
