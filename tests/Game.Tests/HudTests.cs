@@ -52,16 +52,17 @@ public class HudTests : GameTest
         Press("E");
     }
 
-    // H1: cinema_effect turns the cinema bars of the battle screen on, and again off
+    // H1: cinema_effect turns the cinema bars over the screen on, and again off (as `look` shows)
     [Fact]
     public void CinemaEffectTurnsBarsOnAndOff()
     {
         PlayNewMission();
-        Assert.False(Shown(Hud + "CinemaEffect/Bars"));
+        const string bars = "screen GameplayUI/Canvas/CinemaBars";
+        Assert.DoesNotContain(bars, Run("look"));
         Run("cinema_effect");
-        Assert.True(Shown(Hud + "CinemaEffect/Bars"));
+        Assert.Contains(bars, Run("look"));
         Run("cinema_effect");
-        Assert.False(Shown(Hud + "CinemaEffect/Bars"));
+        Assert.DoesNotContain(bars, Run("look"));
     }
 
     // L1: the language switched in the options changes the texts the menu builds (the controls list, the exit
