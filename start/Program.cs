@@ -78,9 +78,7 @@ public static class Program
             }
             if (lines.IsCompleted && lines.Count == 0 && System.Console.IsInputRedirected) return 0;
             EngineLoop.Frame(FrameTime);
-            frames++;
-            int ahead = (int)(frames * FrameTime * 1000 - clock.ElapsedMilliseconds);
-            if (ahead > 0) Thread.Sleep(ahead);
+            KeepPace(clock, ++frames);
         }
         return 0;
     }
@@ -107,6 +105,13 @@ public static class Program
         }
     }
 
+    // waits until that many frames' real time has passed on the clock
+    static void KeepPace(Stopwatch clock, long frames)
+    {
+        int ahead = (int)(frames * FrameTime * 1000 - clock.ElapsedMilliseconds);
+        if (ahead > 0) Thread.Sleep(ahead);
+    }
+
     // runs one typed line; returns what to print (null for nothing)
     public static string Run(string line)
     {
@@ -121,8 +126,7 @@ public static class Program
                 for (int i = 0; i < Mathf.CeilToInt(seconds / FrameTime) && !EngineLoop.QuitRequested; i++)
                 {
                     EngineLoop.Frame(FrameTime);
-                    int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
-                    if (realTime && ahead > 0) Thread.Sleep(ahead);
+                    if (realTime) KeepPace(clock, i + 1);
                 }
                 return null;
             case "key":

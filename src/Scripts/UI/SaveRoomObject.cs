@@ -16,8 +16,7 @@ public class SaveRoomObject : MonoBehaviour
     /// <summary> Home storage: the storage screen with the stored items </summary>
     public void ShowStorage()
     {
-        GameplayUIManager.Inst.Show(UIScreenName.Storage);
-        ((UIStorage)GameplayUIManager.Inst.GetScreen(UIScreenName.Storage)).SetResourcesPanelActive(false);
+        OpenStorage(false);
     }
 
     /// <summary>
@@ -27,11 +26,16 @@ public class SaveRoomObject : MonoBehaviour
     public void Recycle()
     {
         PlayerInventoryManager.GetCurrentPlayerInventory(false).PickItemsToStorageResources();
-        GameplayUIManager.Inst.Show(UIScreenName.Storage);
-        ((UIStorage)GameplayUIManager.Inst.GetScreen(UIScreenName.Storage)).SetResourcesPanelActive(true);
+        OpenStorage(true);
         UIRecycleFrame.Inst.SetActiveFrame(true);
         UIStorage.OnCloseWindow -= OnRecycleClosed;
         UIStorage.OnCloseWindow += OnRecycleClosed;
+    }
+
+    private void OpenStorage(bool resourcesPanel)
+    {
+        GameplayUIManager.Inst.Show(UIScreenName.Storage);
+        ((UIStorage)GameplayUIManager.Inst.GetScreen(UIScreenName.Storage)).SetResourcesPanelActive(resourcesPanel);
     }
 
     private void OnRecycleClosed()
