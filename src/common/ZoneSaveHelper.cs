@@ -70,9 +70,9 @@ public static class ZoneSaveHelper
         }
         
         // Save Mini Quests
-        if (room.GetComponentInChildren<DisposableStorage>() != null) r.isActivateDisposableStorage = true;
+        if (room.GetComponentInChildren<DisposableStorage>(true)?.isActivate == true) r.isActivateDisposableStorage = true;
         
-        MiniQuestHelper miniQuest = room.GetComponentInChildren<MiniQuestHelper>();
+        MiniQuestHelper miniQuest = room.GetComponentInChildren<MiniQuestHelper>(true);
         if (miniQuest != null) r.miniQuestActivated = miniQuest.IsActivate;
         
         //result save

@@ -33,7 +33,7 @@ public class GameplayTests : GameTest
     }
 
     // P2: save_zone_progress keeps the seed, the player's room and place and the cleared rooms; continuing the story
-    // rebuilds the same zone with the player there and the dead Ghoul gone
+    // rebuilds the same zone with the player there and the dead Ghoul gone (the unused storage of the first room kept)
     [Fact]
     public void SavedZoneProgressIsRestored()
     {
@@ -52,6 +52,7 @@ public class GameplayTests : GameTest
         Assert.Equal(place, Player.transform.position);
         Assert.True(Player.currentRoom.IsComplete);
         Assert.False(Player.currentRoom.GetComponentInChildren<UnitEnemy>(true).gameObject.activeSelf);
+        Assert.True(ZoneManager.Instance.roomCatalog.First(r => r.RoomType == RoomType.First).GetComponentInChildren<DisposableStorage>(true).gameObject.activeSelf);
     }
 
     // P3: death shows the Die screen, whose Restart reloads the zone with a living player; Escape pauses the game

@@ -77,8 +77,8 @@ public class ItemsTests : GameTest
     }
 
     // I2: the zone's storage opens with the use key; the Apply key moves the chosen ring from the bag to the base
-    // storage, and closing saves the game and spends the storage. Arriving in the save room recycles the leather of
-    // the bag into the storage's resources.
+    // storage, and closing saves the game and spends the storage (still spent after a zone save and Continue).
+    // Arriving in the save room recycles the leather of the bag into the storage's resources.
     [Fact]
     public void StorageAndRecycling()
     {
@@ -94,6 +94,10 @@ public class ItemsTests : GameTest
         Assert.Equal(new[] { "Scraps of leather x2" }, Bag(p));
         Assert.False(box.gameObject.activeSelf);
         Assert.Contains("Gold Ring", Saves());
+        Run("save_zone_progress");
+        MissionController.ContinueMission();
+        CloseLoadingScreen();
+        Assert.False(Player.currentRoom.GetComponentInChildren<DisposableStorage>(true).gameObject.activeSelf);
 
         Run("zone_completed");
         Seconds(3);

@@ -1108,7 +1108,7 @@ public class ZoneManager : MonoBehaviour
 
         if (data.isActivateDisposableStorage)
         {
-            var disposableStorage = room.transform.GetComponentInChildren<DisposableStorage>();
+            var disposableStorage = room.transform.GetComponentInChildren<DisposableStorage>(true);
             if (disposableStorage != null)
             {
                 disposableStorage.isActivate = true;
@@ -1118,7 +1118,7 @@ public class ZoneManager : MonoBehaviour
 
         if (data.miniQuestActivated)
         {
-            var miniQuestHelper = room.transform.GetComponentInChildren<MiniQuestHelper>();
+            var miniQuestHelper = room.transform.GetComponentInChildren<MiniQuestHelper>(true);
             if (miniQuestHelper != null)
             {
                 miniQuestHelper.ActivateMiniQuest();
