@@ -63,7 +63,8 @@ public class MenuTests : GameTest
         Assert.True(EngineLoop.QuitRequested);
     }
 
-    // O1: the volume set in the options is saved on Back and comes back after a restart.
+    // O1: the volume set in the options is saved on Back and comes back after a restart; VSync switched off in the
+    // graphics is kept on No and saved on Yes.
     [Fact]
     public void VolumeSetInTheOptionsIsKept()
     {
@@ -72,6 +73,16 @@ public class MenuTests : GameTest
         GameObject.Find("MainMenuScene/Canvas/GameOptions/Content/Volume").GetComponent<Slider>().value = 0.2f;
         Assert.Null(Run("click GameOptions/Content/Back"));
         Assert.True(Shown(Menu + "Options"));
+        foreach (var answer in new[] { "No", "Yes" })
+        {
+            Run("click Options");
+            Run("click Graphics");
+            Run("click VSync");
+            Run("click GraphicOptions/Content/Back");
+            Assert.Null(Run("click " + answer));
+            Run("click GameOptions/Content/Back");
+            Assert.Contains("\"isVSync\":" + (answer == "No" ? "true" : "false"), File.ReadAllText(SaveFile("GlobalSettings.conf")));
+        }
         Restart();
         LoadMainMenu();
         Assert.Equal(0.2f, SoundSettingsController.currentSetting.volume);

@@ -60,6 +60,7 @@ public class UIGraphicOptionWindow : UIScreenTemplate
                 message = LocalizationManager.GetText(215),
                 OnNo = () =>
                 {
+                    Options.GraphicsSettingsController.RestoreAndAppendSaveSetting();
                     Close();
                 },
                 OnYes = () =>

@@ -78,7 +78,7 @@ namespace Options
 
         private static void LoadSetting()
         {
-            currentSettings = GlobalSettingsController.settings.graphicSettingsData;
+            currentSettings = JsonUtility.FromJson<GraphicSettingsData>(JsonUtility.ToJson(GlobalSettingsController.settings.graphicSettingsData));
         }
 
         public static void SaveCurrentSetting()
@@ -89,6 +89,7 @@ namespace Options
             GlobalSettingsController.settings.graphicSettingsData = currentSettings;
 
             SaveSystem.SaveGlobalSettings(GlobalSettingsController.settings);
+            LoadSetting();
         }
     }
 }
