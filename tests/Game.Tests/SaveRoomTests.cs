@@ -47,9 +47,9 @@ public class SaveRoomTests : GameTest
         ExecuteEvents.Execute(slot.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // I2, W1: the home storage takes two items from the bag (Return) and gives one back; closing saves. The map table
-    // marks the map as checked and opens the world map, which travels to the test zone; back in the ship (pause, Save
-    // room) the storage opens again with the items still there.
+    // I2, W1: the home storage takes two items from the bag (Return) and gives one back; closing saves the storage and
+    // the bag (Continue has them). The map table marks the map as checked and opens the world map, which travels to the
+    // test zone; back in the ship (pause, Save room) the storage opens again with the items still there.
     [Fact]
     public void HomeStorageKeepsItems()
     {
@@ -65,6 +65,9 @@ public class SaveRoomTests : GameTest
         Run("key Escape");
         Assert.Equal(new[] { "AidKit_Big", "AidKit_Small", "Leather Hat" }, Stored());
         Assert.Equal(new[] { "Gold Ring x1" }, Bag(p));
+        MissionController.ContinueMission();
+        CloseLoadingScreen();
+        Assert.Equal(new[] { "Gold Ring x1" }, Bag(Player));
 
         Use("MapTable(Clone)");
         Assert.True(PlayerProfileController.IsEventCompleted("Hub quests", "ExploreOffice_checkMap"));
@@ -130,7 +133,8 @@ public class SaveRoomTests : GameTest
     }
 
     // C5: the perk board opens the intelligence screen; the occult notes unlock a perk, whose Learn spends its cost in
-    // intelligence; then Learn is refused while the intelligence left is short
+    // intelligence; then Learn is refused while the intelligence left is short; the perk raises the health limit
+    // (150 by 10 %), also after Continue
     [Fact]
     public void PerkBoardLearnsPerks()
     {
@@ -145,6 +149,11 @@ public class SaveRoomTests : GameTest
         Run("click " + perk + "Learned/Learn");
         Assert.Equal(10, p.resources.Intelligence);
         Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
+        Press("Escape");
+        Assert.Equal(165, p.playerStatsManager.healthLimit.Value);
+        MissionController.ContinueMission();
+        CloseLoadingScreen();
+        Assert.Equal(165, Player.playerStatsManager.healthLimit.Value);
     }
 
     // C3: the base shop sells for intelligence: the occult notes go to the bag, the recipe is learnt
@@ -162,7 +171,8 @@ public class SaveRoomTests : GameTest
     }
 
     // X1: the character switch opens the character screen; the Professor, picked with the arrow keys and clicked,
-    // replaces the Detective
+    // replaces the Detective; a click on the Detective (selected as the screen opens) brings him back; the map table's
+    // Return then stays on the world map
     [Fact]
     public void CharacterSwitchChangesInvestigator()
     {
@@ -176,6 +186,13 @@ public class SaveRoomTests : GameTest
         Assert.IsType<Professor>(Player);
         Assert.True(detective == null);
         Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        Use("CharacterSwitch(Clone)");
+        Assert.Null(Run("click CharacterSelect/Buttons/Detective"));
+        Frames(2);
+        Assert.Equal(CharacterType.Detective, Player.charType);
+        Use("MapTable(Clone)");
+        Press("Return");
+        Assert.Equal(UIScreenName.WorldMap, GameplayUIManager.Inst.currentScreenName);
     }
 
     // C2: the gun bench shows on its TV; with the pistol blueprint picked, Place puts the frame, barrel and magazine

@@ -11,7 +11,7 @@ public class PerksSaveData
     /// <summary>
     /// Список разблокированных перков
     /// </summary>
-    public IReadOnlyList<PerkSaveData> unlockedPerks;
+    public IReadOnlyList<PerkSaveData> unlockedPerks => _unlockedPerks;
     
     [SerializeField]
     private List<PerkSaveData> _unlockedPerks;
@@ -19,7 +19,6 @@ public class PerksSaveData
     public PerksSaveData()
     {
         _unlockedPerks = new List<PerkSaveData>();
-        unlockedPerks = _unlockedPerks;
     }
 
     /// <summary>

@@ -230,10 +230,12 @@ public class UISelectionInputGroup :MonoBehaviour
 
         if (isSpace)
         {
+            GlobalInputManager.InterfaceActions.OnSpace -= ClickOnCurrentItem;
             GlobalInputManager.InterfaceActions.OnSpace += ClickOnCurrentItem;
         }	
 	    if (isEnter)
         {
+            GlobalInputManager.InterfaceActions.OnApply -= ClickOnCurrentItem;
             GlobalInputManager.InterfaceActions.OnApply += ClickOnCurrentItem;
         }
     }

@@ -116,6 +116,7 @@ public class UIStorage : UIScreenTemplate
 	{
 		DisableInput();
 		PlayerInventoryManager.SaveCurrentStateStorageToUserProfile();
+		PlayerInventoryManager.SetCurrentPlayerInventoryToUserProfile();
 		DebugHelper.Cyan("Saving game with new storage content only");
 		Game.SaveGame();
 		if (OnCloseWindow != null)
