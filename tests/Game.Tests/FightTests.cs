@@ -177,8 +177,9 @@ public class FightTests : GameTest
         Assert.True(room.IsComplete);
     }
 
-    // K1: in a co-op game, clearing the Hall wins nothing; clearing the co-op zone's last room shows the multiplayer
-    // win screen
+    // K1: in a co-op game, clearing the Hall wins nothing; the Ghoul its summoning trap calls up hunts the player and
+    // dies to his shots, and the Hall is cleared again; clearing the co-op zone's last room shows the multiplayer win
+    // screen
     [Fact]
     public void LastCoopRoomClearedShowsTheMultiplayerWin()
     {
@@ -188,6 +189,15 @@ public class FightTests : GameTest
         Assert.Equal("CoopZone", MissionController.currentMission.zoneList.CurrentZone.name);
         ClearRoom("Hall");
         Assert.NotEqual(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
+        var hall = (Room)ZoneManager.Instance.actualLocation;
+        Player.transform.position = hall.transform.position;
+        Frames(2);
+        WalkOnto(hall.GetComponentInChildren<EnemySpawnerTrap>());
+        var ghoul = hall.enemyList.Single(e => !e.isDead);
+        Assert.True(Until(() => ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack, 3));
+        ShootDead(ghoul);
+        Seconds(1);
+        Assert.True(hall.IsComplete);
         ClearRoom("CoopExit");
         Assert.Equal(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
     }

@@ -115,7 +115,10 @@ public class EnemySpawnerTrap : MonoBehaviour, IHasSkeletonDataAsset
     {
         UnitEnemy enemy = UnityEngine.Object.Instantiate(obj, pos, Quaternion.identity, room.EnemiesContainer).GetComponent<UnitEnemy>();
         if (enemy != null)
+        {
+            room.AddGuidLabel(enemy.gameObject, random.SeededGuid().ToString(), true);
             room.AddEnemy(enemy);
+        }
     }
 
     private GameObject[] GetRandomObjects()
