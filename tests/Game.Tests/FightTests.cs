@@ -167,11 +167,17 @@ public class FightTests : GameTest
         Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
 
+    // B4: monsters shot at once on entering, before the co-op game hands them to their owner, throw nothing
     static void ClearRoom(string name)
     {
         var room = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == name);
         ZoneManager.Instance.JumpToRoom(room);
-        Seconds(3); // the co-op game hands the room's monsters to their owner
+        Assert.DoesNotContain("Exception", Printed(() =>
+        {
+            Frames(1);
+            foreach (var enemy in room.enemyList.ToArray()) Hit(enemy, 1, DamageMethod.Ranged);
+            Seconds(3); // the co-op game hands the room's monsters to their owner
+        }));
         foreach (var enemy in room.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
         Assert.True(room.IsComplete);

@@ -55,6 +55,17 @@ public abstract class GameTest : IDisposable
 
     protected static void Hold(KeyCode key, float seconds) { Input.SetKey(key, true); Seconds(seconds); Input.SetKey(key, false); }
 
+    // what the game prints (Debug.Log) while the lines run
+    protected static string Printed(Action lines)
+    {
+        var was = System.Console.Out;
+        var printed = new StringWriter();
+        System.Console.SetOut(printed);
+        try { lines(); }
+        finally { System.Console.SetOut(was); }
+        return printed.ToString();
+    }
+
     protected static bool Shown(string path) => GameObject.Find(path) != null;
 
     protected string SaveFile(string name) => Path.Combine(DataPath, "Save", name);

@@ -6,17 +6,6 @@ using Xunit;
 // co-op spawn points land
 public class HostTests : GameTest
 {
-    // what the game prints (Debug.Log) while the lines run
-    static string Printed(Action lines)
-    {
-        var was = System.Console.Out;
-        var printed = new StringWriter();
-        System.Console.SetOut(printed);
-        try { lines(); }
-        finally { System.Console.SetOut(was); }
-        return printed.ToString();
-    }
-
     // a command that throws prints its exception, as Unity logs one from a callback, and the console goes on
     [Fact]
     public void ACommandThatThrowsIsLoggedAndTheNextLineAnswers()

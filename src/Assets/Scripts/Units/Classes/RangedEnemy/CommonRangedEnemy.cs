@@ -102,7 +102,7 @@ public class CommonRangedEnemy : UnitEnemy
             return;
         }
         VisualizeHit();
-        if (stateRandom.Dice(hitAnimationChance))
+        if (RandomHelper.Dice(hitAnimationChance))
         {
             ChangeState(hit);
         }
