@@ -18,7 +18,7 @@ public class CoopMenuTests : GameTest
     // K1: the menu creates a game and enters it; the zone runs in multiplayer mode with the player spawned through
     // Photon; the enemies' ownership events make this client the Hall enemy's owner and a KillEnemy event kills it;
     // another player's drop event drops the item here; when another player wins, the win screen's Multiplayer menu
-    // leaves the game back to the lobby in the menu
+    // leaves the game back to the lobby in the menu's multiplayer screen
     [Fact]
     public void MenuCreatesAGamePlaysItAndLeavesToTheLobby()
     {
@@ -52,6 +52,7 @@ public class CoopMenuTests : GameTest
         Seconds(1);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.Equal("P2CInLobby", P2C._connectionState);
+        Assert.True(Shown(Canvas + "MultiplayerFirstMenu"));
     }
 
     // K1: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed

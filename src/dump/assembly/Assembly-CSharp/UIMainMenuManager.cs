@@ -29,7 +29,7 @@ public class UIMainMenuManager : UIScreenManager
         var isShowStudios = true;
 
         if (Game.state == GameState.Play || !isShowStudios) { //если уже был запущен стейт игры
-            Show(UIScreenName.MainMenu); //то пропускаем показ логотипов
+            if (currentScreen == null) Show(UIScreenName.MainMenu); //то пропускаем показ логотипов
             GlobalInputManager.SetActiveCursor(CursorType.UI);
             ((UIStudiosScreen)GetScreen(UIScreenName.Studios)).vPlayer.Stop();
         }

@@ -33,9 +33,10 @@ public class UIScreenManager : MonoBehaviour
         Instance = this;
     }
 
-    /// <summary> Initialises every screen, then hides them all </summary>
+    /// <summary> Initialises every screen, then hides them all; once (a screen shown before the scene's Start stays) </summary>
     public virtual void Init()
     {
+        if (isInitialized) return;
         Instance = this;
         isInitialized = true;
 
