@@ -122,8 +122,8 @@ public class ItemsTests : GameTest
         Assert.Equal(10, gun.GetParamValueByType(WeaponStatType.Damage));
     }
 
-    // C3: the zone's shop opens with the use key; it sells at the item's value (not without the money for it), 10 %
-    // less to a player wearing the leather coat, and buys a ring from the bag at half its value.
+    // C3: the zone's shop opens with the use key; it sells at the item's value (not without the money for it: the price
+    // shows red), 10 % less to a player wearing the leather coat, and buys a ring from the bag at half its value.
     [Fact]
     public void ShopBuysAndSells()
     {
@@ -133,6 +133,7 @@ public class ItemsTests : GameTest
         int value = stock.Item.data.moneySellValue;
         Run("click ShopSlot(Clone)/Buy");
         Assert.False(p.inventory.HasItem(stock.Item.data.Id));
+        Assert.Equal(Color.red, stock.priceView.color);
 
         Run("add_money 100");
         Run("click ShopSlot(Clone)/Buy");
