@@ -7,7 +7,7 @@ using Xunit;
 public class FightTests : GameTest
 {
     // Z4: the Hall's doors, spell-locked while its monsters live, keep the player in when he walks into them; when the
-    // monsters are dead he walks out through a door
+    // monsters are dead a door with no room behind it still holds him, as a wall does, and he walks out through a door
     [Fact]
     public void LockedRoomKeepsThePlayerInUntilItsMonstersDie()
     {
@@ -22,6 +22,12 @@ public class FightTests : GameTest
 
         foreach (var enemy in hall.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
+        var wall = hall.Doors[1];
+        Door.ConnectDoors(wall, null);
+        var front = wall.GetPlayerIsoPosition().OnFloor();
+        WalkTo(front, () => Vector2.Distance(Player.transform.position, front) < 0.2f, 400);
+        WalkTo(front + (wall.exitTrigger.bounds.center - front) * 3, () => false, 120);
+        Assert.True(Vector2.Distance(Player.transform.position, wall.exitTrigger.bounds.center) < 0.75f, "at " + Player.transform.position);
         Player.transform.position = hall.transform.position;
         Frames(2);
         WalkTo(door.exitTrigger.bounds.center, () => Player.currentRoom != hall, 240);

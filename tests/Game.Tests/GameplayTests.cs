@@ -11,7 +11,7 @@ public class GameplayTests : GameTest
     static void WalkThroughDoor()
     {
         var from = Player.currentRoom;
-        var target = from.GetComponentsInChildren<Door>(true)[0].GetComponentsInChildren<BoxCollider>(true)[0].bounds.center;
+        var target = from.GetComponentsInChildren<Door>(true)[0].exitTrigger.bounds.center;
         WalkTo(target, () => Player.currentRoom != from, 600);
         Seconds(1);
     }
