@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 // Where the stand-ins answer as their hosts do: a console command that throws, a co-op game left for the menu, where
