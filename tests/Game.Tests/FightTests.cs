@@ -7,7 +7,7 @@ using Xunit;
 public class FightTests : GameTest
 {
     // Z4: the Hall's doors, spell-locked while its monsters live, keep the player in when he walks into them; when the
-    // monsters are dead he walks out through a door
+    // monsters are dead a door with no room behind it still holds him, as a wall does, and he walks out through a door
     [Fact]
     public void LockedRoomKeepsThePlayerInUntilItsMonstersDie()
     {
@@ -22,6 +22,12 @@ public class FightTests : GameTest
 
         foreach (var enemy in hall.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
+        var wall = hall.Doors[1];
+        Door.ConnectDoors(wall, null);
+        var front = wall.GetPlayerIsoPosition().OnFloor();
+        WalkTo(front, () => Vector2.Distance(Player.transform.position, front) < 0.2f, 400);
+        WalkTo(front + (wall.exitTrigger.bounds.center - front) * 3, () => false, 120);
+        Assert.True(Vector2.Distance(Player.transform.position, wall.exitTrigger.bounds.center) < 0.75f, "at " + Player.transform.position);
         Player.transform.position = hall.transform.position;
         Frames(2);
         WalkTo(door.exitTrigger.bounds.center, () => Player.currentRoom != hall, 240);
@@ -167,18 +173,25 @@ public class FightTests : GameTest
         Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
 
+    // B4: monsters shot at once on entering, before the co-op game hands them to their owner, throw nothing
     static void ClearRoom(string name)
     {
         var room = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == name);
         ZoneManager.Instance.JumpToRoom(room);
-        Seconds(3); // the co-op game hands the room's monsters to their owner
+        Assert.DoesNotContain("Exception", Printed(() =>
+        {
+            Frames(1);
+            foreach (var enemy in room.enemyList.ToArray()) Hit(enemy, 1, DamageMethod.Ranged);
+            Seconds(3); // the co-op game hands the room's monsters to their owner
+        }));
         foreach (var enemy in room.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
         Assert.True(room.IsComplete);
     }
 
-    // K1: in a co-op game, clearing the Hall wins nothing; clearing the co-op zone's last room shows the multiplayer
-    // win screen
+    // K1: in a co-op game, clearing the Hall wins nothing; the Ghoul its summoning trap calls up hunts the player and
+    // dies to his shots, and the Hall is cleared again; clearing the co-op zone's last room shows the multiplayer win
+    // screen
     [Fact]
     public void LastCoopRoomClearedShowsTheMultiplayerWin()
     {
@@ -188,6 +201,15 @@ public class FightTests : GameTest
         Assert.Equal("CoopZone", MissionController.currentMission.zoneList.CurrentZone.name);
         ClearRoom("Hall");
         Assert.NotEqual(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
+        var hall = (Room)ZoneManager.Instance.actualLocation;
+        Player.transform.position = hall.transform.position;
+        Frames(2);
+        WalkOnto(hall.GetComponentInChildren<EnemySpawnerTrap>());
+        var ghoul = hall.enemyList.Single(e => !e.isDead);
+        Assert.True(Until(() => ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack, 3));
+        ShootDead(ghoul);
+        Seconds(1);
+        Assert.True(hall.IsComplete);
         ClearRoom("CoopExit");
         Assert.Equal(UIScreenName.MultiplayerWin, GameplayUIManager.Inst.currentScreenName);
     }
