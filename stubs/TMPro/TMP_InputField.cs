@@ -1,7 +1,9 @@
 // Stand-in for TextMeshPro's TMP_InputField (TMPro): the entered text (shown in textComponent), whether the field
-// takes input (ActivateInputField / DeactivateInputField) and the caret position. While it takes input, the
-// characters typed in a frame (Input.inputString) go in at the caret.
+// takes input (ActivateInputField / DeactivateInputField, and as TMP's on being selected, a click selecting it, until
+// deselected) and the caret position. While it takes input, the characters typed in a frame (Input.inputString) go
+// in at the caret.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -36,6 +38,9 @@ namespace TMPro
         }
 
         public void DeactivateInputField() => m_AllowInput = false;
+
+        public override void OnSelect(BaseEventData eventData) => ActivateInputField();
+        public override void OnDeselect(BaseEventData eventData) => DeactivateInputField();
 
         void LateUpdate()
         {

@@ -15,7 +15,7 @@ public class CoopMenuTests : GameTest
         Assert.Equal("Detective", GameObject.Find(Canvas + "MultiplayerStart/Character").GetComponent<UIText>().text);
     }
 
-    // K1: the menu creates a game and enters it; the zone runs in multiplayer mode with the player spawned through
+    // K1: the menu creates a game (of the name typed into its field) and enters it; the zone runs in multiplayer mode with the player spawned through
     // Photon; the enemies' ownership events make this client the Hall enemy's owner and a KillEnemy event kills it;
     // another player's drop event drops the item here; when another player wins, the win screen's Multiplayer menu
     // leaves the game back to the lobby in the menu
@@ -24,6 +24,8 @@ public class CoopMenuTests : GameTest
     {
         ToMultiplayerStart();
         Run("click CreateGame");
+        Run("click GameName");
+        Run("type Bob");
         Assert.Null(Run("click Create"));
         Assert.True(Shown(Canvas + "MultiplayerCreateGame/Progress"));
         Assert.Equal(new[] { "P2CCreateGame", "P2CInGame" }, ConnectionStates(0.5f));
@@ -32,6 +34,7 @@ public class CoopMenuTests : GameTest
         Assert.Equal("Detective", Player.name);
         Assert.Equal(1001, Player.photonView.ViewID);
         Assert.Equal(0, PhotonNetwork.CurrentRoom.CustomProperties["ZoneIdx"]);
+        Assert.Equal("Bob", PhotonNetwork.CurrentRoom.Name);
 
         var hall = ZoneManager.Instance.roomCatalog[1];
         ZoneManager.Instance.JumpToRoom(hall);
