@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using InControl;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -53,7 +54,8 @@ public class InputSoundTests : GameTest
         Assert.True(Cursor.visible);
     }
 
-    // N1: a key rebound in Options > Controls is saved in the settings file and still moves up after a restart (W no more)
+    // N1: a key rebound in Options > Controls is saved in the settings file and still moves up after a restart (W no more);
+    // the pad selects the next action below and rebinds it too
     [Fact]
     public void ReboundKeyIsKeptAfterARestart()
     {
@@ -62,7 +64,11 @@ public class InputSoundTests : GameTest
         Run("click Controls");
         Run("click ItemTemplate(Clone)"); // the first action: move up (W)
         Run("key K");
-        Assert.Equal("[ K ]", GameObject.Find("InputOptions/Content/ItemTemplate(Clone)/Key").GetComponent<UIText>().text);
+        Run("pad DPadDown");
+        Run("pad Action1");
+        Run("key U");
+        var keys = GameObject.Find("InputOptions/Content/List").GetComponentsInChildren<OptionInputItem>().Select(i => i.nameKey.text);
+        Assert.Equal(new[] { "[ K ]", "[ U ]" }, keys.Take(2));
 
         Restart();
         SceneManager.LoadScene("MainMenu");

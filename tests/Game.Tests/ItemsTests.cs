@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using InventorySystem;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -42,9 +43,9 @@ public class ItemsTests : GameTest
         Assert.Equal((money, intelligence), (p.resources.Money, p.resources.Intelligence));
     }
 
-    // I1: the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen;
-    // there the Apply key (Return) takes the chosen hat off into the bag and puts it on again, the health limit
-    // following; Escape goes back to the battle.
+    // I1: the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen (the pad
+    // reaches the bag's third slot); there the Apply key (Return) takes the chosen hat off into the bag and puts it on
+    // again, the health limit following; Escape goes back to the battle.
     [Fact]
     public void BeltAndInventoryScreen()
     {
@@ -62,6 +63,8 @@ public class ItemsTests : GameTest
         float limit = stats.healthLimit.Value;
         Run("key I");
         Assert.Equal(UIScreenName.Inventory, GameplayUIManager.Inst.currentScreenName);
+        for (int i = 0; i < 4; i++) Run("pad DPadRight"); // from the weapon over the second weapon into the bag's grid
+        Assert.Same(GameObject.Find("GameplayUI/Canvas/Inventory/Content/Bag").transform.GetChild(2).gameObject, EventSystem.current.currentSelectedGameObject);
         Assert.Null(Run("click Inventory/Content/Equip/Head/ItemSlot(Clone)"));
         Run("key Return");
         Frames(1);

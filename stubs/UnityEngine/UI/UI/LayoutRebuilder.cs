@@ -1,9 +1,12 @@
-// Stand-in for Unity's LayoutRebuilder (UnityEngine.UI): no layout groups or fitters are stood in (the game's code
-// positions its elements itself), so a rebuild has no layout controller to run and leaves the rects as they are.
+// Stand-in for Unity's LayoutRebuilder (UnityEngine.UI): a rebuild runs the layout groups (the stand-ins' layout
+// controllers) in and below the root at once.
 namespace UnityEngine.UI
 {
     public static class LayoutRebuilder
     {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+            foreach (var group in layoutRoot.GetComponentsInChildren<LayoutGroup>()) group.SetLayout();
+        }
     }
 }

@@ -64,6 +64,7 @@ public class UIInputOptionWindow : UIScreenTemplate
             item.gameObject.SetActive(true);
             item.Init(this, action);
             items.Add(item);
+            navigation.AddButton(item.gameObject);
         }
     }
 
