@@ -8,10 +8,13 @@
 //   type TEXT    types those characters in one frame (Input.inputString; the focused input field takes them)
 //   pad CONTROL  presses that control (InControl.InputControlType name) of a gamepad for one frame; the gamepad is
 //                plugged in on first use
-//   click NAME   clicks the active button of that name (or path) as a mouse does: pointer down, up, click
+//   click NAME [N] clicks the active button of that name (or path), or the N-th of them, as a mouse does: pointer
+//                down, up, click
 //   look         prints what a player would see and hear now, one line each: the screens shown (panels of a root
 //                canvas), the visible texts, the images filled below full (fill amount) with their paths, the
-//                camera's position and size, the clips playing, the gamepad's rumble, the Aura devices' colours
+//                selected button (where on the screen), the camera's position and size, the objects in its view
+//                (renderers and units: where, a unit's health), the clips playing, the gamepad's rumble, the Aura
+//                devices' colours
 //   wait SECONDS runs that many seconds of frames (in real time) before the next line (for piped input)
 //   quit         ends
 // Tests run the same way: RegisterScenes, then Run(line).
@@ -159,7 +162,8 @@ public static class Program
                 EngineLoop.Frame(FrameTime);
                 return null;
             case "click":
-                var button = FindButton(arg);
+                int last = arg.LastIndexOf(' ');
+                var button = FindButton(arg, 1) ?? (last > 0 && int.TryParse(arg.Substring(last + 1), out int n) ? FindButton(arg.Substring(0, last), n) : null);
                 if (button == null) return "No active button " + arg;
                 var pointer = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
                 ExecuteEvents.Execute(button, pointer, ExecuteEvents.pointerDownHandler);
@@ -172,13 +176,14 @@ public static class Program
         return GConsole.Eval(line);
     }
 
-    static GameObject FindButton(string name)
+    // the n-th active button of that name or path (in the order of the hierarchy)
+    static GameObject FindButton(string name, int n)
     {
         foreach (var b in Object.FindObjectsOfType<Selectable>())
         {
             var go = b.gameObject;
             if (!go.activeInHierarchy) continue;
-            if (go.name == name || PathOf(go.transform).EndsWith("/" + name)) return go;
+            if ((go.name == name || PathOf(go.transform).EndsWith("/" + name)) && --n == 0) return go;
         }
         return null;
     }
@@ -193,14 +198,20 @@ public static class Program
             foreach (Transform panel in canvas.transform)
                 if (Visible(panel.gameObject) && (!panel.TryGetComponent<Graphic>(out var back) || back.color.a > 0f)) lines.Add("screen " + PathOf(panel));
         }
-        foreach (var text in Object.FindObjectsOfType<TMP_Text>())
-            if (text.enabled && text.color.a > 0f && Visible(text.gameObject) && !string.IsNullOrEmpty(text.text)) lines.Add("text " + PathOf(text.transform) + ": " + text.text);
+        foreach (var text in Object.FindObjectsOfType<Graphic>())
+        {
+            var words = text is TMP_Text tmp ? tmp.text : (text as Text)?.text; // TextMeshPro's or the legacy UI's
+            if (text.enabled && text.color.a > 0f && Visible(text.gameObject) && !string.IsNullOrEmpty(words)) lines.Add("text " + PathOf(text.transform) + ": " + words);
+        }
         foreach (var image in Object.FindObjectsOfType<Image>())
             if (image.enabled && image.color.a > 0f && Visible(image.gameObject) && image.fillAmount < 1f) lines.Add("fill " + PathOf(image.transform) + ": " + Number(image.fillAmount));
+        var selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null; // highlighted
+        if (selected != null && Visible(selected)) lines.Add("selected " + PathOf(selected.transform) + ": at " + XY(selected.transform.position.x, selected.transform.position.y));
         var camera = Camera.main;
         if (camera != null)
             lines.Add("camera " + PathOf(camera.transform) + ": at " + Number(camera.transform.position.x) + " " + Number(camera.transform.position.y)
                 + " " + Number(camera.transform.position.z) + (camera.orthographic ? ", size " + Number(camera.orthographicSize) : ", field of view " + Number(camera.fieldOfView)));
+        if (camera != null) lines.AddRange(InView(camera));
         foreach (var source in Object.FindObjectsOfType<AudioSource>())
             if (source.isPlaying && source.clip != null)
                 lines.Add("sound " + PathOf(source.transform) + ": " + source.clip.name + (source.loop ? " (loop)" : "") + ", volume " + Number(source.mute ? 0f : source.volume));
@@ -211,6 +222,34 @@ public static class Program
             foreach (var device in aura.Devices)
                 lines.Add("aura " + device.Type + ": " + string.Join(" ", device.Lights.GroupBy(c => c).Select(g => g.Key.ToString("X6") + " x" + g.Count())));
         return string.Join(Environment.NewLine, lines);
+    }
+
+    // one line for each object the camera shows (a renderer's or a unit's, the topmost of those above it): where it
+    // stands in the world and on the screen and, for a unit, its health; objects of one path (the tiles of a floor, say)
+    // in one line: how many, and the corners of the area they span
+    static IEnumerable<string> InView(Camera camera)
+    {
+        var shown = new SortedDictionary<string, (HashSet<Transform> at, string health)>(StringComparer.Ordinal);
+        foreach (var component in Object.FindObjectsOfType<Component>())
+        {
+            if (!(component is Renderer renderer && renderer.enabled || component is Unit) || !component.gameObject.activeInHierarchy) continue;
+            var top = component.transform;
+            for (var t = top.parent; t != null; t = t.parent)
+                if (t.TryGetComponent<Renderer>(out _) || t.TryGetComponent<Unit>(out _)) top = t;
+            var at = camera.WorldToViewportPoint(top.position);
+            if (at.x < 0f || at.x > 1f || at.y < 0f || at.y > 1f) continue;
+            var health = top.TryGetComponent<Unit>(out var unit) ? unit.GetEffectManager()?.unitStatsManager?.health : null;
+            var path = PathOf(top);
+            if (!shown.TryGetValue(path, out var seen)) shown[path] = seen = (new HashSet<Transform>(), health != null ? ", health " + Number(health.Value) : "");
+            seen.at.Add(top);
+        }
+        foreach (var (path, (objects, health)) in shown)
+        {
+            var at = objects.Select(t => t.position).ToList();
+            var screen = camera.WorldToScreenPoint(at[0]);
+            yield return "world " + path + ": " + (at.Count == 1 ? "at " + XY(at[0].x, at[0].y) + ", screen " + XY(Mathf.Round(screen.x), Mathf.Round(screen.y))
+                : at.Count + " from " + XY(at.Min(p => p.x), at.Min(p => p.y)) + " to " + XY(at.Max(p => p.x), at.Max(p => p.y))) + health;
+        }
     }
 
     // an active object that no disabled canvas or transparent canvas group above it hides
@@ -226,7 +265,9 @@ public static class Program
         return true;
     }
 
-    static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+    static string Number(float value) => ((float)Math.Round(value, 2) + 0f).ToString("0.##", CultureInfo.InvariantCulture);
+
+    static string XY(float x, float y) => Number(x) + " " + Number(y);
 
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 }

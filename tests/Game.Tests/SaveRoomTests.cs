@@ -147,15 +147,15 @@ public class SaveRoomTests : GameTest
         Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
     }
 
-    // C3: the base shop sells for intelligence: the occult notes go to the bag, the recipe is learnt
+    // C3: the base shop sells for intelligence: the recipe (its second stock item) is learnt, the occult notes (its
+    // first) go to the bag
     [Fact]
     public void BaseShopSellsForIntelligence()
     {
         var p = PlayInSaveRoom(profile => profile.intelligence = 70);
         Use("BaseShop(Clone)");
-        var slots = UnityEngine.Object.FindObjectsOfType<UIShopSlotItem>();
-        foreach (var id in new[] { "Occult Notes", "Recipe AidKit_Small" })
-            ExecuteEvents.Execute(slots.First(s => s.Item.data.Id == id).transform.Find("Buy").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Assert.Null(Run("click ShopSlot(Clone)/Buy 2"));
+        Assert.Null(Run("click ShopSlot(Clone)/Buy"));
         Assert.Equal(10, p.resources.Intelligence);
         Assert.Equal(new[] { "Occult Notes x1" }, Bag(p));
         Assert.True(PlayerProfileController.HasBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint));

@@ -23,8 +23,9 @@ public class StartInputTests : GameTest
         for (int i = 0; i < 100 && !done(); i++) Seconds(0.1f);
     }
 
-    // held keys walk the player until released, two at once diagonally; in the hall the ghoul hits him: `look` shows the
-    // health text and bar fall with the hit and rise with an aid kit, and the pad's rumble on death
+    // held keys walk the player until released, two at once diagonally; in the hall `look` shows the ghoul, where and
+    // its health; it hits him: `look` shows the health text and bar fall with the hit and rise with an aid kit, and the
+    // pad's rumble on death
     [Fact]
     public void HeldKeysWalkAndLookShowsHitsHealingAndTheDeathRumble()
     {
@@ -54,7 +55,9 @@ public class StartInputTests : GameTest
         float full = Health;
         WaitUntil(() => Health < full);
         Seconds(0.5f);
-        var hit = Flask(Run("look"));
+        var look = Run("look");
+        var hit = Flask(look);
+        Assert.Matches(@"world ZoneGeneration/Zones/TestZone/Hall \(MainPath\) \(2\)/Enemies/Ghoul\(Clone\): at [-\d.]+ [-\d.]+, screen \d+ \d+, health 30", look);
         Assert.Equal(HealthText, hit.text);
         Assert.True(string.CompareOrdinal(hit.fill, flask.fill) < 0, hit.fill);
         Run("add_item AidKit_Small");

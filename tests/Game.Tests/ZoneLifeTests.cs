@@ -105,8 +105,8 @@ public class ZoneLifeTests : GameTest
         Run("key E");
         Seconds(1);
         Assert.Equal("Dialog", GameplayUIManager.Inst.currentActiveelement);
-        var answers = GameObject.Find("GameplayUI/Canvas/Dialog/Window/Answers").GetComponentsInChildren<UIDialogItem>();
-        Assert.Equal(new[] { "1) Show me what you are", "2) I will leave you be" }, answers.Select(a => a.text.text));
+        var look = Run("look"); // the answers are legacy UI texts
+        Assert.All(new[] { "1) Show me what you are", "2) I will leave you be" }, a => Assert.Contains("text GameplayUI/Canvas/Dialog/Window/Answers/AnswerItem(Clone)/Text: " + a, look));
 
         Assert.Null(Run("click AnswerItem(Clone)"));
         Seconds(1);
