@@ -23,7 +23,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public abstract void SetLayout();
+        internal abstract void SetLayout();
 
         void LateUpdate() => SetLayout();
 
@@ -45,7 +45,7 @@ namespace UnityEngine.UI
         [SerializeField] Constraint m_Constraint;
         [SerializeField] int m_ConstraintCount = 2;
 
-        public override void SetLayout()
+        internal override void SetLayout()
         {
             var children = rectChildren;
             float width = ((RectTransform)transform).rect.width;
@@ -60,7 +60,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] float m_Spacing;
 
-        public override void SetLayout()
+        internal override void SetLayout()
         {
             float y = 0f;
             foreach (var child in rectChildren)
