@@ -563,6 +563,8 @@ public class ZoneManager : MonoBehaviour
                 if (MissionController.currentMission?.zoneSaveData?.playerData != null) {
                     var plLocalPos = MissionController.currentMission.zoneSaveData.playerData.playerLocalPosition;
                     pct.localPosition = plLocalPos == Vector3.zero ? pos : plLocalPos;
+                    // Сохранившийся на лифте игрок стоит на нём, как только что приехавший
+                    foreach (ILift lift in destRoom.GetComponentsInChildren<ILift>()) { lift.SetReceiveMode(); lift.ResetReceiveMode(); }
                 }
             }
             destRoom.HasPlayer = true;

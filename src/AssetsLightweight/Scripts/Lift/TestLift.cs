@@ -72,6 +72,8 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
 
         // Во время поездки нельзя нанести игроку урон - персонажу некуда будет дальше идти
         player.SetInvulnerability(true);
+        // Как при телепорте ведьмы: в полёте игрок не задевает дверей и порталов нижнего этажа
+        player.capsule.enabled = false;
 
         player.transform.SetParent(transform, true);
         player.transform.localPosition = new Vector3(0, 0.6f, 0f);
@@ -82,6 +84,7 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
             gpsm.EnableInput();
 
             player.SetInvulnerability(false);
+            player.capsule.enabled = true;
 
             onReachDest();
         }));
