@@ -87,7 +87,7 @@ public class ItemsTests : GameTest
         var box = Object.FindObjectOfType<DisposableStorage>();
         UseAt(box.transform.position);
         Assert.Equal(UIScreenName.Storage, GameplayUIManager.Inst.currentScreenName);
-        Assert.Null(Run("click Storage/Content/Inventory/Bag/ItemSlot(Clone)"));
+        Assert.Null(Run("click StorageTV/Content/Inventory/Bag/ItemSlot(Clone)"));
         Run("key Return");
         Run("key Escape");
         Assert.True(PlayerInventoryManager.GetCurrentStorageInventory().ContainItem("Gold Ring"));
@@ -139,7 +139,7 @@ public class ItemsTests : GameTest
         Assert.Equal(100 - value, p.resources.Money);
         Assert.True(p.inventory.HasItem(stock.Item.data.Id));
 
-        Run("click Shop/Content/Quit");
+        Run("click ShopTV/Content/Quit");
         Run("add_item Leather Coat,Gold Ring");
         Run("key E");
         Run("click ShopSlot(Clone)/Buy");
@@ -147,7 +147,7 @@ public class ItemsTests : GameTest
 
         var ring = Object.FindObjectsOfType<UISlotItem>().First(s => s.slot.Item?.data.Id == "Gold Ring");
         UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(ring.gameObject);
-        Run("click Shop/Content/Sell");
+        Run("click ShopTV/Content/Sell");
         Assert.Equal(100 - value - (int)(value * 0.9f) + 55, p.resources.Money);
         Assert.DoesNotContain("Gold Ring x1", Bag(p));
     }

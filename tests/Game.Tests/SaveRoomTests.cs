@@ -47,7 +47,7 @@ public class SaveRoomTests : GameTest
         ExecuteEvents.Execute(slot.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // I2, W1: the home storage takes two items from the bag (Return) and gives one back; closing saves. The map table
+    // I2, W1: the home storage (on its TV) takes two items from the bag (Return) and gives one back; closing saves. The map table
     // marks the map as checked and opens the world map, which travels to the test zone; back in the ship (pause, Save
     // room) the storage opens again with the items still there.
     [Fact]
@@ -56,11 +56,12 @@ public class SaveRoomTests : GameTest
         var p = PlayInSaveRoom(profile => Give(profile, "Gold Ring", "Leather Hat"));
         Use("HomeStorage(Clone)");
         Assert.Equal(UIScreenName.Storage, GameplayUIManager.Inst.currentScreenName);
-        ClickSlot("Storage/Content/Inventory", "Gold Ring");
+        Assert.True(UIStorageTVFrame.Inst.isActive);
+        ClickSlot("StorageTV/Content/Inventory", "Gold Ring");
         Press("Return");
-        ClickSlot("Storage/Content/Inventory", "Leather Hat");
+        ClickSlot("StorageTV/Content/Inventory", "Leather Hat");
         Press("Return");
-        ClickSlot("Storage/Content/Storage", "Gold Ring");
+        ClickSlot("StorageTV/Content/Storage", "Gold Ring");
         Press("Return");
         Run("key Escape");
         Assert.Equal(new[] { "AidKit_Big", "AidKit_Small", "Leather Hat" }, Stored());
@@ -84,13 +85,13 @@ public class SaveRoomTests : GameTest
     }
 
     // I2: an item taken from the home storage into the bag is recycled into the storage's resources; the resources
-    // panel shows them on the recycler's TV, which turns on
+    // panel shows them on the recycler's TV, which turns on (the storage's own TV stays off)
     [Fact]
     public void RecyclerTurnsItemsIntoResources()
     {
         var p = PlayInSaveRoom(profile => profile.storage.data = new[] { new ItemInventoryData("Scraps of leather") { amount = 2 } });
         Use("HomeStorage(Clone)");
-        ClickSlot("Storage/Content/Storage", "Scraps of leather");
+        ClickSlot("StorageTV/Content/Storage", "Scraps of leather");
         Press("Return");
         Press("Escape");
         Assert.Equal(new[] { "Scraps of leather x2" }, Bag(p));
@@ -101,15 +102,15 @@ public class SaveRoomTests : GameTest
         Assert.True(Shown("Storage/Content/Resources") && !Shown("Storage/Content/Storage"));
         Assert.Equal("2", GameObject.Find("Storage/Content/Resources/Leather/Amount").GetComponent<UIText>().text);
         Seconds(2);
-        Assert.True(UIRecycleFrame.Inst.isActive);
+        Assert.True(UIRecycleFrame.Inst.isActive && !UIStorageTVFrame.Inst.isActive);
         Assert.True(GameObject.Find("RecycleTV").GetComponent<Animator>().enabled);
         Press("Escape");
         Seconds(2);
         Assert.False(UIRecycleFrame.Inst.isActive);
     }
 
-    // C1: the printer opens the crafting screen; the learnt recipe, picked, is crafted from the storage's leather and
-    // wool; a second one is refused for want of them
+    // C1: the printer opens the crafting screen on its TV; the learnt recipe, picked, is crafted from the storage's
+    // leather and wool; a second one is refused for want of them; Escape turns the TV off
     [Fact]
     public void PrinterCraftsFromResources()
     {
@@ -117,16 +118,20 @@ public class SaveRoomTests : GameTest
         PlayerProfileController.AddBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint);
         Use("Printer(Clone)");
         Assert.Equal(UIScreenName.CraftScreen, GameplayUIManager.Inst.currentScreenName);
+        Assert.True(UIPrinterFrame.Inst.isActive);
         EventSystem.current.SetSelectedGameObject(UnityEngine.Object.FindObjectOfType<CraftRecipeTemplate>().gameObject);
-        Assert.Null(Run("click Craft/Content/Run"));
+        Assert.Null(Run("click PrinterTV/Content/Run"));
         Seconds(2);
         var res = PlayerInventoryManager.GetCurrentStorageInventory().GetResources();
         Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
         Assert.Equal((1, 0), (res.leather.Value, res.wool.Value));
-        Run("click Craft/Content/Run");
+        Run("click PrinterTV/Content/Run");
         Seconds(2);
         Assert.Equal(new[] { "AidKit_Small x1" }, Bag(p));
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<UIText>(), t => t.text == Localization.LocalizationManager.GetText(118));
+        Press("Escape");
+        Seconds(2);
+        Assert.False(UIPrinterFrame.Inst.isActive);
     }
 
     // C5: the perk board opens the intelligence screen; the occult notes unlock a perk, whose Learn spends its cost in
@@ -147,12 +152,13 @@ public class SaveRoomTests : GameTest
         Assert.True(PlayerProfileController.Profile.perksSaveData.TryGetPerkLevel(UnitStat.HealthLimit, out int level) && level == 1);
     }
 
-    // C3: the base shop sells for intelligence: the occult notes go to the bag, the recipe is learnt
+    // C3: the base shop (on its TV) sells for intelligence: the occult notes go to the bag, the recipe is learnt
     [Fact]
     public void BaseShopSellsForIntelligence()
     {
         var p = PlayInSaveRoom(profile => profile.intelligence = 70);
         Use("BaseShop(Clone)");
+        Assert.True(UIShopTVFrame.Inst.isActive);
         var slots = UnityEngine.Object.FindObjectsOfType<UIShopSlotItem>();
         foreach (var id in new[] { "Occult Notes", "Recipe AidKit_Small" })
             ExecuteEvents.Execute(slots.First(s => s.Item.data.Id == id).transform.Find("Buy").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);

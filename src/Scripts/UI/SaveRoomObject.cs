@@ -26,8 +26,8 @@ public class SaveRoomObject : MonoBehaviour
     public void Recycle()
     {
         PlayerInventoryManager.GetCurrentPlayerInventory(false).PickItemsToStorageResources();
-        OpenStorage(true);
         UIRecycleFrame.Inst.SetActiveFrame(true);
+        OpenStorage(true);
         UIStorage.OnCloseWindow -= OnRecycleClosed;
         UIStorage.OnCloseWindow += OnRecycleClosed;
     }

@@ -136,6 +136,8 @@ public class UIShop : UIScreenTemplate
         UpdateMoney(player.resources.Money);
         UpdateIntelligence(player.resources.Intelligence);
 
+        UIShopTV.Inst.SetScreen(content);
+        UIShopTVFrame.Inst.SetActiveFrame(true);
         EnableInput();
 
         UISoundsManager.Instance.PlayUISound(Sounds.UISoundClipType.UIScreen);
@@ -147,11 +149,16 @@ public class UIShop : UIScreenTemplate
 
         ClearWindow();
         OnCloseWindow?.Invoke();
+        UIShopTVFrame.Inst.PlayOff(null);
         GameplayUIManager.Inst.Show(openFromScreen);
     }
 
     protected override void OnHide(bool isHideView = true)
     {
+        if (isHideView)
+        {
+            UIShopTV.Inst.DisableScreen(root, content);
+        }
         UIShopSlotItem.OnShopSlotSelected -= SelectShopSlot;
         UIShopSlotItem.OnShopSlotBuy -= Buy;
         UISlotItem.OnSelectFrame -= SelectInventorySlot;

@@ -114,6 +114,8 @@ public class UICraftingWindow : UIScreenTemplate
 
 		UIRecipiesFilterItem.OnFilterSelected -= SelectFilter;
 		UIRecipiesFilterItem.OnFilterSelected += SelectFilter;
+		UIPrinterTV.Inst.SetScreen(content);
+		UIPrinterFrame.Inst.SetActiveFrame(true);
 		EnableInput();
 		
 		UISoundsManager.Instance.PlayUISound(Sounds.UISoundClipType.UIScreen);
@@ -127,6 +129,7 @@ public class UICraftingWindow : UIScreenTemplate
 		UISlotItem.OnSelectFrame -= SelectSlot;
 		UIRecipiesFilterItem.OnFilterSelected -= SelectFilter;
 		OnCloseWindow?.Invoke();
+		UIPrinterFrame.Inst.PlayOff(null);
 		GameplayUIManager.Inst.Show(UIScreenName.Battle);
 		PlayerInventoryManager.GetCurrentPlayerInventory().PickItemsToStorageResources();
 	}
@@ -231,6 +234,10 @@ public class UICraftingWindow : UIScreenTemplate
 
 	protected override void OnHide(bool isHideView = true)
 	{
+		if (isHideView)
+		{
+			UIPrinterTV.Inst.DisableScreen(root, content);
+		}
 		navigation.buttons.Clear();
 		UISlotItem.OnSelectFrame -= SelectSlot;
 	}

@@ -100,6 +100,11 @@ public class UIStorage : UIScreenTemplate
 			StartCoroutine(AdjustSliders());
 			slidersAdjusted = true;
 		}
+		if (!UIRecycleFrame.Inst.isActive)
+		{
+			UIStorageTV.Inst.SetScreen(contentRT);
+			UIStorageTVFrame.Inst.SetActiveFrame(true);
+		}
 		EnableInput();
 		UISoundsManager.Instance.PlayUISound(UISoundClipType.UIScreen);
 	}
@@ -122,11 +127,19 @@ public class UIStorage : UIScreenTemplate
 		{
 			OnCloseWindow();
 		}
+		if (UIStorageTVFrame.Inst.isActive)
+		{
+			UIStorageTVFrame.Inst.PlayOff(null);
+		}
 		GameplayUIManager.Inst.Show(UIScreenName.Battle);
 	}
 
 	protected override void OnHide(bool isHideView = true)
 	{
+		if (isHideView)
+		{
+			UIStorageTV.Inst.DisableScreen(rootRT, contentRT);
+		}
 		UISlotItem.OnSelectFrame -= SelectSlot;
 	}
 
