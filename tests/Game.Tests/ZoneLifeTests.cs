@@ -125,12 +125,17 @@ public class ZoneLifeTests : GameTest
         return heard;
     }
 
-    // the study's clock ticks on; steps sound wood on the Entrance's wooden floor, carpet on the study's floor
+    // the study's clock ticks on; steps sound wood on the Entrance's wooden floor (walking backward, shooting behind),
+    // carpet on the study's floor
     [Fact]
     public void ClockTicksAndStepsFollowTheFloor()
     {
-        PlayNewMission();
+        PlayNewMission(CharacterType.Professor);
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(Player.transform.position + Vector3.down * 3));
+        Input.SetKey(KeyCode.Mouse0, true);
         Assert.Contains(HeardWalking(KeyCode.W), name => name.StartsWith("Wood"));
+        Assert.Equal("RunBack", Player.CurrentAnimation.Animation.Name);
+        Input.SetKey(KeyCode.Mouse0, false);
         ToStudy();
         Assert.Contains(Playing, s => s.clip.name == "ClockTicking" && s.loop);
         var heard = HeardWalking(KeyCode.S);
