@@ -143,16 +143,20 @@ public class ZoneLifeTests : GameTest
         Assert.DoesNotContain(heard, name => name.StartsWith("Wood"));
     }
 
-    // the study's crate breaks under blows: it is gone, its remnants lie in its place and it sounds breaking
+    // the study's crate breaks under two shots and a strike: it is gone, its remnants lie in its place and it sounds
+    // breaking
     [Fact]
     public void CrateBreaks()
     {
-        PlayNewMission();
+        PlayNewMission(CharacterType.Professor);
         ToStudy();
         var crate = UnityEngine.Object.FindObjectOfType<RoomProperty>();
-        Hit(crate, 10);
+        var at = crate.transform.position;
+        WalkTo(at, () => Vector2.Distance(Player.transform.position, at) < 0.9f, 600);
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(at + Vector3.up * 0.5f));
+        for (int i = 0; i < 2; i++) { Hold(KeyCode.Mouse0, 0.1f); Seconds(0.4f); }
         Assert.True(crate.gameObject.activeSelf);
-        Hit(crate, 10);
+        Hold(KeyCode.Q, 0.2f);
         Assert.Contains(Playing, s => s.clip.name == "CrateBreak");
         Seconds(1);
         Assert.False(crate.gameObject.activeSelf);
