@@ -47,9 +47,10 @@ public class SaveRoomTests : GameTest
         ExecuteEvents.Execute(slot.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // I2, W1: the home storage (on its TV) takes two items from the bag (Return) and gives one back; closing saves. The map table
-    // marks the map as checked and opens the world map, which travels to the test zone; back in the ship (pause, Save
-    // room) the storage opens again with the items still there.
+    // I2, W1: the home storage (on its TV) takes two items from the bag (Return) and gives one back; closing saves.
+    // The map table marks the map as checked and opens the world map, which travels to the test zone, whose map marks
+    // the tracked quest's lever and the chest; back in the ship (pause, Save room) the storage opens again with the
+    // items still there.
     [Fact]
     public void HomeStorageKeepsItems()
     {
@@ -74,6 +75,7 @@ public class SaveRoomTests : GameTest
         Assert.Null(Run("click Go"));
         CloseLoadingScreen();
         Assert.Equal("TestZone", MissionController.currentMission.zoneList.CurrentZone.name);
+        Assert.True(Shown("MiniMapQuest_Lever") && Shown("MiniMapChest_Chest"));
         Press("Escape");
         Assert.Null(Run("click SaveRoom"));
         Assert.Null(Run("click Yes"));

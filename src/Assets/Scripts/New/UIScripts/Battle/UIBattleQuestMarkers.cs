@@ -126,6 +126,11 @@ public class UIBattleQuestMarkers : MonoBehaviour
             DebugHelper.Green("Toggling quest mark on for quest " + _currentActiveMarker.QuestProp.DebugName);
             MiniMap.Instance.AddQuestObject(_currentActiveMarker.Transform);
         }
+        else if (hasQuestMarkerInZone)
+        {
+            // квест мог начаться в другой зоне: его предмет на карте включаем здесь
+            ZoneManager.Instance.SwitchMapQuestMarker(_currentActiveMarker.QuestProp, true);
+        }
     }
 
     private void UpdatePointerPosition()
