@@ -3,7 +3,7 @@
 // written: each builder instantiates the prefabs that hold the scene's objects), loads "MainMenu" and runs frames.
 // Each typed line goes to the game's console (GConsole) and its answer is printed; besides:
 //   key NAME     presses that key (UnityEngine.KeyCode name) for one frame
-//   down NAME    holds that key down through the following lines and waits until `up NAME` releases it
+//   down NAME    holds that key down through the following lines until `up NAME` releases it
 //   mouse X Y    moves the mouse to that screen point (pixels from the bottom left)
 //   type TEXT    types those characters in one frame (Input.inputString; the focused input field takes them)
 //   pad CONTROL  presses that control (InControl.InputControlType name) of a gamepad for one frame; the gamepad is
