@@ -32,8 +32,8 @@ public class StoryTests : GameTest
         Assert.True(PlayerProfileController.IsEventActive("MainStory", "FindTheArchive")); // the world map leads on
     }
 
-    // each investigator picked on the multiplayer screen starts the created game's zone as his own class; the dodge
-    // key (left Shift) rolls him a few units, and his ability key (Space) spends his energy on it
+    // each investigator picked on the multiplayer screen starts the created game's zone as his own class; walked to the
+    // room's middle, the dodge key (left Shift) rolls him a few units, and his ability key (Space) spends his energy on it
     [Fact]
     public void EachCoopInvestigatorUsesHisAbilityAndDodges()
     {
@@ -49,6 +49,9 @@ public class StoryTests : GameTest
             var player = Player;
             Assert.Equal(names[i], player.charType.ToString());
 
+            Vector3 middle = player.currentRoom.Center.OnFloor(); // a start by a wall would stop the roll toward it
+            WalkTo(middle, () => Vector2.Distance(player.transform.position, middle) < 0.5f, 300);
+            Frames(2); // standing again
             var start = player.transform.position;
             Press(KeyCode.LeftShift);
             Seconds(0.5f);
