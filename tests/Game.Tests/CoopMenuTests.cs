@@ -54,8 +54,8 @@ public class CoopMenuTests : GameTest
         Assert.Equal("P2CInLobby", P2C._connectionState);
     }
 
-    // K1: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
-    // and joined by its name
+    // K1, P3: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
+    // and joined by its name; the pause menu's Main menu leaves it for the main menu
     [Fact]
     public void JoinScreenJoinsAListedGameAndFailsWithoutOne()
     {
@@ -78,5 +78,12 @@ public class CoopMenuTests : GameTest
         CloseLoadingScreen(1);
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
+
+        Run("key Escape");
+        Assert.Null(Run("click Pause/Content/MainMenu"));
+        Assert.Null(Run("click Yes"));
+        Seconds(3);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.InRoom);
     }
 }
