@@ -7,8 +7,6 @@ using PPC = PlayerProfileController;
 
 public class QuestTests : GameTest
 {
-    class Starter : IAnswerCallback { public string called; public void Call(string callback) => called = callback; }
-
     static string[] Listed(string list) => GameObject.Find("GameplayUI/Canvas/Quests/Content/" + list + "/List")
         .GetComponentsInChildren<UIQuestEntry>().Select(e => e.questName.text).ToArray();
 
@@ -89,28 +87,5 @@ public class QuestTests : GameTest
         Assert.Null(comics.CurrentComics);
         Assert.True(PPC.IsComicsViewed("IntroComics"));
         Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
-    }
-
-    // Q2: a dialog shows the answers the player can afford, numbered; the clicked one calls its starter back and
-    // the battle screen returns.
-    [Fact]
-    public void DialogShowsItsAnswers()
-    {
-        PlayNewStoryFromMenu();
-        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
-        var starter = new Starter();
-        EventDialogManager.StartDialog(new DialogProperty { labelId = 40001, messageId = 40102, answers = new[] {
-            new DialogAnswer { answerId = 40103, callback = "go_in" },
-            new DialogAnswer { answerId = 40104, inventroyCondition = new DialogInventoryData { money = 1000 } },
-            new DialogAnswer { answerId = 40104, callback = "back" } } }, starter);
-        Seconds(1);
-        Assert.Equal("Dialog", GameplayUIManager.Inst.currentActiveelement);
-        var answers = GameObject.Find("GameplayUI/Canvas/Dialog/Window/Answers").GetComponentsInChildren<UIDialogItem>();
-        Assert.Equal(new[] { "1) Go in", "2) Turn back" }, answers.Select(a => a.text.text));
-
-        Assert.Null(Run("click AnswerItem(Clone)"));
-        Seconds(1);
-        Assert.Equal("go_in", starter.called);
-        Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
     }
 }

@@ -23,8 +23,9 @@ public class StartInputTests : GameTest
         for (int i = 0; i < 100 && !done(); i++) Seconds(0.1f);
     }
 
-    // held keys walk the player until released, two at once diagonally; in the hall the ghoul hits him: `look` shows the
-    // health text and bar fall with the hit and rise with an aid kit, and the pad's rumble on death
+    // B1, N1: held keys walk the player until released, two at once diagonally; in the hall the ghoul hits him: `look`
+    // shows the health text and bar fall with the hit and rise with an aid kit; at zero health he dies (the death
+    // screen), and `look` shows the pad's rumble on death for half a second
     [Fact]
     public void HeldKeysWalkAndLookShowsHitsHealingAndTheDeathRumble()
     {
@@ -35,8 +36,10 @@ public class StartInputTests : GameTest
         var start = Player.transform.position;
         Run("down D");
         Seconds(0.5f);
+        Assert.IsType<MovePlayer>(Player.currentState);
         Run("up D");
         Seconds(0.1f);
+        Assert.IsType<IdlePlayer>(Player.currentState);
         var stop = Player.transform.position;
         Assert.True(stop.x > start.x + 1 && stop.y == start.y, "walked to " + stop);
         Seconds(0.5f);
@@ -71,6 +74,9 @@ public class StartInputTests : GameTest
         Assert.Contains("rumble Simulated Gamepad: 0.8 0.8", Run("look"));
         Seconds(0.6f);
         Assert.Contains("rumble Simulated Gamepad: 0 0", Run("look"));
+        Assert.True(Player.isDead);
+        WaitUntil(() => GameplayUIManager.Inst.currentActiveelement == "Die");
+        Assert.Equal("Die", GameplayUIManager.Inst.currentActiveelement);
     }
 
     // the co-op Detective's gun fires toward the mouse (above him, then below); `look` shows the magazine after a shot

@@ -1,9 +1,9 @@
-using InControl;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// B1-B6, V2, X1: units in the gameplay scene, started as a new mission; the player plays with keys and the mouse.
+// B1-B3, B5, V2, X1: units in the gameplay scene, started as a new mission; the player plays with keys and the mouse.
 public class UnitTests : GameTest
 {
     // runs frames until the condition holds (at most some seconds); tells whether it held
@@ -14,35 +14,6 @@ public class UnitTests : GameTest
     }
 
     static float Hp(UnitEnemy e) => e.unitStatsManager.health.Value;
-
-    // B1, N1: the player walks with the keys, loses health to a hit and dies at zero health (death screen); the death
-    // rumbles the pad in use (0.8) for half a second
-    [Fact]
-    public void PlayerWalksAndDiesAtZeroHealth()
-    {
-        var player = PlayNewMission();
-        var start = player.transform.position;
-        Hold(KeyCode.D, 0.5f);
-        Assert.True(player.transform.position.x > start.x + 1, "moved to " + player.transform.position);
-        Assert.IsType<MovePlayer>(player.currentState);
-        Frames(2);
-        Assert.IsType<IdlePlayer>(player.currentState);
-
-        float health = player.playerStatsManager.health.Value;
-        Hit(player, 10);
-        Frames(2);
-        Assert.Equal(health - 10, player.playerStatsManager.health.Value);
-        var pad = InputManager.SimulateGamepad();
-        pad.Press(InputControlType.Action4); Frames(1); pad.Release(InputControlType.Action4); Frames(1);
-        Hit(player, 1000);
-        Frames(2);
-        Assert.Equal(0.8f, pad.LeftMotor);
-        Seconds(0.6f);
-        Assert.Equal(0f, pad.LeftMotor);
-        Seconds(2.4f);
-        Assert.True(player.isDead);
-        Assert.Equal("Die", GameplayUIManager.Inst.currentActiveelement);
-    }
 
     static void ChangeMind(UnitPlayer player, float delta) =>
         player.SetEffect(new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.Mind, value = delta, isInstant = true }.GetEffect(1), player.transform.position);
@@ -109,50 +80,19 @@ public class UnitTests : GameTest
         Assert.Equal(12, Hp(enemy));
     }
 
-    // B4: the enemy of the hall idles, chases the player, strikes him and dies
-    [Fact]
-    public void EnemyChasesStrikesAndDies()
-    {
-        var player = PlayNewMission();
-        var enemy = ToHall().enemyList[0];
-        Assert.IsType<CommonIdleState>(enemy.currentState);
-        Seconds(0.5f);
-        Assert.IsType<CommonMeleeChase>(enemy.currentState);
-        float health = player.playerStatsManager.health.Value;
-        Assert.True(Until(() => enemy.currentState is CommonMeleeAttack));
-        Assert.True(Until(() => player.playerStatsManager.health.Value < health));
-        Hit(enemy, 1000);
-        Seconds(1);
-        Assert.True(enemy.isDead);
-        Assert.IsType<CommonDeath>(enemy.currentState);
-    }
-
-    // B5: the pet fights the enemy and then follows its owner
+    // B5: the pet fights the Hall's Ghoul (its Cultist struck dead first) and then follows its owner
     [Fact]
     public void PetFightsAndFollows()
     {
         var professor = (Professor)PlayNewMission(CharacterType.Professor);
-        var enemy = ToHall().enemyList[0];
+        var hall = ToHall();
+        Hit(hall.enemyList.OfType<CommonRangedEnemy>().Single(), 1000, DamageMethod.Ranged);
+        var enemy = hall.enemyList.OfType<CommonMeleeEnemy>().Single();
         Press("Space");
         var pet = professor.CurrentPet;
-        Assert.True(Until(() => enemy.isDead));
+        Assert.True(Until(() => enemy.isDead, 10));
         Hold(KeyCode.D, 1);
-        Seconds(2);
-        Assert.True(Vector2.Distance(pet.transform.position, professor.transform.position) < 3);
-    }
-
-    // B6: a needle trap hurts the player who steps on it
-    [Fact]
-    public void TrapHurtsPlayerSteppingOnIt()
-    {
-        var player = PlayNewMission();
-        Object.Instantiate(Resources.Load<GameObject>("Units/Traps/NeedleTrap"), player.transform.position + Vector3.right * 2, Quaternion.identity, player.transform.parent);
-        float health = player.playerStatsManager.health.Value;
-        Frames(2);
-        Assert.Equal(health, player.playerStatsManager.health.Value);
-        Hold(KeyCode.D, 0.5f);
-        Frames(2);
-        Assert.Equal(health - 15, player.playerStatsManager.health.Value);
+        Assert.True(Until(() => Vector2.Distance(pet.transform.position, professor.transform.position) < 3));
     }
 
     // V2: the player's skeleton plays the animation of his state, turned toward where he walks

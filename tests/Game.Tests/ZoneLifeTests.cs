@@ -1,35 +1,12 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 // Life in the test zone, played from the start: the quest arrow, the study's comics, dialogue and stranger, its
-// props and lights, the zone's sound, planning in threads.
+// props and lights, the zone's sound.
 public class ZoneLifeTests : GameTest
 {
-    // records the thread of each line written to the console
-    class ThreadsOfLines : TextWriter
-    {
-        public readonly System.Collections.Concurrent.ConcurrentQueue<(string thread, string line)> lines = new();
-        public override Encoding Encoding => Encoding.UTF8;
-        public override void WriteLine(string value) => lines.Enqueue((Thread.CurrentThread.Name, value));
-    }
-
-    // a new story's zone is planned in a planning thread of its own, not on the main thread
-    [Fact]
-    public void ZoneIsPlannedInAThread()
-    {
-        var console = System.Console.Out;
-        var log = new ThreadsOfLines();
-        System.Console.SetOut(log);
-        try { PlayNewMission(); } finally { System.Console.SetOut(console); }
-        var planned = log.lines.First(l => l.line.StartsWith("Planned room count"));
-        Assert.Equal("Zone planner 0 (TestZone)", planned.thread);
-    }
-
     // the tracked quest's arrow shows toward the lever, nearer as the player walks to it; when the lever completes the
     // quest the arrow leads on to the next quest's diary in the study, and goes when the diary is read
     [Fact]
@@ -45,7 +22,7 @@ public class ZoneLifeTests : GameTest
         Assert.True(float.Parse(distance.text) < far);
 
         var lever = ZoneManager.Instance.roomCatalog[0].GetComponentInChildren<GamePlayEvents.UseRoomObjectEventTrigger>();
-        WalkTo(lever.transform.position, () => Player.triggerIteractiveObjects.Current != null, 120);
+        WalkToUse(lever, 120);
         Run("key E");
         Frames(1);
         Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "FindTheArchive"));
@@ -54,12 +31,16 @@ public class ZoneLifeTests : GameTest
 
         var diary = ToStudy().GetComponentInChildren<QuestMarker>();
         Assert.Equal("ReadTheDiary", diary.QuestName);
-        WalkTo(diary.transform.position, () => Player.triggerIteractiveObjects.Current != null, 300);
+        WalkToUse(diary.GetComponent<GamePlayEvents.UseRoomObjectEventTrigger>(), 300);
         Run("key E");
         Frames(1);
         Assert.True(PlayerProfileController.IsEventCompleted("MainStory", "ReadTheDiary"));
         Assert.False(arrow.activeInHierarchy);
     }
+
+    // walks up to the object until it is the one the use key uses (the nearest usable one)
+    static void WalkToUse(Component item, int maxFrames) =>
+        WalkTo(item.transform.position, () => Player.triggerIteractiveObjects.Current == (object)item, maxFrames);
 
     // the player enters the study; its comics plays, and is skipped (Escape) unless asked
     static Room ToStudy(bool skipComics = true)
@@ -92,16 +73,19 @@ public class ZoneLifeTests : GameTest
         Assert.True(PlayerProfileController.IsComicsViewed("StudyComics"));
     }
 
-    // the stranger in the study talks when used: his dialogue's answers are offered, and "Show me what you are"
-    // turns him into the monster he is
+    // Q2: the stranger in the study talks when used: his dialogue's answers are offered, numbered, but for one the
+    // player cannot afford (added here); "Show me what you are" turns him into the monster he is, and the battle
+    // screen returns
     [Fact]
     public void StrangerTalksAndShowsWhatHeIs()
     {
         PlayNewMission();
+        var dialog = Resources.Load<GamePlayEvents.DialogEvent>("Zones/TestZone/Study/StrangerDialog").dialog;
+        dialog.answers = new[] { new GamePlayEvents.DialogAnswer { answerId = 42610, inventroyCondition = new GamePlayEvents.DialogInventoryData { money = 1000 } } }.Concat(dialog.answers).ToArray();
         ToStudy();
         var stranger = UnityEngine.Object.FindObjectOfType<UnitNPC_Old>();
         Assert.Null(ComicsController.Instance.CurrentComics);
-        WalkTo(stranger.transform.position, () => Player.triggerIteractiveObjects.Current is UnitNPC_Old, 300);
+        WalkToUse(stranger, 300);
         Run("key E");
         Seconds(1);
         Assert.Equal("Dialog", GameplayUIManager.Inst.currentActiveelement);

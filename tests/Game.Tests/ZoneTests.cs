@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ZoneGeneration;
@@ -21,12 +24,24 @@ public class ZoneTests : GameTest
         return layout;
     }
 
-    // Z1: planned in a thread (Config.maxThreads), the zone has the layout its seed gives on the main thread;
-    // another seed plans another layout
+    // records the thread of each line written to the console
+    class ThreadsOfLines : TextWriter
+    {
+        public readonly System.Collections.Concurrent.ConcurrentQueue<(string thread, string line)> lines = new();
+        public override Encoding Encoding => Encoding.UTF8;
+        public override void WriteLine(string value) => lines.Enqueue((Thread.CurrentThread.Name, value));
+    }
+
+    // Z1: a new story's zone is planned in a planning thread of its own (Config.maxThreads), not on the main thread,
+    // and has the layout its seed gives on the main thread; another seed plans another layout
     [Fact]
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
     {
-        PlayNewMission();
+        var console = System.Console.Out;
+        var log = new ThreadsOfLines();
+        System.Console.SetOut(log);
+        try { PlayNewMission(); } finally { System.Console.SetOut(console); }
+        Assert.Equal("Zone planner 0 (TestZone)", log.lines.First(l => l.line.StartsWith("Planned room count")).thread);
         var zgm = ZoneGenerationManager.Instance;
         string played = Layout(zgm.curZoneState);
         Assert.Equal(played, Plan(zgm.CurrentSeed));
@@ -61,7 +76,7 @@ public class ZoneTests : GameTest
     }
 
     // Z4: a room with a live monster locks its doors by a spell (tentacles fade in, a mouth or eyes) that keeps the
-    // player in; when the monster dies the spell fades, and the door the player steps into opens to the next room
+    // player in when he walks into a door; when the monster dies the spell fades, and he walks out through the door
     [Fact]
     public void SpellLockedDoorOpensWhenTheMonsterDies()
     {
@@ -72,22 +87,24 @@ public class ZoneTests : GameTest
         Assert.All(hall.Doors, d => Assert.Equal(DoorState.MagicallyClosed, d.state));
         Assert.Equal(DoorSpell.alpha, door.spell.GetComponentInChildren<DoorTentacle>().GetComponent<SpriteRenderer>().color.a);
         Assert.NotNull(door.spell.GetComponentInChildren<DoorSpellElement>());
-        StepInto(door);
+        WalkInto(door, hall);
         Assert.Same(hall, Player.currentRoom);
+        Assert.True(Vector3.Distance(Player.transform.position, door.exitTrigger.bounds.center) > 0.5f, "at " + Player.transform.position);
 
         foreach (var monster in hall.enemyList.ToArray()) Hit(monster, 1000, DamageMethod.Ranged);
         Seconds(1.5f);
         Assert.False(door.spell.gameObject.activeSelf);
-        Player.transform.position = hall.transform.position;
-        Seconds(0.5f);
-        StepInto(door);
+        WalkInto(door, hall);
         Assert.Equal(DoorState.Open, door.state);
         Assert.Same(door.ConnectedRoom, Player.currentRoom);
     }
 
-    static void StepInto(Door door)
+    // from the room's middle the player walks (WASD) into the door
+    static void WalkInto(Door door, Room room)
     {
-        Player.transform.position = door.exitTrigger.bounds.center;
+        Player.transform.position = room.Center.OnFloor();
+        Frames(2);
+        WalkTo(door.exitTrigger.bounds.center, () => Player.currentRoom != room, 240);
         Seconds(1);
     }
 
