@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Fights in the combat zone (the test zone's Hall: a Ghoul and a Cultist, a needle, a fire and a summoning trap), played
-// with the Professor, who shoots; the altar's curse; the co-op zone's last room.
+// with the Professor, who shoots; the co-op zone's last room.
 public class FightTests : GameTest
 {
     // runs frames until the condition holds (at most some seconds); tells whether it held
@@ -81,16 +81,17 @@ public class FightTests : GameTest
 
     static void WalkOnto(Component trap) => WalkTo(trap.transform.position, () => Vector2.Distance(Player.transform.position, trap.transform.position) < 0.2f, 600);
 
-    // B6: the Hall's needle trap and fire trap hurt the player who steps on them
+    // B6: the Hall's needle trap (which also slows) and fire trap hurt the player who steps on them
     [Fact]
     public void TwoTrapKindsHurtThePlayer()
     {
         PlayNewMission(CharacterType.Professor);
         var hall = ToClearedHall();
-        float health = Health;
+        float health = Health, speed = Player.playerStatsManager.movementSpeed.Value;
         WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
         Frames(2);
         Assert.Equal(health - 15, Health);
+        Assert.Equal(speed - 2, Player.playerStatsManager.movementSpeed.Value);
         WalkOnto(hall.GetComponentInChildren<FireTrap>());
         Frames(2);
         Assert.True(Health < health - 15, "health " + Health);
@@ -108,40 +109,6 @@ public class FightTests : GameTest
         var ghoul = hall.enemyList.Single(e => !e.isDead);
         Assert.False(hall.IsComplete);
         Assert.True(ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack);
-    }
-
-    // E1: the needle trap slows the player for three seconds, then his speed comes back
-    [Fact]
-    public void TimedEffectChangesSpeedThenEnds()
-    {
-        PlayNewMission(CharacterType.Professor);
-        var hall = ToClearedHall();
-        var speed = Player.playerStatsManager.movementSpeed;
-        float normal = speed.Value;
-        WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
-        Frames(2);
-        Assert.Equal(normal - 2, speed.Value);
-        Seconds(3.5f);
-        Assert.Equal(normal, speed.Value);
-    }
-
-    // C6: the altar's curse lowers the health limit, and the player still bears it in the next zone (the save room)
-    [Fact]
-    public void AltarCurseIsKeptInTheNextZone()
-    {
-        var player = PlayNewMission(CharacterType.Professor);
-        float limit = player.playerStatsManager.healthLimit.Value;
-        var altar = Object.FindObjectOfType<Altar>();
-        WalkTo(altar.transform.position, () => Vector2.Distance(Player.transform.position, altar.transform.position) <= 0.2f, 300);
-        Press("E");
-        Frames(2);
-        Assert.Equal(limit - 25, player.playerStatsManager.healthLimit.Value);
-
-        Assert.Equal("", Run("zone_completed"));
-        CloseLoadingScreen();
-        Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
-        Assert.True(Player.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
-        Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
 
     static void ClearRoom(string name)

@@ -152,16 +152,26 @@ public class ItemsTests : GameTest
         Assert.DoesNotContain("Gold Ring x1", Bag(p));
     }
 
-    // C6: the zone's altar, used with the use key, puts its curse on the player and drops one of its rewards.
+    // C6: the zone's altar, used with the use key, puts its curse on the player (25 off the health limit) and drops
+    // one of its rewards; the player still bears the curse in the next zone (the save room).
     [Fact]
     public void AltarCursesAndRewards()
     {
         var p = PlayNewMission();
+        float limit = p.playerStatsManager.healthLimit.Value;
         var altar = Object.FindObjectOfType<Altar>();
         UseAt(altar.transform.position);
+        Frames(2);
 
         Assert.True(altar.isActivate);
         Assert.True(p.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
+        Assert.Equal(limit - 25, p.playerStatsManager.healthLimit.Value);
         Assert.Contains(Object.FindObjectOfType<PickableObject>().itemObj.item.data.Id, new[] { "Leather Coat", "Gold Ring" });
+
+        Assert.Equal("", Run("zone_completed"));
+        CloseLoadingScreen();
+        Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
+        Assert.True(Player.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
+        Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
 }

@@ -109,12 +109,11 @@ public class ZoneLifeTests : GameTest
         return heard;
     }
 
-    // the study's clock ticks on; steps sound wood on the Entrance's wooden floor, carpet on the study's floor
+    // the study's clock ticks on; steps on the study's floor sound carpet, not the Entrance's wood (InputSoundTests)
     [Fact]
     public void ClockTicksAndStepsFollowTheFloor()
     {
         PlayNewMission();
-        Assert.Contains(HeardWalking(KeyCode.W), name => name.StartsWith("Wood"));
         ToStudy();
         Assert.Contains(Playing, s => s.clip.name == "ClockTicking" && s.loop);
         var heard = HeardWalking(KeyCode.S);
