@@ -58,8 +58,8 @@ public class CoopMenuTests : GameTest
         Assert.True(Shown(Canvas + "MultiplayerFirstMenu"));
     }
 
-    // K1: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
-    // and joined by its name
+    // K1, P3: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
+    // and joined by its name; the pause menu's Main menu leaves it for the main menu
     [Fact]
     public void JoinScreenJoinsAListedGameAndFailsWithoutOne()
     {
@@ -82,5 +82,12 @@ public class CoopMenuTests : GameTest
         CloseLoadingScreen(1);
         Assert.Equal(game, PhotonNetwork.CurrentRoom.Name);
         Assert.Equal(GameplaySceneLoadMode.Multiplayer, ZoneManager.sceneLoadMode);
+
+        Run("key Escape");
+        Assert.Null(Run("click Pause/Content/MainMenu"));
+        Assert.Null(Run("click Yes"));
+        Seconds(3);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.False(PhotonNetwork.InRoom);
     }
 }

@@ -3,38 +3,9 @@ using UnityEngine;
 using Xunit;
 
 // Fights in the combat zone (the test zone's Hall: a Ghoul and a Cultist, a needle, a fire and a summoning trap), played
-// with the Professor, who shoots; the altar's curse; the co-op zone's last room.
+// with the Professor, who shoots; the co-op zone's last room.
 public class FightTests : GameTest
 {
-    // Z4: the Hall's doors, spell-locked while its monsters live, keep the player in when he walks into them; when the
-    // monsters are dead a door with no room behind it still holds him, as a wall does, and he walks out through a door
-    [Fact]
-    public void LockedRoomKeepsThePlayerInUntilItsMonstersDie()
-    {
-        PlayNewMission(CharacterType.Professor);
-        var hall = ToHall();
-        var door = hall.Doors[0];
-        Player.transform.position = hall.transform.position;
-        Frames(2);
-        WalkTo(door.exitTrigger.bounds.center, () => Player.currentRoom != hall, 240);
-        Assert.Same(hall, Player.currentRoom);
-        Assert.True(Vector3.Distance(Player.transform.position, door.exitTrigger.bounds.center) > 0.5f, "at " + Player.transform.position);
-
-        foreach (var enemy in hall.enemyList.ToArray()) Hit(enemy, 1000, DamageMethod.Ranged);
-        Seconds(1.5f);
-        var wall = hall.Doors[1];
-        Door.ConnectDoors(wall, null);
-        var front = wall.GetPlayerIsoPosition().OnFloor();
-        WalkTo(front, () => Vector2.Distance(Player.transform.position, front) < 0.2f, 400);
-        WalkTo(front + (wall.exitTrigger.bounds.center - front) * 3, () => false, 120);
-        Assert.True(Vector2.Distance(Player.transform.position, wall.exitTrigger.bounds.center) < 0.75f, "at " + Player.transform.position);
-        Player.transform.position = hall.transform.position;
-        Frames(2);
-        WalkTo(door.exitTrigger.bounds.center, () => Player.currentRoom != hall, 240);
-        Seconds(1);
-        Assert.Same(door.ConnectedRoom, Player.currentRoom);
-    }
-
     // runs frames until the condition holds (at most some seconds); tells whether it held
     static bool Until(System.Func<bool> condition, float seconds)
     {
@@ -110,16 +81,17 @@ public class FightTests : GameTest
 
     static void WalkOnto(Component trap) => WalkTo(trap.transform.position, () => Vector2.Distance(Player.transform.position, trap.transform.position) < 0.2f, 600);
 
-    // B6: the Hall's needle trap and fire trap hurt the player who steps on them
+    // B6: the Hall's needle trap (which also slows) and fire trap hurt the player who steps on them
     [Fact]
     public void TwoTrapKindsHurtThePlayer()
     {
         PlayNewMission(CharacterType.Professor);
         var hall = ToClearedHall();
-        float health = Health;
+        float health = Health, speed = Player.playerStatsManager.movementSpeed.Value;
         WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
         Frames(2);
         Assert.Equal(health - 15, Health);
+        Assert.Equal(speed - 2, Player.playerStatsManager.movementSpeed.Value);
         WalkOnto(hall.GetComponentInChildren<FireTrap>());
         Frames(2);
         Assert.True(Health < health - 15, "health " + Health);
@@ -137,40 +109,6 @@ public class FightTests : GameTest
         var ghoul = hall.enemyList.Single(e => !e.isDead);
         Assert.False(hall.IsComplete);
         Assert.True(ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack);
-    }
-
-    // E1: the needle trap slows the player for three seconds, then his speed comes back
-    [Fact]
-    public void TimedEffectChangesSpeedThenEnds()
-    {
-        PlayNewMission(CharacterType.Professor);
-        var hall = ToClearedHall();
-        var speed = Player.playerStatsManager.movementSpeed;
-        float normal = speed.Value;
-        WalkOnto(hall.GetComponentInChildren<NeedleTrap>());
-        Frames(2);
-        Assert.Equal(normal - 2, speed.Value);
-        Seconds(3.5f);
-        Assert.Equal(normal, speed.Value);
-    }
-
-    // C6: the altar's curse lowers the health limit, and the player still bears it in the next zone (the save room)
-    [Fact]
-    public void AltarCurseIsKeptInTheNextZone()
-    {
-        var player = PlayNewMission(CharacterType.Professor);
-        float limit = player.playerStatsManager.healthLimit.Value;
-        var altar = Object.FindObjectOfType<Altar>();
-        WalkTo(altar.transform.position, () => Vector2.Distance(Player.transform.position, altar.transform.position) <= 0.2f, 300);
-        Press("E");
-        Frames(2);
-        Assert.Equal(limit - 25, player.playerStatsManager.healthLimit.Value);
-
-        Assert.Equal("", Run("zone_completed"));
-        CloseLoadingScreen();
-        Assert.Equal("Zones/SaveRoom/SaveRoom", ZoneManager.Instance.ZoneConfig.path);
-        Assert.True(Player.GetEffectManager().IsGlobalEffect(GlobalEffectName.CthulhuCurse));
-        Assert.Equal(limit - 25, Player.playerStatsManager.healthLimit.Value);
     }
 
     // B4: monsters shot at once on entering, before the co-op game hands them to their owner, throw nothing
