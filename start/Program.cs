@@ -209,9 +209,11 @@ public static class Program
         if (selected != null && Visible(selected)) lines.Add("selected " + PathOf(selected.transform) + ": at " + XY(selected.transform.position.x, selected.transform.position.y));
         var camera = Camera.main;
         if (camera != null)
-            lines.Add("camera " + PathOf(camera.transform) + ": at " + Number(camera.transform.position.x) + " " + Number(camera.transform.position.y)
+        {
+            lines.Add("camera " + PathOf(camera.transform) + ": at " + XY(camera.transform.position.x, camera.transform.position.y)
                 + " " + Number(camera.transform.position.z) + (camera.orthographic ? ", size " + Number(camera.orthographicSize) : ", field of view " + Number(camera.fieldOfView)));
-        if (camera != null) lines.AddRange(InView(camera));
+            lines.AddRange(InView(camera));
+        }
         foreach (var source in Object.FindObjectsOfType<AudioSource>())
             if (source.isPlaying && source.clip != null)
                 lines.Add("sound " + PathOf(source.transform) + ": " + source.clip.name + (source.loop ? " (loop)" : "") + ", volume " + Number(source.mute ? 0f : source.volume));
@@ -226,10 +228,10 @@ public static class Program
 
     // one line for each object the camera shows (a renderer's or a unit's, the topmost of those above it): where it
     // stands in the world and on the screen and, for a unit, its health; objects of one path (the tiles of a floor, say)
-    // in one line: how many, and the corners of the area they span
+    // and of one health in one line: how many, and the corners of the area they span
     static IEnumerable<string> InView(Camera camera)
     {
-        var shown = new SortedDictionary<string, (HashSet<Transform> at, string health)>(StringComparer.Ordinal);
+        var shown = new SortedDictionary<string, (string path, string health, HashSet<Transform> at)>(StringComparer.Ordinal);
         foreach (var component in Object.FindObjectsOfType<Component>())
         {
             if (!(component is Renderer renderer && renderer.enabled || component is Unit) || !component.gameObject.activeInHierarchy) continue;
@@ -238,12 +240,12 @@ public static class Program
                 if (t.TryGetComponent<Renderer>(out _) || t.TryGetComponent<Unit>(out _)) top = t;
             var at = camera.WorldToViewportPoint(top.position);
             if (at.x < 0f || at.x > 1f || at.y < 0f || at.y > 1f) continue;
-            var health = top.TryGetComponent<Unit>(out var unit) ? unit.GetEffectManager()?.unitStatsManager?.health : null;
-            var path = PathOf(top);
-            if (!shown.TryGetValue(path, out var seen)) shown[path] = seen = (new HashSet<Transform>(), health != null ? ", health " + Number(health.Value) : "");
+            var stat = top.TryGetComponent<Unit>(out var unit) ? unit.GetEffectManager()?.unitStatsManager?.health : null;
+            var (path, health) = (PathOf(top), stat != null ? ", health " + Number(stat.Value) : "");
+            if (!shown.TryGetValue(path + health, out var seen)) shown[path + health] = seen = (path, health, new HashSet<Transform>());
             seen.at.Add(top);
         }
-        foreach (var (path, (objects, health)) in shown)
+        foreach (var (path, health, objects) in shown.Values)
         {
             var at = objects.Select(t => t.position).ToList();
             var screen = camera.WorldToScreenPoint(at[0]);
