@@ -179,8 +179,8 @@ public class SaveRoomTests : GameTest
     }
 
     // X1: the character switch opens the character screen; the Professor, picked with the arrow keys and clicked,
-    // replaces the Detective; a click on the Detective (selected as the screen opens) brings him back; the map table's
-    // Return then stays on the world map
+    // replaces the Detective; Escape keeps the Professor though the Detective is selected as the screen opens; a click
+    // on the Detective brings him back; the map table's Return then stays on the world map
     [Fact]
     public void CharacterSwitchChangesInvestigator()
     {
@@ -194,6 +194,10 @@ public class SaveRoomTests : GameTest
         Assert.IsType<Professor>(Player);
         Assert.True(detective == null);
         Assert.Equal("Battle", GameplayUIManager.Inst.currentActiveelement);
+        Use("CharacterSwitch(Clone)");
+        Press("Escape");
+        Frames(2);
+        Assert.Equal(CharacterType.Professor, Player.charType);
         Use("CharacterSwitch(Clone)");
         Assert.Null(Run("click CharacterSelect/Buttons/Detective"));
         Frames(2);

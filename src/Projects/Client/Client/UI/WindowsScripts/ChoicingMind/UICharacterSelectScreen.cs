@@ -36,11 +36,11 @@ public class UICharacterSelectScreen : UIScreenTemplate
 
 	protected override void OnShow(UIScreenArgs screenArgs = null)
 	{
+		navigation.EnableGroup(gameObject);
 		GamePlayStateManager.Inst.SetPause(true);
 		GamePlayStateManager.Inst.DisableInput();
 		UISelectCharacterItem.OnCharacterItemSelected += OnItemSelected;
 		selectedCharacter = PlayerProfileController.CurrentCharacter;
-		navigation.EnableGroup(gameObject);
 		GlobalInputManager.SetActiveCursor(CursorType.UI);
 
 		EnableInput(true);
