@@ -55,11 +55,11 @@ public class FloorVertices : IEnumerable<Vector2>
         {
             if (v.x < minX)
                 minX = v.x;
-            else if (v.x > maxX)
+            if (v.x > maxX)
                 maxX = v.x;
             if (v.y < minY)
                 minY = v.y;
-            else if (v.y > maxY)
+            if (v.y > maxY)
                 maxY = v.y;
         }
         return new Rect(minX, minY, maxX - minX, maxY - minY);
