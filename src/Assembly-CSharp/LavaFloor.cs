@@ -51,6 +51,8 @@ public class LavaFloor : MonoBehaviour, IUpdateAfterInstantiate
     private int height;
     private Room room;
     private int ssu;
+    private Material lavaMaterial;
+    private Texture2D tileMapTex;
 
     private void Awake()
     {
@@ -92,7 +94,10 @@ public class LavaFloor : MonoBehaviour, IUpdateAfterInstantiate
         Vector2 SpriteWorldPos = tr - sr.bounds.size / 2;
 
         /* 3) Создание материала */
-        sr.sharedMaterial = new Material(Shader.Find("Custom/RoomLava"));
+        if (lavaMaterial != null)
+            Destroy(lavaMaterial);
+        lavaMaterial = new Material(Shader.Find("Custom/RoomLava"));
+        sr.sharedMaterial = lavaMaterial;
 
         /* 4) Создание основных тайлов */
         byte[] spNames = new byte[width * height];
@@ -139,7 +144,10 @@ public class LavaFloor : MonoBehaviour, IUpdateAfterInstantiate
         }
 
         /* Текстуру пола ставим после обрисовывания границ спрайта и обрисовывания пустот */
+        if (tileMapTex != null)
+            Destroy(tileMapTex);
         var tempt = new Texture2D(width, height, TextureFormat.Alpha8, false);
+        tileMapTex = tempt;
         tempt.wrapMode = TextureWrapMode.Clamp;
         tempt.filterMode = FilterMode.Point;
         Texture2D tileMap = tempt;
