@@ -85,7 +85,7 @@ public class RoomDoors : IEnumerable<DoorArea>
                 continue;
 
             /* 4.1. Если двери пересекаются (пересекаются квадраты, очерченные вокруг дверей) */
-            if (door.lineDir == LineDir.Horizontal && !(newVersion.scalarPoints[1] <= d.scalarPoints[0] - doorGap || newVersion.scalarPoints[0] >= d.scalarPoints[1] + doorGap))
+            if (!(newVersion.scalarPoints[1] <= d.scalarPoints[0] - doorGap || newVersion.scalarPoints[0] >= d.scalarPoints[1] + doorGap))
                 return;
         }
         /* 5. Перемещение */
