@@ -95,6 +95,19 @@ public class UnitTests : GameTest
         Assert.True(Until(() => Vector2.Distance(pet.transform.position, professor.transform.position) < 3));
     }
 
+    // B5: the Medium raises a ghost from the Hall's dead Cultist; the ghost (with no spawn animation) fights the Ghoul
+    [Fact]
+    public void MediumGhostFights()
+    {
+        var medium = (MediumPC)PlayNewMission(CharacterType.Medium);
+        var hall = ToHall();
+        Hit(hall.enemyList.OfType<CommonRangedEnemy>().Single(), 1000, DamageMethod.Ranged);
+        var enemy = hall.enemyList.OfType<CommonMeleeEnemy>().Single();
+        Press(KeyCode.Mouse1);
+        Assert.Equal(1, medium.PetCount);
+        Assert.True(Until(() => enemy.isDead, 10));
+    }
+
     // V2: the player's skeleton plays the animation of his state, turned toward where he walks
     [Fact]
     public void SkeletonFollowsPlayerState()

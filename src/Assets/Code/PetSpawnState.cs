@@ -19,7 +19,7 @@ public class PetSpawnState : UnitState
         if (t != null)
             t.Complete += OnSpawnEnd;
 
-        isSpawning = true;
+        isSpawning = t != null;
     }
 
     public override void Update()
