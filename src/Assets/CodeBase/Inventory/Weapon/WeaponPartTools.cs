@@ -151,6 +151,30 @@ public static class WeaponPartTools
         foreach (var part in weaponParts)
         {
             var partParams = part.weaponParams;
+            foreach (WeaponStatType stat in Enum.GetValues(typeof(WeaponStatType)))
+            {
+                if(part.statsMask.HasFlag(stat))
+                    switch (stat)
+                    {
+                        case WeaponStatType.ReloadType:
+                            origClone.reloadType = partParams.reloadType;
+                            break;
+                        case WeaponStatType.MagazineSize:
+                            origClone.magazineSize += partParams.magazineSize;
+                            break;
+                        case WeaponStatType.ReloadTime:
+                            origClone.reloadTime += partParams.reloadTime;
+                            if(origClone.reloadTime < 0 )
+                                origClone.reloadTime = 0;
+                            break;
+                        case WeaponStatType.Flashlight:
+                            origClone.flashlightActive |= partParams.flashlightActive;
+                            break;
+                        case WeaponStatType.AutoReload:
+                            origClone.autoReload |= partParams.autoReload;
+                            break;
+                    }
+            }
             foreach (var wpAttackParams in partParams.attackParams)
             {
                 var origAttackParams = origClone.attackParams.Find(x => x.attackType == wpAttackParams.attackType);
@@ -209,23 +233,6 @@ public static class WeaponPartTools
                                 break;
                             case WeaponStatType.PreloadTime:
                                 origAttackParams.preloadTime += wpAttackParams.preloadTime;
-                                break;
-                            case WeaponStatType.ReloadType:
-                                origClone.reloadType = partParams.reloadType;
-                                break;
-                            case WeaponStatType.MagazineSize:
-                                origClone.magazineSize += partParams.magazineSize;
-                                break;
-                            case WeaponStatType.ReloadTime:
-                                origClone.reloadTime += partParams.reloadTime;
-                                if(origClone.reloadTime < 0 )
-                                    origClone.reloadTime = 0;
-                                break;
-                            case WeaponStatType.Flashlight:
-                                origClone.flashlightActive |= partParams.flashlightActive;
-                                break;
-                            case WeaponStatType.AutoReload:
-                                origClone.autoReload |= partParams.autoReload;
                                 break;
                         }
                 }
