@@ -313,8 +313,18 @@ public class RangedWeapon : Weapon
             {
                 foreach (var effect in onHitEffects)
                 {
-                    effect.value /= attackParams.projectileAmount;
-                    allDamage.Add(effect);
+                    var effectCopy = new Damage()
+                    {
+                        type = effect.type,
+                        method = effect.method,
+                        race = effect.race,
+                        value = effect.value / attackParams.projectileAmount,
+                        duration = effect.duration,
+                        isPeriodic = effect.isPeriodic,
+                        effectAnimType = effect.effectAnimType,
+                    };
+                    effectCopy.Initialize();
+                    allDamage.Add(effectCopy);
                 }
             }
 
