@@ -78,6 +78,7 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => m_Bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => m_Bools[id] = value;
+        public bool GetBool(string name) => m_Bools.TryGetValue(StringToHash(name), out bool value) && value;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id)
         {

@@ -84,7 +84,7 @@ public class EffectAnim : MonoBehaviour
         }
 
 
-        if (anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+        if (!anim.GetBool("IsCanLoop") && anim.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
         {
             anim.StopPlayback();
             ZoneManager.Instance.ZoneObjectPool.ReturnObject(gameObject);
