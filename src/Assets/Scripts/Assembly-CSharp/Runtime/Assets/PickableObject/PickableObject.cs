@@ -24,6 +24,7 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
 
     protected bool picked;
     private bool descriptionInited;
+    private bool resourceMultiplierApplied;
 
     public Guid guid;
 
@@ -59,6 +60,8 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
     private void OnDisable()
     {
         Unscribe();
+        PlayerManager.OnPlayerDisabled -= Unscribe;
+        PlayerManager.OnPlayerChanged -= OnPlayerChangedActions;
     }
 
     private void OnDestroy()
@@ -196,10 +199,11 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
 
         // Проверка характерстики игрока о множителе ресурса
         float multiplier;
-        if ((data.lootType is LootType.Resources)
+        if (!resourceMultiplierApplied && (data.lootType is LootType.Resources)
             && PlayerProfileController.Profile.perksSaveData.TryGetPerkMultiplier(UnitStat.ResourcesDropMultiplayer, out multiplier))
         {
             itemObj.item.amount = (int) (itemObj.item.amount * multiplier);
+            resourceMultiplierApplied = true;
         }
 
         Debug.Log($"Picked {itemObj.item.amount} {data.name}, " +
