@@ -52,17 +52,21 @@ public class HudTests : GameTest
         Press("E");
     }
 
-    // H1: cinema_effect turns the cinema bars over the screen on, and again off (as `look` shows)
+    // H1: cinema_effect turns the cinema bars over the screen on, and again off (as `look` shows); off, the scene's
+    // colours come back
     [Fact]
     public void CinemaEffectTurnsBarsOnAndOff()
     {
         PlayNewMission();
         const string bars = "screen GameplayUI/Canvas/CinemaBars";
+        var saturation = ZoneManager.Instance.colorEffects.saturation;
+        float colours = saturation.value;
         Assert.DoesNotContain(bars, Run("look"));
         Run("cinema_effect");
         Assert.Contains(bars, Run("look"));
         Run("cinema_effect");
         Assert.DoesNotContain(bars, Run("look"));
+        Assert.Equal(colours, saturation.value);
     }
 
     // L1: the language switched in the options changes the texts the menu builds (the controls list, the exit

@@ -11,6 +11,7 @@ public class UICinemaEffectController : MonoBehaviour
     public bool Active => effectImage.gameObject.activeSelf;
 
     private ColorAdjustments coreections;
+    private float savedSaturation;
     private ColorAdjustments Correcrions
     {
         get
@@ -42,10 +43,19 @@ public class UICinemaEffectController : MonoBehaviour
 
     public void SetActive(bool active)
     {
+        bool wasActive = Active;
+        if (active && !wasActive)
+        {
+            savedSaturation = Correcrions.saturation.value;
+        }
         effectImage.gameObject.SetActive(active);
         if (active)
         {
             Correcrions.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(-100f, -100, 100, false));
+        }
+        else if (wasActive)
+        {
+            Correcrions.saturation.value = savedSaturation;
         }
     }
 }
