@@ -64,8 +64,8 @@ public class ClusterBullet : Bullet
 		Bullet component = ZoneManager.Instance.ZoneObjectPool.GetObject((childBullet != null) ? childBullet.gameObject : seq.Data.bullet).GetComponent<Bullet>();
 		float angle2 = (seq.Data.relativeToShootDir ? (GetAngleToPlayer(base.transform.position) + angle) : angle);
 		Vector2 pos = AngleHelper.GetPos(base.transform.position, angle2, dist);
-		component.FlipSprite(angle);
-		component.transform.eulerAngles = new Vector3(0f, 0f, angle);
+		component.FlipSprite(angle2);
+		component.transform.eulerAngles = new Vector3(0f, 0f, angle2);
 		component.transform.position = pos;
 		component.Initialize(speed, childDistance, childDamage, childEffects);
 	}
