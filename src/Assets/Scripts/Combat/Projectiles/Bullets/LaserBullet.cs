@@ -76,7 +76,7 @@ public class LaserBullet : MonoBehaviour
             if (unit == null || unit.isDead || unit.type == UnitType.Player || hitUnits.Contains(unit)) continue;
             hitUnits.Add(unit);
 
-            Vector3 point = hit.point;
+            Vector3 point = hit.distance <= 0f && hit.point == Vector3.zero ? origin : hit.point;
             foreach (var damage in allDamage)
             {
                 if (damage != null) unit.SetDamage(damage.Clone(), point);

@@ -182,7 +182,7 @@ public class WitchTeleportSpell : UnitState, ISpellIndex
 
             foreach (var eff in player.teleportEffects)
             {
-                unit.SetEffect(eff.effectFactory.GetEffect(EffectVisualLevel.Hight), hit.point);
+                unit.SetEffect(eff.effectFactory.GetEffect(EffectVisualLevel.Hight), hit.distance <= 0f && hit.point == Vector3.zero ? start : hit.point);
             }
         }
     }
