@@ -101,7 +101,12 @@ public class StorageResources
 
 	public StorageResources GetCopy()
 	{
-		return new StorageResources(); 
+		var copy = new StorageResources();
+		var source = GetAllResources();
+		var target = copy.GetAllResources();
+		for (int i = 0; i < source.Length; i++)
+			target[i].amount = source[i].amount;
+		return copy;
 	}
 
 	public static bool IsResource(string id)
