@@ -142,7 +142,8 @@ public class ThreadRandom
 
     public Vector2 InsideCircle(float xCenter, float yCenter, float radius)
     {
-        float angle = Float(0f, 360f);
-        return new Vector2(xCenter + radius * Mathf.Cos(angle), yCenter + radius * Mathf.Sin(angle));
+        float angle = Float(0f, 360f) * Mathf.Deg2Rad;
+        float distance = radius * Mathf.Sqrt(Float(0f, 1f));
+        return new Vector2(xCenter + distance * Mathf.Cos(angle), yCenter + distance * Mathf.Sin(angle));
     }
 }
