@@ -23,6 +23,7 @@ public class CameraZoomEffect
 		baseZoom = cam.orthographicSize;
 		targetZoom = cam.orthographicSize / cofZoom;
 		timeWork = timeZoom;
+		timeWorked = 0;
 	}
 
 	public void Update()
