@@ -170,6 +170,7 @@ public class VeteranFriendlyTrap : MonoBehaviour, IThrowable
 
     void Die()
     {
+        dead = true;
         anim.SetBool("Active", false);
         anim.SetBool("Start", false);
         anim.SetTrigger("Die");
