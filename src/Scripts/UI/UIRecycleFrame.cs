@@ -37,7 +37,7 @@ public class UIRecycleFrame : MonoBehaviour
 
         if (CameraManager.Instance != null)
         {
-            CameraManager.Instance.SetActiveBlur(true);
+            CameraManager.Instance.SetActiveBlur(isActive);
         }
     }
 

@@ -41,7 +41,7 @@ public class MainMenuTVFrame : MonoBehaviour
 
         if (CameraManager.Instance != null)
         {
-            CameraManager.Instance.SetActiveBlur(true);
+            CameraManager.Instance.SetActiveBlur(isActive);
         }
     }
 

@@ -40,7 +40,7 @@ public class UIPrinterFrame : MonoBehaviour
         tvOnCallback = callback;
         if (CameraManager.Instance != null)
         {
-            CameraManager.Instance.SetActiveBlur(true);
+            CameraManager.Instance.SetActiveBlur(isActive);
         }
     }
 

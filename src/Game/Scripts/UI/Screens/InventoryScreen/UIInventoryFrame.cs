@@ -37,7 +37,7 @@ public class UIInventoryFrame : MonoBehaviour
         tvOnCallback = callback;
 
         if (CameraManager.Instance != null)
-            CameraManager.Instance.SetActiveBlur(true);
+            CameraManager.Instance.SetActiveBlur(isActive);
     }
 
     public void TVOn()

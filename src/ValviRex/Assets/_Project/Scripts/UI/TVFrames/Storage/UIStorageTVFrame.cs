@@ -44,7 +44,7 @@ public class UIStorageTVFrame : MonoBehaviour
 		tvOnCallback = callback;
 		if (CameraManager.Instance != null)
 		{
-			CameraManager.Instance.SetActiveBlur(true);
+			CameraManager.Instance.SetActiveBlur(isActive);
 		}
 	}
 
