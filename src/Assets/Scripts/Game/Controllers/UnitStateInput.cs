@@ -86,9 +86,11 @@ public class UnitStateInput
         result.attack = Direction8.None;
 
         // Вектор прицеливания
-        Vector3 vectorMouseAiming = AngleHelper.OnShootingPlane(CameraManager.Instance.MousePointToWorldPoint()) - AngleHelper.OnShootingPlane(PlayerManager.instancePlayer.VisualCenter);
+        Vector3 vectorMouseAiming = PlayerManager.instancePlayer != null
+            ? AngleHelper.OnShootingPlane(CameraManager.Instance.MousePointToWorldPoint()) - AngleHelper.OnShootingPlane(PlayerManager.instancePlayer.VisualCenter)
+            : Vector3.zero;
 
-        if (PlayerManager.Inst != null && PlayerManager.Inst.gameObject != null)
+        if (PlayerManager.Inst != null && PlayerManager.Inst.gameObject != null && PlayerManager.instancePlayer != null)
         {
             // стреляние левой кнопкой мыши
             if (input.mouseClickLeft.IsPressed)
