@@ -226,6 +226,8 @@ public class PlayerStatsManager : UnitStatsManager {
     }
 
     public void ResetPlayerStats(BasePlayerStats basePlayerStats, List<DamageResist> baseDamageResists) {
+        this.basePlayerStats = basePlayerStats;
+        allDamageResists = baseDamageResists;
         SetPlayerBaseStatsDictionary();
         RefreshAllStats();
         LimitValues();
