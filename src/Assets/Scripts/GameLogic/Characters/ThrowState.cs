@@ -99,8 +99,8 @@ public class ThrowState : UnitState, ISpellIndex
 
         if (isThrowing)
         {
-            // no animation event came: the object leaves the hand anyway
-            if (!thrown && Time.time >= throwStartTime + MaxThrowAnimTime)
+            // the animation did not end in time: the object leaves the hand anyway and the throw ends
+            if (Time.time >= throwStartTime + MaxThrowAnimTime)
             {
                 Throw();
                 isThrowing = false;
