@@ -103,7 +103,7 @@ public class WitchTeleportSpell : UnitState, ISpellIndex
     private void StartTeleport()
     {
         Room room = ZoneManager.Instance.actualLocation as Room;
-        if (room == null) return;
+        if (room == null) { OnTeleportEnd(); return; }
         isMoving = true;
         startPoint = player.Center;
 
