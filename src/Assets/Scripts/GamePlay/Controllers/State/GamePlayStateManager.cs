@@ -73,6 +73,12 @@ public class GamePlayStateManager : MonoBehaviour
 		Inst = null;
 	}
 
+	void OnDestroy()
+	{
+		PlayerManager.OnPlayerDisabled -= OnPlayerDisabled;
+		PlayerManager.OnPlayerChanged -= OnPlayerChanged;
+	}
+
 	public void Exit()
 	{
 		Application.Quit();
