@@ -135,7 +135,7 @@ public class Altar : MonoBehaviour, IInteractiveItem
 
     private void DropItems()
     {
-        if (specialLists.Length < 1) { return; }
+        if (slot.source == ChestSlotItemSourceType.SpecialList && specialLists.Length < 1) { return; }
 
         Room room = ZoneManager.Instance.actualLocation as Room;
         if (room == null)
