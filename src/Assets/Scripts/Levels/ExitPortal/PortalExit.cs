@@ -24,6 +24,7 @@ public class PortalExit : ExitFromZone
     private TeleportAnimationHelper levelExitAnimInstance;
     private bool isOpening;
     private bool isOpen;
+    private bool isActivating;
                  
     private void Awake()
     {
@@ -32,6 +33,11 @@ public class PortalExit : ExitFromZone
 
     private void OnEnable()
     {
+        if (isActivating)
+        {
+            return;
+        }
+
         if (isOpen || isOpening)
         {
             if (isOpening)
@@ -76,7 +82,9 @@ public class PortalExit : ExitFromZone
             return;
         }
 
+        isActivating = true;
         gameObject.SetActive(true);
+        isActivating = false;
 
         if (animator != null)
         {
