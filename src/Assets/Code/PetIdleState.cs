@@ -127,6 +127,9 @@ public class PetIdleState : UnitState
         if (!pet.agent.isOnNavMesh)
             return false;
 
+        if (pet.agent.pathPending)
+            return false;
+
         return pet.agent.remainingDistance < RemainingPathThreshold;
     }
 

@@ -101,6 +101,9 @@ public class MoveNPCState : UnitState
         if(!enemy.agent.isOnNavMesh)
             return false;
         
+        if (enemy.agent.pathPending)
+            return false;
+        
         return enemy.agent.remainingDistance <= RemainingPathThreshold;
     }
     

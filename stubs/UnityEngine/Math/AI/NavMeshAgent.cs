@@ -26,6 +26,9 @@ namespace UnityEngine.AI
             set => SetDestination(value);
         }
 
+        /// The path is found at once here, so it is never pending.
+        public bool pathPending => false;
+
         /// Straight-line distance left to the destination (0 with no path).
         public float remainingDistance => m_HasPath ? Vector3.Distance(transform.position, m_Destination) : 0f;
 

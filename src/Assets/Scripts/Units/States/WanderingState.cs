@@ -69,7 +69,7 @@ public class WanderingState : UnitState
         }
     }
 
-    private bool IsAtDestination => enemy.agent.isOnNavMesh && enemy.agent.remainingDistance <= RemainingPathThreshold;
+    private bool IsAtDestination => enemy.agent.isOnNavMesh && !enemy.agent.pathPending && enemy.agent.remainingDistance <= RemainingPathThreshold;
 
     protected virtual void SetRandomDestination()
     {

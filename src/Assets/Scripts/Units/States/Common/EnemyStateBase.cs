@@ -54,6 +54,6 @@ public abstract class EnemyStateBase : UnitState
     protected bool AgentArrived(float threshold = 0.15f)
     {
         return enemy.agent == null || !enemy.agent.isOnNavMesh ||
-               enemy.agent.remainingDistance <= threshold;
+               !enemy.agent.pathPending && enemy.agent.remainingDistance <= threshold;
     }
 }
