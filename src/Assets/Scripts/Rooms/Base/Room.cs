@@ -2059,7 +2059,7 @@ public class Room : MonoBehaviour, ILocation {
 
 	public bool IsAllDeadOrInvis() {
 		foreach (UnitPlayer player in playerList) {
-			if (!player.isDead || !player.isInvisible) {
+			if (!player.isDead && !player.isInvisible) {
 				return false;
 			}
 		}
@@ -2155,9 +2155,9 @@ public class Room : MonoBehaviour, ILocation {
 		public int Count {
 			get {
 				int count = 0;
-				foreach (UnitPlayer p in players) {
-					if (p == null) {
-						Remove(p);
+				for (int i = players.Count - 1; i >= 0; i--) {
+					if (players[i] == null) {
+						players.RemoveAt(i);
 					} else {
 						count++;
 					}
