@@ -668,6 +668,7 @@ public class PUN2Controller : MonoBehaviourPunCallbacks
 	{
 		onLeaveGame -= OnLeaveGameCallbackForReconnect;
 		JoinGameByName(onReconnectGameComplete);
+		isVisitedRoomsListInvalid = false;
 	}
 
 	private void LeaveGameToMenuCallback()
