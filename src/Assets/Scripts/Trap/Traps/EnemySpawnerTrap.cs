@@ -103,6 +103,11 @@ public class EnemySpawnerTrap : MonoBehaviour, IHasSkeletonDataAsset
 
         spawned = true;
 
+        if (actualRoom == null)
+        {
+            return;
+        }
+
         GameObject[] objectsToSpawn = GetRandomObjects();
         foreach (var obj in objectsToSpawn)
         {
