@@ -27,6 +27,7 @@ public class MineTrap : Trap
 
     void Detonate()
     {
+        if (isDetonate) { return; }
         isDetonate = true;
         sprite.enabled = false;
         explosive.Explode();
