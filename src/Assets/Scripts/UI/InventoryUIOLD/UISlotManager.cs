@@ -22,7 +22,8 @@ public class UISlotManager : UIScreenTemplate
     {
         if (clearOld && activeSlots != null)
             foreach (var activeSlot in activeSlots)
-                Destroy(activeSlot.gameObject);
+                if (pool.Contains(activeSlot)) activeSlot.gameObject.SetActive(false);
+                else Destroy(activeSlot.gameObject);
 
         activeSlots = new List<UISlotItem>();
 
