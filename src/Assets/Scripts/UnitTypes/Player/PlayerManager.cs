@@ -181,7 +181,15 @@ public class PlayerManager : MonoBehaviour
 			}
 
 			oldPlayer.gameObject.SetActive(false);
-			Destroy(oldPlayer.gameObject);
+			var oldView = oldPlayer.GetComponent<PhotonView>();
+			if (ZoneManager.IsMultiplayer && oldView != null && oldView.ViewID != 0 && oldView.IsMine)
+			{
+				PhotonNetwork.Destroy(oldPlayer.gameObject);
+			}
+			else
+			{
+				Destroy(oldPlayer.gameObject);
+			}
 		}
 
 		SetCurrentCharacter(character);
