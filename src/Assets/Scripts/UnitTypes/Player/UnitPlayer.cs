@@ -396,6 +396,11 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 		playerStatsManager.mind.OnChange -= CheckMadnessEffects;
 		playerStatsManager.health.OnChange -= SetDamageMaskVisibility;
 		effectsManager.OnDestroy();
+		inventory.Equip.OnEquipChange -= CheckEquipItem;
+		GamePlayInputHandler.Inst.OnUnitInput -= SetInput;
+		if (pun2Manager != null) {
+			GamePlayInputHandler.Inst.OnUnitInput -= pun2Manager.SendInput;
+		}
     }
 
 	#region Animation
@@ -760,7 +765,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 	public virtual void ResurrectFinish() {
 		float mind = playerStatsManager.mind.ValueUnmodified;
 		var lastDeathReason = playerStatsManager.reasonDeath.reason;
-		playerStatsManager.ResetPlayerStats(baseStats, baseDamageResists);
+		playerStatsManager.ResetPlayerStats(CheckBonusOfDiffcultyGame(baseStats), baseDamageResists);
 		// если смерть была от безумия, то фулл шляпа
 		// в ином случае - восстановить до кол - ва в MP, что был до умирания
 		if (lastDeathReason != DeathReasons.Mental) {
