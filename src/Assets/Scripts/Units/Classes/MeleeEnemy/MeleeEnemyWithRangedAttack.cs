@@ -52,7 +52,7 @@ public class MeleeEnemyWithRangedAttack : UnitEnemy
         death.AddLinks();
         endGame.AddLinks();
         //---------------------------------------------------------------
-        AddStatesToDic(new UnitState[] { idle, chase, meleeAttack, hit, death, endGame });
+        AddStatesToDic(new UnitState[] { idle, chase, meleeAttack, rangedAttack, hit, death, endGame });
         ChangeState(idle);
 
         base.InitStates();

@@ -39,7 +39,7 @@ public class MeleeGhostPet : UnitPet
         death.AddLinks();
         endGame.AddLinks();
         
-        AddStatesToDic(spawn, idle, chase, meleeAttack, hit, death, endGame);
+        AddStatesToDic(spawn, reachMedium, idle, chase, meleeAttack, hit, death, endGame);
         ChangeState(spawn);
 
         base.InitStates();
