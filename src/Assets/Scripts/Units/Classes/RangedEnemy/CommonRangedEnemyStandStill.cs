@@ -87,7 +87,7 @@ public class CommonRangedEnemyStandStill : UnitEnemy
         var prevStatus = netStatus;
         base.SetOwnerStatus();
 
-        if (prevStatus != OwnershipStatus.Owner)
+        if (prevStatus != OwnershipStatus.Owner && !isDead)
         {
             ChangeState(idle);
         }

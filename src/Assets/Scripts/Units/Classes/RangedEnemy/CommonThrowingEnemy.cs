@@ -60,7 +60,7 @@ public class CommonThrowingEnemy : UnitEnemy
         var prevStatus = netStatus;
         base.SetOwnerStatus();
 
-        if (prevStatus != OwnershipStatus.Owner)
+        if (prevStatus != OwnershipStatus.Owner && !isDead)
         {
             ChangeState(idle);
         }
