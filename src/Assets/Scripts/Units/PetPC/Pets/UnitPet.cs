@@ -351,7 +351,8 @@ public class UnitPet : Unit, IChangeState, IHitPosition, IGetGuid
                 if (rendererType == RendererType.Sprite)
                 {
                     spriteRenderer.enabled = false;
-                    shadow.enabled = false;
+                    if (shadow != null)
+                        shadow.enabled = false;
                 }
                 else if (rendererType == RendererType.MultiSkeleton)
                 {
