@@ -136,9 +136,16 @@ public class MeleeEnemyMultiAttack : UnitEnemy, IMeleeMultiAttack
 
         if (shieldAreaMin < 0)
         {
-            enemyHitAngle += 360;
+            if (enemyHitAngle <= shieldAreaMax)
+            {
+                enemyHitAngle += 360;
+            }
             shieldAreaMin += 360;
             shieldAreaMax += 360;
+        }
+        else if (shieldAreaMax > 360 && enemyHitAngle <= shieldAreaMax - 360)
+        {
+            enemyHitAngle += 360;
         }
 
         if (shieldAreaMin <= enemyHitAngle && enemyHitAngle <= shieldAreaMax)

@@ -125,9 +125,16 @@ public class MeleeEnemyWithRangedAttack : UnitEnemy
 
         if (shieldAreaMin < 0)
         {
-            enemyHitAngle += 360;
+            if (enemyHitAngle <= shieldAreaMax)
+            {
+                enemyHitAngle += 360;
+            }
             shieldAreaMin += 360;
             shieldAreaMax += 360;
+        }
+        else if (shieldAreaMax > 360 && enemyHitAngle <= shieldAreaMax - 360)
+        {
+            enemyHitAngle += 360;
         }
 
         if (shieldAreaMin <= enemyHitAngle && enemyHitAngle <= shieldAreaMax)

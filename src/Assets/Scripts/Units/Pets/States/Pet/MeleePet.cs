@@ -85,6 +85,10 @@ public class MeleePet : UnitPet
             angleMin += 360;
             angleMax += 360;
         }
+        else if (angleMax > 360 && angleDamage <= angleMax - 360)
+        {
+            angleDamage += 360;
+        }
 
         if (angleDamage >= angleMin && angleDamage <= angleMax)
         {
