@@ -73,7 +73,7 @@ public class MeleePet : UnitPet
     
     protected virtual void ShieldHandleDamage(Damage damage, Vector3 hitPoint)
     {
-        float angleDamage = AngleHelper.Vector2Angle((Vector2)(PlayerManager.instancePlayer.Center - Center));
+        float angleDamage = AngleHelper.Vector2Angle((Vector2)hitPoint - (Vector2)Center);
         float angleMove = AngleHelper.Direction2EulerZ(MoveDirection);
         
         float angleMin = angleMove - shieldAngle / 2f;
@@ -81,9 +81,10 @@ public class MeleePet : UnitPet
 
         if (angleMin < 0)
         {
-            angleDamage += 360;
             angleMin += 360;
             angleMax += 360;
+            if (angleDamage < angleMin)
+                angleDamage += 360;
         }
         else if (angleMax > 360 && angleDamage <= angleMax - 360)
         {
