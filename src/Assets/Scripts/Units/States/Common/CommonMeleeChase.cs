@@ -14,6 +14,7 @@ public class CommonMeleeChase : EnemyStateBase
     private float nextDestinationTime;
     private float nextFlipTime;
     private Sounds.AudioSourceObject loopingSound;
+    private bool isSpeedBoosted;
 
     private const float DestinationUpdateInterval = 0.3f;
     private const float FlipUpdateInterval = 0.2f;
@@ -33,6 +34,7 @@ public class CommonMeleeChase : EnemyStateBase
     {
         stateTime = 0;
         isMoving = true;
+        isSpeedBoosted = false;
         SetDestination();
 
         enemy.SetAnimationState(AnimationStateName.Idle, false);
@@ -99,9 +101,10 @@ public class CommonMeleeChase : EnemyStateBase
         nextDestinationTime = Time.time + DestinationUpdateInterval + RandomRange(-0.1f, 0.1f);
         Vector3 point = enemy.GetSafeMeleePointFC(dodgeChance);
         enemy.SetDestination(point);
-        if (enemy.agent.isOnNavMesh && enemy.IsAimedByPlayer())
+        if (enemy.agent.isOnNavMesh && enemy.IsAimedByPlayer() && !isSpeedBoosted)
         {
             enemy.agent.speed *= dodgeSpeedMultiplier;
+            isSpeedBoosted = true;
         }
     }
 }
