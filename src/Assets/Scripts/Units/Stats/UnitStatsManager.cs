@@ -1232,7 +1232,20 @@ public class UnitStatsManager
     
     void LimitArmorValue()
     {
-        currentStatValues[(int) UnitStat.Armor] = 0f;
+        if (armor.ValueUnclamped > armorLimit.Value)
+        {
+            var modifier = statValueModifiers[(int) UnitStat.Armor];
+
+            if (modifier >= 0)
+            {
+                currentStatValues[(int) UnitStat.Armor] = armorLimit.Value;
+            }
+            else
+            {
+                currentStatValues[(int) UnitStat.Armor] = armorLimit.Value - modifier;
+            }
+        }
+
         armor.Refresh();
     }
     
