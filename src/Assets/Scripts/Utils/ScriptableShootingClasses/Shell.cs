@@ -189,7 +189,13 @@ public class ShellContainer
 
     public void Add(Shell shell)
     {
-        if (shellContainer[count] != null)
+        for (int i = 0; i < MaxShellsInRoom; i++)
+        {
+            if (shellContainer[i] == shell)
+                shellContainer[i] = null;
+        }
+
+        if (shellContainer[count] != null && shellContainer[count].gameObject.activeSelf)
         {
             ZoneManager.Instance.ZoneObjectPool.ReturnObject(shellContainer[count].gameObject);
         }
