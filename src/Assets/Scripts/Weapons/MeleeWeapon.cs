@@ -103,7 +103,7 @@ public class MeleeWeapon : Weapon
                 }
             }
 
-            if (objUnit == null)
+            if (objUnit == null || alreadyHit.Contains(objUnit.gameObject))
             {
                 continue;
             }
@@ -177,7 +177,7 @@ public class MeleeWeapon : Weapon
             }
 
             // Запоминаем, что объект уже нанесли урон (могут быть ещё колайдеры на этом же объекте).
-            alreadyHit.Add(col.gameObject);
+            alreadyHit.Add(objUnit.gameObject);
         }
     }
 
