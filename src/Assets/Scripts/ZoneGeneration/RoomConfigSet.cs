@@ -145,6 +145,7 @@ namespace ZoneGeneration
             if (newRooms == null || newRooms.Length == 0) return;
 
             layer0RoomAvail += newRooms.Length;
+            if (!this.rooms.ContainsKey(0)) this.rooms[0] = new List<RoomConfig>();
             this.rooms[0].InsertRange(0, newRooms);
 
             foreach (RoomConfig roomConfig in newRooms)
@@ -421,7 +422,7 @@ namespace ZoneGeneration
             if (this.anyLayerRooms != null) return this.anyLayerRooms.ToArray();
 
             this.anyLayerRooms = new List<RoomConfig>();
-            this.anyLayerRooms.AddRange(this.rooms[0]);
+            if (this.rooms.ContainsKey(0)) this.anyLayerRooms.AddRange(this.rooms[0]);
 
             foreach (int layer in layers)
             {
