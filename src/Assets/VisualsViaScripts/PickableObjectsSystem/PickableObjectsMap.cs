@@ -55,8 +55,8 @@ public class PickableObjectsMap
 
     public void ReleaseRect(Vector2 _min, Vector2 _max)
     {
-        int[] minIndex = Vector2TileCoord(_min, -1);
-        int[] maxIndex = Vector2TileCoord(_max, 0);
+        int[] minIndex = Vector2TileCoord(_min);
+        int[] maxIndex = Vector2TileCoord(_max, -1);
 
         for (int i = minIndex[0]; i <= maxIndex[0] ; i++)
         {
