@@ -113,6 +113,8 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
     public void Reset()
     {
         transform.localPosition = iniPos;
+        isEntered = false;
+        isInReceiveMode = false;
     }
 
     // IUpdateAfterInstantiate
