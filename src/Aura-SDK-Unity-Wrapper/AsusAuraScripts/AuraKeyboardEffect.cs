@@ -533,7 +533,7 @@ namespace AsusAuraEffects
         }
         public void ResetAllEffects()
         {
-            curPermEffect = PermanentEffect.None;
+            ResetPermanentEffect();
             ResetNonPermanentEffect();
         }
 
