@@ -25,7 +25,7 @@ public class EditorContainer : MonoBehaviour
             init = true;
         }
 
-        trans.position = iniPosition;
+        trans.localPosition = iniPosition;
         trans.localRotation = iniRotation;
         trans.localScale = Vector3.one;
     }
