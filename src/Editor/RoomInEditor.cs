@@ -51,8 +51,8 @@ public class RoomInEditor : Room {
 		AdjustObjsCoords(EnemiesContainer, xa, ya);
 		AdjustObjsCoords(ObjectsContainer, xa, ya);
 		if (playerFigure != null) {
-			Vector2 p = playerFigure.transform.localPosition;
-			playerFigure.transform.localPosition = new Vector2(p.x + xa, p.y + ya);
+			Vector2 p = conf.roomCoord(playerFigure.transform.localPosition);
+			playerFigure.transform.localPosition = conf.iPos(new Vector2(p.x + xa, p.y + ya));
 		}
 	}
 
