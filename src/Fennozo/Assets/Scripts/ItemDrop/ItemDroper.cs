@@ -69,7 +69,7 @@ public static class ItemDroperHelper
             }
 
             // Failed to drop on any spot - kind of hard. Lets just place it near dropper at any free position
-            Vector3 fallbackPos = (location as Room).GetClosestWalkablePoint(worldPositionDroper);
+            Vector3 fallbackPos = location is Room fallbackRoom ? fallbackRoom.GetClosestWalkablePoint(worldPositionDroper) : worldPositionDroper;
             while (droppedItem < items.Length)
             {
                 var item = items[droppedItem];
