@@ -51,6 +51,9 @@ public class LaserDamageArea : MonoBehaviour
 
             if (unit != null)
             {
+                if (alreadyHit.Contains(unit.gameObject)) continue;
+                alreadyHit.Add(unit.gameObject);
+
                 foreach (var damage in allDamage)
                 {
                     unit.SetDamage(damage, unit.transform.position);
