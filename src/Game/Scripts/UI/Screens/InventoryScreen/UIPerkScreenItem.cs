@@ -199,9 +199,9 @@ public class UIPerkScreenItem : UIButton, ICanShowPopup
         iconImg.sprite = perkData.icon;
 
         nameTxt.text = HeaderText;
-        descriptionTxt.text = DescriptionText;
 
         _isUnlocked = _perksSaveData.TryGetPerkLevel(perkData.stat, out int unlockableValue);
+        descriptionTxt.text = DescriptionText;
         if (_isUnlocked)
         {
             ToggleUnlockedState(perkUnlocked: true);
@@ -292,6 +292,8 @@ public class UIPerkScreenItem : UIButton, ICanShowPopup
 
     private void PlayerManager_OnPlayerChanged()
     {
+        PlayerRes.OnChangeIntelligence -= ToggleUpgradeButtonState;
         _currentPlayer = PlayerManager.instancePlayer;
+        PlayerRes.OnChangeIntelligence += ToggleUpgradeButtonState;
     }
 }
