@@ -30,7 +30,7 @@ namespace Options
                         Resolution choosedResolution = resolution;
                         foreach (Resolution choosedResolutio in allResolutions)
                         {
-                            if (choosedResolution.width == choosedResolutio.width && choosedResolutio.refreshRate > choosedResolution.refreshRate)
+                            if (choosedResolution.width == choosedResolutio.width && choosedResolution.height == choosedResolutio.height && choosedResolutio.refreshRate > choosedResolution.refreshRate)
                                 choosedResolution = choosedResolutio;
                         }
 
