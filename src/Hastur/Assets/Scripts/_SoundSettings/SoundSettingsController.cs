@@ -61,7 +61,7 @@ namespace Options
             if (currentSetting == null)
                 return;
 
-            GlobalSettingsController.settings.soundSettingsdata = currentSetting;
+            GlobalSettingsController.settings.soundSettingsdata = currentSetting.Clone();
 
             SaveSystem.SaveGlobalSettings(GlobalSettingsController.settings);
         }
