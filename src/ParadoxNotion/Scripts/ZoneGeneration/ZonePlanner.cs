@@ -1741,7 +1741,7 @@ namespace ZoneGeneration
                     if (secretRoom == null)
                         continue;
                     ++roomsBuilt;
-                    if (state.plannedSecretRoomsCounter >= roomsToBuild)
+                    if (roomsBuilt >= roomsToBuild)
                         return roomsBuilt;
                     break;
                 }
