@@ -262,7 +262,7 @@ public class RoomMap : System.Collections.Generic.IEnumerable<RoomTile>
                         {
                             validSides = false;
                         }
-                        else if (corner.cornerOrientation == RoomCornerOrientation.UpperLeft || corner.cornerOrientation == RoomCornerOrientation.LowerLeft)
+                        else if (corner.cornerOrientation == RoomCornerOrientation.UpperRight || corner.cornerOrientation == RoomCornerOrientation.LowerRight)
                         {
                             validSides = false;
                         }
