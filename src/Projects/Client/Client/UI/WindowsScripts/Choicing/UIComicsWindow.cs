@@ -66,23 +66,27 @@ public class UIComicsWindow : UIScreenTemplate
     public ComicsContentInteractor DisplayPage(string comicsID, ComicsPageData page)
     {
         comicsId = comicsID;
+        StopCoroutines();
 
         ContentObject.Show(true);
         ContentObject.ShowAnswers(page.requiresAnswer);
         ContentObject.Reset();
         ContentObject.SetPageSprite(page.sprite);
 
+        var delayedInscriptions = new List<ComicsInscriptionData>();
         foreach (var inscription in page.inscriptions)
         {
             if (inscription.isDelayed && GamePlayStateManager.Inst)
             {
-                _inscriptionCoroutine = StartCoroutine(PlaceInscriptionDelayed(inscription, page));
+                delayedInscriptions.Add(inscription);
             }
             else
             {
                 ContentObject.PlaceInscription(inscription);
             }
         }
+        if (delayedInscriptions.Count > 0)
+            _inscriptionCoroutine = StartCoroutine(PlaceInscriptionsDelayed(delayedInscriptions, page));
 
         if (page.requiresAnswer)
         {
@@ -233,6 +237,21 @@ public class UIComicsWindow : UIScreenTemplate
         {
             ContentObject.PlaceInscription(inscriptionData);
         }
+    }
+
+    private IEnumerator PlaceInscriptionsDelayed(List<ComicsInscriptionData> inscriptions, ComicsPageData pageData)
+    {
+        float elapsed = 0f;
+        foreach (var inscriptionData in inscriptions.OrderBy(i => i.appearingDelay))
+        {
+            yield return new WaitForSecondsRealtime(inscriptionData.appearingDelay - elapsed);
+            elapsed = inscriptionData.appearingDelay;
+            if (ComicsController.Instance.CurrentComics?.PageData == pageData)
+            {
+                ContentObject.PlaceInscription(inscriptionData);
+            }
+        }
+        _inscriptionCoroutine = null;
     }
 
     private IEnumerator DisplayPageDelayed(float time)
