@@ -36,7 +36,7 @@ public class UIGunBenchFrame : MonoBehaviour
         tvOnCallback = callback;
 
         if (CameraManager.Instance != null)
-            CameraManager.Instance.SetActiveBlur(true);
+            CameraManager.Instance.SetActiveBlur(isActive);
     }
 
     public void TVOn()
