@@ -84,7 +84,7 @@ public class Trap : MonoBehaviour, GamePlayEvents.ICloneGameObject
         }
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         ZoneManager.Instance.objectsStatus.RemoveCloneObject(this);
     }
@@ -167,6 +167,9 @@ public class Trap : MonoBehaviour, GamePlayEvents.ICloneGameObject
     }
     public virtual void Deactivate()
     {
+        if (animator == null)
+            return;
+
         hitZone.enabled = false;
         animator.StopPlayback();
         animator.enabled = false;
