@@ -35,6 +35,16 @@ public class FXEventSystem : MonoBehaviour
     private readonly List<ISpecialEffect> tintEffects = new List<ISpecialEffect>();
     private Coroutine blink;
 
+    // Unity stops the blink coroutine when the object is disabled
+    private void OnDisable()
+    {
+        if (blink != null)
+        {
+            blink = null;
+            ApplyColor();
+        }
+    }
+
     public void Initialize(Unit unit)
     {
         this.unit = unit;
