@@ -846,7 +846,7 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
         
         for (int i = 0; i < 20; i++)
         {
-            float halfAtkAreaLength = Mathf.Sin(rangedParameters.shootingAngle) * attackDistance;
+            float halfAtkAreaLength = Mathf.Sin(rangedParameters.shootingAngle * Mathf.Deg2Rad) * attackDistance;
             float dy = stateRandom.Float(-halfAtkAreaLength, halfAtkAreaLength);
             Vector3 onSideLeft  = closestPlayer.Center + new Vector3(-attackDistance, dy, 0);
             Vector3 onSideRight = closestPlayer.Center + new Vector3( attackDistance, dy, 0);
@@ -1360,12 +1360,13 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
 
         if (alwaysDieWithGibs || unitStatsManager.GibsFlag)
         {
-            if (vfx.allowGibs)
+            if (vfx != null && vfx.allowGibs)
             {
                 if (rendererType == RendererType.Sprite)
                 {
                     spriteRenderer.enabled = false;
-                    shadow.enabled = false;
+                    if (shadow != null)
+                        shadow.enabled = false;
                 }
                 else if (rendererType == RendererType.MultiSkeleton)
                 {
