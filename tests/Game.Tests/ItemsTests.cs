@@ -77,6 +77,13 @@ public class ItemsTests : GameTest
         Assert.Equal(limit, stats.healthLimit.Value);
         Run("key Escape");
         Assert.Equal(UIScreenName.Battle, GameplayUIManager.Inst.currentScreenName);
+
+        // a picked-up stack that overflows two part stacks keeps the rest in a free slot
+        var leather = DataBaseManager.GetItem("Scraps of leather");
+        p.inventory.Bag.slots[0].SetItem(new SlotItem(leather, 40));
+        p.inventory.Bag.slots[1].SetItem(new SlotItem(leather, 40));
+        Assert.True(ItemActionManager.TryAddItem(new SlotItem(leather, 50)));
+        Assert.Equal(new[] { "Scraps of leather x50", "Scraps of leather x50", "Scraps of leather x30" }, Bag(p));
     }
 
     // I2: the zone's storage opens with the use key; the Apply key moves the chosen ring from the bag to the base

@@ -102,16 +102,22 @@ namespace InventorySystem
 				{
 					SlotItem clone = result.item.GetClone();
 					clone.amount = result.lastAmountItem;
-					var resultForLastItem = InventoryUtility.IsCanAddItem(clone, toGroup, false, result.slot);
-					if (resultForLastItem != null)
+					SlotItem previousItem = result.slot.Item;
+					InventoryUtility.SetItemOfResult(result);
+					if (InventoryUtility.TryAddItem(clone, toGroup))
 					{
-						InventoryUtility.SetItemOfResult(resultForLastItem);
+						return true;
+					}
+					// Не влезло в инвентарь
+					if (previousItem != null)
+					{
+						result.slot.SetItem(previousItem);
 					}
 					else
 					{
-						// Не влезло в инвентарь
-						return false;
+						result.slot.RemoveItemInSlot();
 					}
+					return false;
 				}
 				InventoryUtility.SetItemOfResult(result);
 				return true;
