@@ -88,11 +88,15 @@ public class MenuTests : GameTest
         Assert.Equal(0.2f, SoundSettingsController.currentSetting.volume);
     }
 
-    // L1: Russian chosen: texts and fonts change, and the language is kept for the next start.
+    // L1: a system language the texts lack (German) starts in English. Russian chosen: texts and fonts change, and the
+    // language is kept for the next start.
     [Fact]
     public void RussianChangesTextsAndFontsAndIsKept()
     {
-        LoadMainMenu();
+        Application.systemLanguage = SystemLanguage.German;
+        try { LoadMainMenu(); } finally { Application.systemLanguage = SystemLanguage.English; }
+        Assert.Equal(GameLanguage.English, LocalizationManager.currentLanguage);
+        Assert.True(Shown("MainMenuScene/Canvas/Studios"));
         var label = new GameObject("Label", typeof(TextMeshPro), typeof(FontSubstituter)).GetComponent<TextMeshPro>();
         LocalizationManager.ChangeLanguage(GameLanguage.Russian);
         Assert.Equal("Вы уверены, что хотите выйти?", LocalizationManager.GetText(479));

@@ -47,6 +47,7 @@ namespace Localization
 				if (!texts.ContainsKey(useLanguage))
 				{
 					Debug.LogError("language not found");
+					useLanguage = GameLanguage.English;
 				}
 				currentLanguage = useLanguage;
 				currenTexts = texts[useLanguage];
@@ -76,6 +77,7 @@ namespace Localization
 			if (!texts.ContainsKey(language))
 			{
 				Debug.LogError("language not found");
+				language = GameLanguage.English;
 			}
 			currentLanguage = language;
 			currenTexts = texts[language];
