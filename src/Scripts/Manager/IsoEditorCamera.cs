@@ -25,7 +25,7 @@ namespace Common
 		public void AdjustGameCamSizeAndPos(Rect roomRect, int enlargementCoef)
 		{
 			GetComponent<Camera>().orthographicSize = Screen.height / (200f * enlargementCoef);
-			transform.position = roomRect.center;
+			transform.position = new Vector3(roomRect.center.x, roomRect.center.y, -10);
 		}
 
 		public void PointGameCamToPos(Vector2 pos) => transform.position = new Vector3(pos.x, pos.y, -10);
