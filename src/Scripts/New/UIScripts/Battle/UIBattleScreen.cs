@@ -235,7 +235,10 @@ public class UIBattleScreen : UIScreenTemplate
 	void OnPlayerChangedActions()
 	{
 		Init();
-		SubscribeComponents();
+		if (isShow)
+		{
+			SubscribeComponents();
+		}
 	}
 
 	void SetColors()
