@@ -140,7 +140,7 @@ public class IsoRoomStyle : ScriptableObject {
 			case Order.Random:
 				return d[random.Range(0, d.Length)];
 			case Order.Sequence:
-				GameObject g = d[lastBackWallIdxs[row]];
+				GameObject g = d[lastBackWallIdxs[row] % d.Length];
 				++lastBackWallIdxs[row];
 				if (lastBackWallIdxs[row] >= d.Length) {
 					lastBackWallIdxs[row] = 0;
@@ -205,6 +205,7 @@ public class IsoRoomStyle : ScriptableObject {
 				d = bottomBasements;
 				break;
 		}			
+		if (d.Length < 1) { return null; }
 		switch (basementOrder) {
 			case Order.Random:
 				return d[random.Range(0, d.Length)];
