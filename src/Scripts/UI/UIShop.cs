@@ -185,9 +185,13 @@ public class UIShop : UIScreenTemplate
             SlotItem item = currentItems[i];
             UIShopSlotItem slot = GetSlot();
             int price = ShopUtility.GetSellPrice(item.data, currentSettings);
+            slot.gameObject.SetActive(true);
             slot.Init(item, price, currentSettings.slots[i].infiniteItems, infoShop);
             slots.Add(slot);
         }
+
+        foreach (var unusedSlot in slotsCache)
+            unusedSlot.gameObject.SetActive(false);
     }
 
     private UIShopSlotItem GetSlot()
