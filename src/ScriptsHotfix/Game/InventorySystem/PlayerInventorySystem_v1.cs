@@ -70,9 +70,14 @@ namespace InventorySystem
             {
                 if (usItemData.isUsePickUpGameplayEvents)
                 {
+                    bool isAnyEventRun = false;
                     foreach (GamePlayEvent onUseEvent in usItemData.onUseEvents)
                     {
                         onUseEvent.Run(this);
+                        isAnyEventRun = true;
+                    }
+                    if (isAnyEventRun)
+                    {
                         return true;
                     }
                 }
