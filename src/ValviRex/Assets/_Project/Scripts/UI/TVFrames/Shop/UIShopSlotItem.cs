@@ -135,6 +135,7 @@ public class UIShopSlotItem : Button, ICanShowPopup
 		buyButton.interactable = true;
 		base.interactable = true;
 		currencyIco.sprite = (info ? infoIco : moneyIco);
+		CheckSoldOut();
 	}
 
 	private void SetAlpha(float val)
