@@ -64,7 +64,7 @@ public class CircleSpawnBullet : Bullet
 
     private void SpawnBullets()
     {
-        int step = 360 / bulletCount;
+        float step = 360f / bulletCount;
 
         for (int i = 0; i < bulletCount; i++)
         {
