@@ -34,6 +34,8 @@ public class LiftTests : GameTest
         RideLift();
         Assert.Equal(("TestZoneUpper", "Landing"), (Zm.ZoneConfig.name, Player.currentRoom.RoomName));
         Assert.InRange(Vector2.Distance(Player.transform.position, RoomLift.position), 0, 0.1f);
+        // the map is redrawn for the upper level (one room): the lower level's corridors are gone from it
+        Assert.Equal(0, GameObject.Find("GameplayUI/Canvas/Battle/MicroMap/Viewport/Contents/Corridors").transform.childCount);
         Assert.Equal("", Run("save_zone_progress"));
         Seconds(3);     // a lift that received a rider takes one again after 3 s
 

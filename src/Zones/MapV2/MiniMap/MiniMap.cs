@@ -624,6 +624,7 @@ public class MiniMap : UIScreenTemplate
     private void Clear()
     {
         ClearContainer(roomsContainer);
+        ClearContainer(corridorsContainer);
         ClearContainer(playerContainer);
         ClearContainer(labelContainer);
     }
