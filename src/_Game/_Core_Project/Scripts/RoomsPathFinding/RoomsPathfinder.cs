@@ -45,7 +45,7 @@ namespace RoomsPathFinding
 
             CreatePathCacheFromNode(resultNode);
             _roomTargetCache = targetRoom;
-            return _pathCache[searchStartRoom];
+            return _pathCache.TryGetValue(searchStartRoom, out resultDoor) ? resultDoor : null;
         }
 
         public string Debug_GetPathAsString(Room searchStartRoom, Room targetRoom)
