@@ -155,6 +155,11 @@ public class ComicsController : MonoBehaviour
 		{
 			if (_canGoToNextPage)
 			{
+				if (UIFade.Instance == null)
+				{
+					GoToNextPage(comicsID);
+					return;
+				}
 				_canGoToNextPage = false;
 				UIFade.Instance?.XFade(() =>
 				{
@@ -190,6 +195,11 @@ public class ComicsController : MonoBehaviour
 		{
 			if (_canGoToNextPage)
 			{
+				if (UIFade.Instance == null)
+				{
+					GoToSelectedAnswer(comicsID, answerIdx);
+					return;
+				}
 				_canGoToNextPage = false;
 				UIFade.Instance.XFade(() =>
 				{
