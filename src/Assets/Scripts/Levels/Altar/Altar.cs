@@ -195,7 +195,7 @@ public class Altar : MonoBehaviour, IInteractiveItem
         for (int i = 0; i < allItems.Count; i++)
         {
             var item = allItems[i];
-            if (rarityMask.HasFlag(item.item.rarity)
+            if (item.item != null && rarityMask.HasFlag(item.item.rarity)
                 && lootTypeMask.HasFlag(item.item.lootType)
                 && random.Dice(item.probability)
                 )

@@ -142,7 +142,7 @@ namespace ZoneGeneration
 
             if (!cachedItems.ContainsKey(rarityMask))
             {
-                var cache = allItems.FindAll(x => rarityMask.HasFlag(x.item.rarity));
+                var cache = allItems.FindAll(x => x.item != null && rarityMask.HasFlag(x.item.rarity));
                 cachedItems.Add(rarityMask, cache);
             }
 
@@ -243,9 +243,9 @@ namespace ZoneGeneration
             Debug.Log("Total money in zone: " + totalMoney);
             Debug.Log("Total Intelligence in zone: " + totalIntelligence);
 
-            moneyAndIntelligence += FillChestsWithMoney;
-            moneyAndIntelligence += FillChestsWithIntelligence;
             int totalMoneyAndInt = totalMoney + totalIntelligence;
+            moneyAndIntelligence = (c, a, w, f) => FillChestsWithMoney(c, a * totalMoney / totalMoneyAndInt, w, f);
+            moneyAndIntelligence += (c, a, w, f) => FillChestsWithIntelligence(c, a * totalIntelligence / totalMoneyAndInt, w, f);
             GenerateChestProps(
                 RarityType.Common,
                 totalMoneyAndInt * chestTypeWeight[RarityType.Common],
@@ -346,6 +346,8 @@ namespace ZoneGeneration
             {
                 maxMoney = 5;
             }
+            if (commonWeight <= 0 && Array.TrueForAll(actualChests, c => c.lootMask.HasFlag(LootType.Common)))
+                return;
             while (totalMoney > 0)
             {
                 foreach (Chest actualChest in actualChests)
@@ -367,6 +369,8 @@ namespace ZoneGeneration
             {
                 maxMoney = 5;
             }
+            if (commonWeight <= 0 && Array.TrueForAll(actualChests, c => c.lootMask.HasFlag(LootType.Common)))
+                return;
             while (totalIntelligence > 0)
             {
                 foreach (Chest actualChest in actualChests)
