@@ -10,15 +10,18 @@ public class InputKeyHighlighter : MonoBehaviour
 	public UIText keyName;
 
 	private InputKeyHighlighterActivator shownHint;
+	private string shownKeyName = string.Empty;
 
 	private void Update()
 	{
 		var hint = InputKeyHighlighterActivator.CurrentShown;
-		if (ReferenceEquals(hint, shownHint))
+		var name = hint != null ? hint.GetKeyName() : string.Empty;
+		if (ReferenceEquals(hint, shownHint) && name == shownKeyName)
 		{
 			return;
 		}
 		shownHint = hint;
+		shownKeyName = name;
 
 		if (highlight != null)
 		{
@@ -26,7 +29,7 @@ public class InputKeyHighlighter : MonoBehaviour
 		}
 		if (keyName != null)
 		{
-			keyName.SetText(hint != null ? hint.GetKeyName() : string.Empty);
+			keyName.SetText(name);
 		}
 	}
 }
