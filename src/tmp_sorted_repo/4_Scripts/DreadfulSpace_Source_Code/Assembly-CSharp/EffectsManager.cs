@@ -234,7 +234,7 @@ public class EffectsManager {
 				effect.Stop();
 			}
 		} else {
-			foreach (ISpecialEffect effect in allEffects) {
+			foreach (ISpecialEffect effect in allEffects.ToArray()) {
 				if (effect.GetEffectVisualType() == type)
 					effect.Stop();
 			}
@@ -376,6 +376,7 @@ public class EffectsManager {
 		}
 		if (effectType == EffectVisualType.Improvement) {
 			// Еще раз проверить эффект на наличие усиления статов
+			bool hasOtherBuff = false;
 			foreach (ISpecialEffect effect in allEffects) {
 				if ((((effect as ModifyStat) != null) && ((effect as ModifyStat).GetSimpleEffectContainer().activationType != EffectActivationType.InEquip))) {
 					ModifyStat buff = newEffect as ModifyStat;
@@ -388,10 +389,13 @@ public class EffectsManager {
 						allEffects.Add(newEffect);
 						return true;
 					} else {
-						allEffects.Add(newEffect);
-						return true;
+						hasOtherBuff = true;
 					}
 				}
+			}
+			if (hasOtherBuff) {
+				allEffects.Add(newEffect);
+				return true;
 			}
 		} 
 		// Если это эффект времени, пытаемся снять предыдущий активный эффект
