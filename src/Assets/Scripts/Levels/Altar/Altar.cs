@@ -135,7 +135,7 @@ public class Altar : MonoBehaviour, IInteractiveItem
 
     private void DropItems()
     {
-        if (specialLists.Length < 1) { return; }
+        if (slot.source == ChestSlotItemSourceType.SpecialList && specialLists.Length < 1) { return; }
 
         Room room = ZoneManager.Instance.actualLocation as Room;
         if (room == null)
@@ -195,7 +195,7 @@ public class Altar : MonoBehaviour, IInteractiveItem
         for (int i = 0; i < allItems.Count; i++)
         {
             var item = allItems[i];
-            if (rarityMask.HasFlag(item.item.rarity)
+            if (item.item != null && rarityMask.HasFlag(item.item.rarity)
                 && lootTypeMask.HasFlag(item.item.lootType)
                 && random.Dice(item.probability)
                 )

@@ -52,7 +52,7 @@ public class MeleeEnemyWithRangedAttack : UnitEnemy
         death.AddLinks();
         endGame.AddLinks();
         //---------------------------------------------------------------
-        AddStatesToDic(new UnitState[] { idle, chase, meleeAttack, hit, death, endGame });
+        AddStatesToDic(new UnitState[] { idle, chase, meleeAttack, rangedAttack, hit, death, endGame });
         ChangeState(idle);
 
         base.InitStates();
@@ -125,9 +125,16 @@ public class MeleeEnemyWithRangedAttack : UnitEnemy
 
         if (shieldAreaMin < 0)
         {
-            enemyHitAngle += 360;
+            if (enemyHitAngle <= shieldAreaMax)
+            {
+                enemyHitAngle += 360;
+            }
             shieldAreaMin += 360;
             shieldAreaMax += 360;
+        }
+        else if (shieldAreaMax > 360 && enemyHitAngle <= shieldAreaMax - 360)
+        {
+            enemyHitAngle += 360;
         }
 
         if (shieldAreaMin <= enemyHitAngle && enemyHitAngle <= shieldAreaMax)
