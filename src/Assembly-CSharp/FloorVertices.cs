@@ -381,25 +381,25 @@ public class FloorVertices : IEnumerable<Vector2>
             return false;
 
         int vi = index;
-        FloorVertex adjucentPoint;
+        FloorVertex adjacentPoint;
         // Корректирует "несуществующие" углы с предшествующей стороны
         do
         {
             vi--;
-            adjucentPoint = GetVertex(vi);
-            MoveVertexAdjucentToCorner(vi, newCentralPointPosition, oldCentralPointPosition);
+            adjacentPoint = GetVertex(vi);
+            MoveVertexAdjacentToCorner(vi, newCentralPointPosition, oldCentralPointPosition);
         }
-        while (!adjucentPoint.isCorner);
+        while (!adjacentPoint.isCorner);
 
         vi = index;
         // Корректирует "несуществующие" углы со следующей стороны
         do
         {
             vi++;
-            adjucentPoint = GetVertex(vi);
-            MoveVertexAdjucentToCorner(vi, newCentralPointPosition, oldCentralPointPosition);
+            adjacentPoint = GetVertex(vi);
+            MoveVertexAdjacentToCorner(vi, newCentralPointPosition, oldCentralPointPosition);
         }
-        while (!adjucentPoint.isCorner);
+        while (!adjacentPoint.isCorner);
         vl.verts[index] = new FloorVertex(newCentralPointPosition);
         return true;
     }
@@ -549,7 +549,7 @@ public class FloorVertices : IEnumerable<Vector2>
     /// <param name="index">Индекс примыкающей к углу точки</param>
     /// <param name="newCentralPointPosition">Новые координаты точки-центра, к которой примыкает точка</param>
     /// <param name="oldCentralPointPosition">Старые координаты точки-центра, к которой примыкает точка</param>
-    private void MoveVertexAdjucentToCorner(int index, Vector2 newCentralPointPosition, Vector2 oldCentralPointPosition)
+    private void MoveVertexAdjacentToCorner(int index, Vector2 newCentralPointPosition, Vector2 oldCentralPointPosition)
     {
         Vector2 adj = this[index];
         if (RoomEditorHelper.GetLineDir(oldCentralPointPosition, adj) == LineDir.Horizontal)

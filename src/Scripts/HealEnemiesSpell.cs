@@ -39,19 +39,19 @@ public class HealEnemiesSpell : NewSpell
 
         if ( data.enemy == UnitType.Enemy )
         {
-            foreach ( UnitEnemy enemyInRradius in room.enemyList )
+            foreach ( UnitEnemy enemyInRadius in room.enemyList )
             {
-                if ( enemyInRradius == null                    ||
-                     enemyInRradius.isDead                     ||
-                     (!data.allEnemiesInRadius && enemyInRradius == enemy) ||
-                     Vector3.Distance( enemy.Center, enemyInRradius.Center ) > data.spellRadius )
+                if ( enemyInRadius == null                    ||
+                     enemyInRadius.isDead                     ||
+                     (!data.allEnemiesInRadius && enemyInRadius == enemy) ||
+                     Vector3.Distance( enemy.Center, enemyInRadius.Center ) > data.spellRadius )
                 {
                     continue;
                 }
 
                 foreach ( EffectContainer container in data.specialEffects )
                 {
-                    enemyInRradius.SetEffect( container.effectFactory.GetEffect(), enemyInRradius.VisualCenter );
+                    enemyInRadius.SetEffect( container.effectFactory.GetEffect(), enemyInRadius.VisualCenter );
                 }
 
                 if ( !data.allEnemiesInRadius )

@@ -7,7 +7,7 @@ public class NewSpell
 
     }
 
-    public virtual void Execute(Vector3 castPostion)
+    public virtual void Execute(Vector3 castPosition)
     {
 
     }

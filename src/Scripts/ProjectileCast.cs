@@ -11,7 +11,7 @@ public class ProjectileCast : NewSpell
         this.data      = data as ProjectileCastData;
     }
 
-    public override void Execute( Vector3 castPostion )
+    public override void Execute( Vector3 castPosition )
     {
         Bullet bullet = ZoneManager.Instance.ZoneObjectPool.GetObject<Bullet>( data.projectilePrefab );
 
@@ -20,7 +20,7 @@ public class ProjectileCast : NewSpell
 
         bullet.FlipSprite( angle );
 
-        Vector3 pos     = AngleHelper.OnShootingPlane( castPostion );
+        Vector3 pos     = AngleHelper.OnShootingPlane( castPosition );
         Quaternion dir  = Quaternion.Euler( 60, 0, angle );
 
         bullet.transform.SetPositionAndRotation( pos, dir );

@@ -6,7 +6,7 @@ public class ZoogMageSpell : NewSpell
     [SerializeField] private List<EffectContainer>  buffs = new List<EffectContainer>();
     [SerializeField] private EffectContainer        heal;
 
-    public override void Execute( Vector3 castPostion )
+    public override void Execute( Vector3 castPosition )
     {
         Room curRoom = ZoneManager.Instance.actualLocation as Room;
 
@@ -20,7 +20,7 @@ public class ZoogMageSpell : NewSpell
         {
             foreach ( EffectContainer buff in buffs )
             {
-                enemy.SetEffect( buff.effectFactory.GetEffect(), castPostion );
+                enemy.SetEffect( buff.effectFactory.GetEffect(), castPosition );
             }
         }
         
@@ -28,7 +28,7 @@ public class ZoogMageSpell : NewSpell
         {
             if ( enemy.unitStatsManager.health.Value < enemy.unitStatsManager.healthLimit.Value )
             {
-                enemy.SetEffect( heal.effectFactory.GetEffect(), castPostion );
+                enemy.SetEffect( heal.effectFactory.GetEffect(), castPosition );
             }
         }
     }

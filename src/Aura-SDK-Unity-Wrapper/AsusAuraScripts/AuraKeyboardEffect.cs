@@ -79,7 +79,7 @@ namespace AsusAuraEffects
                 mxW - 1,
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 }));
         }
@@ -110,7 +110,7 @@ namespace AsusAuraEffects
                 0,
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 }));
         }
@@ -141,7 +141,7 @@ namespace AsusAuraEffects
                 mxH - 1,
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 }));
         }
@@ -172,7 +172,7 @@ namespace AsusAuraEffects
                 0,
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 }));
         }
@@ -211,7 +211,7 @@ namespace AsusAuraEffects
                         0,
                         () => {
                             curEffect = Effect.None;
-                            RestorePermanentEfect();
+                            RestorePermanentEffect();
                             onComplete?.Invoke();
                         }));
                 }));
@@ -251,7 +251,7 @@ namespace AsusAuraEffects
                         0,
                         () => {
                             curEffect = Effect.None;
-                            RestorePermanentEfect();
+                            RestorePermanentEffect();
                             onComplete?.Invoke();
                         }));
                 }));
@@ -274,7 +274,7 @@ namespace AsusAuraEffects
 
             OneVerticalSpreadWave(color, waveDuration, columnFlashDuration, () => {
                 curEffect = Effect.None;
-                RestorePermanentEfect();
+                RestorePermanentEffect();
                 onComplete?.Invoke();
             });
         }
@@ -299,7 +299,7 @@ namespace AsusAuraEffects
             av.Run(color, waveDuration, columnFlashDuration, count, 
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 });
         }
@@ -311,7 +311,7 @@ namespace AsusAuraEffects
         /// <param name="waveDuration"></param>
         /// <param name="count"></param>
         /// <param name="columnFlashDuration"></param>
-        public void HorizonatalWaveMultiple(Color color, AuraHorizWaveMultiple.Direction direction, float waveDuration, float columnFlashDuration, int count, Action onComplete = null)
+        public void HorizontalWaveMultiple(Color color, AuraHorizWaveMultiple.Direction direction, float waveDuration, float columnFlashDuration, int count, Action onComplete = null)
         {
             if (curEffect == Effect.HorizWaveMultiple)
             {
@@ -324,7 +324,7 @@ namespace AsusAuraEffects
             av.Run(color, direction, waveDuration, columnFlashDuration, count,
                 () => {
                     curEffect = Effect.None;
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                     onComplete?.Invoke();
                 });
         }
@@ -381,7 +381,7 @@ namespace AsusAuraEffects
                                                         mxWh - 1,
                                                         () => {
                                                             curEffect = Effect.None;
-                                                            RestorePermanentEfect();
+                                                            RestorePermanentEffect();
                                                             onComplete?.Invoke();
                                                         }));
                                         }));
@@ -413,7 +413,7 @@ namespace AsusAuraEffects
             StopAllCoroutines();
             RestoreToBlack();
             curEffect = Effect.None;
-            RestorePermanentEfect();
+            RestorePermanentEffect();
         }
         /* EFFECTS - right to left vertical line flash - end */
 
@@ -438,7 +438,7 @@ namespace AsusAuraEffects
                 () => {
                     curEffect = Effect.None;
                     onComplete?.Invoke();
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                 });
         }
         /// <summary>
@@ -460,7 +460,7 @@ namespace AsusAuraEffects
                 () => {
                     curEffect = Effect.None;
                     onComplete?.Invoke();
-                    RestorePermanentEfect();
+                    RestorePermanentEffect();
                 });
         }
         /* GAME SPECIFIC EFFECTS - end */
@@ -520,7 +520,7 @@ namespace AsusAuraEffects
             }
             if (resetLights == false)
             {
-                RestorePermanentEfect();
+                RestorePermanentEffect();
             }
         }
         public void ResetPermanentEffect()
@@ -704,7 +704,7 @@ namespace AsusAuraEffects
                 onComplete));
         }
 
-        public void RestorePermanentEfect()
+        public void RestorePermanentEffect()
         {
             if (!AsusAuraController.isPermanentEffectsAllowed)
                 return;

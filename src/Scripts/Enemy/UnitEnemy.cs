@@ -121,7 +121,7 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
 
     public event OnTrigger OnTriggerStayCall;
     public event OnCollision OnCollisionEnterCall;
-    public event System.Action OnfirstSeenPlayer = delegate { };
+    public event System.Action OnFirstSeenPlayer = delegate { };
     public event System.Action OnLoseSightOfPlayer = delegate { };
     public event System.Action OnPlayerIsDead = delegate { };
     public event System.Action OnGetDamage = delegate { };
@@ -909,9 +909,9 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
                 max = min + 22.5f;
                 float angle = stateRandom.Float(min, max);
                 
-                for (int witdhIFor = 0; witdhIFor < 10; witdhIFor ++)
+                for (int widthIFor = 0; widthIFor < 10; widthIFor ++)
                 {
-                    float radius = rangedParameters.AtkRange - 5f - (1f * witdhIFor);
+                    float radius = rangedParameters.AtkRange - 5f - (1f * widthIFor);
                     point = closestPlayer.Center.OnFloor() + AngleHelper.Rotate60x((Vector3)AngleHelper.GetPos(Vector2.zero, angle, radius));
                     
                     if (ParentRoom.IsPointWalkableFC(point, 1f, 200f) && CanHitPlayerFromPos(point))
@@ -1447,7 +1447,7 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
         _isPlayerSeen = playerSeen;
         if (_isPlayerSeen)
         {
-            OnfirstSeenPlayer();
+            OnFirstSeenPlayer();
         }
         else
         {

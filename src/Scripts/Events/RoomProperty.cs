@@ -94,7 +94,7 @@ public class RoomProperty : Unit, IHitPosition, IUsePredictableRandom
         spriteRenderer = GetComponent<SpriteRenderer>();
         vfxBlink?.Initialize(this);
         effectsContainer = ZoneManager.Instance.gunEffectsContainer;
-        if (droppedItemPrefab == null) { droppedItemPrefab = ChestItemUtility.DroppabeItem; }
+        if (droppedItemPrefab == null) { droppedItemPrefab = ChestItemUtility.DroppableItem; }
         health = itemStats.health;
         pool = ZoneManager.Instance.ZoneObjectPool;
     }
@@ -175,8 +175,8 @@ public class RoomProperty : Unit, IHitPosition, IUsePredictableRandom
         if (animator != null && hitAnimsCount > 0)
         {
             float currHp = effectsManager == null ? health : unitStatsManager.health.Value;
-            float tresholdHp = itemStats.health / (hitAnimsCount + 1);
-            int damageAnimState = Mathf.FloorToInt((itemStats.health - currHp) / tresholdHp);
+            float thresholdHp = itemStats.health / (hitAnimsCount + 1);
+            int damageAnimState = Mathf.FloorToInt((itemStats.health - currHp) / thresholdHp);
             if (damageAnimState <= hitAnimsCount && CurrentDamageAnimState < damageAnimState) {
                 CurrentDamageAnimState = damageAnimState;
                 animator.SetInteger("DamageIndex", CurrentDamageAnimState);

@@ -6,7 +6,7 @@ namespace Localization
 {
 	public static class LocalizationManager
 	{
-		private static LocalizationTexts currenTexts;
+		private static LocalizationTexts currentTexts;
 		private static Dictionary<GameLanguage, LocalizationTexts> texts;
 
 		private const string databasePatch = "Localization/LocalizationDatabaseBase";
@@ -50,7 +50,7 @@ namespace Localization
 					useLanguage = GameLanguage.English;
 				}
 				currentLanguage = useLanguage;
-				currenTexts = texts[useLanguage];
+				currentTexts = texts[useLanguage];
 			}
 			else
 			{
@@ -80,7 +80,7 @@ namespace Localization
 				language = GameLanguage.English;
 			}
 			currentLanguage = language;
-			currenTexts = texts[language];
+			currentTexts = texts[language];
 
 			if (language != GlobalSettingsController.settings.language)
 			{
@@ -97,12 +97,12 @@ namespace Localization
 		/// </summary>
 		public static string GetText(int id)
 		{
-			return currenTexts.GetText(id);
+			return currentTexts.GetText(id);
 		}
 
 		public static string GetText(int id, out bool found)
 		{
-			return currenTexts.GetText(id, out found);
+			return currentTexts.GetText(id, out found);
 		}
 
 		/// <summary>

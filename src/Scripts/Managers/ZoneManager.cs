@@ -1151,7 +1151,7 @@ public class ZoneManager : MonoBehaviour
         // II.3. Если это предмет
         else
         {
-            var itemObject = GameObject.Instantiate(ChestItemUtility.DroppabeItem, room.PickableItemsContainer);
+            var itemObject = GameObject.Instantiate(ChestItemUtility.DroppableItem, room.PickableItemsContainer);
             var itemObjectScript = itemObject.GetComponent<PickableObject>();
             itemObjectScript.transform.localPosition = item.itemLocalPosition;
             InventorySystem.SlotItem containerItem =

@@ -26,7 +26,7 @@ public class UISpineWeaponView : MonoBehaviour
 
     void OnDisable()
     {
-        Unscribe();
+        Unsubscribe();
     }
 
     void Init()
@@ -34,7 +34,7 @@ public class UISpineWeaponView : MonoBehaviour
         GamePlayStateManager.OnGamePlayIsInitialize -= Init;
         player = PlayerManager.instancePlayer;
 
-        Unscribe();
+        Unsubscribe();
         Subscribe();
 
         RefreshSkin();
@@ -59,7 +59,7 @@ public class UISpineWeaponView : MonoBehaviour
         
     }
 
-    void Unscribe()
+    void Unsubscribe()
     {
         
     }

@@ -83,16 +83,16 @@ public class ZoneBuilder {
 		}
 
 		// doors
-		foreach ( DoorDisposition doorDispositoin in corridorDisp.doors ) {
-			RoomDisposition roomDisp = doorDispositoin.roomDisposition;
+		foreach ( DoorDisposition doorDisposition in corridorDisp.doors ) {
+			RoomDisposition roomDisp = doorDisposition.roomDisposition;
 			Room            room     = roomDisp.room;
-			if ( doorDispositoin.roomDisposition.config != preservedRoomConfig ) {
-				Door door = room.AddDoor(doorDispositoin.area,
-					(int) (doorDispositoin.point1.x - roomDisp.pos.x),
-					(int) (doorDispositoin.point1.y - roomDisp.pos.y));
+			if ( doorDisposition.roomDisposition.config != preservedRoomConfig ) {
+				Door door = room.AddDoor(doorDisposition.area,
+					(int) (doorDisposition.point1.x - roomDisp.pos.x),
+					(int) (doorDisposition.point1.y - roomDisp.pos.y));
 				
-				doorDispositoin.door = door;
-				if ( corridorDisp.GetOppositeDoor(doorDispositoin).roomDisposition.room.config.type
+				doorDisposition.door = door;
+				if ( corridorDisp.GetOppositeDoor(doorDisposition).roomDisposition.room.config.type
 						== RoomType.Secret ) {
 					door.MakeSecret();
 				}
@@ -107,8 +107,8 @@ public class ZoneBuilder {
 		corridorDisp.corridor = corridor;
 
 		// attach doors
-		foreach ( DoorDisposition doorDispositoin in corridorDisp.doors ) {
-			doorDispositoin.door.corridor = corridor;
+		foreach ( DoorDisposition doorDisposition in corridorDisp.doors ) {
+			doorDisposition.door.corridor = corridor;
 		}
 	}
 
@@ -266,21 +266,21 @@ public class ZoneBuilder {
 	private void BuildSurroundings ( Action onFinish ) {
 		onFinishBuildSurroundings = onFinish;
 
-		buldSurroundingsIdx = 0;
+		buildSurroundingsIdx = 0;
 		BuildNextSurroundingArea();
 	}
 
 	private void BuildNextSurroundingArea () {
-		if ( buldSurroundingsIdx >= sortedRooms.Length ) {
+		if ( buildSurroundingsIdx >= sortedRooms.Length ) {
 			onFinishBuildSurroundings();
 			return;
 		}
 
-		RoomDisposition roomDisposition = sortedRooms[buldSurroundingsIdx];
+		RoomDisposition roomDisposition = sortedRooms[buildSurroundingsIdx];
 	}
 
 	private void OnFinishBuildSurroundingArea () {
-		buldSurroundingsIdx++;
+		buildSurroundingsIdx++;
 
 		BuildNextSurroundingArea();
 	}
@@ -306,7 +306,7 @@ public class ZoneBuilder {
 	private Action                 onFinishBuildCorridors;
 	private List<Corridor>         toBuildCorridors       = new List<Corridor>();
 	private Action                 onFinishBuildSurroundings;
-	private int                    buldSurroundingsIdx;
+	private int                    buildSurroundingsIdx;
 
 	#endregion DATA
 

@@ -97,7 +97,7 @@ public class ZoneGenerationManager : MonoBehaviour {
 		}
 
 		// thread mode
-		startedPlainningThreadsBunchCounter = 0;
+		startedPlanningThreadsBunchCounter = 0;
 		StartBunchOfPlanningThreads();
 
 		StartCoroutine(MonitorZonePlanningThreads());
@@ -527,9 +527,9 @@ public class ZoneGenerationManager : MonoBehaviour {
 			if ( zoneGenOnPlanning == null ) {
 				break;
 			}
-			PlanZoneInThread(zoneGenOnPlanning, startedPlainningThreadsBunchCounter);
+			PlanZoneInThread(zoneGenOnPlanning, startedPlanningThreadsBunchCounter);
 		}
-		startedPlainningThreadsBunchCounter++;
+		startedPlanningThreadsBunchCounter++;
 	}
 
 	private int CountPlanningThreadsToStart() {
@@ -624,7 +624,7 @@ public class ZoneGenerationManager : MonoBehaviour {
 	private Action onPlanZonesComplete;
 
 	private int plannedZonesCounter = 0;
-	private int startedPlainningThreadsBunchCounter = 0;
+	private int startedPlanningThreadsBunchCounter = 0;
 	private RoomConfig preservedRoomConfig;
 
 	#endregion LIFT

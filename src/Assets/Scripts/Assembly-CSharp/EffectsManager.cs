@@ -332,7 +332,7 @@ public class EffectsManager {
 			IVFXTextColor container = VFXTextHelper.GetVFXColorTextContainer(effectType);
 			if (container.IdTextDecl != 0) {
 				string text = LocalizationManager.GetText(ImmuneToStrId) + " " + LocalizationManager.GetText(container.IdTextDecl);
-				ShowImmunityMessage(text, container.TextColor, effectToImminuty[effectType]);				
+				ShowImmunityMessage(text, container.TextColor, effectToImmunity[effectType]);				
 			}
 			return false;
 		}
@@ -348,7 +348,7 @@ public class EffectsManager {
 				IVFXTextColor container = VFXTextHelper.GetVFXColorTextContainer(DamageToEffectHelper.GetEffectType(damage.type));
 				if (container.IdTextDecl != 0) {
 					string text = LocalizationManager.GetText(ImmuneToStrId) + " " + LocalizationManager.GetText(container.IdTextDecl);
-					ShowImmunityMessage(text, container.TextColor, damageToImminuty[damage.type]);					
+					ShowImmunityMessage(text, container.TextColor, damageToImmunity[damage.type]);					
 				}
 				return false;
             }
@@ -521,20 +521,20 @@ public class EffectsManager {
 	}
 
 	private void FillEffectImmunityDictionary() {
-		damageToImminuty.Add(DamageType.Acid, EffectImmunity.Acid);
-		damageToImminuty.Add(DamageType.Fire, EffectImmunity.Fire);
-		damageToImminuty.Add(DamageType.Poison, EffectImmunity.Poison);
-		damageToImminuty.Add(DamageType.Mental, EffectImmunity.Mental);
-		damageToImminuty.Add(DamageType.Electrical, EffectImmunity.Electrical);
-		damageToImminuty.Add(DamageType.Ice, EffectImmunity.Ice);
-		damageToImminuty.Add(DamageType.Bio, EffectImmunity.Biohazard);
-		damageToImminuty.Add(DamageType.Oxygen, EffectImmunity.Anoxia);
-		damageToImminuty.Add(DamageType.Radiation, EffectImmunity.Radiation);
+		damageToImmunity.Add(DamageType.Acid, EffectImmunity.Acid);
+		damageToImmunity.Add(DamageType.Fire, EffectImmunity.Fire);
+		damageToImmunity.Add(DamageType.Poison, EffectImmunity.Poison);
+		damageToImmunity.Add(DamageType.Mental, EffectImmunity.Mental);
+		damageToImmunity.Add(DamageType.Electrical, EffectImmunity.Electrical);
+		damageToImmunity.Add(DamageType.Ice, EffectImmunity.Ice);
+		damageToImmunity.Add(DamageType.Bio, EffectImmunity.Biohazard);
+		damageToImmunity.Add(DamageType.Oxygen, EffectImmunity.Anoxia);
+		damageToImmunity.Add(DamageType.Radiation, EffectImmunity.Radiation);
 		
-		effectToImminuty.Add(EffectVisualType.Bleeding, EffectImmunity.Bleeding);
-		effectToImminuty.Add(EffectVisualType.Debuff, EffectImmunity.Debuff);
-		effectToImminuty.Add(EffectVisualType.Stun, EffectImmunity.Stun);
-		effectToImminuty.Add(EffectVisualType.Freeze, EffectImmunity.Freeze);
+		effectToImmunity.Add(EffectVisualType.Bleeding, EffectImmunity.Bleeding);
+		effectToImmunity.Add(EffectVisualType.Debuff, EffectImmunity.Debuff);
+		effectToImmunity.Add(EffectVisualType.Stun, EffectImmunity.Stun);
+		effectToImmunity.Add(EffectVisualType.Freeze, EffectImmunity.Freeze);
 	}
 
 	private void HardRemoveAllEffects(bool exceptGlobal = false) {
@@ -561,7 +561,7 @@ public class EffectsManager {
 	private bool IsImmuneToDamageFromCharacterResists(Damage damage) {
 		if (damage.type == DamageType.None)
 			return false;
-		if (unit.effectImmunity != EffectImmunity.None && (damageToImminuty.ContainsKey(damage.type) && (unit.effectImmunity & damageToImminuty[damage.type]) == damageToImminuty[damage.type])) {
+		if (unit.effectImmunity != EffectImmunity.None && (damageToImmunity.ContainsKey(damage.type) && (unit.effectImmunity & damageToImmunity[damage.type]) == damageToImmunity[damage.type])) {
 			return true;
 		}
 		if (unitStatsManager.GetCharacterResistValue(damage.type) == 100) {
@@ -608,7 +608,7 @@ public class EffectsManager {
 	}
 
 	private bool IsImuneToHarmEffectsFromCharacterResists(EffectVisualType effectType) {
-		return ((unit.effectImmunity != EffectImmunity.None) && (effectType != EffectVisualType.None) && (effectToImminuty.ContainsKey(effectType)) && ((unit.effectImmunity & effectToImminuty[effectType]) == effectToImminuty[effectType]));
+		return ((unit.effectImmunity != EffectImmunity.None) && (effectType != EffectVisualType.None) && (effectToImmunity.ContainsKey(effectType)) && ((unit.effectImmunity & effectToImmunity[effectType]) == effectToImmunity[effectType]));
 	}
 
 	private bool IsImuneToTraumaEffectsFromAmulets(GlobalEffectName effectType) {
@@ -892,8 +892,8 @@ public class EffectsManager {
 
 	private List<ISpecialEffect> allEffects = new List<ISpecialEffect>();
 	private List<Damage> onHitEffects = new List<Damage>();
-	private Dictionary<EffectVisualType, EffectImmunity> effectToImminuty = new Dictionary<EffectVisualType, EffectImmunity>();
-	private Dictionary<DamageType, EffectImmunity> damageToImminuty = new Dictionary<DamageType, EffectImmunity>();
+	private Dictionary<EffectVisualType, EffectImmunity> effectToImmunity = new Dictionary<EffectVisualType, EffectImmunity>();
+	private Dictionary<DamageType, EffectImmunity> damageToImmunity = new Dictionary<DamageType, EffectImmunity>();
 	private List<EffectImmunity> showingImmunityMessage = new List<EffectImmunity>();
 	private Vector3 UnitHeight = new Vector3(0, 0.6f, 0);
 	public UnitEnemy unitEnemy;

@@ -10,17 +10,17 @@ public class UICinemaEffectController : MonoBehaviour
 
     public bool Active => effectImage.gameObject.activeSelf;
 
-    private ColorAdjustments coreections;
+    private ColorAdjustments corrections;
     private float savedSaturation;
-    private ColorAdjustments Correcrions
+    private ColorAdjustments Corrections
     {
         get
         {
-            if(coreections == null)
+            if(corrections == null)
             {
-                coreections = ZoneManager.Instance.colorEffects;
+                corrections = ZoneManager.Instance.colorEffects;
             }
-            return coreections;
+            return corrections;
         }
     }
 
@@ -33,7 +33,7 @@ public class UICinemaEffectController : MonoBehaviour
     {
         if(Active)
         {
-            Correcrions.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(-100f, -100, 100, false));
+            Corrections.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(-100f, -100, 100, false));
         }
     }
     public void Toggle()
@@ -46,16 +46,16 @@ public class UICinemaEffectController : MonoBehaviour
         bool wasActive = Active;
         if (active && !wasActive)
         {
-            savedSaturation = Correcrions.saturation.value;
+            savedSaturation = Corrections.saturation.value;
         }
         effectImage.gameObject.SetActive(active);
         if (active)
         {
-            Correcrions.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(-100f, -100, 100, false));
+            Corrections.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(-100f, -100, 100, false));
         }
         else if (wasActive)
         {
-            Correcrions.saturation.value = savedSaturation;
+            Corrections.saturation.value = savedSaturation;
         }
     }
 }

@@ -79,11 +79,11 @@ public class UIMadnessController : MonoBehaviour
 
     private void SetColorCorrections(float factor)
     {
-        var correcrions = ZoneManager.Instance?.colorEffects;
-        if (correcrions == null)
+        var corrections = ZoneManager.Instance?.colorEffects;
+        if (corrections == null)
         {
             return;
         }
-        correcrions.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(curveSaturation.Evaluate(factor), -100, 100, false));
+        corrections.saturation.SetValue(new UnityEngine.Rendering.ClampedFloatParameter(curveSaturation.Evaluate(factor), -100, 100, false));
     }
 }

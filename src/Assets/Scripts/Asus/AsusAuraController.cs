@@ -294,7 +294,7 @@ namespace AsusAuraEffects
                 return;
 
             if (isPerKeyKeyboard)
-                AuraKeyboardEffect.Instance.HorizonatalWaveMultiple(c, direction, 0.15f, 0.1f, count);
+                AuraKeyboardEffect.Instance.HorizontalWaveMultiple(c, direction, 0.15f, 0.1f, count);
 
             if (isDevices)
                 AuraNonKeyboardEffect.Instance.ShuttleWave(c, 0.5f, 0.5f);
@@ -309,11 +309,11 @@ namespace AsusAuraEffects
             {
                 if (isPerKeyKeyboard)
                 {
-                    AuraKeyboardEffect.Instance.RestorePermanentEfect();
+                    AuraKeyboardEffect.Instance.RestorePermanentEffect();
                 }
                 if (isDevices)
                 {
-                    AuraNonKeyboardEffect.Instance.RestorePermanentEfect();
+                    AuraNonKeyboardEffect.Instance.RestorePermanentEffect();
                 }
             });
         }
@@ -435,10 +435,10 @@ namespace AsusAuraEffects
             isPermanentEffectsAllowed = true;
             
             if (isPerKeyKeyboard)
-                AuraKeyboardEffect.Instance.RestorePermanentEfect();
+                AuraKeyboardEffect.Instance.RestorePermanentEffect();
 
             if (isDevices)
-                AuraNonKeyboardEffect.Instance.RestorePermanentEfect();
+                AuraNonKeyboardEffect.Instance.RestorePermanentEffect();
         }
 
         private void InitPerKeyKeyboard()

@@ -71,7 +71,7 @@ namespace Sounds
             var setting = SoundSettingsController.currentSetting;
             if (setting == null)
             {
-                setting = SoundSettingsData.GetDeffultSetting();
+                setting = SoundSettingsData.GetDefaultSetting();
             }
 
             float channel;

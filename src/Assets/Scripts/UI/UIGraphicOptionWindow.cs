@@ -121,16 +121,16 @@ public class UIGraphicOptionWindow : UIScreenTemplate
         SetSaveChanges(false);
     }
 
-    public void SetResolution(int resulution)
+    public void SetResolution(int resolution)
     {
-        if (resulution == Options.GraphicsSettingsController.currentSettings.indexResolution)
+        if (resolution == Options.GraphicsSettingsController.currentSettings.indexResolution)
         {
             return;
         }
 
-        Options.GraphicsSettingsController.currentSettings.indexResolution = resulution;
+        Options.GraphicsSettingsController.currentSettings.indexResolution = resolution;
 
-        Options.GraphicsSettingsController.SetScreenResalution(Options.GraphicsSettingsController.resolutions[resulution], Options.GraphicsSettingsController.currentSettings.isFullScreen);
+        Options.GraphicsSettingsController.SetScreenResolution(Options.GraphicsSettingsController.resolutions[resolution], Options.GraphicsSettingsController.currentSettings.isFullScreen);
         SetSaveChanges(false);
     }
 

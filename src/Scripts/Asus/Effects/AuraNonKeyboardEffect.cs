@@ -110,7 +110,7 @@ namespace AsusAuraEffects
             if (resetLights)
                 SetAllLights(Color.black);
             else
-                RestorePermanentEfect();
+                RestorePermanentEffect();
         }
 
         public void ResetPermanentEffect()
@@ -120,7 +120,7 @@ namespace AsusAuraEffects
                 SetAllLights(Color.black);
         }
 
-        public void RestorePermanentEfect()
+        public void RestorePermanentEffect()
         {
             if (!AsusAuraController.isPermanentEffectsAllowed)
                 return;
@@ -145,7 +145,7 @@ namespace AsusAuraEffects
             yield return StartCoroutine(effect);
             curEffect = Effect.None;
             SetAllLights(Color.black);
-            RestorePermanentEfect();
+            RestorePermanentEffect();
         }
 
         private IEnumerator ShuttleWaveLines(Color color, float passDuration, float lightFlashDuration)

@@ -12,7 +12,7 @@ using ZoneGeneration;
 
 public class MiniMap : UIScreenTemplate
 {
-    bool debugVieport = false;
+    bool debugViewport = false;
     float prevZoom = 1;
 
     [Tooltip("Промежуток между обновлениями карты, сек")] public float updateTime = 0.50f;
@@ -950,13 +950,13 @@ public class MiniMap : UIScreenTemplate
             bool r0Shown = IsRoomShown(room0);
             bool r1Shown = IsRoomShown(room1);
             var corridorWithinViewport = IsCorridorWithinViewport(cd);
-            if ((showAll || r0Shown && r1Shown) && (corridorWithinViewport || debugVieport))
+            if ((showAll || r0Shown && r1Shown) && (corridorWithinViewport || debugViewport))
             {
                 CorridorShow(mc);
             }
             else
             {
-                if (!r0Shown && !r1Shown || !corridorWithinViewport && !debugVieport)
+                if (!r0Shown && !r1Shown || !corridorWithinViewport && !debugViewport)
                 {
                     CorridorHide(mc);
                 }
@@ -978,7 +978,7 @@ public class MiniMap : UIScreenTemplate
             if (mc.type != MappedCorridorType.NotBuilt && mc.container.gameObject.activeSelf)
             {
                 Color c = GetCorridorColor();
-                if (debugVieport)
+                if (debugViewport)
                 {
                     if (corridorWithinViewport)
                     {
@@ -1075,11 +1075,11 @@ public class MiniMap : UIScreenTemplate
             }
 
             var roomWithinViewport = IsRoomWithinViewport(room);
-            bool drawRoom = (IsRoomShown(room) && (roomWithinViewport || debugVieport)) || zoneManager.actualLocation.IsSame(room);
+            bool drawRoom = (IsRoomShown(room) && (roomWithinViewport || debugViewport)) || zoneManager.actualLocation.IsSame(room);
             if (drawRoom)
             {
                 Color c = GetRoomColor(mr);
-                if (debugVieport)
+                if (debugViewport)
                 {
                     if (roomWithinViewport)
                     {
@@ -1778,7 +1778,7 @@ public class MiniMap : UIScreenTemplate
     {
         DrawRooms();
         DrawCorridors();
-        if (debugVieport)
+        if (debugViewport)
         {
             RecolorLabels();
             RecolorCorridors();

@@ -47,7 +47,7 @@ public class Chest : MonoBehaviour, IInteractiveItem
     public LootType lootMask;
     
     public List<ChestItemData> ZoneItems { get; private set; } = new List<ChestItemData>();
-    private GameObject DroppedItemPrefab => ChestItemUtility.DroppabeItem;
+    private GameObject DroppedItemPrefab => ChestItemUtility.DroppableItem;
     
     [Space]
     [Tooltip("Звук открывания")]

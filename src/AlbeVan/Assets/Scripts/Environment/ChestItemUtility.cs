@@ -14,7 +14,7 @@ public static class ChestItemUtility
     private static GameObject moneyPrefab;
     private static GameObject intelligencePrefab;
 
-    public static GameObject DroppabeItem => Load(ref droppableItem, DroppableItemPath);
+    public static GameObject DroppableItem => Load(ref droppableItem, DroppableItemPath);
 
     public static GameObject money => Load(ref moneyPrefab, MoneyPath);
 

@@ -11,13 +11,13 @@ public class ViewItemProperty
     [NonSerialized]
     private Material cacheMaterial;
     [NonSerialized]
-    private GameObject cahceSource;
+    private GameObject cacheSource;
 
     public Sprite sprite
     {
         get
         {
-            if (cahceSource != sourceObject || cacheSprite == null)
+            if (cacheSource != sourceObject || cacheSprite == null)
             {
                 FillData(sourceObject);
             }
@@ -30,7 +30,7 @@ public class ViewItemProperty
     {
         get
         {
-            if (cahceSource != sourceObject || cacheMaterial == null)
+            if (cacheSource != sourceObject || cacheMaterial == null)
             {
                 FillData(sourceObject);
             }
@@ -41,7 +41,7 @@ public class ViewItemProperty
 
     private void FillData(GameObject source)
     {
-        cahceSource = source;
+        cacheSource = source;
         var spriteRenderer = sourceObject.GetComponent<SpriteRenderer>();
         cacheSprite = spriteRenderer.sprite;
         cacheMaterial = spriteRenderer.sharedMaterial;

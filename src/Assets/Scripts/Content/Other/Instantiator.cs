@@ -61,7 +61,7 @@ public class Instantiator : MonoBehaviour
                 return;
             }
             var objProps = instantiateList[0];
-            InstaniateObj(objProps);
+            InstantiateObj(objProps);
             instantiateList.RemoveAt(0);
         }
     }
@@ -75,7 +75,7 @@ public class Instantiator : MonoBehaviour
     {
         if (!Application.isPlaying)
         {
-            InstaniateObj(objProps);
+            InstantiateObj(objProps);
             return;
         }
         
@@ -109,7 +109,7 @@ public class Instantiator : MonoBehaviour
     {
         if (!Application.isPlaying)
         {
-            InstaniateObj(objProps);
+            InstantiateObj(objProps);
             return;
         }
         var objs = batches[name].objs;
@@ -156,7 +156,7 @@ public class Instantiator : MonoBehaviour
         }
     }
 
-    private void InstaniateObj(InstantiateProps p)
+    private void InstantiateObj(InstantiateProps p)
     {
         GameObject obj;
         if (p.prefab != null)
@@ -281,7 +281,7 @@ public class Instantiator : MonoBehaviour
                 break;
             }
             var obj = batch.objs[0];
-            InstaniateObj(obj);
+            InstantiateObj(obj);
             batch.objs.RemoveAt(0);
         }
     }

@@ -76,8 +76,8 @@ public class CameraManager : MonoBehaviour
 
 		CameraFilterPack_FX_Glitch3 glitch = cam.GetComponent<CameraFilterPack_FX_Glitch3>();
 		glitchEffect = glitch != null ? new CameraGlitchEffect(glitch) : null;
-		VignetteAndChromaticAberration abberation = cam.GetComponent<VignetteAndChromaticAberration>();
-		madnessEffect = abberation != null ? new MadnessAbberationsEffect(abberation) : null;
+		VignetteAndChromaticAberration aberration = cam.GetComponent<VignetteAndChromaticAberration>();
+		madnessEffect = aberration != null ? new MadnessAbberationsEffect(aberration) : null;
 		madnessEffect?.Stop();
 
 		disableFollow = false;

@@ -47,19 +47,19 @@ public class CommonPCAnimState : UnitState {
         if (battleScreen.isShow) {
             battleScreenShown = true;
         }else {
-            battleScreen.onShow -= SetBattelScreenIsShown;
-            battleScreen.onShow += SetBattelScreenIsShown;
+            battleScreen.onShow -= SetBattleScreenIsShown;
+            battleScreen.onShow += SetBattleScreenIsShown;
         }
     }
 
-    private void SetBattelScreenIsShown() {
+    private void SetBattleScreenIsShown() {
         battleScreenShown = true;
     }
 
     public override void Finish() {
         UIBattleScreen battleScreen = UIBattleScreen.inst;
         if (battleScreen != null) {
-            battleScreen.onShow -= SetBattelScreenIsShown;
+            battleScreen.onShow -= SetBattleScreenIsShown;
         }
     }
 

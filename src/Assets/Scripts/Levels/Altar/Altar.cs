@@ -35,7 +35,7 @@ public class Altar : MonoBehaviour, IInteractiveItem
     {
         get
         {
-            return ChestItemUtility.DroppabeItem;
+            return ChestItemUtility.DroppableItem;
         }
     }
 

@@ -10,12 +10,12 @@ public class FloorProperty
 
     [System.NonSerialized] private Sprite cacheSprite;
     [System.NonSerialized] private Material cacheMaterial;
-    [System.NonSerialized] private GameObject cahceSource;
+    [System.NonSerialized] private GameObject cacheSource;
     public Sprite sprite
     {
         get
         {
-            if (cahceSource != sourceObject || cacheSprite == null)
+            if (cacheSource != sourceObject || cacheSprite == null)
             {
                 FillData(sourceObject);
             }
@@ -27,7 +27,7 @@ public class FloorProperty
     {
         get
         {
-            if (cahceSource != sourceObject || cacheMaterial == null)
+            if (cacheSource != sourceObject || cacheMaterial == null)
             {
                 FillData(sourceObject);
             }
@@ -37,7 +37,7 @@ public class FloorProperty
 
     void FillData(GameObject source)
     {
-        cahceSource = source;
+        cacheSource = source;
         cacheSprite = sourceObject.GetComponent<SpriteRenderer>().sprite;
         cacheMaterial = sourceObject.GetComponent<SpriteRenderer>().sharedMaterial;
     }

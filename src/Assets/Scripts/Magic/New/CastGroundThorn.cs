@@ -13,7 +13,7 @@ public class CastGroundNeedle : NewSpell
     [Header("Настройки урона")]
     public List<Damage> allDamage = new List<Damage>();
 
-    public override void Execute(Vector3 castPostion)
+    public override void Execute(Vector3 castPosition)
     {
         if (isPlayerSpell == false)
         {

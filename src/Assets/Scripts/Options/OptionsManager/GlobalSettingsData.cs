@@ -11,8 +11,8 @@ public class GlobalSettingsData
 		return new GlobalSettingsData
 		{
 			language = Localization.GameLanguage.None,
-			soundSettingsdata = SoundSettingsData.GetDeffultSetting(),
-			graphicSettingsData = GraphicSettingsData.GetDeffultSetting(),
+			soundSettingsdata = SoundSettingsData.GetDefaultSetting(),
+			graphicSettingsData = GraphicSettingsData.GetDefaultSetting(),
 			guiSettingsData = GUISettingsData.GetDefault(),
 		};
 	}

@@ -452,7 +452,7 @@ public class Room : MonoBehaviour, ILocation {
 			int step = conf.FrontWallWidthRatio(ro);
 			Vector2Int oldPos = new Vector2Int();
 			// Бежим по X
-			bool forseSingleTile = false;
+			bool forceSingleTile = false;
 			for (int x = map.xMin - 1; x <= map.xMax; x++) {
 				for (int y = map.yMin - 1; y <= map.yMax; y++) {
 					RoomTile tile = map.GetTile(x, y);
@@ -468,15 +468,15 @@ public class Room : MonoBehaviour, ILocation {
 						if (tc.borderOrientation != ro) {
 							continue;
 						}
-						if (forseSingleTile || x != oldPos.x || (y - oldPos.y) % step <= 0) {
+						if (forceSingleTile || x != oldPos.x || (y - oldPos.y) % step <= 0) {
 							oldPos = new Vector2Int(x, y);
-							forseSingleTile = false;
+							forceSingleTile = false;
 							int delta = 0;
 							for (int dy = 1; dy <= step; dy++) { // проверяем следующие тайлы в длину блока
 								TileContent ntc = map.GetTile(x, y + dy).GetContentOfType(TileContentType.FrontWall);
 								if (ntc == null || ntc.borderOrientation != tc.borderOrientation) {
 									// следующий тайл не блоковый, вставляем только одно целое окно
-									forseSingleTile = true;
+									forceSingleTile = true;
 									delta = dy;
 									break;
 								}
@@ -500,7 +500,7 @@ public class Room : MonoBehaviour, ILocation {
 			int step = conf.FrontWallWidthRatio(ro);
 			Vector2Int oldPos = new Vector2Int();
 			// Бежим по Y
-			bool forseSingleTile = false;
+			bool forceSingleTile = false;
 			for (int y = map.yMax; y >= map.yMin - 1; y--) {
 				for (int x = map.xMin - 1; x < map.xMax + 1; x++) {
 					RoomTile tile = map.GetTile(x, y);
@@ -516,15 +516,15 @@ public class Room : MonoBehaviour, ILocation {
 						if (tc.borderOrientation != ro) {
 							continue;
 						}
-						if (forseSingleTile || y != oldPos.y || (x - oldPos.x) % step <= 0) {
+						if (forceSingleTile || y != oldPos.y || (x - oldPos.x) % step <= 0) {
 							oldPos = new Vector2Int(x, y);
-							forseSingleTile = false;
+							forceSingleTile = false;
 							int delta = 0;
 							for (int dx = 1; dx <= step; dx++) { // проверяем тайлы впереди в ширину блока
 								TileContent ntc = map.GetTile(x + dx, y).GetContentOfType(TileContentType.FrontWall);
 								if (ntc == null || ntc.borderOrientation != tc.borderOrientation) {
 									// Следующий тайл не одинаковый, вставляем только одно целое окно
-									forseSingleTile = true;
+									forceSingleTile = true;
 									delta = dx;
 									break;
 								}
@@ -560,7 +560,7 @@ public class Room : MonoBehaviour, ILocation {
 		int step = conf.basementTileWidthRatio;
 		Vector2Int oldPoss = new Vector2Int();
 		float basementTileDepth = 0.708f;
-		bool forseSingleTile = false;
+		bool forceSingleTile = false;
 
 		// Upper
 		for (int x = map.xMin - 1; x < map.xMax + 1; x++) {
@@ -578,16 +578,16 @@ public class Room : MonoBehaviour, ILocation {
 					if (tc.borderOrientation != RoomBorderOrientation.Left) {
 						continue;
 					}
-					if (forseSingleTile || x != oldPoss.x || (oldPoss.y - y) % step <= 0) {
+					if (forceSingleTile || x != oldPoss.x || (oldPoss.y - y) % step <= 0) {
 						oldPoss = new Vector2Int(x, y);
 						float width = 0;
-						forseSingleTile = false;
+						forceSingleTile = false;
 						int nextTileNumber = 0; // номер тайла на который сдвигаемся
 						for (int ny = 1; ny <= step; ny++) { // проверяем следующие тайлы в длину блока
 							TileContent ntc = map.GetTile(x, y - ny).GetContentOfType(TileContentType.Basement);
 							if (ntc == null || ntc.borderOrientation != tc.borderOrientation) {
 								// следующий тайл не блоковый, вставляем только одно целое окно
-								forseSingleTile = true;
+								forceSingleTile = true;
 								if (conf.roomStyle.allowAutoResize) {
 									width = ny * basementTileDepth;
 								}
@@ -603,7 +603,7 @@ public class Room : MonoBehaviour, ILocation {
 		}
 
 		// Lower
-		forseSingleTile = false;
+		forceSingleTile = false;
 		oldPoss = new Vector2Int();
 		for (int y = map.yMax; y >= map.yMin - 1; y--) {
 			for (int x = map.xMin - 1; x < map.xMax + 1; x++) {
@@ -620,16 +620,16 @@ public class Room : MonoBehaviour, ILocation {
 					if (tc.borderOrientation != RoomBorderOrientation.Lower) {
 						continue;
 					}
-					if (forseSingleTile || y != oldPoss.y || (x - oldPoss.x) % step <= 0) {
+					if (forceSingleTile || y != oldPoss.y || (x - oldPoss.x) % step <= 0) {
 						oldPoss = new Vector2Int(x, y);
 						float width = 0;
-						forseSingleTile = false;
+						forceSingleTile = false;
 						int nextTileNumber = 0; // номер тайла на который сдвигаемся
 						for (int nx = 1; nx <= step; nx++) { // проверяем тайлы впереди в ширину блока
 							TileContent ntc = map.GetTile(x + nx, y).GetContentOfType(TileContentType.Basement);
 							if (ntc == null || ntc.borderOrientation != tc.borderOrientation) {
 								// Следующий тайл не одинаковый, вставляем только одно целое окно
-								forseSingleTile = true;
+								forceSingleTile = true;
 								if (conf.roomStyle.allowAutoResize) {
 									width = nx * basementTileDepth;
 								}

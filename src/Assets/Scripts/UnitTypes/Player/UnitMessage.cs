@@ -10,7 +10,7 @@ public static class UnitMessage {
 	/// Events of a unit that a message can react to.
 	/// </summary>
 	public interface IUnitEventsState {
-		event Action OnfirstSeenPlayer;
+		event Action OnFirstSeenPlayer;
 		event Action OnLoseSightOfPlayer;
 		event Action OnPlayerIsDead;
 		event Action OnGetDamage;

@@ -93,7 +93,7 @@ public static class ItemDroperHelper
 
     public static string DropSlotItem(SlotItem item, ILocation location, Vector3 worldPositionDroper)
     {
-        var prefab = ChestItemUtility.DroppabeItem;
+        var prefab = ChestItemUtility.DroppableItem;
 
         var droppingObj = UnityEngine.Object.Instantiate(prefab);
         var logic = droppingObj.GetComponent<PickableObject>();
@@ -108,7 +108,7 @@ public static class ItemDroperHelper
 
     public static void DropItemAt(SlotItem item, ILocation location, Vector3 dropPosition, string itemGuid)
     {
-        var prefab = ChestItemUtility.DroppabeItem;
+        var prefab = ChestItemUtility.DroppableItem;
 
         var droppingObj = UnityEngine.Object.Instantiate(prefab);
         var logic = droppingObj.GetComponent<PickableObject>();

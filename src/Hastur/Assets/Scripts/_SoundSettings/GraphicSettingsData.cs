@@ -28,10 +28,10 @@ namespace Options
                     foreach (Resolution resolution in allResolutions)
                     {
                         Resolution choosedResolution = resolution;
-                        foreach (Resolution choosedResolutio in allResolutions)
+                        foreach (Resolution otherResolution in allResolutions)
                         {
-                            if (choosedResolution.width == choosedResolutio.width && choosedResolution.height == choosedResolutio.height && choosedResolutio.refreshRate > choosedResolution.refreshRate)
-                                choosedResolution = choosedResolutio;
+                            if (choosedResolution.width == otherResolution.width && choosedResolution.height == otherResolution.height && otherResolution.refreshRate > choosedResolution.refreshRate)
+                                choosedResolution = otherResolution;
                         }
 
                         if (!choosedResolutions.Contains(choosedResolution))
@@ -61,7 +61,7 @@ namespace Options
             return 0;
         }
 
-        public static GraphicSettingsData GetDeffultSetting()
+        public static GraphicSettingsData GetDefaultSetting()
         {
             GraphicSettingsData data = new GraphicSettingsData();
             data.brightness = 0.5f;

@@ -37,7 +37,7 @@ namespace Options
         /// </summary>
         public static void ResetToDefulSetting()
         {
-            currentSettings = GraphicSettingsData.GetDeffultSetting();
+            currentSettings = GraphicSettingsData.GetDefaultSetting();
             AppendCurrentSetting();
         }
 
@@ -58,9 +58,9 @@ namespace Options
                 return;
 
             if (currentSettings.indexResolution < resolutions.Length)
-                SetScreenResalution(resolutions[currentSettings.indexResolution], currentSettings.isFullScreen);
+                SetScreenResolution(resolutions[currentSettings.indexResolution], currentSettings.isFullScreen);
             else
-                SetScreenResalution(resolutions[resolutions.Length - 1], currentSettings.isFullScreen);
+                SetScreenResolution(resolutions[resolutions.Length - 1], currentSettings.isFullScreen);
         }
 
         public static void SetCurrentBrightness()
@@ -71,7 +71,7 @@ namespace Options
             RenderSettings.ambientSkyColor = Color.white * currentSettings.brightness;
         }
 
-        public static void SetScreenResalution(Resolution resolution, bool isFullScreen)
+        public static void SetScreenResolution(Resolution resolution, bool isFullScreen)
         {
             Screen.SetResolution(resolution.width, resolution.height, isFullScreen);
         }

@@ -36,7 +36,7 @@ namespace Options
         /// </summary>
         public static void ResetToDefulSetting()
         {
-            currentSetting = SoundSettingsData.GetDeffultSetting();
+            currentSetting = SoundSettingsData.GetDefaultSetting();
             AppendCurrentSetting();
         }
 

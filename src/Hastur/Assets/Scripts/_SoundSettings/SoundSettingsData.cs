@@ -12,7 +12,7 @@ namespace Options
         public float environment;
 
 
-        public static SoundSettingsData GetDeffultSetting()
+        public static SoundSettingsData GetDefaultSetting()
         {
             SoundSettingsData data = new SoundSettingsData() { volume = 0.5f, music = 1f, sfx = 1f, environment = 1f };
             return data;

@@ -82,7 +82,7 @@ public class UIBattleScreen : UIScreenTemplate
 	{
 		microMap.ShowHide(false);
 		bossHealth.DisableScreen();
-		UnscribeComponents();
+		UnsubscribeComponents();
 		InControl.TouchManager.Instance.controlsEnabled = false;
 		mindView.OnHide();
 		isShow = false;
@@ -93,15 +93,15 @@ public class UIBattleScreen : UIScreenTemplate
 	void Awake()
 	{
 		inst = this;
-		PlayerManager.OnPlayerDisabled += UnscribeComponents;
+		PlayerManager.OnPlayerDisabled += UnsubscribeComponents;
 		PlayerManager.OnPlayerChanged += OnPlayerChangedActions;
 	}
 
 	void OnDestroy()
 	{
-		UnscribeComponents();
+		UnsubscribeComponents();
 
-		PlayerManager.OnPlayerDisabled -= UnscribeComponents;
+		PlayerManager.OnPlayerDisabled -= UnsubscribeComponents;
 		PlayerManager.OnPlayerChanged -= OnPlayerChangedActions;
 	}
 
@@ -139,7 +139,7 @@ public class UIBattleScreen : UIScreenTemplate
 		PlayerManager.instancePlayer.OnWeaponChange += OnWeaponChangedActions;
 	}
 
-	void UnscribeComponents()
+	void UnsubscribeComponents()
 	{
 		PlayerStatsManager statsManager = PlayerManager.instancePlayer.playerStatsManager;
 

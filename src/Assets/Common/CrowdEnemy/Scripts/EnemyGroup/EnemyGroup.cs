@@ -36,13 +36,13 @@ public class EnemyGroup
         members.Add(enemy);
         enemy.Group = this;
         enemy.GroupRole = role;
-        enemy.OnfirstSeenPlayer += ActivateGroup;
+        enemy.OnFirstSeenPlayer += ActivateGroup;
     }
 
     public void Remove(UnitEnemy enemy)
     {
         if (enemy == null || !members.Remove(enemy)) return;
-        enemy.OnfirstSeenPlayer -= ActivateGroup;
+        enemy.OnFirstSeenPlayer -= ActivateGroup;
         if (enemy.Group == this) enemy.Group = null;
     }
 

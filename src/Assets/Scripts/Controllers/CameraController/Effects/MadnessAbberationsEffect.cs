@@ -3,15 +3,15 @@ using UnityStandardAssets.ImageEffects;
 
 public class MadnessAbberationsEffect
 {
-	private VignetteAndChromaticAberration abberation;
+	private VignetteAndChromaticAberration aberration;
 	private int level;
 	private bool active;
 	private float speed;
 	private float maxValue;
 
-	public MadnessAbberationsEffect(VignetteAndChromaticAberration abberation)
+	public MadnessAbberationsEffect(VignetteAndChromaticAberration aberration)
 	{
-		this.abberation = abberation;
+		this.aberration = aberration;
 	}
 
 	public void Start(int _level)
@@ -28,13 +28,13 @@ public class MadnessAbberationsEffect
 	{
 		active = false;
 		maxValue = 0;
-		abberation.chromaticAberration = 0;
+		aberration.chromaticAberration = 0;
 	}
 
 	public void Update()
 	{
 		if (!active) return;
 
-		abberation.chromaticAberration = Mathf.PingPong(Time.time * speed, maxValue);
+		aberration.chromaticAberration = Mathf.PingPong(Time.time * speed, maxValue);
 	}
 }

@@ -110,7 +110,7 @@ public class UISelectionInputGroup :MonoBehaviour
             EventSystem.current.SetSelectedGameObject(null);
         }
 
-        UnscribeInputClick();
+        UnsubscribeInputClick();
 
         EventSystemSelectController.OnChangedSelect -= CheckSelectElement;
     }
@@ -239,7 +239,7 @@ public class UISelectionInputGroup :MonoBehaviour
             GlobalInputManager.InterfaceActions.OnApply += ClickOnCurrentItem;
         }
     }
-    public void UnscribeInputClick()
+    public void UnsubscribeInputClick()
     {
         UIDescriptionInputPanel.instance.HideDescriptions(new DesciptionKey[] { chooseEnter });
         UIDescriptionInputPanel.instance.HideDescriptions(new DesciptionKey[] { chooseSpace });

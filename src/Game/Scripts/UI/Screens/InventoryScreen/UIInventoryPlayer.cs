@@ -96,19 +96,19 @@ public class UIInventoryPlayer : UISlotManager
 
     protected override void OnHide(bool isHideView = true)
     {
-        Unscribe();
+        Unsubscribe();
     }
 
     private void Awake()
     {
-        PlayerManager.OnPlayerDisabled += Unscribe;
+        PlayerManager.OnPlayerDisabled += Unsubscribe;
         PlayerManager.OnPlayerChanged += OnPlayerChangedActions;
     }
 
     private void OnDestroy()
     {
-        Unscribe();
-        PlayerManager.OnPlayerDisabled -= Unscribe;
+        Unsubscribe();
+        PlayerManager.OnPlayerDisabled -= Unsubscribe;
         PlayerManager.OnPlayerChanged -= OnPlayerChangedActions;
         questStorage.OnAddNewSlot -= AddSlotToQuestStorage;
     }
@@ -193,7 +193,7 @@ public class UIInventoryPlayer : UISlotManager
         player.resources.OnChangeMoney += UpdateMoneyString;
     }
 
-    private void Unscribe()
+    private void Unsubscribe()
     {
         var player = PlayerManager.instancePlayer;
         var stats = player.playerStatsManager;

@@ -53,21 +53,21 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
     private void OnEnable()
     {
         Subscribe();
-        PlayerManager.OnPlayerDisabled += Unscribe;
+        PlayerManager.OnPlayerDisabled += Unsubscribe;
         PlayerManager.OnPlayerChanged += OnPlayerChangedActions;
     }
 
     private void OnDisable()
     {
-        Unscribe();
-        PlayerManager.OnPlayerDisabled -= Unscribe;
+        Unsubscribe();
+        PlayerManager.OnPlayerDisabled -= Unsubscribe;
         PlayerManager.OnPlayerChanged -= OnPlayerChangedActions;
     }
 
     private void OnDestroy()
     {
-        Unscribe();
-        PlayerManager.OnPlayerDisabled -= Unscribe;
+        Unsubscribe();
+        PlayerManager.OnPlayerDisabled -= Unsubscribe;
         PlayerManager.OnPlayerChanged -= OnPlayerChangedActions;
     }
     #endregion
@@ -84,7 +84,7 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
         PlayerManager.instancePlayer.OnHighlightChanged += SetHighlight;
     }
 
-    private void Unscribe()
+    private void Unsubscribe()
     {
         PlayerManager.instancePlayer.OnHighlightChanged -= SetHighlight;
     }

@@ -205,7 +205,7 @@ public class UIIntroScreen : MonoBehaviour, IScreenShow
 
     public void Finish()
     {
-        Unscribe();
+        Unsubscribe();
         StopAllCoroutines();
         UIFade.Instance.XFade(() => {
             SoundManager.Instance.UnmuteMusic();
@@ -214,10 +214,10 @@ public class UIIntroScreen : MonoBehaviour, IScreenShow
 
     private void Destroy()
     {
-        Unscribe();
+        Unsubscribe();
     }
 
-    private void Unscribe()
+    private void Unsubscribe()
     {
         UIDescriptionInputPanel.instance.HideDescriptions(new DesciptionKey[] { chooseEscape });
         GlobalInputManager.InterfaceActions.OnSpace -= HardStop;

@@ -129,14 +129,14 @@ public class Corridor : MonoBehaviour, ILocation
 
         Vector2 ltPos = this.GlobalPos;
 
-        float adjusment = 2;
+        float adjustment = 2;
 
         return new LocationBounds
         {
-            left = ltPos.x + r.xMin - adjusment,  //adjusment = corridor floor height
-            right = ltPos.x + r.xMax + adjusment,
-            bottom = ltPos.y + r.yMin - adjusment,
-            top = ltPos.y + r.yMax + adjusment
+            left = ltPos.x + r.xMin - adjustment,  //adjustment = corridor floor height
+            right = ltPos.x + r.xMax + adjustment,
+            bottom = ltPos.y + r.yMin - adjustment,
+            top = ltPos.y + r.yMax + adjustment
         };
     }
 
@@ -152,9 +152,9 @@ public class Corridor : MonoBehaviour, ILocation
     public Vector2 GetSizeForCameraWC()
     {
         Rect r = disp.rect;
-        float adjusment = 2;
+        float adjustment = 2;
 
-        return new Vector2(r.width + adjusment * 2, r.height + (adjusment * 2) + _wallHeight);
+        return new Vector2(r.width + adjustment * 2, r.height + (adjustment * 2) + _wallHeight);
     }
 
     /// <summary> Global position of corridor </summary>
