@@ -84,7 +84,7 @@ public class Shield : MonoBehaviour
         anim.SetTrigger(disableAnimKey);
         isTransitionAnim = true;
         
-        float statValue = player.playerStatsManager.GetStatModifer( UnitStat.EnergyRegeneration );
+        float statValue = player.playerStatsManager.GetStatModifier( UnitStat.EnergyRegeneration );
         statValue      += player.playerStatsManager.GetStatBaseValue( UnitStat.EnergyRegeneration );
         statValue      -= player.playerStatsManager.energyRegeneration.Value;
 

@@ -63,9 +63,9 @@ public static class ZoneSaveHelper
         
         //Save Item's on area
         List<PickableItemData> items = new List<PickableItemData>();
-        foreach (Transform pickableTranform in room.PickableItemsContainer)
+        foreach (Transform pickableTransform in room.PickableItemsContainer)
         {
-            PickableItemData itemData = GetPickableItemData(pickableTranform.gameObject); 
+            PickableItemData itemData = GetPickableItemData(pickableTransform.gameObject); 
             if (itemData != null) items.Add(itemData);
         }
         

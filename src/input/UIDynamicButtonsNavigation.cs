@@ -76,7 +76,7 @@ public class UIDynamicButtonsNavigation : MonoBehaviour, IScreenShow, IScreenDis
 		FindObject((Transform temp, Transform current) => temp.position.x < current.position.x, 0f);
 	}
 
-	private void FindObject(Func<Transform, Transform, bool> compareIgnorButton, float refAngle)
+	private void FindObject(Func<Transform, Transform, bool> compareIgnoreButton, float refAngle)
 	{
 		distelElements = new List<DistanceElement>(buttons.Length);
 		for (int i = 0; i < buttons.Length; i++)

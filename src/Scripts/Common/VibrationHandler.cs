@@ -34,7 +34,7 @@ public class VibrationHandler
             }
         }
 
-        var maxItem = getMaxIntesityItem;
+        var maxItem = getMaxIntensityItem;
         float val = 0;
         
         if (maxItem != null)
@@ -45,7 +45,7 @@ public class VibrationHandler
         OnVibrate?.Invoke(val);
     }
 
-    private VibrateItem getMaxIntesityItem
+    private VibrateItem getMaxIntensityItem
     {
         get
         {

@@ -73,10 +73,10 @@ namespace Localization
 			}
 			return "Язык не найден";
 		}
-		public void SetLenguagesTexts(params LocalizationTexts[] langugesTexts)
+		public void SetLanguagesTexts(params LocalizationTexts[] languagesTexts)
 		{
 			texts = new List<LocalizationTexts>();
-			texts.AddRange(langugesTexts);
+			texts.AddRange(languagesTexts);
 		}
 
 		public void Initialize()

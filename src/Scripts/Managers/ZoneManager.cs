@@ -461,7 +461,7 @@ public class ZoneManager : MonoBehaviour
             Debug.LogError($"Error processing PUN2 custom event {eventCode} Room number not found: {objLocation.roomNumber}");
             return;
         }
-        room.OnPUN2CusomEvent(eventCode, objLocation.guid);
+        room.OnPUN2CustomEvent(eventCode, objLocation.guid);
     }
 
     /// <summary>
@@ -1169,7 +1169,7 @@ public class ZoneManager : MonoBehaviour
         pool.AddNewPools(objectsSourcePool);
         if (!GameInitializer.isInitialized)
             GameInitializer.InitGame();
-        PlayerInventoryManager.RessetCaheAllInventory();
+        PlayerInventoryManager.ResetCacheAllInventory();
 
         PlayerManager.Inst.InstantiatePlayer();
         UnitPlayer pc = PlayerManager.instancePlayer;
@@ -1242,7 +1242,7 @@ public class ZoneManager : MonoBehaviour
     }
     #endregion
 
-    #region MusicBehavoir
+    #region MusicBehaviour
 
     public void StartBattleMusic()
     {

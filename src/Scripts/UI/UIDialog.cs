@@ -20,7 +20,7 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
     public DesciptionKey useButtonDescription;
     GamePlayEvents.DialogProperty dialogProps;
 
-    const char specailDevideSymbol = '®';
+    const char specialDivideSymbol = '®';
 
     string[] messages;
     int currentMessage;
@@ -68,7 +68,7 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
 
         int messagesID = dialogProps.messageId;
 
-        messages = LocalizationManager.GetText(messagesID).Split(specailDevideSymbol);
+        messages = LocalizationManager.GetText(messagesID).Split(specialDivideSymbol);
         currentMessage = 0;
 
         message.text = messages[currentMessage];
@@ -105,7 +105,7 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
     void FillAnswer()
     {
         List<Button> buttonForSelect = new List<Button>(dialogProps.answers.Length);
-        int counterenabledAnswer = 1;
+        int counterEnabledAnswer = 1;
 
         for (int i = 0; i < dialogProps.answers.Length; i++)
         {
@@ -116,10 +116,10 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
                 var item = getAnswerItem;
                 item.gameObject.SetActive(true);
 
-                item.SetAnswer(counterenabledAnswer, dialogProps.answers[i], this);
+                item.SetAnswer(counterEnabledAnswer, dialogProps.answers[i], this);
                 buttonForSelect.Add(item.GetComponent<Button>());
 
-                counterenabledAnswer++;
+                counterEnabledAnswer++;
 
             }
         }
@@ -142,14 +142,14 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
     bool IsConditionFulfilled(GamePlayEvents.DialogInventoryData conditionData)
     {
         var inventory = PlayerManager.instancePlayer.inventory;
-        var resourse = PlayerManager.instancePlayer.resources;
+        var resource = PlayerManager.instancePlayer.resources;
 
-        if (resourse.Money < conditionData.money)
+        if (resource.Money < conditionData.money)
         {
             return false;
         }
 
-        if (resourse.Intelligence < conditionData.intelligence)
+        if (resource.Intelligence < conditionData.intelligence)
         {
             return false;
         }
@@ -159,17 +159,17 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
             return true;
         }
 
-        int amoutItem = 0;
+        int amountItem = 0;
 
         foreach (var item in inventory.Bag.slots)
         {
             if (item.IsBusy && item.Item != null && item.Item.data != null && item.Item.data.Id == conditionData.item.Id)
             {
-                amoutItem++;
+                amountItem++;
             }
         }
 
-        if (amoutItem < conditionData.count)
+        if (amountItem < conditionData.count)
         {
             return false;
         }
@@ -200,10 +200,10 @@ public class UIDialogWindow : MonoBehaviour, IScreenShow, IScreenDisable
 
     public void ClickOnAnswer(UIDialogItem answer)
     {
-        StartCoroutine(HideAnswerAndAply(answer));
+        StartCoroutine(HideAnswerAndApply(answer));
     }
 
-    IEnumerator HideAnswerAndAply(UIDialogItem answer)
+    IEnumerator HideAnswerAndApply(UIDialogItem answer)
     {
         foreach (var item in answersPool)
         {

@@ -31,7 +31,7 @@ public class UIGameMessages : MonoBehaviour
     const float bubbleStackTTL = 3f;
 
     const float minimumQueueDelay = 0.5f;
-    GameObject bubbleConteiner;
+    GameObject bubbleContainer;
 
     public static int activeBubbleAmount;
 
@@ -39,7 +39,7 @@ public class UIGameMessages : MonoBehaviour
     {
         activeBubbleAmount = 0;
         mainCam = Camera.main;
-        CreateBubbleConteiner();
+        CreateBubbleContainer();
         InitBubbles();
     }
 
@@ -68,9 +68,9 @@ public class UIGameMessages : MonoBehaviour
 
         var screen = BubbleScreen;
         screen.gameObject.SetActive(true);
-        Vector2 startPosition = GetStartPositionForBubble(lastbubbleScreen, startPositionBubbleScreen.anchoredPosition);
+        Vector2 startPosition = GetStartPositionForBubble(lastBubbleScreen, startPositionBubbleScreen.anchoredPosition);
         screen.ShowText(text, color, startPosition, disablePositionBubbleScreen.anchoredPosition);
-        lastbubbleScreen = screen;
+        lastBubbleScreen = screen;
     }
 
     public void TryDisplayTextWithMinimumDelay(int textId, Color color)
@@ -115,13 +115,13 @@ public class UIGameMessages : MonoBehaviour
         }
     }
 
-    BubbleScreen lastbubbleScreen;
+    BubbleScreen lastBubbleScreen;
 
-    Vector2 GetStartPositionForBubble(BubbleScreen lastbubble, Vector2 startPosition)
+    Vector2 GetStartPositionForBubble(BubbleScreen lastBubble, Vector2 startPosition)
     {
-        if (lastbubble == null || !lastbubble.gameObject.activeSelf) return startPosition;
+        if (lastBubble == null || !lastBubble.gameObject.activeSelf) return startPosition;
 
-        Vector2 newPosition = new Vector2(startPosition.x, lastbubble.rectTransform.anchoredPosition.y - lastbubble.rectTransform.sizeDelta.y);
+        Vector2 newPosition = new Vector2(startPosition.x, lastBubble.rectTransform.anchoredPosition.y - lastBubble.rectTransform.sizeDelta.y);
 
         if (newPosition.y < startPosition.y)
             return newPosition;
@@ -134,7 +134,7 @@ public class UIGameMessages : MonoBehaviour
         bubbles = new List<TextBubble>(bubblesCacheAmount);
         for (int i = 0; i < bubblesCacheAmount; i++)
         {
-            GameObject bubbleGO = Instantiate(bubblePrefab.gameObject, bubbleConteiner.transform);
+            GameObject bubbleGO = Instantiate(bubblePrefab.gameObject, bubbleContainer.transform);
             TextBubble tb = bubbleGO.GetComponent<TextBubble>();
             bubbles.Add(tb);
             bubbleGO.SetActive(false);
@@ -181,7 +181,7 @@ public class UIGameMessages : MonoBehaviour
                 }
             }
 
-            GameObject bubbleGO = Instantiate(bubblePrefab.gameObject, bubbleConteiner.transform);
+            GameObject bubbleGO = Instantiate(bubblePrefab.gameObject, bubbleContainer.transform);
             TextBubble tb = bubbleGO.GetComponent<TextBubble>();
             bubbles.Add(tb);
             bubbleGO.SetActive(false);
@@ -245,18 +245,18 @@ public class UIGameMessages : MonoBehaviour
         DisplayBubbleText(text, worldPos, color, cam);
     }
 
-    private void CreateBubbleConteiner()
+    private void CreateBubbleContainer()
     {
-        bubbleConteiner = new GameObject("BubbleConteiner");
-        bubbleConteiner.transform.SetParent(transform.parent);
-        bubbleConteiner.transform.SetSiblingIndex(3);
-        var bubleRT = bubbleConteiner.AddComponent<RectTransform>();
-        bubleRT.anchorMin = Vector2.zero;
-        bubleRT.anchorMax = Vector2.one;
-        bubleRT.localPosition = Vector3.zero;
-        bubleRT.sizeDelta = Vector2.zero;
-        var bubleCanvas = bubbleConteiner.AddComponent<Canvas>();
-        bubleCanvas.pixelPerfect = false;
-        bubleCanvas.overrideSorting = false;
+        bubbleContainer = new GameObject("BubbleConteiner");
+        bubbleContainer.transform.SetParent(transform.parent);
+        bubbleContainer.transform.SetSiblingIndex(3);
+        var bubbleRT = bubbleContainer.AddComponent<RectTransform>();
+        bubbleRT.anchorMin = Vector2.zero;
+        bubbleRT.anchorMax = Vector2.one;
+        bubbleRT.localPosition = Vector3.zero;
+        bubbleRT.sizeDelta = Vector2.zero;
+        var bubbleCanvas = bubbleContainer.AddComponent<Canvas>();
+        bubbleCanvas.pixelPerfect = false;
+        bubbleCanvas.overrideSorting = false;
     }
 }

@@ -49,7 +49,7 @@ public class ZoneBuilder {
 
 	#region PUBLIC
 
-	public bool isBuit => _zoneContainer != null;
+	public bool isBuilt => _zoneContainer != null;
 
 	public Transform zoneContainer => _zoneContainer;
 
@@ -63,7 +63,7 @@ public class ZoneBuilder {
 		Stopwatch sw = Stopwatch.StartNew();
 
 		CorridorDisposition[] sortedCorridors
-			= state.GetCorridorsSoritedByProximity(startingRoom);
+			= state.GetCorridorsSortedByProximity(startingRoom);
 
 		int i;
 		for ( i = 0; i < sortedCorridors.Length; i++ ) {

@@ -46,7 +46,7 @@ public class ZoneGenerator {
 
 	public bool planFinished => _planFinished;
 
-	public bool isBuilt => builder != null && builder.isBuit;
+	public bool isBuilt => builder != null && builder.isBuilt;
 
 	public Transform zoneContainer => builder != null ? builder.zoneContainer : null;
 

@@ -309,7 +309,7 @@ public class ComicsController : MonoBehaviour
 		if (!comicses.ContainsKey(comicsID))
 			return;
 
-		CheckForAnswerChoiseErrors(comicsID, answerIdx);
+		CheckForAnswerChoiceErrors(comicsID, answerIdx);
 
 		var comics = comicses[comicsID];
 		var comicsPageData = comics.PageData;
@@ -348,7 +348,7 @@ public class ComicsController : MonoBehaviour
 		UIComicsWindow.inst.DisplayPage(comicsID, trigerPageData);
 	}
 
-	private void CheckForAnswerChoiseErrors(string comicsID, int answerIdx)
+	private void CheckForAnswerChoiceErrors(string comicsID, int answerIdx)
 	{
 		var comics = comicses[comicsID];
 		var comicsPageData = comics.PageData;

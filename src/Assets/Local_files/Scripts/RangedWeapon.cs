@@ -392,10 +392,10 @@ public class RangedWeapon : Weapon
         fireGun.transform.SetParent(player.transform);
         fireGun.transform.position = player.MuzzlePoint;
         //Поворачиваем вспышку для стрельбы
-        float muzzelAngle = AngleHelper.Vector2EulerZ(shootVectorDirection);
+        float muzzleAngle = AngleHelper.Vector2EulerZ(shootVectorDirection);
         //Угол поворота вспышки
         if (!attackParams.dontRotateGunFire)
-            fireGun.transform.rotation = Quaternion.Euler(0f,0f, muzzelAngle);
+            fireGun.transform.rotation = Quaternion.Euler(0f,0f, muzzleAngle);
 
         //Буфер для компонента спрайта
         if (fireGun.TryGetComponent(out SpriteRenderer playerRenderer))

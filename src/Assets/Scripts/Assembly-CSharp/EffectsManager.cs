@@ -325,10 +325,10 @@ public class EffectsManager {
 		}
 		// Не добавляем негативные эффекты неподходящим юнитам
 		EffectVisualType effectType = newEffect.GetEffectVisualType();
-		if (IsImuneToHarmEffectsFromPassiveImmunity(effectType)) {
+		if (IsImmuneToHarmEffectsFromPassiveImmunity(effectType)) {
 			return false;
 		}
-		if (IsImuneToHarmEffectsFromCharacterResists(effectType)) {
+		if (IsImmuneToHarmEffectsFromCharacterResists(effectType)) {
 			IVFXTextColor container = VFXTextHelper.GetVFXColorTextContainer(effectType);
 			if (container.IdTextDecl != 0) {
 				string text = LocalizationManager.GetText(ImmuneToStrId) + " " + LocalizationManager.GetText(container.IdTextDecl);
@@ -336,10 +336,10 @@ public class EffectsManager {
 			}
 			return false;
 		}
-		if (IsImuneToHarmEffectsFromAmulets(effectType)) {
+		if (IsImmuneToHarmEffectsFromAmulets(effectType)) {
 			return false;
 		}
-		if (IsImuneToTraumaEffectsFromAmulets(newEffect.GetGlobalEffectName())) {
+		if (IsImmuneToTraumaEffectsFromAmulets(newEffect.GetGlobalEffectName())) {
 			return false;
 		}
 		Damage damage = newEffect as Damage;
@@ -419,7 +419,7 @@ public class EffectsManager {
 				ShowUITextOnNewEffect(newEffect);
 			}
 			if (newEffect is GlobalEffectsContainer) {
-				ResolveAddGlobalEffectForAchivement(newEffect);
+				ResolveAddGlobalEffectForAchievement(newEffect);
 			}
 			return true;
 		}
@@ -429,7 +429,7 @@ public class EffectsManager {
 		previousEffect.Stop();
 		allEffects.Add(newEffect);
 		if (newEffect is GlobalEffectsContainer) {
-			ResolveAddGlobalEffectForAchivement(newEffect);
+			ResolveAddGlobalEffectForAchievement(newEffect);
 		}
 		return true;
 	}
@@ -570,7 +570,7 @@ public class EffectsManager {
 		return false;
 	}
 
-	private bool IsImuneToHarmEffectsFromAmulets(EffectVisualType effectType) {
+	private bool IsImmuneToHarmEffectsFromAmulets(EffectVisualType effectType) {
 		if (inventory == null)
 			return false;
 		switch (effectType) {
@@ -593,7 +593,7 @@ public class EffectsManager {
 		return false;
 	}
 
-	private bool IsImuneToHarmEffectsFromPassiveImmunity(EffectVisualType effectType) {
+	private bool IsImmuneToHarmEffectsFromPassiveImmunity(EffectVisualType effectType) {
 		if (effectType == EffectVisualType.Poison) {
 			return GetPassiveEffects(PassiveEffectType.PoisonImmune).Count > 0;
 		}
@@ -607,11 +607,11 @@ public class EffectsManager {
 		return false;
 	}
 
-	private bool IsImuneToHarmEffectsFromCharacterResists(EffectVisualType effectType) {
+	private bool IsImmuneToHarmEffectsFromCharacterResists(EffectVisualType effectType) {
 		return ((unit.effectImmunity != EffectImmunity.None) && (effectType != EffectVisualType.None) && (effectToImmunity.ContainsKey(effectType)) && ((unit.effectImmunity & effectToImmunity[effectType]) == effectToImmunity[effectType]));
 	}
 
-	private bool IsImuneToTraumaEffectsFromAmulets(GlobalEffectName effectType) {
+	private bool IsImmuneToTraumaEffectsFromAmulets(GlobalEffectName effectType) {
 		List<IPassiveEffect> curEffects = null;
 		switch (effectType) {
 			case GlobalEffectName.BrokenLeg:
@@ -661,7 +661,7 @@ public class EffectsManager {
 		effect.OnEffectStop = (Action<ISpecialEffect>)Delegate.Combine(effect.OnEffectStop, new Action<ISpecialEffect>((ISpecialEffect e) => sound.Stop()));
 	}
 
-	private void ResolveAddGlobalEffectForAchivement(ISpecialEffect effect) {
+	private void ResolveAddGlobalEffectForAchievement(ISpecialEffect effect) {
 		GlobalEffectsContainer handler = effect as GlobalEffectsContainer;
 		if (handler == null)
 			return;

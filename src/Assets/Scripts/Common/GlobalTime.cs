@@ -92,11 +92,11 @@ public class GlobalTime : MonoBehaviour
 		}
 		catch (Exception ex)
 		{
-			FindExpetionMethod(ref action, ex);
+			FindExceptionMethod(ref action, ex);
 		}
 	}
 
-	private void FindExpetionMethod(ref Action action, Exception ex)
+	private void FindExceptionMethod(ref Action action, Exception ex)
 	{
 		Debug.LogError("ERROR : in global time - " + ex);
 

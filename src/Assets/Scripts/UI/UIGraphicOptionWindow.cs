@@ -136,7 +136,7 @@ public class UIGraphicOptionWindow : UIScreenTemplate
 
     public void ResetToDefault()
     {
-        Options.GraphicsSettingsController.ResetToDefulSetting();
+        Options.GraphicsSettingsController.ResetToDefaultSetting();
         InitResolutions();
 
         ViewCurrentSetting();

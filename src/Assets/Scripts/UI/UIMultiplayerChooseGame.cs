@@ -63,7 +63,7 @@ public class UIMultiplayerChooseGame : UIScreenTemplate
         PUN2Controller.Instance.FixCharacterType();
 
         CharacterType characterType = PlayerProfileController.CurrentCharacter;
-        chrNameTitle.text = characters.GetLocalaizedName(characterType);
+        chrNameTitle.text = characters.GetLocalizedName(characterType);
     }
 
     /// <summary>

@@ -186,9 +186,9 @@ namespace ZoneGeneration
         // As well, attempt to find a distribution that fully uses zero-layer rooms
         // Only a room count plan is generated. We use this count plan to add rooms in a per layer fashion as we walk the
         // main path
-        public void GetOptimalMainPathRoomCountForLayers(int desriedRoomCount)
+        public void GetOptimalMainPathRoomCountForLayers(int desiredRoomCount)
         {
-            desiredMainPathRoomCount = Mathf.Max(desriedRoomCount, totalNonZeroLayerObligRoomCount);
+            desiredMainPathRoomCount = Mathf.Max(desiredRoomCount, totalNonZeroLayerObligRoomCount);
 
             if (nonZerolayerCount == 0) return;
 

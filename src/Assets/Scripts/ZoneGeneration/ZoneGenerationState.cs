@@ -633,7 +633,7 @@ namespace ZoneGeneration
             if (IsTileIntersectsWithRooms(x, y, minGapBetweenTileAndRooms, skipRoom, out _))
                 return true;
             
-            return IsTileIntersectsWithCorridoors(x, y, skipDoor);
+            return IsTileIntersectsWithCorridors(x, y, skipDoor);
         }
 
         public bool IsTileOccupied(int x, int y, int minGapBetweenTileAndRooms, DoorDisposition skipDoor, RoomDisposition skipRoom, out RoomDisposition occupiedByRoom)
@@ -641,7 +641,7 @@ namespace ZoneGeneration
             if (IsTileIntersectsWithRooms(x, y, minGapBetweenTileAndRooms, skipRoom, out occupiedByRoom))
                 return true;
             
-            return IsTileIntersectsWithCorridoors(x, y, skipDoor);
+            return IsTileIntersectsWithCorridors(x, y, skipDoor);
         }
 
         public RoomDisposition lastMainPathRoom
@@ -922,7 +922,7 @@ namespace ZoneGeneration
                 y >= r.yMin && y < r.yMax);
         }
 
-        bool IsTileIntersectsWithCorridoors(int x, int y, DoorDisposition skipDoor)
+        bool IsTileIntersectsWithCorridors(int x, int y, DoorDisposition skipDoor)
         {
             foreach (CorridorDisposition cd in corridors)
             {
@@ -1068,7 +1068,7 @@ namespace ZoneGeneration
             return rooms;
         }
 
-        public CorridorDisposition[] GetCorridorsSoritedByProximity(RoomDisposition startingRoom)
+        public CorridorDisposition[] GetCorridorsSortedByProximity(RoomDisposition startingRoom)
         {
             RoomDisposition[] rooms = GetRoomsSortedByProximity(startingRoom);
             List<CorridorDisposition> corridors = new List<CorridorDisposition>(this.corridors.Count);

@@ -1075,7 +1075,7 @@ namespace ZoneGeneration
             return DoorGroup.None;
         }
 
-        private RoomConfig GetRandomFristRoomConfig()
+        private RoomConfig GetRandomFirstRoomConfig()
         {
             if (preservedRoomConfig != null && preservedRoomConfig.type == RoomType.First)
                 return preservedRoomConfig;
@@ -1361,7 +1361,7 @@ namespace ZoneGeneration
 
         private RoomDisposition PlanFirstRoom()
         {
-            var firstConfig = GetRandomFristRoomConfig();
+            var firstConfig = GetRandomFirstRoomConfig();
             var firstPos = Vector2.zero;
             var firstRoomDisp = state.AddRoom(firstPos, firstConfig, RoomAssignment.MainPath);
             var firstDoors = firstConfig.GetObligatoryDoors();

@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The inventories of the current profile: each character's equipment and bag, the base storage (with its crafting
 /// resources) and the quest storage. They are built from the profile on first use, kept until a zone starts
-/// (RessetCaheAllInventory), and written back to the profile by the Set/Save methods before the game is saved.
+/// (ResetCacheAllInventory), and written back to the profile by the Set/Save methods before the game is saved.
 /// </summary>
 public static class PlayerInventoryManager
 {
@@ -149,7 +149,7 @@ public static class PlayerInventoryManager
     /// <summary>
     /// Forgets every inventory made so far: the next requests build them again from the profile.
     /// </summary>
-    public static void RessetCaheAllInventory()
+    public static void ResetCacheAllInventory()
     {
         inventories.Clear();
         storage = null;

@@ -105,7 +105,7 @@ public class UICraftingWindow : UIScreenTemplate
 		GamePlayStateManager.Inst.DisableInput();
 		GlobalInputManager.SetActiveCursor(CursorType.UI);
 		
-		InitRecipiesList();
+		InitRecipesList();
 		InitButtons();
 		UISlotItem.OnSelectFrame -= SelectSlot;
 		UISlotItem.OnSelectFrame += SelectSlot;
@@ -264,9 +264,9 @@ public class UICraftingWindow : UIScreenTemplate
 		buttons.AddRange(storageView.navigation.buttons);
 		buttons.AddRange(_templates);
 
-		foreach (var recipiesTab in filterButtons)
+		foreach (var recipesTab in filterButtons)
 		{
-			buttons.Add(recipiesTab.gameObject);
+			buttons.Add(recipesTab.gameObject);
 		}
 
 		foreach (var cost in costsPool)
@@ -310,7 +310,7 @@ public class UICraftingWindow : UIScreenTemplate
 		_selectedRecipe = null;
 	}
 
-	private void InitRecipiesList()
+	private void InitRecipesList()
 	{
 		ClearAll();
 
@@ -333,10 +333,10 @@ public class UICraftingWindow : UIScreenTemplate
 			}
 		}
 
-		SortRecipies();
+		SortRecipes();
 	}
 
-	private void SortRecipies()
+	private void SortRecipes()
     {
 		var sortedTemplates = new List<CraftRecipeTemplate>();
 		sortedTemplates.AddRange(_name2recipe.Values);

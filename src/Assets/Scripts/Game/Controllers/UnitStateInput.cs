@@ -104,9 +104,9 @@ public class UnitStateInput
             else
             {
                 Vector3 vectorShootingOnShootPlane = AngleHelper.OnShootingPlane((Vector3)input.shoot.Vector + PlayerManager.instancePlayer.VisualCenter) - AngleHelper.OnShootingPlane(PlayerManager.instancePlayer.VisualCenter);
-                Direction8 attackDirecion8 = AngleHelper.Axes2Direction8(CheckMinThreshold(input.shoot.Vector.x), CheckMinThreshold(input.shoot.Vector.y));
+                Direction8 attackDirection8 = AngleHelper.Axes2Direction8(CheckMinThreshold(input.shoot.Vector.x), CheckMinThreshold(input.shoot.Vector.y));
                 bool isLeftTriggerPressed = InputManager.ActiveDevice.LeftTrigger.IsPressed;
-                if (attackDirecion8 != Direction8.None || isLeftTriggerPressed)
+                if (attackDirection8 != Direction8.None || isLeftTriggerPressed)
                 {
                     if (isLeftTriggerPressed)
                     {
@@ -114,7 +114,7 @@ public class UnitStateInput
                     }
                     else
                     {
-                        result.attack = attackDirecion8;
+                        result.attack = attackDirection8;
                     }
                     lastJoystOrKeybAtckVect = vectorShootingOnShootPlane;
                     result.attackVector = vectorShootingOnShootPlane;

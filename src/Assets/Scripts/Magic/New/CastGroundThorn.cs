@@ -21,7 +21,7 @@ public class CastGroundNeedle : NewSpell
 
             GroundThorn thorn = Object.Instantiate(thornsPrefab.gameObject).GetComponent<GroundThorn>();
             thorn.transform.position = thornsPosition;
-            thorn.Inititalize(allDamage, atackSpeed);
+            thorn.Initialize(allDamage, atackSpeed);
 
             if (null != sfx)
                 sfx.PlaySound(castSound, Sounds.PlaybackType.Single);

@@ -24,7 +24,7 @@ public class GroundThorn : MonoBehaviour
     /// <summary>
     /// Starts the thorns; attackSpeed is how many strikes a second would fit (the warning lasts 1 / attackSpeed).
     /// </summary>
-    public void Inititalize(List<Damage> damage, float attackSpeed)
+    public void Initialize(List<Damage> damage, float attackSpeed)
     {
         allDamage = damage ?? new List<Damage>();
         strikeDelay = attackSpeed > 0 ? 1f / attackSpeed : 0f;

@@ -25,7 +25,7 @@ public class SelectableCharacterList: IEnumerable<SelectableCharacterList.Charac
 		return res;
 	}
 
-	public string GetLocalaizedName(CharacterType characterType)
+	public string GetLocalizedName(CharacterType characterType)
 	{
 		foreach(var character in characters)
 		{

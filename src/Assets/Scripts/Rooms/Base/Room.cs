@@ -1916,7 +1916,7 @@ public class Room : MonoBehaviour, ILocation {
 	}
 
 	// Нужно, чтобы отдельно вызывать динамичные события для каждой комнаты в сетевой игре
-	public void OnPUN2CusomEvent(PUN2CustomEvents eventCode, Guid guid) {
+	public void OnPUN2CustomEvent(PUN2CustomEvents eventCode, Guid guid) {
 		switch (eventCode) {
 			case PUN2CustomEvents.ChestOpened:
 				Chest chest = GetObjByGuid<Chest>(guid);

@@ -18,7 +18,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
     private ICanShowPopup lastChallenger;
 
     private float timeStartWait;
-    private float timwStartShowing;
+    private float timeStartShowing;
     private float time2wait;
 
     private const float time2show = 0.25f;
@@ -61,7 +61,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
             {
                 waiting = false;
                 showing = true;
-                timwStartShowing = Time.unscaledTime;
+                timeStartShowing = Time.unscaledTime;
             }
 
             return;
@@ -71,7 +71,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
         {
             if (!placed) PlaceWindow(lastChallenger);
 
-            var alphaValue = (Time.unscaledTime - timwStartShowing) / time2show;
+            var alphaValue = (Time.unscaledTime - timeStartShowing) / time2show;
 
             if (alphaValue < 1f)
                 window.canvas.alpha = alphaValue;
@@ -195,12 +195,12 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
         else
         {
             window.transform.SetParent(_originalParent); //Делаем родителем главный холст
-            window.transform.position = NormalizedPos2WinidowPos(item); //Ставим окно на в соответ с положением
+            window.transform.position = NormalizedPos2WindowPos(item); //Ставим окно на в соответ с положением
         }
 
         window.transform.localScale = Vector3.one; //нормируем локальные размеры окна, 
         placed = true;
-        timwStartShowing = Time.unscaledTime;
+        timeStartShowing = Time.unscaledTime;
     }
 
     //Сбрасываем состояние 
@@ -216,7 +216,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
 
 
     //нормализованный вектор нажатия на объект переводим в позицию окна всплывающего
-    private Vector3 NormalizedPos2WinidowPos(ICanShowPopup item)
+    private Vector3 NormalizedPos2WindowPos(ICanShowPopup item)
     {
         var normalizedViewPort = (Vector2) Camera.main.ScreenToViewportPoint(item.GameObject.transform.position);
         var corners = item.WorldCorners;

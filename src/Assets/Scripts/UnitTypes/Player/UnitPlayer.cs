@@ -765,7 +765,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 	public virtual void ResurrectFinish() {
 		float mind = playerStatsManager.mind.ValueUnmodified;
 		var lastDeathReason = playerStatsManager.reasonDeath.reason;
-		playerStatsManager.ResetPlayerStats(CheckBonusOfDiffcultyGame(baseStats), baseDamageResists);
+		playerStatsManager.ResetPlayerStats(CheckBonusOfDifficultyGame(baseStats), baseDamageResists);
 		// если смерть была от безумия, то фулл шляпа
 		// в ином случае - восстановить до кол - ва в MP, что был до умирания
 		if (lastDeathReason != DeathReasons.Mental) {
@@ -986,12 +986,12 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 			defaultMeleeParams = meleeWeapon.parameters;
 		}
 
-		CheckBonusRessistOfDiffcultyGame();
+		CheckBonusResistOfDifficultyGame();
 
         effectsManager = new EffectsManager();
 
         playerStatsManager = new PlayerStatsManager(
-            CheckBonusOfDiffcultyGame(baseStats),
+            CheckBonusOfDifficultyGame(baseStats),
             baseDamageResists,
             this);
 		playerStatsManager.unitName = name;
@@ -1101,7 +1101,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 		}
 	}
 
-	private void CheckBonusRessistOfDiffcultyGame() {
+	private void CheckBonusResistOfDifficultyGame() {
 		List<DamageResist> bonus = baseStats.database.GetStatOfType(PlayerProfileController.Profile.profileSettings.gameDifficultyType).baseDamageResists;  
 		foreach (DamageResist gettingDamage in baseDamageResists)	{
 			foreach (DamageResist bonusDamage in bonus)	{
@@ -1162,7 +1162,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 		callback();
 	}
 
-	private BasePlayerStats CheckBonusOfDiffcultyGame(BasePlayerStats source) {
+	private BasePlayerStats CheckBonusOfDifficultyGame(BasePlayerStats source) {
 		if (MissionController.currentMission == null) {
 			return source;
 		}

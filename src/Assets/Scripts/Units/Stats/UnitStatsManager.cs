@@ -374,7 +374,7 @@ public class UnitStatsManager
         return currentStatValues[(int)stat];
     }
 
-    public float GetStatModifer(UnitStat stat)
+    public float GetStatModifier(UnitStat stat)
     {
         return statValueModifiers[(int)stat];
     }

@@ -35,7 +35,7 @@ namespace Options
         /// <summary>
         /// Use it for reset data button.
         /// </summary>
-        public static void ResetToDefulSetting()
+        public static void ResetToDefaultSetting()
         {
             currentSettings = GraphicSettingsData.GetDefaultSetting();
             AppendCurrentSetting();

@@ -6,7 +6,7 @@ namespace Options
     {
         public static SoundSettingsData currentSetting { get; private set; }
 
-        public static event Action<SoundSettingsData> OnChangesoundSetting;
+        public static event Action<SoundSettingsData> OnChangeSoundSetting;
 
         private static bool isInit = false;
 
@@ -34,7 +34,7 @@ namespace Options
         /// <summary>
         /// Use it for reset data button.
         /// </summary>
-        public static void ResetToDefulSetting()
+        public static void ResetToDefaultSetting()
         {
             currentSetting = SoundSettingsData.GetDefaultSetting();
             AppendCurrentSetting();
@@ -45,10 +45,10 @@ namespace Options
         /// </summary>
         public static void AppendCurrentSetting()
         {
-            if ((currentSetting == null) || (OnChangesoundSetting == null))
+            if ((currentSetting == null) || (OnChangeSoundSetting == null))
                 return;
 
-            OnChangesoundSetting(currentSetting);
+            OnChangeSoundSetting(currentSetting);
         }
 
         private static void LoadSetting()

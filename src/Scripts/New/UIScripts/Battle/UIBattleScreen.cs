@@ -25,7 +25,7 @@ public class UIBattleScreen : UIScreenTemplate
 	public UIMoneyAndInvestigate moneyAndInvestigate;
 
 	public bool isShow;
-	public static bool isSkeepActivatedInput;
+	public static bool isSkipActivatedInput;
 	Coroutine watchdogCoroutine;
 
 	protected override void OnShow(UIScreenArgs screenArgs = null)

@@ -20,13 +20,13 @@ public class StatFlaskManager : MonoBehaviour
     {
         valueLimit = newMaxValue;
         targetFillValue = currentValue / valueLimit;
-        HardChangeCurentAmount(currentValue);
+        HardChangeCurrentAmount(currentValue);
     }
 
     public void ChangeCurrentAmount(float newValue)
     {
         currentValue = newValue;
-        HardChangeCurentAmount(currentValue);
+        HardChangeCurrentAmount(currentValue);
     }
 
 	public void ForceVisualUpdate()
@@ -34,7 +34,7 @@ public class StatFlaskManager : MonoBehaviour
 		fillBar.fillAmount = targetFillValue;
 	}
 
-	private void HardChangeCurentAmount(float newValue)
+	private void HardChangeCurrentAmount(float newValue)
     {
         hided = !canvas.enabled;
         if (valueLimit <= 0)

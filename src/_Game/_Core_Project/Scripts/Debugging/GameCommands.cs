@@ -20,7 +20,7 @@ namespace Console
             GConsole.AddCommand("exit_game", "Exit game", ExitGame);
             GConsole.AddCommand("show_frame_rate", "Show FPS", ShowFrameRate);
             GConsole.AddCommand("set_frame_rate", "Set target frame rate", SetFrameRate);
-            GConsole.AddCommand("reset_achivement", "Reset achivement progress", ResetAchivementProgress);
+            GConsole.AddCommand("reset_achivement", "Reset achivement progress", ResetAchievementProgress);
 
             GConsole.AddCommand("quest_add", "Adds active quest by indecies. First number is group index, second is quest index. Example: \"quest_add 3 2\"", AddActiveQuest);
             GConsole.AddCommand("quest_complete", "Completes active quest by indecies. First number is group index, second is quest index. Example: \"quest_complete 3 2\"", CompleteQuest);
@@ -149,7 +149,7 @@ namespace Console
             return true;
         }
 
-        private string ResetAchivementProgress(string param)
+        private string ResetAchievementProgress(string param)
         {
             StorePlatformManager.ResetAchivement();
             return "";

@@ -16,8 +16,8 @@ namespace Console
             isInit = true;
             GConsole.AddCommand("zone_completed", "Zone completed ", ZoneCompleted);
             GConsole.AddCommand("mission_completed", "Mission completed ", MissionCompleted);
-            GConsole.AddCommand("gachivement_set", "Set data to gameplay achivement", SetGameplayAchivement);
-            GConsole.AddCommand("gachivement_get", "Get data to gameplay achivement", GetGameplayAchivement);
+            GConsole.AddCommand("gachivement_set", "Set data to gameplay achivement", SetGameplayAchievement);
+            GConsole.AddCommand("gachivement_get", "Get data to gameplay achivement", GetGameplayAchievement);
             GConsole.AddCommand("save_zone_progress", "Save current zone progress", SaveProgressZone);
         }
 
@@ -43,7 +43,7 @@ namespace Console
             return result;
         }
 
-        private string SetGameplayAchivement(string param)
+        private string SetGameplayAchievement(string param)
         {
             string result = "failed";
             string[] strings = param.Split(',');
@@ -57,7 +57,7 @@ namespace Console
             return result;
         }
 
-        private string GetGameplayAchivement(string param)
+        private string GetGameplayAchievement(string param)
         {
             string result = "failed";
             if (GameAchievemntsController.data != null)

@@ -111,7 +111,7 @@ public class UIGunBenchWindow : UIScreenTemplate
 
         GlobalInputManager.SetActiveCursor(CursorType.UI);
 
-        InitRecipiesList();
+        InitRecipesList();
         InitButtons();
         UISlotItem.OnSelectFrame += SelectSlot;
         benchInventory.OnGroupChange += UpdateStatsView;
@@ -315,7 +315,7 @@ public class UIGunBenchWindow : UIScreenTemplate
         InventoryUtility.TrySwapSlots(currentSlotActive, checkRes.slot);
     }
 
-    private void InitRecipiesList()
+    private void InitRecipesList()
     {
         ClearAll();
         var profile = PlayerProfileController.Profile;

@@ -258,7 +258,7 @@ public class Bullet : MonoBehaviour
 		}
 		if (ttlAfterCollision > 0f)
 		{
-			StartCoroutine(ColisionTtlTimer(gameObject));
+			StartCoroutine(CollisionTtlTimer(gameObject));
 		}
 		else
 		{
@@ -363,7 +363,7 @@ public class Bullet : MonoBehaviour
 		return GetFurthestTrajectoryPoint();
 	}
 
-	private IEnumerator ColisionTtlTimer(GameObject unit)
+	private IEnumerator CollisionTtlTimer(GameObject unit)
 	{
 		isAlive = false;
 		yield return new WaitForSeconds(ttlAfterCollision);

@@ -41,7 +41,7 @@ public static class PlayerAnimKey {
     public static int Throw           = Animator.StringToHash("Throw");
     public static int Fire            = Animator.StringToHash("Fire");
     public static int Drop            = Animator.StringToHash("Drop");
-    public static int BackwordRun     = Animator.StringToHash("BackwardsRun");
+    public static int BackwardsRun     = Animator.StringToHash("BackwardsRun");
     public static int SuperShot       = Animator.StringToHash("SuperShot");
     public static int IdleMachine     = Animator.StringToHash("Idle");
     public static int MoveMachine     = Animator.StringToHash("Move");

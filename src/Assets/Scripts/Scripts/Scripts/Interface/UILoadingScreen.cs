@@ -13,7 +13,7 @@ public class UILoadingScreen : MonoBehaviour
     public UILoadingStatusPanel statusPanel;
     public UILoadingScreenHint hint;
 
-    Coroutine guardCursorCorouine;
+    Coroutine guardCursorCoroutine;
 
     /// <summary>
     /// Метод вызывается когда отрисовывается экран загрузки. Тут можно проиграть анимацию, ну или сделать что душа захочет
@@ -23,7 +23,7 @@ public class UILoadingScreen : MonoBehaviour
         Sounds.TypeMixerContainer.Instance.FadeOutVolume(fadeTime -0.1f);
         StartCoroutine(ShowFade(fadeCallback, false));
         statusPanel.ShowLoadingText();
-        guardCursorCorouine = StartCoroutine(GuardCursor());
+        guardCursorCoroutine = StartCoroutine(GuardCursor());
     }
 
     public void WaitCloseScreen(System.Action callback) {
@@ -98,7 +98,7 @@ public class UILoadingScreen : MonoBehaviour
         //если есть колбэк - вызываем
         if (callback!=null)
         {
-            StopCoroutine(guardCursorCorouine);
+            StopCoroutine(guardCursorCoroutine);
             GlobalInputManager.SetActiveCursor(CursorType.None);
             callback();
         }

@@ -28,7 +28,7 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
 
     public Guid guid;
 
-    #region Intialize
+    #region Initialize
 
     public virtual void Initialize(SlotItem slotItem, ThreadRandom random = null)
     {
@@ -268,11 +268,11 @@ public class PickableObject : DroppableObject, IInteractiveItem, IOnUpdateSprite
     
     private void DisplayBlueprintNotification()
     {
-		string bluesprintNotification = LocalizationManager.GetText(770);
+		string blueprintNotification = LocalizationManager.GetText(770);
         ItemBlueprint item = itemObj.item.data as ItemBlueprint;
         foreach (var resultsItemList in item.resultItems)
         {
-            GameUIMessages.DisplayText(bluesprintNotification + " \"" + LocalizationManager.GetText(resultsItemList.item.nameId) + "\"", Color.white);
+            GameUIMessages.DisplayText(blueprintNotification + " \"" + LocalizationManager.GetText(resultsItemList.item.nameId) + "\"", Color.white);
         }
     }
 }

@@ -5,7 +5,7 @@ public class TrapAnimHelper : MonoBehaviour
     public System.Action onActivate = () => { };
     public System.Action onDeactivate = () => { };
     public System.Action onSetDamage = () => { };
-    public System.Action onAnimdEnd = () => { };
+    public System.Action onAnimEnd = () => { };
 
 
     void Deactivate()
@@ -25,6 +25,6 @@ public class TrapAnimHelper : MonoBehaviour
 
     void AnimEnd()
     {
-        onAnimdEnd();
+        onAnimEnd();
     }
 }

@@ -49,7 +49,7 @@ public class ZoneChestProps
                 break;
         }
 
-        return new List<LootListItem>(chestData.GellAllItems());
+        return new List<LootListItem>(chestData.GetAllItems());
     }
 }
 
@@ -74,7 +74,7 @@ public class ZoneChestData : ListPoint
         return newChest;
     }
 
-    public LootListItem[] GellAllItems()
+    public LootListItem[] GetAllItems()
     {
         if (itemLists == null || itemLists.Length == 0)
             return new LootListItem[0];

@@ -61,9 +61,9 @@ public class WitchTeleportSpell : UnitState, ISpellIndex
         player.SetAnimationMainState(AnimationStateName.Roll);
         player.InvokeSpellStartedEvents(SpellIndex);
 
-        Animator teleporEff = ZoneManager.Instance.ZoneObjectPool.GetObject(player.teleportEffPrefab).GetComponent<Animator>();
-        teleporEff.transform.position = player.VisualCenter;
-        teleporEff.SetBool("Out", false);
+        Animator teleportEff = ZoneManager.Instance.ZoneObjectPool.GetObject(player.teleportEffPrefab).GetComponent<Animator>();
+        teleportEff.transform.position = player.VisualCenter;
+        teleportEff.SetBool("Out", false);
         StartTeleport();
     }
 

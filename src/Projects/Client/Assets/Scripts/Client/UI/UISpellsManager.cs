@@ -151,9 +151,9 @@ public class UISpellsManager : MonoBehaviour
         if (gameObject.activeInHierarchy == false)
             return;
 
-        StartCoroutine(IEWaitDeforeAction(time, callback));
+        StartCoroutine(IEWaitBeforeAction(time, callback));
     }
-    private IEnumerator IEWaitDeforeAction(float time, Action callback)
+    private IEnumerator IEWaitBeforeAction(float time, Action callback)
     {   
         yield return new WaitForSeconds(time);
         callback?.Invoke();

@@ -97,7 +97,7 @@ public class GhoulPC : UnitPlayer, IFlipProps, IBackwardsMove, IPhysicsStatus
 		FaceDirection = Direction8.DownRight;
 		ChangeState(idleState);
 
-		OnResurrect += ResurectionRecoverCollider;
+		OnResurrect += ResurrectionRecoverCollider;
 	}
 
 	protected override void Update()
@@ -169,7 +169,7 @@ public class GhoulPC : UnitPlayer, IFlipProps, IBackwardsMove, IPhysicsStatus
 		flipDamageArea.SetActive(false);
 	}
 
-	private void ResurectionRecoverCollider(Action action)
+	private void ResurrectionRecoverCollider(Action action)
     {
 		capsule.enabled = true;
 	}

@@ -20,7 +20,7 @@ public class GhoulDeath : UnitState
         reasonDeath = player.GetEffectManager().unitStatsManager.reasonDeath.reason;
         player.deadCollider.SetActive(true);
 
-        if (!IsDeleayedDeathScreen())
+        if (!IsDelayedDeathScreen())
             player.InvokeOnDieEvents();
     }
 
@@ -29,7 +29,7 @@ public class GhoulDeath : UnitState
         if (eventName == "OnDieEnd")
         {
             player.body.velocity = Vector2.zero;
-            if (IsDeleayedDeathScreen())
+            if (IsDelayedDeathScreen())
             {
                 if (reasonDeath == DeathReasons.Parasite)
                     player.ShowParasitesEscapingOnDeath(player.InvokeOnDieEvents);
@@ -78,7 +78,7 @@ public class GhoulDeath : UnitState
             player.skeletAnim.Skeleton.ScaleX = 1f;
     }
 
-    private bool IsDeleayedDeathScreen()
+    private bool IsDelayedDeathScreen()
     {
         return reasonDeath == DeathReasons.Parasite || reasonDeath == DeathReasons.Mental || player.IsResurrecting;
     }
