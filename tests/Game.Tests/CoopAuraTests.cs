@@ -24,7 +24,7 @@ public class CoopAuraTests : GameTest
         CreateCoopGame();
     }
 
-    // K1: a connection lost in the game waits 2 s, connects again, joins the same game and reloads the zone
+    // a connection lost in the game waits 2 s, connects again, joins the same game and reloads the zone
     [Fact]
     public void LostConnectionRejoinsTheSameGame()
     {
@@ -41,7 +41,7 @@ public class CoopAuraTests : GameTest
         Assert.True(P2C.eventsOn);
     }
 
-    // R1: the menu's Aura controller finds the per-key keyboard and the strip and takes them over; each time the main
+    // the menu's Aura controller finds the per-key keyboard and the strip and takes them over; each time the main
     // menu shows, every light flashes the menu's violet (35, 0, 67) and goes dark again; a GIF in the game folder plays
     [Fact]
     public void MenuFlashesEveryDeviceAndAGifPlaysFromTheGameFolder()
@@ -64,7 +64,7 @@ public class CoopAuraTests : GameTest
         Assert.Equal(new[] { Application.dataPath + "/Aura/menu.gif" }, Keyboard.AnimationLayers);
     }
 
-    // R1: a zone's loading fills every light with dark violet; in play a hit flashes every device red, then the keyboard
+    // a zone's loading fills every light with dark violet; in play a hit flashes every device red, then the keyboard
     // shows the health lost closing in from its edges (60 of 100 lost: edges lit, centre dark); death plays the game over
     [Fact]
     public void LoadingHealthHitsAndDeathLightTheDevices()

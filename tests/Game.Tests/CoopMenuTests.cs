@@ -15,7 +15,7 @@ public class CoopMenuTests : GameTest
         Assert.Equal("Detective", GameObject.Find(Canvas + "MultiplayerStart/Character").GetComponent<UIText>().text);
     }
 
-    // K1: the menu creates a game (of the name typed into its field) and enters it; the zone runs in multiplayer mode with the player spawned through
+    // the menu creates a game (of the name typed into its field) and enters it; the zone runs in multiplayer mode with the player spawned through
     // Photon; the enemies' ownership events make this client the Hall enemy's owner and a KillEnemy event kills it;
     // another player's drop event drops the item here; when another player wins, the win screen's Multiplayer menu
     // leaves the game back to the lobby in the menu's multiplayer screen
@@ -58,7 +58,7 @@ public class CoopMenuTests : GameTest
         Assert.True(Shown(Canvas + "MultiplayerFirstMenu"));
     }
 
-    // K1, P3: with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
+    // with no game to join, a random join fails back to the start screen; a game left a moment ago is listed
     // and joined by its name; the pause menu's Main menu leaves it for the main menu
     [Fact]
     public void JoinScreenJoinsAListedGameAndFailsWithoutOne()

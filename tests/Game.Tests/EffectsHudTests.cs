@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// B7 status effects, V1 camera, H1 battle HUD, W1 world map: in the gameplay scene of a new mission (test zone).
+// Status effects, camera, battle HUD, world map: in the gameplay scene of a new mission (test zone).
 public class EffectsHudTests : GameTest
 {
     const string Hud = "GameplayUI/Canvas/Battle/";
@@ -11,7 +11,7 @@ public class EffectsHudTests : GameTest
 
     static string Text(string path) => GameObject.Find(path).GetComponent<UIText>().text;
 
-    // B7: a timed buff raises the stat for its time, then ends
+    // a timed buff raises the stat for its time, then ends
     [Fact]
     public void TimedEffectChangesStatThenEnds()
     {
@@ -26,7 +26,7 @@ public class EffectsHudTests : GameTest
         Assert.Empty(player.GetEffectManager().GetAllEffects());
     }
 
-    // B7: a stun holds the enemy for its time; an immune enemy refuses the stun and the damage of its element
+    // a stun holds the enemy for its time; an immune enemy refuses the stun and the damage of its element
     [Fact]
     public void ImmunityStopsEffects()
     {
@@ -50,7 +50,7 @@ public class EffectsHudTests : GameTest
         Assert.Equal(health - 5, enemy.unitStatsManager.health.Value);
     }
 
-    // B7: a global effect (a curse) holds its effects on every unit it is put on until it is removed
+    // a global effect (a curse) holds its effects on every unit it is put on until it is removed
     [Fact]
     public void GlobalEffectReachesEveryUnit()
     {
@@ -69,7 +69,7 @@ public class EffectsHudTests : GameTest
         Assert.Equal(sight[1] - 1, stats[1].GetStatTotalValue(UnitStat.Sight));
     }
 
-    // V1: the camera follows the player walking sideways and keeps him in view, shakes and glitches on a hit and
+    // the camera follows the player walking sideways and keeps him in view, shakes and glitches on a hit and
     // settles, and zooms in on his death
     [Fact]
     public void CameraFollowsShakesAndZooms()
@@ -94,7 +94,7 @@ public class EffectsHudTests : GameTest
         Assert.Equal(size / 2, cam.orthographicSize, 2);
     }
 
-    // H1: the battle HUD shows the health and the magazine and follows a hit, a heal (aid kit: +25) and a shot
+    // the battle HUD shows the health and the magazine and follows a hit, a heal (aid kit: +25) and a shot
     [Fact]
     public void HudFollowsHealthAndAmmo()
     {
@@ -115,7 +115,7 @@ public class EffectsHudTests : GameTest
         Assert.Equal($"{magazine - 1}/{magazine}", Text(Hud + "Ammo/View/Text"));
     }
 
-    // W1: M opens the world map once its quest is done; Return picks the next zone shown; Go leaves at once from the ship,
+    // M opens the world map once its quest is done; Return picks the next zone shown; Go leaves at once from the ship,
     // but from a zone it first warns that the progress is lost (Yes travels)
     [Fact]
     public void WorldMapTravelsToChosenZone()

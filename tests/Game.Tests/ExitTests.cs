@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// P3/Z4: the test zone's Exit room holds the exit portal (PortalExit). It opens when its opening animation's event
+// the test zone's Exit room holds the exit portal (PortalExit). It opens when its opening animation's event
 // comes; the player who walks into it then vanishes in the teleport animation (its events) and the mission goes on to
 // the save room.
 public class ExitTests : GameTest

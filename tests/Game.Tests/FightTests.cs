@@ -24,7 +24,7 @@ public class FightTests : GameTest
         }
     }
 
-    // B4: the Hall's Ghoul notices the player, chases and strikes him; its Cultist takes a place and shoots at him;
+    // the Hall's Ghoul notices the player, chases and strikes him; its Cultist takes a place and shoots at him;
     // both die to his shots
     [Fact]
     public void TwoEnemyKindsFightThroughTheirStatesAndDieToShots()
@@ -49,7 +49,7 @@ public class FightTests : GameTest
         Assert.True(hall.IsComplete);
     }
 
-    // B1: the Cultist's bolts drive the player's mind down until madness sets in: the screen darkens and the madness
+    // the Cultist's bolts drive the player's mind down until madness sets in: the screen darkens and the madness
     // whispers play
     [Fact]
     public void CultistDrivesTheMindDownToMadness()
@@ -81,7 +81,7 @@ public class FightTests : GameTest
 
     static void WalkOnto(Component trap) => WalkTo(trap.transform.position, () => Vector2.Distance(Player.transform.position, trap.transform.position) < 0.2f, 600);
 
-    // B6: the Hall's needle trap (which also slows) and fire trap hurt the player who steps on them
+    // the Hall's needle trap (which also slows) and fire trap hurt the player who steps on them
     [Fact]
     public void TwoTrapKindsHurtThePlayer()
     {
@@ -97,7 +97,7 @@ public class FightTests : GameTest
         Assert.True(Health < health - 15, "health " + Health);
     }
 
-    // B6: the Hall's summoning trap, stepped on, summons a Ghoul into the cleared room, which locks again and hunts him
+    // the Hall's summoning trap, stepped on, summons a Ghoul into the cleared room, which locks again and hunts him
     [Fact]
     public void SummonerTrapSummonsAGhoul()
     {
@@ -111,7 +111,7 @@ public class FightTests : GameTest
         Assert.True(ghoul.currentState is CommonMeleeChase || ghoul.currentState is CommonMeleeAttack);
     }
 
-    // B4: monsters shot at once on entering, before the co-op game hands them to their owner, throw nothing
+    // monsters shot at once on entering, before the co-op game hands them to their owner, throw nothing
     static void ClearRoom(string name)
     {
         var room = ZoneManager.Instance.roomCatalog.First(r => r.RoomName == name);
@@ -127,7 +127,7 @@ public class FightTests : GameTest
         Assert.True(room.IsComplete);
     }
 
-    // K1: in a co-op game, clearing the Hall wins nothing; the Ghoul its summoning trap calls up hunts the player and
+    // in a co-op game, clearing the Hall wins nothing; the Ghoul its summoning trap calls up hunts the player and
     // dies to his shots, and the Hall is cleared again; clearing the co-op zone's last room shows the multiplayer win
     // screen
     [Fact]

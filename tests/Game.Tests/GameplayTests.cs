@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The gameplay scene and the run of a zone (jobs Z3, P2, P3, D1): a new story started from the menu builds the test
+// The gameplay scene and the run of a zone: a new story started from the menu builds the test
 // zone (Entrance -> Hall with a Ghoul -> Exit) and places the player; the loading screen closes on a key press.
 public class GameplayTests : GameTest
 {
@@ -16,7 +16,7 @@ public class GameplayTests : GameTest
         Seconds(1);
     }
 
-    // Z3: the zone is built, the player placed in its first room with the HUD and the zone music; walking through the
+    // the zone is built, the player placed in its first room with the HUD and the zone music; walking through the
     // door enters the Hall
     [Fact]
     public void NewStoryRunsTheZone()
@@ -32,7 +32,7 @@ public class GameplayTests : GameTest
         Assert.Equal("Hall", Player.currentRoom.RoomName);
     }
 
-    // P2: save_zone_progress keeps the seed, the player's room and place and the cleared rooms; continuing the story
+    // save_zone_progress keeps the seed, the player's room and place and the cleared rooms; continuing the story
     // rebuilds the same zone with the player there and the dead Ghoul gone (the unused storage of the first room kept)
     [Fact]
     public void SavedZoneProgressIsRestored()
@@ -55,7 +55,7 @@ public class GameplayTests : GameTest
         Assert.True(ZoneManager.Instance.roomCatalog.First(r => r.RoomType == RoomType.First).GetComponentInChildren<DisposableStorage>(true).gameObject.activeSelf);
     }
 
-    // P3: death shows the Die screen, whose Restart reloads the zone with a living player; Escape pauses the game
+    // death shows the Die screen, whose Restart reloads the zone with a living player; Escape pauses the game
     // until Continue; the win screen opens
     [Fact]
     public void DeathPauseAndWinScreens()
@@ -82,7 +82,7 @@ public class GameplayTests : GameTest
         Assert.True(GameObject.Find("Win").activeInHierarchy);
     }
 
-    // D1: the console commands of the gameplay scene answer as their code says, wrong arguments included
+    // the console commands of the gameplay scene answer as their code says, wrong arguments included
     [Fact]
     public void ConsoleCommandsAnswer()
     {

@@ -5,14 +5,14 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// H1 HUD pieces, V1 camera, U1 requests, L1 language, Q2 comics: what issue 28 found missing or acting twice.
+// HUD pieces, camera, requests, language, comics: what was found missing or acting twice.
 public class HudTests : GameTest
 {
     const string Hud = "GameplayUI/Canvas/Battle/";
 
     static string Text(string path) => GameObject.Find(path).GetComponent<TMPro.TMP_Text>().text;
 
-    // H1: the battle HUD of the Professor: his weapon's icon; money and intelligence following the chest's loot
+    // the battle HUD of the Professor: his weapon's icon; money and intelligence following the chest's loot
     // picked up; the pet's icon with its health and time to live once it is summoned; a unit message over the player
     // when a hit leaves him low on health, gone after its time
     [Fact]
@@ -52,7 +52,7 @@ public class HudTests : GameTest
         Press("E");
     }
 
-    // H1: cinema_effect turns the cinema bars over the screen on, and again off (as `look` shows); off, the scene's
+    // cinema_effect turns the cinema bars over the screen on, and again off (as `look` shows); off, the scene's
     // colours come back
     [Fact]
     public void CinemaEffectTurnsBarsOnAndOff()
@@ -69,7 +69,7 @@ public class HudTests : GameTest
         Assert.Equal(colours, saturation.value);
     }
 
-    // L1: the language switched in the options changes the texts the menu builds (the controls list, the exit
+    // the language switched in the options changes the texts the menu builds (the controls list, the exit
     // request) and is kept after a restart
     [Fact]
     public void LanguageSwitchedInOptionsIsKept()
@@ -94,7 +94,7 @@ public class HudTests : GameTest
         Assert.Equal(GameLanguage.Russian, LocalizationManager.currentLanguage);
         Assert.Equal("Идти влево", LocalizationManager.GetText(302));
     }
-    // Q2: the intro comics by keys: E pages on, the arrows highlight an answer, one E answers it and its page shows
+    // the intro comics by keys: E pages on, the arrows highlight an answer, one E answers it and its page shows
     // (the press does not also turn that page); the next E closes the comics
     [Fact]
     public void ComicsAnswerByKeysShowsItsPage()
@@ -113,7 +113,7 @@ public class HudTests : GameTest
         Assert.True(Shown("MainMenuScene/Canvas/MainMenu/Content/NewStory"));
     }
 
-    // U1: a yes/no request by keys: Yes is selected, the right arrow goes to No, Return answers; Return on Yes quits
+    // a yes/no request by keys: Yes is selected, the right arrow goes to No, Return answers; Return on Yes quits
     [Fact]
     public void RequestIsAnsweredByKeys()
     {

@@ -19,7 +19,7 @@ public class InputSoundTests : GameTest
         pad.Press(control); Frames(1); pad.Release(control); Frames(1);
     }
 
-    // N1: the arrows move the selection along the main menu (past the hidden Continue), Enter clicks the selected button
+    // the arrows move the selection along the main menu (past the hidden Continue), Enter clicks the selected button
     [Fact]
     public void ArrowsMoveAlongTheMenuAndEnterConfirms()
     {
@@ -33,7 +33,7 @@ public class InputSoundTests : GameTest
         Assert.Equal(UIScreenName.GameOptions, Screen);
     }
 
-    // N1: a pad's d-pad moves the selection and its A button clicks; the pad becomes the device in use (no cursor)
+    // a pad's d-pad moves the selection and its A button clicks; the pad becomes the device in use (no cursor)
     // until the mouse moves
     [Fact]
     public void PadTakesOverTheMenuUntilTheMouseMoves()
@@ -54,7 +54,7 @@ public class InputSoundTests : GameTest
         Assert.True(Cursor.visible);
     }
 
-    // N1: a key rebound in Options > Controls is saved in the settings file and still moves up after a restart (W no more);
+    // a key rebound in Options > Controls is saved in the settings file and still moves up after a restart (W no more);
     // the pad selects the next action below and rebinds it too
     [Fact]
     public void ReboundKeyIsKeptAfterARestart()
@@ -82,7 +82,7 @@ public class InputSoundTests : GameTest
         Assert.False(GlobalInputManager.PlayerActions.up.IsPressed);
     }
 
-    // V3: the main menu plays its music at the settings' volumes (master 0.5 x music 1); the Volume slider at 0 mutes it
+    // the main menu plays its music at the settings' volumes (master 0.5 x music 1); the Volume slider at 0 mutes it
     [Fact]
     public void MenuMusicFollowsTheVolumeSetting()
     {
@@ -98,7 +98,7 @@ public class InputSoundTests : GameTest
         Assert.Equal(0f, music.volume);
     }
 
-    // V3: in the zone its song plays at the settings' volume, steps on the Entrance's wooden floor sound wood, and the
+    // in the zone its song plays at the settings' volume, steps on the Entrance's wooden floor sound wood, and the
     // quest log (J) opens with the interface's screen sound
     [Fact]
     public void ZoneSongStepsOnWoodAndScreenSound()

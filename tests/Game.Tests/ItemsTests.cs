@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// G1, I1, I2, C2, C3, C6: a new mission in the test zone; the player stands in its first room, whose chest, altar,
+// a new mission in the test zone; the player stands in its first room, whose chest, altar,
 // storage and shop are the zone's objects
 public class ItemsTests : GameTest
 {
@@ -21,7 +21,7 @@ public class ItemsTests : GameTest
 
     string Saves() => string.Concat(Directory.GetFiles(DataPath, "*_PlayerProfile.conf", SearchOption.AllDirectories).Select(File.ReadAllText));
 
-    // G1: building the zone filled its chest with loot, money and intelligence; the player walks to it, opens it
+    // building the zone filled its chest with loot, money and intelligence; the player walks to it, opens it
     // with the use key and picks up all that falls out: items to the inventory (recipes learnt), money, intelligence.
     [Fact]
     public void ChestLootIsPickedUp()
@@ -43,7 +43,7 @@ public class ItemsTests : GameTest
         Assert.Equal((money, intelligence), (p.resources.Money, p.resources.Intelligence));
     }
 
-    // I1: the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen (the pad
+    // the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen (the pad
     // reaches the bag's third slot); there the Apply key (Return) takes the chosen hat off into the bag and puts it on
     // again, the health limit following; Escape goes back to the battle.
     [Fact]
@@ -86,7 +86,7 @@ public class ItemsTests : GameTest
         Assert.Equal(new[] { "Scraps of leather x50", "Scraps of leather x50", "Scraps of leather x30" }, Bag(p));
     }
 
-    // I2: the zone's storage opens with the use key; the Apply key moves the chosen ring from the bag to the base
+    // the zone's storage opens with the use key; the Apply key moves the chosen ring from the bag to the base
     // storage, and closing saves the game and spends the storage (still spent after a zone save and Continue).
     // Arriving in the save room recycles the leather of the bag into the storage's resources.
     [Fact]
@@ -118,7 +118,7 @@ public class ItemsTests : GameTest
         Assert.Contains("\"Scraps of leather\",\"amount\":2", Saves());
     }
 
-    // C2: the pistol blueprint takes a frame, a barrel and a magazine; the gun gets the blank's stats plus the parts'.
+    // the pistol blueprint takes a frame, a barrel and a magazine; the gun gets the blank's stats plus the parts'.
     // Without its main part the blueprint cannot be assembled.
     [Fact]
     public void GunFromParts()
@@ -136,7 +136,7 @@ public class ItemsTests : GameTest
         Assert.Equal(10, gun.GetParamValueByType(WeaponStatType.Damage));
     }
 
-    // C3: the zone's shop opens with the use key; it sells at the item's value (not without the money for it: the price
+    // the zone's shop opens with the use key; it sells at the item's value (not without the money for it: the price
     // shows red), 10 % less to a player wearing the leather coat, and buys a ring from the bag at half its value.
     [Fact]
     public void ShopBuysAndSells()
@@ -167,7 +167,7 @@ public class ItemsTests : GameTest
         Assert.DoesNotContain("Gold Ring x1", Bag(p));
     }
 
-    // C6: the zone's altar, used with the use key, puts its curse on the player (25 off the health limit) and drops
+    // the zone's altar, used with the use key, puts its curse on the player (25 off the health limit) and drops
     // one of its rewards; the player still bears the curse in the next zone (the save room).
     [Fact]
     public void AltarCursesAndRewards()

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Z4: lifts between the test zone's levels (the Exit's lift and the upper level's Landing)
+// lifts between the test zone's levels (the Exit's lift and the upper level's Landing)
 public class LiftTests : GameTest
 {
     static ZoneManager Zm => ZoneManager.Instance;

@@ -13,7 +13,7 @@ public class MenuTests : GameTest
 {
     const string Menu = "MainMenuScene/Canvas/MainMenu/Content/";
 
-    // S2: the studio logos, then the intro comics (localised), then the menu; no Continue without a story.
+    // the studio logos, then the intro comics (localised), then the menu; no Continue without a story.
     [Fact]
     public void StartShowsLogosThenTheIntroComicsThenTheMenu()
     {
@@ -28,7 +28,7 @@ public class MenuTests : GameTest
         Assert.False(Shown(Menu + "Continue"));
     }
 
-    // S3: New story on Hard with a typed name: the profile is made and the mission's zone loads behind the loading screen.
+    // New story on Hard with a typed name: the profile is made and the mission's zone loads behind the loading screen.
     [Fact]
     public void NewStoryStartsTheMissionInGameplay()
     {
@@ -45,7 +45,7 @@ public class MenuTests : GameTest
         Assert.Equal("Prologue", MissionController.currentMission.zoneList.CurrentZone.name);
     }
 
-    // U1: Exit asks first; No goes back to the menu, Yes fades out and quits.
+    // Exit asks first; No goes back to the menu, Yes fades out and quits.
     [Fact]
     public void ExitAsksFirstAndQuitsOnYes()
     {
@@ -63,7 +63,7 @@ public class MenuTests : GameTest
         Assert.True(EngineLoop.QuitRequested);
     }
 
-    // O1: the volume set in the options is saved on Back and comes back after a restart; VSync switched off in the
+    // the volume set in the options is saved on Back and comes back after a restart; VSync switched off in the
     // graphics is kept on No and saved on Yes.
     [Fact]
     public void VolumeSetInTheOptionsIsKept()
@@ -88,7 +88,7 @@ public class MenuTests : GameTest
         Assert.Equal(0.2f, SoundSettingsController.currentSetting.volume);
     }
 
-    // L1: a system language the texts lack (German) starts in English. Russian chosen: texts and fonts change, and the
+    // a system language the texts lack (German) starts in English. Russian chosen: texts and fonts change, and the
     // language is kept for the next start.
     [Fact]
     public void RussianChangesTextsAndFontsAndIsKept()
@@ -106,7 +106,7 @@ public class MenuTests : GameTest
         Assert.Equal(GameLanguage.Russian, LocalizationManager.currentLanguage);
     }
 
-    // A1: an unlocked achievement goes to Achievements.conf and to the store; the reset clears both.
+    // an unlocked achievement goes to Achievements.conf and to the store; the reset clears both.
     [Fact]
     public void AchievementUnlocksAndResetClearsIt()
     {
@@ -122,7 +122,7 @@ public class MenuTests : GameTest
         Assert.False(store.State);
     }
 
-    // P1 + S2 Continue: the story and the achievements are saved, loaded after a restart, and Continue resumes the story.
+    // Continue: the story and the achievements are saved, loaded after a restart, and Continue resumes the story.
     [Fact]
     public void StoryIsSavedAndContinuedAfterARestart()
     {

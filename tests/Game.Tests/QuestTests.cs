@@ -10,7 +10,7 @@ public class QuestTests : GameTest
     static string[] Listed(string list) => GameObject.Find("GameplayUI/Canvas/Quests/Content/" + list + "/List")
         .GetComponentsInChildren<UIQuestEntry>().Select(e => e.questName.text).ToArray();
 
-    // Q1: entering the first room starts and tracks the main quest and marks the lever; using the lever completes it
+    // entering the first room starts and tracks the main quest and marks the lever; using the lever completes it
     // and starts the next one; the quest log (J) lists both; the saved profile keeps them.
     [Fact]
     public void TheTestZoneLeadsThroughTheMainStory()
@@ -43,7 +43,7 @@ public class QuestTests : GameTest
         Assert.True(PPC.IsEventActive("MainStory", "ReadTheDiary"));
     }
 
-    // Q1: an event runs only in the quest state it asks for: a quest is completed only while active, the story
+    // an event runs only in the quest state it asks for: a quest is completed only while active, the story
     // starts only once.
     [Fact]
     public void QuestEventsHoldToTheirConditions()
@@ -61,7 +61,7 @@ public class QuestTests : GameTest
         Assert.True(PPC.IsEventCompleted("MainStory", "FindTheArchive"));
     }
 
-    // Q2: the intro comics after the logos: paged on (E), answer 1 clicked; its callback runs after the subscriber's
+    // the intro comics after the logos: paged on (E), answer 1 clicked; its callback runs after the subscriber's
     // delay and the answer's page follows; the last page closes the comics and the main menu shows.
     [Fact]
     public void IntroComicsAnswerRunsItsCallback()

@@ -47,7 +47,7 @@ public class SaveRoomTests : GameTest
         ExecuteEvents.Execute(slot.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
     }
 
-    // I2, W1: the home storage (on its TV) takes two items from the bag (Return) and gives one back; closing saves the
+    // the home storage (on its TV) takes two items from the bag (Return) and gives one back; closing saves the
     // storage and the bag (Continue has them). The map table marks the map as checked and opens the world map, which
     // travels to the test zone, whose map marks the tracked quest's lever and the chest; back in the ship (pause, Save
     // room) the storage opens again with the items still there.
@@ -89,7 +89,7 @@ public class SaveRoomTests : GameTest
         Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<UISlotItem>().Count(s => s.slot.IsBusy && s.GetComponentsInParent<Transform>().Any(t => t.name == "Items")));
     }
 
-    // I2: an item taken from the home storage into the bag is recycled into the storage's resources; the resources
+    // an item taken from the home storage into the bag is recycled into the storage's resources; the resources
     // panel shows them on the recycler's TV, which turns on (the storage's own TV stays off)
     [Fact]
     public void RecyclerTurnsItemsIntoResources()
@@ -114,7 +114,7 @@ public class SaveRoomTests : GameTest
         Assert.False(UIRecycleFrame.Inst.isActive);
     }
 
-    // C1: the printer opens the crafting screen on its TV; the learnt recipe, picked, is crafted from the storage's
+    // the printer opens the crafting screen on its TV; the learnt recipe, picked, is crafted from the storage's
     // leather and wool; a second one is refused for want of them; Escape turns the TV off
     [Fact]
     public void PrinterCraftsFromResources()
@@ -139,7 +139,7 @@ public class SaveRoomTests : GameTest
         Assert.False(UIPrinterFrame.Inst.isActive);
     }
 
-    // C5: the perk board opens the intelligence screen; the occult notes unlock a perk, whose Learn spends its cost in
+    // the perk board opens the intelligence screen; the occult notes unlock a perk, whose Learn spends its cost in
     // intelligence; then Learn is refused while the intelligence left is short; the perk raises the health limit
     // (150 by 10 %), also after Continue
     [Fact]
@@ -163,7 +163,7 @@ public class SaveRoomTests : GameTest
         Assert.Equal(165, Player.playerStatsManager.healthLimit.Value);
     }
 
-    // C3: the base shop (on its TV) sells for intelligence: the recipe (its second stock item) is learnt, the occult
+    // the base shop (on its TV) sells for intelligence: the recipe (its second stock item) is learnt, the occult
     // notes (its first) go to the bag
     [Fact]
     public void BaseShopSellsForIntelligence()
@@ -178,7 +178,7 @@ public class SaveRoomTests : GameTest
         Assert.True(PlayerProfileController.HasBlueprint("Recipe AidKit_Small", ItemType.ItemBlueprint));
     }
 
-    // X1: the character switch opens the character screen; the Professor, picked with the arrow keys and clicked,
+    // the character switch opens the character screen; the Professor, picked with the arrow keys and clicked,
     // replaces the Detective; Escape keeps the Professor though the Detective is selected as the screen opens; a click
     // on the Detective brings him back; the map table's Return then stays on the world map
     [Fact]
@@ -207,7 +207,7 @@ public class SaveRoomTests : GameTest
         Assert.Equal(UIScreenName.WorldMap, GameplayUIManager.Inst.currentScreenName);
     }
 
-    // C2: the gun bench shows on its TV; with the pistol blueprint picked, Place puts the frame, barrel and magazine
+    // the gun bench shows on its TV; with the pistol blueprint picked, Place puts the frame, barrel and magazine
     // of the bag in the bench and the stats show what they merge to; Assemble makes the pistol; Escape turns the TV off
     [Fact]
     public void GunBenchAssemblesAPistol()

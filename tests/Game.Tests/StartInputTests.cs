@@ -23,7 +23,7 @@ public class StartInputTests : GameTest
         for (int i = 0; i < 100 && !done(); i++) Seconds(0.1f);
     }
 
-    // B1, N1: held keys walk the player until released, two at once diagonally; in the hall `look` shows the ghoul,
+    // held keys walk the player until released, two at once diagonally; in the hall `look` shows the ghoul,
     // where and its health; it hits him: `look` shows the health text and bar fall with the hit and rise with an aid kit;
     // at zero health he dies (the death screen), and `look` shows the pad's rumble on death for half a second
     [Fact]

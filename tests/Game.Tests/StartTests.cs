@@ -5,7 +5,7 @@ using Xunit;
 
 public class StartTests : GameTest
 {
-    // S1: loading the main menu initialises the game (items, localisation, settings and achievement files, store).
+    // loading the main menu initialises the game (items, localisation, settings and achievement files, store).
     [Fact]
     public void MainMenuInitialisesTheGame()
     {
@@ -18,7 +18,7 @@ public class StartTests : GameTest
         Assert.True(StorePlatfroms.StorePlatformManager.IsInitialized);
     }
 
-    // S1: the menu loaded again (back from play) skips the logos and keeps the one Aura object of the first load.
+    // the menu loaded again (back from play) skips the logos and keeps the one Aura object of the first load.
     [Fact]
     public void MainMenuLoadedAgainGoesStraightToTheMenu()
     {

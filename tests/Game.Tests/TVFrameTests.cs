@@ -4,7 +4,7 @@ using Xunit;
 
 public class TVFrameTests : GameTest
 {
-    // S2/U1: the menu is drawn on the TV (UIMainMenuTV); a click on the TV frame's screen (MainMenuTVFrame's converter,
+    // the menu is drawn on the TV (UIMainMenuTV); a click on the TV frame's screen (MainMenuTVFrame's converter,
     // set up in its Start) is carried to the menu button at the same place of the TV picture. The frame's on animation
     // (its event TVOn) has played the TV's on effect: the glitch over the TV picture is off.
     [Fact]

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// B1-B3, B5, V2, X1: units in the gameplay scene, started as a new mission; the player plays with keys and the mouse.
+// units in the gameplay scene, started as a new mission; the player plays with keys and the mouse.
 public class UnitTests : GameTest
 {
     // runs frames until the condition holds (at most some seconds); tells whether it held
@@ -18,7 +18,7 @@ public class UnitTests : GameTest
     static void ChangeMind(UnitPlayer player, float delta) =>
         player.SetEffect(new EffectFactory { effectType = SpecialEffectType.ModifyStat, stat = UnitStat.Mind, value = delta, isInstant = true }.GetEffect(1), player.transform.position);
 
-    // B1: losing the mind darkens the screen (madness); at zero mind the player goes mad: the death screen waits for
+    // losing the mind darkens the screen (madness); at zero mind the player goes mad: the death screen waits for
     // the end of the death animation, and the "get crazy" achievement unlocks
     [Fact]
     public void MadnessKillsAfterTheDeathAnimation()
@@ -36,7 +36,7 @@ public class UnitTests : GameTest
         Assert.True(Achievements.AchievementsController.achievements.getCrazy.IsUnlocked);
     }
 
-    // B2: the Professor's spell key summons his pet beside him for energy
+    // the Professor's spell key summons his pet beside him for energy
     [Fact]
     public void ProfessorSummonsPet()
     {
@@ -48,7 +48,7 @@ public class UnitTests : GameTest
         Assert.True(Vector3.Distance(professor.CurrentPet.transform.position, professor.transform.position) < 3);
     }
 
-    // B2: no pet without the energy for it, and one pet at a time
+    // no pet without the energy for it, and one pet at a time
     [Fact]
     public void SummonRefusedWithoutEnergyOrWhilePetLives()
     {
@@ -64,7 +64,7 @@ public class UnitTests : GameTest
         Assert.InRange(energy.Value, 100 - professor.petSummonEnergyCost, 101 - professor.petSummonEnergyCost);
     }
 
-    // B3: a bullet shot with the mouse hits the enemy; the melee key strikes it
+    // a bullet shot with the mouse hits the enemy; the melee key strikes it
     [Fact]
     public void BulletAndMeleeDamageEnemy()
     {
@@ -80,7 +80,7 @@ public class UnitTests : GameTest
         Assert.Equal(12, Hp(enemy));
     }
 
-    // B5: the pet fights the Hall's Ghoul (its Cultist struck dead first) and then follows its owner
+    // the pet fights the Hall's Ghoul (its Cultist struck dead first) and then follows its owner
     [Fact]
     public void PetFightsAndFollows()
     {
@@ -95,7 +95,7 @@ public class UnitTests : GameTest
         Assert.True(Until(() => Vector2.Distance(pet.transform.position, professor.transform.position) < 3));
     }
 
-    // B5: the Medium raises a ghost from the Hall's dead Cultist; the ghost (with no spawn animation) fights the Ghoul
+    // the Medium raises a ghost from the Hall's dead Cultist; the ghost (with no spawn animation) fights the Ghoul
     [Fact]
     public void MediumGhostFights()
     {
@@ -108,7 +108,7 @@ public class UnitTests : GameTest
         Assert.True(Until(() => enemy.isDead, 10));
     }
 
-    // V2: the player's skeleton plays the animation of his state, turned toward where he walks
+    // the player's skeleton plays the animation of his state, turned toward where he walks
     [Fact]
     public void SkeletonFollowsPlayerState()
     {

@@ -73,7 +73,7 @@ public class ZoneLifeTests : GameTest
         Assert.True(PlayerProfileController.IsComicsViewed("StudyComics"));
     }
 
-    // Q2: the stranger in the study talks when used: his dialogue's answers are offered, numbered, but for one the
+    // the stranger in the study talks when used: his dialogue's answers are offered, numbered, but for one the
     // player cannot afford (added here); "Show me what you are" turns him into the monster he is, and the battle
     // screen returns
     [Fact]

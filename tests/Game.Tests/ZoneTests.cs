@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using ZoneGeneration;
 using Xunit;
 
-// Zone jobs, played from the start: new story -> the test zone (Entrance, the Hall with a Ghoul, the Study, Exit).
+// The zone, played from the start: new story -> the test zone (Entrance, the Hall with a Ghoul, the Study, Exit).
 public class ZoneTests : GameTest
 {
     static ZoneManager Zm => ZoneManager.Instance;
@@ -32,7 +32,7 @@ public class ZoneTests : GameTest
         public override void WriteLine(string value) => lines.Enqueue((Thread.CurrentThread.Name, value));
     }
 
-    // Z1: a new story's zone is planned in a planning thread of its own (Config.maxThreads), not on the main thread,
+    // a new story's zone is planned in a planning thread of its own (Config.maxThreads), not on the main thread,
     // and has the layout its seed gives on the main thread; another seed plans another layout
     [Fact]
     public void ZoneLayoutFollowsItsSeedInAThreadAsOnTheMainThread()
@@ -48,7 +48,7 @@ public class ZoneTests : GameTest
         Assert.NotEqual(Plan(1), Plan(7));
     }
 
-    // Z2: every planned room is in the scene with its floor and walls; its doors are joined in pairs to the next
+    // every planned room is in the scene with its floor and walls; its doors are joined in pairs to the next
     // rooms by corridors that hold their bridge sections between the two doors (the Entrance's corridor shown);
     // the Exit holds the lift
     [Fact]
@@ -75,7 +75,7 @@ public class ZoneTests : GameTest
         Assert.NotNull(state.rooms.Last().room.GetComponentInChildren<TestLift>(true));
     }
 
-    // Z4: a room with a live monster locks its doors by a spell (tentacles fade in, a mouth or eyes) that keeps the
+    // a room with a live monster locks its doors by a spell (tentacles fade in, a mouth or eyes) that keeps the
     // player in when he walks into a door; when the monster dies the spell fades, a door with no room behind it still
     // holds him, as a wall does, and he walks out through the door
     [Fact]
@@ -115,7 +115,7 @@ public class ZoneTests : GameTest
         Seconds(1);
     }
 
-    // M1: the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
+    // the battle screen's map shows the room the player is in, not the unvisited ones; a visited room shows up,
     // and the "open map" effect shows the unvisited ones in its view with their corridors
     [Fact]
     public void MapShowsVisitedRoomsThenAllRooms()
@@ -137,7 +137,7 @@ public class ZoneTests : GameTest
         Assert.All(Shown("Corridors").Take(2), Assert.True);
     }
 
-    // E2: the gameplay scene played directly (not from the menu) plays the test zone ("Test" mode); with a
+    // the gameplay scene played directly (not from the menu) plays the test zone ("Test" mode); with a
     // RoomTestSceneIndicator in the scene it builds only the room under test, with all its doors ("TestRoom" mode)
     [Fact]
     public void GameplaySceneAloneBuildsTheTestZoneOrTheTestRoom()
