@@ -75,7 +75,7 @@ public class UIInputScrollFocusHelper : MonoBehaviour
 		if (isMouseUsed)
 		{
 			mouseUsedTimer += Time.deltaTime;
-			if (mouseUsedTimer >= 0.25f)
+			if (mouseUsedTimer >= MouseUsedMaxTime)
 			{
 				isMouseUsed = false;
 			}

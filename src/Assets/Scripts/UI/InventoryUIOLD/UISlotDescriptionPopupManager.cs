@@ -262,7 +262,7 @@ public class UISlotDescriptionPopupManager : MonoBehaviour
             }
             else
             {
-                if (counter >= 15 && i < s.Length - 1)
+                if (counter >= charLimit && i < s.Length - 1)
                 {
                     outString += "-\n";
                     counter = 0;

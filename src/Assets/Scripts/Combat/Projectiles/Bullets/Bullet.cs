@@ -45,11 +45,11 @@ public class Bullet : MonoBehaviour
 
 	protected const float AutoTargetTrajectorySmoothness = 4f;
 
-	protected Collider[] closeColliders = new Collider[16];
+	protected Collider[] closeColliders = new Collider[MaxHitUnits];
 
-	protected Collider[] unitColliders = new Collider[16];
+	protected Collider[] unitColliders = new Collider[MaxHitUnits];
 
-	protected RaycastHit[] raycastHits = new RaycastHit[32];
+	protected RaycastHit[] raycastHits = new RaycastHit[MaxRaycastHits];
 
 	protected List<RaycastHit> sortedHits = new List<RaycastHit>();
 
@@ -133,7 +133,7 @@ public class Bullet : MonoBehaviour
 			flightDistance = maxFlightDistance;
 		}
 		startPos = base.transform.position;
-		isRaycasting = speed > 50f;
+		isRaycasting = speed > MaxSpeedThreshold;
 		trigger.enabled = !isRaycasting;
 		isAutoTarget = autoTarget || forceAutoTarget;
 		if (isRaycasting)
@@ -200,7 +200,7 @@ public class Bullet : MonoBehaviour
 					normalized *= lastForceVector.magnitude;
 					trigger.attachedRigidbody.AddForce(normalized, ForceMode.VelocityChange);
 					lastForceVector = normalized;
-					nextAutoTrajUpdateTime = Time.time + 0.1f;
+					nextAutoTrajUpdateTime = Time.time + updateAutoTrajInterval;
 				}
 			}
 		}
@@ -516,7 +516,7 @@ public class Bullet : MonoBehaviour
 	protected bool CheckIsStartedInObject(out Unit unit)
 	{
 		unit = null;
-		int num = Physics.OverlapSphereNonAlloc(base.transform.position, 0.05f, closeColliders, all);
+		int num = Physics.OverlapSphereNonAlloc(base.transform.position, MinDistanceThreshold, closeColliders, all);
 		bool result = false;
 		if (num > 0)
 		{

@@ -106,7 +106,7 @@ public class UIShopSlotItem : Button, ICanShowPopup
 		{
 			if (!HasStock)
 			{
-				return LocalizationManager.GetText(698);
+				return LocalizationManager.GetText(noStockID);
 			}
 			return Data.Description;
 		}
