@@ -864,7 +864,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 		get => playerStatsManager.dodgeDistance.Value;
 		set => playerStatsManager.SetStatValue(UnitStat.DodgeDistance, value);
 	}
-	float IFlipProps.SpeedFleep {
+	float IFlipProps.SpeedFlip {
 		get => playerStatsManager.dodgeSpeed.Value;
 		set => playerStatsManager.SetStatValue(UnitStat.DodgeSpeed, value);
 	}
@@ -1114,14 +1114,14 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
 
 	private void CheckMadnessEffects(float mindValue) {
 		UIMadnessController.Instance.TargetValue = 1 - playerStatsManager.mind.Value / playerStatsManager.mindLimit.Value;
-		float decreaseSkalFactor = playerStatsManager.mindLimit.Value * (madnessSoundsTreshold * 0.01f);
-		if (mindValue > decreaseSkalFactor || mindValue <= 0) {
+		float decreaseScaleFactor = playerStatsManager.mindLimit.Value * (madnessSoundsTreshold * 0.01f);
+		if (mindValue > decreaseScaleFactor || mindValue <= 0) {
 			StopMadnessSound();
 			return;
 		}
 
 		int newMadnessLevel = Mathf.Clamp(
-				madnessSounds.Length - Mathf.FloorToInt(mindValue / (decreaseSkalFactor / madnessSounds.Length)) - 1,
+				madnessSounds.Length - Mathf.FloorToInt(mindValue / (decreaseScaleFactor / madnessSounds.Length)) - 1,
 				0,
 				madnessSounds.Length - 1
 			);

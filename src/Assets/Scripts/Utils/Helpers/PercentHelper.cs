@@ -66,7 +66,7 @@ public static class PercentHelper
 
     // Shares amountChests among the chest kinds by their percents (largest remainders get the rounding);
     // each gets its percent in procents and its number in amount
-    public static void GetChestDataOfPrecents(List<ZoneChestData> chests, int amountChests)
+    public static void GetChestDataOfPercents(List<ZoneChestData> chests, int amountChests)
     {
         if (chests == null || chests.Count == 0) return;
         int total = 0;

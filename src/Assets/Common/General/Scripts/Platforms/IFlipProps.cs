@@ -3,6 +3,6 @@ using UnityEngine;
 public interface IFlipProps
 {
     float DistanceFlip { get; set; }
-    float SpeedFleep { get; set; }
+    float SpeedFlip { get; set; }
     float minTimeFlip { get; set; }
 }

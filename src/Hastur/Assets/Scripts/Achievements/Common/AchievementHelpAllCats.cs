@@ -9,7 +9,7 @@ namespace Achievements
         [UnityEngine.SerializeField] private string[] helpedCats;
         public override string Id => "HELP_EVERY_CAT_YOU_FIND";
         
-        protected string[] comixObjIds =
+        protected string[] comicsObjIds =
             {
                 "Event_object_Cat_in_a_grave",
                 "Event_object_cat_in_sewer_pipe",
@@ -21,15 +21,15 @@ namespace Achievements
         
 
         /// <summary>
-        /// The constructor makes the array with cat ids by comixObjIds,
+        /// The constructor makes the array with cat ids by comicsObjIds,
         /// and stores one of them and an idicator of whether it was helped already or not. 
         /// </summary>
         public AchievementHelpAllCats()
         {
-            helpedCats = new string[comixObjIds.Length * 2];
-            for (int i = 0; i < comixObjIds.Length; i++)
+            helpedCats = new string[comicsObjIds.Length * 2];
+            for (int i = 0; i < comicsObjIds.Length; i++)
             {
-                helpedCats[i * 2] = comixObjIds[i];
+                helpedCats[i * 2] = comicsObjIds[i];
                 helpedCats[i * 2 + 1] = "";
             }
         }

@@ -26,7 +26,7 @@ public class ZoneChestProps
         nonFurnitureChestsData.Add(rareItems.Clone() as ZoneChestData);
         nonFurnitureChestsData.Add(epicItems.Clone() as ZoneChestData);
 
-        PercentHelper.GetChestDataOfPrecents(nonFurnitureChestsData, amountChests);
+        PercentHelper.GetChestDataOfPercents(nonFurnitureChestsData, amountChests);
         return nonFurnitureChestsData.ToArray();
     }
 

@@ -138,7 +138,7 @@ public class GhoulPC : UnitPlayer, IFlipProps, IBackwardsMove, IPhysicsStatus
 	}
 
 	public float DistanceFlip { get => distanceFlip; set => distanceFlip = value; }
-	public float SpeedFleep { get => speedFlip; set => speedFlip = value; }
+	public float SpeedFlip { get => speedFlip; set => speedFlip = value; }
 	public float minTimeFlip { get => minTimeAnimFlip; set => minTimeAnimFlip = value; }
 	public bool isBackwardsMove { get; set; }
 	public bool isEnablePhysics => currentState != flipState;

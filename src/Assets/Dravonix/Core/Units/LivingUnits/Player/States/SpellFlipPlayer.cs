@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Dodge roll on a spell key: the player rolls DistanceFlip units at SpeedFleep (toward the move input,
+/// Dodge roll on a spell key: the player rolls DistanceFlip units at SpeedFlip (toward the move input,
 /// or where he faces), invulnerable, for at least minTimeFlip seconds; then waits the dodge cooldown.
 /// </summary>
 public class SpellFlipPlayer : UnitState, ISpellIndex
@@ -57,7 +57,7 @@ public class SpellFlipPlayer : UnitState, ISpellIndex
         Direction8 dir8 = AngleHelper.Vector2Direction8(dir);
         player.SetFaceDirection(dir8);
 
-        float speed = Mathf.Max(0.01f, flipProps.SpeedFleep);
+        float speed = Mathf.Max(0.01f, flipProps.SpeedFlip);
         moveTime = flipProps.DistanceFlip / speed;
         totalTime = Mathf.Max(moveTime, flipProps.minTimeFlip);
         velocity = AngleHelper.Rotate60x(dir * speed);
