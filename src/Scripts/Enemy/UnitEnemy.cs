@@ -1036,8 +1036,7 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
         float dist = nearHalf
             ? rangedParameters.minShootRange + (rangedParameters.AtkRange - rangedParameters.minShootRange)/2F
             : rangedParameters.AtkRange;
-        float r = stateRandom.Float(rangedParameters.minShootRange, dist);
-        return r;
+        return stateRandom.Float(rangedParameters.minShootRange, dist);
     }
 
     public bool CanHitPlayer()
@@ -1086,8 +1085,7 @@ public class UnitEnemy : Unit, IGetGuid, IChangeState, IHitPosition, UnitMessage
         {
             float prevAngle = AngleHelper.Vector2Angle(Center - player.Center);
             spawnAngle = prevAngle + (stateRandom.Coin() ? 90 : -90);
-            Vector3 movePos = player.Center + AngleHelper.Rotate60x(AngleHelper.GetPosVector3(Vector3.zero, spawnAngle, distance));
-            return movePos;
+            return player.Center + AngleHelper.Rotate60x(AngleHelper.GetPosVector3(Vector3.zero, spawnAngle, distance));
         }
         
         if (distance > 1f)

@@ -612,8 +612,7 @@ public class PUN2Controller : MonoBehaviourPunCallbacks
 	private ObjLocation GetObjLocation(object data)
 	{
 		object[] d = (object[]) data;
-		ObjLocation oLoc = new ObjLocation() { guid = new Guid((string) d[0]), roomNumber = (int) d[1] };
-		return oLoc;
+		return new ObjLocation() { guid = new Guid((string) d[0]), roomNumber = (int) d[1] };
 	}
 
 	private void LoadMultiplayerStartScreen()

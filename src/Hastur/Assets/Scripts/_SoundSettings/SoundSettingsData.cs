@@ -14,8 +14,7 @@ namespace Options
 
         public static SoundSettingsData GetDefaultSetting()
         {
-            SoundSettingsData data = new SoundSettingsData() { volume = 0.5f, music = 1f, sfx = 1f, environment = 1f };
-            return data;
+            return new SoundSettingsData() { volume = 0.5f, music = 1f, sfx = 1f, environment = 1f };
         }
 
         public override string ToString()
@@ -25,8 +24,7 @@ namespace Options
 
         public SoundSettingsData Clone()
         {
-            SoundSettingsData data = new SoundSettingsData() { volume = this.volume, music = this.music, sfx = this.sfx, environment = this.environment };
-            return data;
+            return new SoundSettingsData() { volume = this.volume, music = this.music, sfx = this.sfx, environment = this.environment };
         }
     }
 }

@@ -56,8 +56,7 @@ public class Corridor : MonoBehaviour, ILocation
 
         cGo.transform.SetParent(zoneContainer, false);
 
-        Corridor c = cGo.AddComponent<Corridor>();
-        return c;
+        return cGo.AddComponent<Corridor>();
     }
 
     bool isBuilding;
