@@ -312,7 +312,7 @@ public class RoomProperty : Unit, IHitPosition, IUsePredictableRandom
         foreach (var itemGroup in itemGroups)
         {
             if (!random.Dice(itemGroup.probability)) { continue; }
-            ItemData data = PercentHelper.GetRandomItem(itemGroup.items, random) as ItemData;
+            ItemData data = PercentHelper.GetRandomItem(itemGroup.items, random);
             if(data == null) { continue; }
             InventoryItemObject invItemObject = Instantiate(droppedItemPrefab).GetComponent<InventoryItemObject>();
             invItemObject.item = new InventorySystem.SlotItem(data, 1);

@@ -29,7 +29,7 @@ public class UIWorldMapItem : Button
         base.Start();
         buttonImageTransform = transform.Find("ButtonImage");
 
-        if (!string.IsNullOrWhiteSpace((string)targetZoneConfig?.resourcePath))
+        if (!string.IsNullOrWhiteSpace(targetZoneConfig?.resourcePath))
         {
             targetZone.path = targetZoneConfig.resourcePath;
         }

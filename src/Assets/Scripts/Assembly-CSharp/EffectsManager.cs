@@ -867,7 +867,7 @@ public class EffectsManager {
 	private void StopAllEffectsOnDestroy() {
 		foreach (ISpecialEffect effect in allEffects.ToArray()) {
 			effect.Stop();
-			effect.OnEffectStop = (Action<ISpecialEffect>)(obj => {});
+			effect.OnEffectStop = obj => {};
 		}
 	}
 

@@ -38,7 +38,7 @@ public class UIRequestScreen : UIScreenTemplate
     {
         if (currentInstance == null)
         {
-            GameObject loadObj = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Universal/UIRequestScreen"));
+            GameObject loadObj = Instantiate(Resources.Load<GameObject>("UI/Universal/UIRequestScreen"));
             loadObj.transform.SetSiblingIndex(1);
             currentInstance = loadObj.GetComponent<UIRequestScreen>();
             currentInstance.Init();

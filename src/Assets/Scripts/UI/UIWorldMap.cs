@@ -141,7 +141,7 @@ public class UIWorldMap : UIScreenTemplate
         }
 
         var items = GetMapItemsSortedByProximity(selectedItem);
-        Vector2 startVector = (Vector2)selectedItem.Center;
+        Vector2 startVector = selectedItem.Center;
 
         // let's find an item that's "ahead" of currently selected item
         // by testing different directions.

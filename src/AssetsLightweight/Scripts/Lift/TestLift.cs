@@ -78,7 +78,7 @@ public class TestLift : MonoBehaviour, ILift, IUpdateAfterInstantiate
         player.transform.SetParent(transform, true);
         player.transform.localPosition = new Vector3(0, 0.6f, 0f);
 
-        StartCoroutine(Travel(position, targetPosition, (System.Action)delegate ()
+        StartCoroutine(Travel(position, targetPosition, delegate ()
         {
             // Во время полёта было выключено управление, надо включить и отпустить игрока из лифта
             gpsm.EnableInput();

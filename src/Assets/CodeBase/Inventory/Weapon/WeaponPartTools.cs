@@ -22,23 +22,23 @@ public static class WeaponPartTools
     public static bool CanAssembleWeaponFromBlueprint(RangedWeaponBlueprint bp, WeaponPart[] parts)
     {
         
-        RangedWeaponSlotType needSlots = (RangedWeaponSlotType)0;
-        RangedWeaponSlotType haveSlots = (RangedWeaponSlotType)0;
+        RangedWeaponSlotType needSlots = 0;
+        RangedWeaponSlotType haveSlots = 0;
 
         foreach (RangedWeaponSlotType r in Enum.GetValues(typeof(RangedWeaponSlotType)))
         {
             if(r == RangedWeaponSlotType.Additional )
                 continue;
-            if(((RangedWeaponSlotType)bp.allowSlotsMask).HasFlag(r))
+            if(bp.allowSlotsMask.HasFlag(r))
                 haveSlots |= r;
         }
 
         foreach (var p in parts)
         {
-            if(!p.universal && !((RangedWeaponSubtype)p.subtypeMask).HasFlag(bp.weaponSubType))
+            if(!p.universal && !p.subtypeMask.HasFlag(bp.weaponSubType))
                 return false;
             
-            if(!((RangedWeaponSlotType)bp.allowSlotsMask).HasFlag(p.partType))
+            if(!bp.allowSlotsMask.HasFlag(p.partType))
                 return false;
             
             if (p.partType == RangedWeaponSlotType.Main)
@@ -296,7 +296,7 @@ public static class WeaponPartTools
         affected = false;
         foreach (var p in parts)
         {
-            var wpt = (WeaponStatType) p.statsMask;
+            var wpt = p.statsMask;
             if (wpt.HasFlag(stat))
             {
                 affected = true;

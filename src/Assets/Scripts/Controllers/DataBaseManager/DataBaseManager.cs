@@ -40,7 +40,7 @@ static public class DataBaseManager
     {
         foreach (var cur in Resources.LoadAll("Data", typeof(ItemData)))
         {
-            ((ItemData)(cur as ItemData)).Reset();
+            (cur as ItemData).Reset();
         }
     }
 

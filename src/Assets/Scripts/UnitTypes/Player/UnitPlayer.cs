@@ -873,7 +873,7 @@ public class UnitPlayer : Unit, IChangeState, IHitPosition, IFlipProps {
     public void ShowParasitesEscapingOnDeath(Action callback) {
 		PlayerManager pm = PlayerManager.Inst;
 		for (int i = 0; i < pm.numParasitesOnDeath; i++) {
-			GameObject paraNPC = Instantiate(pm.parasiteNPC) as GameObject;
+			GameObject paraNPC = Instantiate(pm.parasiteNPC);
 			paraNPC.transform.position = shadow.transform.position;
 		}
 		StartCoroutine(ParasiteDeathTimer(callback));

@@ -545,7 +545,7 @@ public class RoomMap : System.Collections.Generic.IEnumerable<RoomTile>
 
                 if(tile.IsContentOfType(TileContentType.Floor))
                 {
-                    pixels[y * _floorWidth + x] = (byte)255;
+                    pixels[y * _floorWidth + x] = 255;
                 }
             }
 

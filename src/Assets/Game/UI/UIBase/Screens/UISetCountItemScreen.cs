@@ -30,7 +30,7 @@ public class UISetCountItemScreen : UIScreenTemplate
     {
         if (currentInstance == null)
         {
-            GameObject loadObj = (GameObject)Instantiate(Resources.Load<GameObject>("UI/Universal/UISetCountItemScreen"));
+            GameObject loadObj = Instantiate(Resources.Load<GameObject>("UI/Universal/UISetCountItemScreen"));
             loadObj.transform.SetSiblingIndex(1);
             currentInstance = loadObj.GetComponent<UISetCountItemScreen>();
             currentInstance.Init();

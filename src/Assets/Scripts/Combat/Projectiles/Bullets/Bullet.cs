@@ -196,7 +196,7 @@ public class Bullet : MonoBehaviour
 				if (autoTargetedUnit != null)
 				{
 					trigger.attachedRigidbody.velocity = Vector3.zero;
-					Vector3 normalized = (lastForceVector + ((Vector3)AngleHelper.OnShootingPlane(autoTargetedUnit.transform.position) - base.transform.position)).normalized;
+					Vector3 normalized = (lastForceVector + (AngleHelper.OnShootingPlane(autoTargetedUnit.transform.position) - base.transform.position)).normalized;
 					normalized *= lastForceVector.magnitude;
 					trigger.attachedRigidbody.AddForce(normalized, ForceMode.VelocityChange);
 					lastForceVector = normalized;

@@ -43,6 +43,6 @@ public class CameraZoomEffect
 		}
 
 		timeWorked += Time.deltaTime;
-		cam.orthographicSize = Mathf.Lerp(baseZoom, targetZoom, (float)timeWorked / (float)timeWork);
+		cam.orthographicSize = Mathf.Lerp(baseZoom, targetZoom, timeWorked / timeWork);
 	}
 }

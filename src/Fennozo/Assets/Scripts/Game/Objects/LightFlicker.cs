@@ -40,7 +40,7 @@ public class LightFlicker : MonoBehaviour
 
     private void Flicker()
     {
-        float maxVar = (float)maxVariance / 100f;
+        float maxVar = maxVariance / 100f;
         dLight.intensity = Random.Range(-maxVar, maxVar) * startIntensity + startIntensity;
         if (positionFlicker)
         {

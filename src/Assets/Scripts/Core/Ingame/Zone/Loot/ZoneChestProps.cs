@@ -22,9 +22,9 @@ public class ZoneChestProps
     public ZoneChestData[] GetChestsData(int amountChests)
     {
         List<ZoneChestData> nonFurnitureChestsData = new List<ZoneChestData>();
-        nonFurnitureChestsData.Add((commonItems).Clone() as ZoneChestData);
-        nonFurnitureChestsData.Add(rareItems.Clone() as ZoneChestData);
-        nonFurnitureChestsData.Add(epicItems.Clone() as ZoneChestData);
+        nonFurnitureChestsData.Add((commonItems).Clone());
+        nonFurnitureChestsData.Add(rareItems.Clone());
+        nonFurnitureChestsData.Add(epicItems.Clone());
 
         PercentHelper.GetChestDataOfPercents(nonFurnitureChestsData, amountChests);
         return nonFurnitureChestsData.ToArray();

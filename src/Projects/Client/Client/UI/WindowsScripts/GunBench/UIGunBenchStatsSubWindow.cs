@@ -95,7 +95,7 @@ public class UIGunBenchStatsSubWindow : MonoBehaviour
     {
         int mag;
         bool fMag;
-        mag = (int)Mathf.FloorToInt(WeaponPartTools.GetMergedStatFromParts(WeaponStatType.MagazineSize, currentParts, out fMag));
+        mag = Mathf.FloorToInt(WeaponPartTools.GetMergedStatFromParts(WeaponStatType.MagazineSize, currentParts, out fMag));
         bool enab = fMag && mag > 0;
         magazine.text = enab ? mag.ToString() : emptySymbol;
     }

@@ -232,6 +232,6 @@ public class UIShopSlotItem : Button, ICanShowPopup
 	
 	public void MoneyChanged(float newMoney)
 	{
-		priceView.color = ((newMoney >= (float)Price) ? Color.white : noMoneyColor);
+		priceView.color = ((newMoney >= Price) ? Color.white : noMoneyColor);
 	}
 }
