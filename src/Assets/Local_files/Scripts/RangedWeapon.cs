@@ -313,17 +313,8 @@ public class RangedWeapon : Weapon
             {
                 foreach (var effect in onHitEffects)
                 {
-                    var effectCopy = new Damage()
-                    {
-                        type = effect.type,
-                        method = effect.method,
-                        race = effect.race,
-                        value = effect.value / attackParams.projectileAmount,
-                        duration = effect.duration,
-                        isPeriodic = effect.isPeriodic,
-                        effectAnimType = effect.effectAnimType,
-                    };
-                    effectCopy.Initialize();
+                    var effectCopy = effect.Clone();
+                    effectCopy.value /= attackParams.projectileAmount;
                     allDamage.Add(effectCopy);
                 }
             }
