@@ -81,10 +81,10 @@ public class MeleePet : UnitPet
 
         if (angleMin < 0)
         {
+            if (angleDamage <= angleMax)
+                angleDamage += 360;
             angleMin += 360;
             angleMax += 360;
-            if (angleDamage < angleMin)
-                angleDamage += 360;
         }
         else if (angleMax > 360 && angleDamage <= angleMax - 360)
         {
