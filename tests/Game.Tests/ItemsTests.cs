@@ -43,6 +43,25 @@ public class ItemsTests : GameTest
         Assert.Equal((money, intelligence), (p.resources.Money, p.resources.Intelligence));
     }
 
+    // a chest's loot falls where the zone's seed puts it, and with the same ids, whether or not the altar was used first
+    [Fact]
+    public void ChestDropFollowsTheZoneSeed()
+    {
+        var zgm = Resources.Load<GameObject>("Zones/ZoneGeneration").GetComponentInChildren<ZoneGeneration.ZoneGenerationManager>();
+        (zgm.useSeed, zgm.seed) = (true, 8);
+        string OpenChest(bool altarFirst)
+        {
+            PlayNewMission();
+            if (altarFirst) UseAt(Object.FindObjectOfType<Altar>().transform.position);
+            var altarDrops = Object.FindObjectsOfType<PickableObject>();
+            var chest = Object.FindObjectOfType<Chest>().transform.position;
+            UseAt(chest);
+            Seconds(1);
+            return string.Join(";", Object.FindObjectsOfType<PickableObject>().Except(altarDrops).Select(d => d.guid + " " + (d.transform.position - chest)));
+        }
+        Assert.Equal(OpenChest(false), OpenChest(true));
+    }
+
     // the belt key uses an aid kit (heals, one fewer). The inventory opens on its key from the battle screen (the pad
     // reaches the bag's third slot); there the Apply key (Return) takes the chosen hat off into the bag and puts it on
     // again, the health limit following; Escape goes back to the battle.

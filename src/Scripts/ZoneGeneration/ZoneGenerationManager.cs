@@ -119,6 +119,8 @@ public class ZoneGenerationManager : MonoBehaviour {
 		preservedRoomConfig              = Object.Instantiate(preservedRoom.config);
 
 		ClearZone(preservedRoom);
+		_curZoneRooms = null;
+		_allZonesRooms = null;
 
 		SeedRandomGenerator(false);
 
@@ -330,6 +332,7 @@ public class ZoneGenerationManager : MonoBehaviour {
 
 		curZoneGen = destLiftLocation.zoneGenerator;
 		_curZoneRooms = null;
+		_allZonesRooms = null;
 
 		BuildUpperAndLowerZones(curZoneGen.state.GetRoomDispositionByRoom(destLiftLocation.room));
 		MiniMap.Instance.Rebuild(curZoneGen.state);

@@ -86,8 +86,8 @@ public class Chest : MonoBehaviour, IInteractiveItem
             if (_random == null)
             {
                 ThreadRandom.SeedGlobal(UnityEngine.Random.Range(Int32.MinValue, Int32.MaxValue));
+                _random = new ThreadRandom();
             }
-            _random = new ThreadRandom();
             return _random;
         }
     }

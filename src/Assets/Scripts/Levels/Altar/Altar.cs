@@ -47,8 +47,8 @@ public class Altar : MonoBehaviour, IInteractiveItem
             if (_random == null)
             {
                 ThreadRandom.SeedGlobal(UnityEngine.Random.Range(int.MinValue, Int32.MaxValue));
+                _random = new ThreadRandom();
             }
-            _random = new ThreadRandom();
             return _random;
         }
     }
